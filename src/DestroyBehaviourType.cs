@@ -1,0 +1,11 @@
+/// <summary>
+/// Order defines the integer values any serialized data uses.
+/// </summary>
+public enum DestroyBehaviourType
+{
+	DestroyUnit,
+	SwitchSide,
+	DamageOnDeath,
+	ShakeCamera,
+	SpawnUnits
+}

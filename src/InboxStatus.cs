@@ -1,0 +1,7 @@
+public class InboxStatus
+{
+    public InboxStatus () {}
+
+    public int totalCount { get; set; }
+    public int unreadCount { get; set; }
+}

@@ -1,0 +1,31 @@
+using GameSparks.Collection;
+using UnityEngine;
+
+public class missionData : multiplayerBotData
+{
+	public missionData() { }
+
+	public string reward1 { get; set; }
+    public string reward2 { get; set; }
+    public string reward3 { get; set; }
+    public string gameMode { get; set; }
+    public string scene { get; set; }
+    public string sceneC { get; set; }
+    public string locationVector { get; set; }
+    public string desc { get; set; }
+    public string unlockHero { get; set; }
+    public float enemyBBHPFactor { get; set; }
+    public int difficulty { get; set; }
+
+    /// <summary>
+    /// locationVector is expected as "x:y:z" and each part is scaled by ten, so "1.5:0:2" gives
+    /// (15, 0, 20).
+    /// </summary>
+    public Vector3 GetWorldPosition()
+    {
+        // Throws if locationVector is null or has fewer than three parts. float.Parse follows the
+        // current culture.
+        var pos = locationVector.Split(':');
+        return new Vector3(float.Parse(pos[0])*10f, float.Parse(pos[1])*10f, float.Parse(pos[2])*10f);
+    }
+}

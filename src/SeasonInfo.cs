@@ -1,0 +1,6 @@
+public class SeasonInfo
+{
+    public SeasonInfo () {}
+    public bool isRunning { get; set; }
+    public string nextTriggeringTime { get; set; }
+}

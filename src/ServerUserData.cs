@@ -1,0 +1,6 @@
+internal class ServerUserData
+{
+    public ServerUserData () {}
+
+    public int handID { get; set; }
+}

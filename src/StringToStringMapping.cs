@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class StringToStringMapping {
+    public string Key;
+    public string Value;
+}
