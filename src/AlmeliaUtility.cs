@@ -1,5 +1,4 @@
 using System.Net.NetworkInformation;
-using Warzone.Utils;
 using System;
 using UnityEngine;
 using System.Text.RegularExpressions;

@@ -234,7 +234,7 @@ public class AnalyticsDataManager : MonoBehaviour
         int trophies = profile.trophies;
         string versionNumber = GameVersion.GetGameVersionString();
         int isMultiplayer = GameManager.IsSinglePlayer ? 0 : 1;
-        int isCampaign = GameManager.Instance.CurrentMatchConfig.MatchMode == MatchConfig.MatchModeType.Campaign ? 1 : 0;
+        int isCampaign = GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.Campaign ? 1 : 0;
         string opponentName = GameManager.Instance.CurrentMatchConfig.EnemyInfo.Name;
 
         // Called with the campaign flag as its single-player flag, so non-campaign single-player

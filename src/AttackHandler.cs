@@ -6,7 +6,6 @@ using TrueSync;
 using UnityEngine;
 using Warzone.Helper;
 using Warzone.Systems;
-using EntityTypes = Warzone.Helper.ObjectTypes.EntityTypes;
 
 public class AttackHandler : MonoBehaviour {
 
@@ -769,7 +768,7 @@ public class AttackHandler : MonoBehaviour {
         Vector3 dirToTarget = this.CurrentAttackTarget.transform.position - this.transform.position;
         // The angle is measured against transform.up, so the turret's up axis counts as its firing
         // direction. AllowedAttackRadius is in degrees.
-        float diffAngle = dirToTarget.SignedAngleBetween(this.transform.up);
+        float diffAngle = VectorHelper.SignedAngleBetween(dirToTarget, this.transform.up);
 	    bool inRangeOfTarget = Mathf.Abs(diffAngle) < AllowedAttackRadius;
 
         return inRangeOfTarget;

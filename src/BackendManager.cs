@@ -248,7 +248,7 @@ public class BackendManager : MonoBehaviour
             case RuntimePlatform.Android:
                 GoogleLoginManager.GoogleLogin(false, true, result =>
                 {
-                    if (result != null && result.errorType == LoginResult.ErrorType.None)
+                    if (result != null && result.errorType == LoginErrorType.S_OK)
                     {
                         OnLoginSuccess(callback);
                     }
@@ -667,7 +667,7 @@ public class BackendManager : MonoBehaviour
     /// the callback receives CurrencyType.Nothing and 0 instead of the request values. callback may
     /// be null.
     /// </summary>
-    public void AddCurrency(CurrencyType eType, int amount, Action<bool, CurrencyType, int> callback)
+    public void AddCurrency(CurrencyType eType, int amount, Action<bool, CurrencyType, int> callback = null)
     {
         string currencyType = "sc";
         switch(eType)
@@ -2385,8 +2385,8 @@ public class BackendManager : MonoBehaviour
         {
             NewsItem ni = new NewsItem();
             ni.id = g.uniqueID;
-            ni.header = Stratosphere.StringUtility.GetLocalizedString(g.header);
-            ni.body = Stratosphere.StringUtility.GetLocalizedString(g.body);
+            ni.header = StringUtility.GetLocalizedString(g.header);
+            ni.body = StringUtility.GetLocalizedString(g.body);
             ni.newsImageURL = g.pictureURL;
             ni.newsLinkURL = g.linkURL;
             tempNewItems.Add(ni);
@@ -3638,7 +3638,7 @@ public class BackendManager : MonoBehaviour
         param.Add("battlePoints", GameManager.Instance.LastMatchResult.SerializeBattlePoints());
         param.Add("playerTrophyChange", GameManager.Instance.LastMatchResult.AdjustedPlayerTrophies.ToString());
         // The Alpha faction is stored as slot "1", and any other faction as "2".
-        param.Add("slotPlayedAt", (GameManager.Instance.LocalPlayerFaction == Faction.Alpha) ? "1" : "2");
+        param.Add("slotPlayedAt", (GameManager.Instance.LocalPlayerFaction == PlayerSlot.Player1) ? "1" : "2");
         param.Add("playerTrophiesBeforeGame", config.PlayerTrophies.ToString());
         param.Add("versionPlayedOn", GameVersion.GetGameVersionString());
         param.Add("overrideId", config.OverrideReplayId);
@@ -3776,7 +3776,7 @@ public class BackendManager : MonoBehaviour
 
         // SlotPlayedAt decodes SaveReplay's encoding: "1" means Player1, and any other value means
         // Player2.
-        var serializedReplayInfo = new ReplayInfo()
+        var replayInfo = new ReplayInfo()
         {
             RecordedActions = recordedActions,
             PlayerInfos = serializedPlayerInfos,
@@ -3794,7 +3794,7 @@ public class BackendManager : MonoBehaviour
             SlotPlayedAt = (dictionary["slotPlayedAt"].ToString() == "1") ? PlayerSlot.Player1 : PlayerSlot.Player2,
             VersionPlayedOn = versionPlayedOn
         };
-        return serializedReplayInfo;
+        return replayInfo;
     }
 
     public void ShareReplayWithClan(string replayId, string message)

@@ -283,7 +283,7 @@ public class BuildingPlotUIButtonHandler : MonoBehaviour
         plotSelectionPopup.Close();
             switch (errorMessage)
             {
-                case BackendErrorCode.NONE:
+                case BackendErrorCode.S_OK:
                 Initialise();
                 break;
                 default:

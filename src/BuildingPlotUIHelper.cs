@@ -31,7 +31,7 @@ public static class BuildingPlotUIHelper
 
         BackendManager.Instance.HarvestClanFarm(farmData.farmID, (errorCode,lbData) =>
         {
-            if (errorCode == BackendErrorCode.NONE)
+            if (errorCode == BackendErrorCode.S_OK)
             {
                 if (lbData != null)
                 {

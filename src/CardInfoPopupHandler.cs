@@ -405,7 +405,7 @@ public class CardInfoPopupHandler : MonoBehaviour
     {
         this.onSelectCallback = callback;
 
-        unitIconHolder.Initialise(unit);
+        unitIconHolder.Initialise(unit, null);
         
         if (this.skinToggleButton != null)
         {

@@ -72,7 +72,7 @@ public class ChallengeDetailRootHandler : MonoBehaviour
 		if (bIsCurrent)
 		{
 			eventInfoRoot.gameObject.SetActive(true);
-			eventInfoRoot.Initialise(selectedEvent);
+			eventInfoRoot.Initialise(selectedEvent, null);
 			prizesRoot.SetActive(false);
 		}
 		else

@@ -382,7 +382,7 @@ public class ClanScreenHandler : ScreenHandlerBase
 
 	private void JoinClanCallback (BackendErrorCode errorCode)
 	{
-		if (errorCode == BackendErrorCode.SUCCESS)
+		if (errorCode == BackendErrorCode.S_OK)
 		{
 			Initialise ();
 			PlayJoinClanSound ();

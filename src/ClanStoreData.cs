@@ -71,7 +71,7 @@ public class ClanStoreData
 
 		item.maxPurchaseAmount = (int)cStore.timesOffered;
 		item.priceIncrease = cStore.priceIncrease;
-		item.cost = (float)cStore.price;
+		item.cost = (int)cStore.price;
 
 		switch (cStore.type)
 		{

@@ -333,7 +333,7 @@ public class ClanStoreHandler : MonoBehaviour {
 				this.storeData.cards[this.purchasedCard].currentCost = this.storeData.cards[this.purchasedCard].GetCorrectPrice();
 				this.refreshCardhandler(this.storeCardHandlers[this.purchasedCard], this.storeData.cards[this.purchasedCard], this.purchasedCard);
 				this.PurchaseCard(this.storeData.cards[this.purchasedCard]);
-				AchievementDataCollectorHandler.Instance.UpdateProfileSpecificDataForAchievements();
+				AchievementDataCollectorHandler.Instance.UpdateProfileSpecificDataForAchievements(true);
 				UIManager.instance.ReInitialiseDeckScreen();
 				ClanCityUIHandler.instance.UpdateHeader(false);									
 				this.sendAnalyticsData(transaction);

@@ -133,7 +133,7 @@ public class DropZone : MonoBehaviour
     {
         foreach (var treeCondition in WinZoneConditions)
         {
-            if (treeCondition.WinType == WinZoneConditionType.NON_FOR_PLAYER_OWNED_ENTITY)
+            if (treeCondition.WinType == DropZoneType.AllowOtherPlayerOnDestroy)
             {
                 treeCondition.RegisterDestroyedEntity(entity);
             }

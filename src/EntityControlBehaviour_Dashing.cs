@@ -128,7 +128,7 @@ public class EntityControlBehaviour_Dashing : EntityBehaviourBase<EntityControll
         // Turns the dash handler to face the current attack target, measured as a signed angle
         // from its up axis around z.
         Vector3 LookAt = DashHandler.CurrentAttackTarget.transform.position - DashHandler.transform.position;
-        float finalAngle = Helper.VectorHelper.SignedAngleBetween(LookAt, DashHandler.transform.up);
+        float finalAngle = Warzone.Helper.VectorHelper.SignedAngleBetween(LookAt, DashHandler.transform.up);
         Debug.Log("Rotation is:" + finalAngle);
         DashHandler.SetLocalRotation(new Vector3(0,0, finalAngle));
     }
@@ -145,11 +145,11 @@ public class EntityControlBehaviour_Dashing : EntityBehaviourBase<EntityControll
 
         PhysicsHelper.RayWrapper ray = new PhysicsHelper.RayWrapper(new Ray2D(originPos, (targetPos - originPos)), distance);
 
-        Vector3? posOnTarget = ray.GetCollisionPointWithGO(DashHandler.CurrentAttackTarget.gameObject);
+        Vector3? posOnTarget = PhysicsHelper.GetCollisionPointWithGO(ray, DashHandler.CurrentAttackTarget.gameObject, PhysicsHelper.PhysicsType.Physics2D);
 
         if (!posOnTarget.HasValue)
         {
-            PrintBehaviourMessage("Couldn't calculate target pos for dash!");
+            PrintBehaviourMessage("Couldn't calculate target pos for dash!", LogType.Error);
             return Vector3.zero;
         }
         else {
@@ -215,7 +215,7 @@ public class EntityControlBehaviour_Dashing : EntityBehaviourBase<EntityControll
             case DashState.None:
             default:
                 {
-                    PrintBehaviourMessage("Unhandled DashState: " + CurrentDashState.ToString());
+                    PrintBehaviourMessage("Unhandled DashState: " + CurrentDashState.ToString(), LogType.Error);
                     AbortDash();
                     break;
                 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Warzone;
-using Warzone.Networking;
 using Warzone.Systems;
 
 /// <summary>

@@ -388,7 +388,7 @@ public class EntityControlBehaviour_ShootProjectile : EntityBehaviourBase<Entity
         IPoolable poolable = prefab.GetComponentWithInterface<IPoolable>();
         if (poolable == null)
         {
-            PrintBehaviourMessage("Unable to get poolable component from prefab: " + prefab.name);
+            PrintBehaviourMessage("Unable to get poolable component from prefab: " + prefab.name, LogType.Error);
             return null;
         }
         IPoolable instantiated = AssetProvider.Instance.GetAsset(poolable);

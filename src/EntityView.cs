@@ -1,4 +1,3 @@
-using ActionSequenceDefinition;
 using UnityEngine;
 using System;
 using System.Collections.Generic;

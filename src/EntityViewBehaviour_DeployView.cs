@@ -38,8 +38,7 @@ public class EntityViewBehaviour_DeployView : EntityBehaviourBase<EntityView>
     {
         if (IngameUI.Instance != null)
         {
-            // The timer is marked as coming from a drag drop.
-            IngameUI.Instance.CreateDeployTimerForEntity(Model.OwnEntity, fromDrag : true);
+            IngameUI.Instance.CreateDeployTimerForEntity(Model.OwnEntity, useOffset : true);
         }
     }
 

@@ -1,4 +1,3 @@
-using Entities.GameActions.NonControlledActions.OnStatChanged.OnSpawned;
 using UnityEngine;
 using Warzone;
 

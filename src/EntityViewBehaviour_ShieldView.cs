@@ -1,4 +1,3 @@
-using Entities.GameActions.NonControlledActions.OnStatChanged;
 using System.Collections.Generic;
 using UnityEngine;
 using Warzone;

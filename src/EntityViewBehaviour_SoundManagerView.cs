@@ -1,5 +1,3 @@
-using Entities.GameActions.NonControlledActions.OnStatChanged.OnSpawned;
-using Entities.GameActions.NonControlledActions.OnStatChanged.OnWindwalk;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

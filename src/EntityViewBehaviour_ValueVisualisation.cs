@@ -1,4 +1,3 @@
-using Entities.GameActions.NonControlledActions.OnStatChanged.OnSpawned;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

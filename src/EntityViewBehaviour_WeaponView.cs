@@ -4,7 +4,6 @@ using UnityEngine;
 using TrueSync;
 using Photon;
 using Warzone.Helper;
-using Warzone.EventManagement.CatapultEvents;
 
 /// <summary>
 /// Shows a unit's weapon: turns it toward the current attack target, reports the up/down aim, plays

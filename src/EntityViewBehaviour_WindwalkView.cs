@@ -1,8 +1,6 @@
 using UnityEngine;
 using TrueSync;
-using Warzone.Assets;
 using Warzone.Helper;
-using Warzone.EventManagement.CatapultEvents;
 
 /// <summary>
 /// Swaps the unit's materials while it is in windwalk: one look for the local player's own units

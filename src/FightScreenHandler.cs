@@ -301,7 +301,7 @@ public class FightScreenHandler : ScreenHandlerBase {
                   };
                 }
 
-                UIManager.instance.ShowPlayerProfilePopup(GlobalAppData.instance.playerProfile, myClanInfo);
+                UIManager.instance.ShowPlayerProfilePopup(GlobalAppData.instance.playerProfile, myClanInfo, false, true);
 
                 
             break;

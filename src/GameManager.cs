@@ -167,7 +167,7 @@ public class GameManager : Photon.PunBehaviour
     {
         if(MatchInProgress && Level.Instance != null)
         {
-            Level.Instance.HandlePlayerLeft(isSelf: true);
+            Level.Instance.HandlePlayerLeft(selfLeft: true);
         }
     }
 
@@ -178,7 +178,7 @@ public class GameManager : Photon.PunBehaviour
     {
         if(MatchInProgress)
         {
-            Level.Instance.HandlePlayerLeft(isSelf: false);
+            Level.Instance.HandlePlayerLeft(selfLeft: false);
         }
     }
 
@@ -350,7 +350,7 @@ public class GameManager : Photon.PunBehaviour
 		LeaveMatch();
 
 		BackendManager server = GlobalAppData.instance.GetBackendManager();
-		server.FindNPCToPlayAgainst(challengeId: CurrentMatchConfig.ChallengeId, didComplete: (npcId, npcTrophies, npcPlayed, winStreak) =>
+		server.FindNPCToPlayAgainst(challengeId: CurrentMatchConfig.ChallengeId, successCallback: (npcId, npcTrophies, npcPlayed, winStreak) =>
 		{
 			MatchedNPC = new NPCDefinition()
 			{
@@ -487,7 +487,7 @@ public class GameManager : Photon.PunBehaviour
                     // backend.
                     if (!CurrentFriendlyBattleConfig.Cancelled)
                     { 
-						BackendManager.Instance.ClanSendFriendlyBattleFinished(CurrentFriendlyBattleConfig.BattleId, CurrentMatchConfig, LastMatchResult, didSucceed: (wasSuccess) => { }, onError: () => { });
+						BackendManager.Instance.ClanSendFriendlyBattleFinished(CurrentFriendlyBattleConfig.BattleId, CurrentMatchConfig, LastMatchResult, successCallback: (wasSuccess) => { }, errorCallback: () => { });
 					}
                 }
             }

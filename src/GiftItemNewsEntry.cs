@@ -138,7 +138,7 @@ public class GiftItemNewsEntry : NewsEntryHandler
   {
     if (GlobalAppData.instance.playerProfile.cardCollection.ContainsKey(this.GiftItemData.itemID))
     {
-      UpgradeInformation upgradeInfo = GlobalAppData.instance.GetUpgradeInfo(this.GiftItemData.itemID, -1, (upgradeData) null);
+      UpgradeInformation upgradeInfo = GlobalAppData.instance.GetUpgradeInfo(this.GiftItemData.itemID, -1, (ProfileData) null);
       Debug.Log((object) ("Refresh: " + countUp.ToString()));
       if (countUp)
       {

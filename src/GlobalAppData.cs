@@ -10,7 +10,7 @@ using Stratosphere;
 using Raygun4Unity;
 
 using ExitGames.Client.Photon;
-using LuckyBox;
+using static LuckyBox;
 using MisaLio;
 using UnityEngine.Networking;
 
@@ -41,7 +41,7 @@ public class GlobalAppData : MonoBehaviour
 
     #region Game Data
     [SerializeField]
-    GameDataLoader dataLoader;
+    GameDataLoader dataLoader = new GameDataLoader();
 
     [SerializeField]
     private BackendManager onlineServices;
@@ -375,7 +375,7 @@ public class GlobalAppData : MonoBehaviour
                             // Nothing beyond clearing clanID happens when no UI manager exists.
                             if (UIManager.instance != null)
                             {
-                                if (UIManager.instance.currentActiveScreen == UIScreen.ClanCity)
+                                if (UIManager.instance.currentActiveScreen == (int)ScreenType.ClanScreen)
                                 {
                                     // current in clan city, just reload the clan city
                                     AlmeliaUtility.ReloadCurrentScene();

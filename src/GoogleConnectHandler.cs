@@ -26,7 +26,7 @@ public class GoogleConnectHandler : MonoBehaviour
 		// The button stays until a login reports no error; a failed login leaves it for another
 		// try.
 		GoogleLoginManager.GoogleLogin(true, false, error => {
-			if (error == LoginErrorType.None)
+			if (error != null && error.errorType == Stratosphere.LoginErrorType.None)
 				DestroyObject(gameObject);
 		});
 	}

@@ -375,7 +375,7 @@ public class HeroDisplayHandler : MonoBehaviour {
     if (!IsActive) { return; }
 
     // Set the ui reflected state
-    if (SelectAnimator.gameObject.GetActive())
+    if (SelectAnimator.gameObject.activeInHierarchy)
     {
       SelectAnimator.SetBool("Selected", newState);
     }

@@ -1,4 +1,3 @@
-using PlayerStats;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using PlayerStats;
 using UnityEngine;
 
 //  <Summary>Hero that fills up on damage dealt.</Summary>

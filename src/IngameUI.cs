@@ -64,7 +64,7 @@ public class IngameUI : MonoBehaviour {
     }
 
     void OnRefreshBattlePointsForP1(int newValue) {
-        if (GameManager.Instance.LocalPlayerFaction == PlayerFaction.P1) {
+        if (GameManager.Instance.LocalPlayerFaction == PlayerSlot.Player1) {
             BattlePointCounterP1.text = newValue.ToString();
         } else {
             BattlePointCounterP2.text = newValue.ToString();
@@ -72,7 +72,7 @@ public class IngameUI : MonoBehaviour {
     }
 
     void OnRefreshBattlePointsForP2(int newValue) {
-        if (GameManager.Instance.LocalPlayerFaction == PlayerFaction.P1) {
+        if (GameManager.Instance.LocalPlayerFaction == PlayerSlot.Player1) {
             BattlePointCounterP2.text = newValue.ToString();
         } else {
             BattlePointCounterP1.text = newValue.ToString();

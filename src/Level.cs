@@ -6,7 +6,6 @@ using TrueSync;
 using UnityEngine;
 using Warzone.Systems;
 using Warzone.Systems.Battle;
-using Warzone.Systems.UI;
 
 /// <summary>
 /// The Game class represents the contents of one match game
@@ -567,10 +566,10 @@ public class Level : TrueSyncBehaviour
             bool isMultiplayerNotReplay = !isReplay;
             bool isNotReplay = !isReplay;
             MatchChatHandler.ShowState chatVisState = (isReplay || isCampaign)
-                ? MatchChatHandler.ShowState.Disabled
-                : MatchChatHandler.ShowState.Enabled;
+                ? MatchChatHandler.ShowState.Hidden
+                : MatchChatHandler.ShowState.InMatch;
 
-            IngameUI.Instance.SetPlayerUIVisibility(isMultiplayerNotReplay);
+            IngameUI.Instance.SetPlayerUIVisibility(isMultiplayerNotReplay, isMultiplayerNotReplay);
             IngameUI.Instance.SetTimerVisibility(true);
             IngameUI.Instance.SetEnergyBarVisibility(isNotReplay);
             IngameUI.Instance.SetEnemyCommanderVisState(true);
@@ -790,8 +789,8 @@ public class Level : TrueSyncBehaviour
         bool isReplay = GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.Replay;
         bool isCampaign = GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.Campaign;
         MatchChatHandler.ShowState chatVisState = (isReplay || isCampaign)
-            ? MatchChatHandler.ShowState.Disabled
-            : MatchChatHandler.ShowState.Interaction;
+            ? MatchChatHandler.ShowState.Hidden
+            : MatchChatHandler.ShowState.AfteraMatch;
 
         InGameCameraController.Instance.PlayZoomOut();
         IngameUI.Instance.SetPlayerUIVisibility(false, false);

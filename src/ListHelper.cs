@@ -4,7 +4,7 @@ using UnityEngine;
 
 public static class ListHelper {
 
-	public static void SortEntityListByShortestDistanceToTarget(List<Entity> entityList, Entity compareEntity) {
+	public static void SortEntityListByShortestDistanceToTarget(this List<Entity> entityList, Entity compareEntity) {
 		SortListByDistanceToElement<Entity>(entityList, compareEntity, delegate (Entity entityElement) {
 			return entityElement.transform.position;
 		});
@@ -37,7 +37,7 @@ public static class ListHelper {
 	}
 
 
-    public static List<T> FilterList<T>(List<T> elements, Func<T, bool> filterDelegate)
+    public static List<T> FilterList<T>(this List<T> elements, Func<T, bool> filterDelegate)
     {
 		// Null input or a null filter is logged and gives an empty list instead of throwing.
 		if(elements == null) {

@@ -90,7 +90,7 @@ public class LuckyBoxProvider : MonoBehaviour
                 {
                     var box = collectResult.BoxItem;
                     var lootBoxId = box.boxID;
-                    if (collectResult.Type == LuckyBox.SlotType.Loot)
+                    if (collectResult.Type == CollectLuckyBoxResultData.RewardType.CoinBox)
                     {
 
                         OpenLuckyBox(BackendManager.Instance, LuckyBox.SlotType.Loot, lootBoxId, 0, 0, callback);

@@ -76,7 +76,7 @@ public class MatchOverUIHandler : MonoBehaviour
 
         //you only win trophies in player battles
 
-        bool bFirendleBattle = currentConfig.IsChallengeMatch || currentConfig.MatchMode == MatchMode.PvE || currentConfig.IsFriendlyBattle || (currentConfig.MatchMode == MatchMode.Replay);
+        bool bFirendleBattle = currentConfig.IsChallengeMatch || currentConfig.MatchMode == MatchMode.Campaign || currentConfig.IsFriendlyBattle || (currentConfig.MatchMode == MatchMode.Replay);
         bool bRankedMatch = !bFirendleBattle;
 
         string gameOverString                = StringUtility.GetLocalizedString("ingame_draw");

@@ -1,4 +1,3 @@
-using PlayerStats;
 using UnityEngine;
 using SimpleJSON;
 using GameSparks.Api.Requests;

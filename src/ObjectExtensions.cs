@@ -7,7 +7,7 @@ public static class ObjectExtensions
     /// <summary>
     /// Every object in the graph must be marked [Serializable] or Serialize throws.
     /// </summary>
-    public static T DeepClone<T>(T obj)
+    public static T DeepClone<T>(this T obj)
     {
         using (MemoryStream ms = new MemoryStream())
         {

@@ -87,7 +87,7 @@ public class OverlayScreenHandler : MonoBehaviour
         string phaseText = StringUtility.GetLocalizedString("ingame_waitingForPlayer");
 
         // PvE and replays have no opponent to wait for, so the label reads as loading instead.
-        if(GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.PvE || Level.Instance.MatchIsReplay)
+        if(GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.Campaign || Level.Instance.MatchIsReplay)
         {
             phaseText = StringUtility.GetLocalizedString("Loading");
         }

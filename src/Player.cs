@@ -289,7 +289,7 @@ public class Player
                 text = overrideHeroId;
             }
             HeroId = text;
-            if (GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.SinglePlayer) {
+            if (GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.Campaign) {
                 // Single-player lookup throws if the mission id has no bot data entry.
                 multiplayerBotData multiplayerBotData = GlobalAppData.instance.allBotDataDictionary[GameManager.Instance.CurrentMatchConfig.MissionId];
                 StatModDefinition definition = new StatModDefinition {

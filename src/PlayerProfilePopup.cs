@@ -304,7 +304,7 @@ public class PlayerProfilePopup : MonoBehaviour
 	{
 		BackendManager.Instance.PromoteClanMember(profile.userID, isPromoting, errorCode =>
 		{
-			if(errorCode == BackendErrorCode.None)
+			if(errorCode == BackendErrorCode.S_OK)
 			{
 				if(isPromoting)
 				{

@@ -12,7 +12,7 @@ public class PopupMessageHandler : MonoBehaviour
 	[SerializeField]
 	private Button cancelButton;
 	
-	private PopupData data = null;
+	private PopupData data;
 	private Action popupCallback;
 	public void Initialise(PopupData data, Action popupManagerCallback)
 	{

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Warzone;
-using Warzone.Assets;
-using Warzone.Business;
-using Warzone.Definition;
 using UnityEngine;
 
 

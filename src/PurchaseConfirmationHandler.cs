@@ -43,7 +43,7 @@ public class PurchaseConfirmationHandler : MonoBehaviour {
 			StoreCardData cardData = (StoreCardData)data;
 			// Kept so the purchase feedback can show "+N" when several cards are bought.
 			remainingCardsAmount = cardData.remainingCards;
-			cardInfoDisplay.Initialise( (StoreCardData)data );
+			cardInfoDisplay.Initialise( (StoreCardData)data, null );
 
 			string itemID = ((StoreCardData)data).id;
 			unitData card = null;
@@ -59,7 +59,7 @@ public class PurchaseConfirmationHandler : MonoBehaviour {
 			}
 			descriptionText.text = StringUtility.GetLocalizedString( card.uniqueID + "_desc" );
 		} else if( data is StoreCrateData ) {
-			cardInfoDisplay.Initialise( (StoreCrateData)data );
+			cardInfoDisplay.Initialise( (StoreCrateData)data, null );
 			descriptionText.text = string.Empty;
 
 			crateInfo.gameObject.SetActive( true );
@@ -90,11 +90,11 @@ public class PurchaseConfirmationHandler : MonoBehaviour {
 		currencyInfo.gameObject.SetActive( false );
 		if( data is StoreCardData ) {
 			crateInfo.gameObject.SetActive( false );
-			cardInfoDisplay.Initialise( (StoreCardData)data );
+			cardInfoDisplay.Initialise( (StoreCardData)data, null );
 			unitData card = GlobalAppData.instance.unitsDictionary[((StoreCardData)data).id];
 			descriptionText.text = card.desc;
 		} else if( data is StoreCrateData ) {
-			cardInfoDisplay.Initialise( (StoreCrateData)data );
+			cardInfoDisplay.Initialise( (StoreCrateData)data, null );
 			descriptionText.text = string.Empty;
 
 			crateInfo.gameObject.SetActive( true );
@@ -115,18 +115,18 @@ public class PurchaseConfirmationHandler : MonoBehaviour {
 		if( data is StoreCardData ) {
 			crateInfo.gameObject.SetActive( false );
 			currencyInfo.gameObject.SetActive( false );
-			cardInfoDisplay.Initialise( (StoreCardData)data );
+			cardInfoDisplay.Initialise( (StoreCardData)data, null );
 			unitData card = GlobalAppData.instance.unitsDictionary[((StoreCardData)data).id];
 			descriptionText.text = card.desc;
 		} else if( data is StoreCrateData ) {
 			// A bundle passed with crate data is displayed as currency instead of crate contents.
 			if( softCurrencyBundleData != null ) {
-				cardInfoDisplay.Initialise( softCurrencyBundleData );
+				cardInfoDisplay.Initialise( softCurrencyBundleData, null );
 				currencyInfo.gameObject.SetActive( true );
 				crateInfo.gameObject.SetActive( false );
 				currencyInfo.Initialise( softCurrencyBundleData );
 			} else {
-				cardInfoDisplay.Initialise( (StoreCrateData)data );
+				cardInfoDisplay.Initialise( (StoreCrateData)data, null );
 				crateInfo.gameObject.SetActive( true );
 				currencyInfo.gameObject.SetActive( false );
 				crateInfo.Initialise( (StoreCrateData)data );

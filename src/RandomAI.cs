@@ -285,7 +285,7 @@ public class RandomAI
         {
             pos = this.attackPositions[UnityEngine.Random.Range(0, this.attackPositions.Length)];
         }
-        if (info == UnitStatus.Defensive || info == UnitStatus.Spawning)
+        if (info == UnitStatus.Defence || info == UnitStatus.Spawning)
         {
             var randomDefPos = UnityEngine.Random.Range(0, this.defencePositions.Length);
             if (this.lastDefencePos == randomDefPos)

@@ -30,7 +30,7 @@ public class RefillLootBoxesPopupHandler : MonoBehaviour
 
 		if (!buyButton.interactable)
 		{
-			costTF.color = GlobalColors.instance.blockedColor;
+			costTF.color = GlobalColors.Instance.BlockedColor;
 		}
 
 	}

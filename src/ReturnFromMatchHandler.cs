@@ -95,7 +95,7 @@ public class ReturnFromMatchHandler : MonoBehaviour
 				}
 			}
 		}
-		else if(GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.SinglePlayerRequests)
+		else if(GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.Campaign)
 		{
 			if(PlayerDataCollectorHandler.Instance)
 			{
@@ -141,7 +141,7 @@ public class ReturnFromMatchHandler : MonoBehaviour
 				StartCoroutine(StartCollectRewardAndGoToMenu());
 			}
 		}
-		else if(GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.SinglePlayerRequests)
+		else if(GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.Campaign)
 		{
 			StartCoroutine(StartCollectRewardAndGoToMenu());
 		}
@@ -167,7 +167,7 @@ public class ReturnFromMatchHandler : MonoBehaviour
 			yield return Co_GetRewardAndShowBox(GameManager.Instance.LastMatchResult.LocalPlayerBattlePoints);
 		}
 
-		if(GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.SinglePlayerRequests)
+		if(GameManager.Instance.CurrentMatchConfig.MatchMode == MatchMode.Campaign)
 		{
 			if(GameManager.Instance.LastMatchResult.PlayerWon)
 			{
@@ -406,7 +406,7 @@ public class ReturnFromMatchHandler : MonoBehaviour
 		{
 			goToNextMenu = GameManager.Instance.GoToChallengeMenu;
 		}
-		else if(LastMatchMode == MatchMode.SinglePlayerRequests)
+		else if(LastMatchMode == MatchMode.Campaign)
 		{
 			var tutorialMissionId = GlobalAppData.instance.globalVariableDictionary.TutorialCompleteMission();
 			if(LastMatchMissionId != tutorialMissionId)

@@ -2,7 +2,6 @@ using GameSparks.Core;
 using GameSparks.Platforms;
 using System.Collections.Generic;
 using UnityEngine;
-using Warzone.App.Mail;
 
 public class StoreStatus
 {

@@ -1,4 +1,3 @@
-using Warzone.Utils;
 using UnityEngine;
 
 /// <summary>

@@ -397,7 +397,7 @@ public class UIManager : MonoBehaviour
         }
     }
 
-    public void ToggleScreenOverlay(bool bActive)
+    public void ToggleScreenOverlay(bool bActive = true)
     {
         loadingOverlay.gameObject.SetActive(bActive);
     }

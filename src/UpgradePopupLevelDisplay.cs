@@ -17,7 +17,7 @@ public class UpgradePopupLevelDisplay: MonoBehaviour {
     /// Shows the previous level (newLevel - 1) and counts the card bar up over about one second
     /// after a one-second delay, then shows newLevel and calls back.
     /// </summary>
-    public void Initialise(int newLevel, int cardsNeeded, Action callback) {
+    public void Initialise(int newLevel, int cardsNeeded, Action callback = null) {
 
         level = newLevel; 
         this.cardsNeeded = cardsNeeded; 

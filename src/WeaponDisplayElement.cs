@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Tooltips;
 
 public class WeaponDisplayElement : MonoBehaviour {
 
@@ -30,7 +29,7 @@ public class WeaponDisplayElement : MonoBehaviour {
 
 			rangeStat.Initialise(weapon.range);
 			fireRateStat.Initialise(weapon.attackSpeed);
-			damageStat.Initialise(currDamage, maxDamage);
+			damageStat.Initialise(currDamage, maxDamage, 0);
 			towerDamageStat.Initialise(damData.TotalTowerDamage(level));
 			areaDamageRadiusStat.Initialise(damData.areaDamageRadius);
 			// For a spell with a lifetime, DPS is total damage over that lifetime, for example 100
@@ -79,7 +78,7 @@ public class WeaponDisplayElement : MonoBehaviour {
 				else DPSStat.Initialise((int)((damData.TotalDamage(nextLevel) / weapon.attackSpeed) + 0.5f), (int)((damData.TotalDamage(currLevel) / weapon.attackSpeed) + 0.5f), 0, 0, bAnimate); // Damage per second	
 			}
 			else
-				DPSStat.Initialise(0, 0);
+				DPSStat.Initialise(0, 0, 0, 0);
 
 			healAmountStat.Initialise(0);
 		}
@@ -89,10 +88,10 @@ public class WeaponDisplayElement : MonoBehaviour {
 			rangeStat.Initialise(weapon.range, weapon.range, 0, 0, bAnimate);
 			fireRateStat.Initialise(weapon.attackSpeed, weapon.attackSpeed, 0, 0, bAnimate);
 			healAmountStat.Initialise(healData.TotalHeal(nextLevel), healData.TotalHeal(currLevel), 0, 0, bAnimate);
-			DPSStat.Initialise(0, 0);
-			damageStat.Initialise(0, 0);
-			towerDamageStat.Initialise(0, 0);
-			areaDamageRadiusStat.Initialise(0, 0);
+			DPSStat.Initialise(0, 0, 0, 0);
+			damageStat.Initialise(0, 0, 0, 0);
+			towerDamageStat.Initialise(0, 0, 0, 0);
+			areaDamageRadiusStat.Initialise(0, 0, 0, 0);
 		}
 
 	}

@@ -3,12 +3,6 @@ using UnityEngine;
 
 namespace Warzone.System
 {
-    public enum StopWatchUpdateType
-    {
-        ScaledTime,
-        UnscaledTime
-    }
-
     /// <summary>
     /// Must be advanced by calling UpdateTime each frame; it does not tick by itself.
     /// </summary>

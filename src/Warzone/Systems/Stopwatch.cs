@@ -2,6 +2,12 @@ using UnityEngine;
 using System;
 
 namespace Warzone.Systems{
+    public enum StopWatchUpdateType
+    {
+        ScaledTime,
+        UnscaledTime
+    }
+
 	/// <summary>
 	/// Counts up toward TotalRunningTime, clamping there, and raises OnTimeIsUp once per start plus
 	/// OnIntervalReached for every whole interval crossed.

@@ -1,0 +1,133 @@
+// The host: plays the engine's part. It registers the game's scenes (each as the code that makes its root
+// objects), loads scene 0 and runs frames. A player's touch is read as lines on standard input:
+//   tap Type.Method [arg]   calls that public method on the live component, as a button wired to it would
+//   frames N                runs N frames
+//   scenes                  prints the loaded scenes and their root objects
+//   quit
+// With no input it runs the start and quits.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Host
+{
+    /// <summary>Frames the start may take before the host gives up waiting for it.</summary>
+    public const int StartFrames = 3000;
+
+    public static int Main(string[] args)
+    {
+        Start(args.Length > 0 ? args[0] : Path.Combine(Directory.GetCurrentDirectory(), ".playerdata"));
+        RunStart();
+        string line;
+        while (!Engine.QuitRequested && (line = Console.In.ReadLine()) != null)
+        {
+            Command(line.Trim());
+        }
+        PlayerPrefs.Save();
+        return 0;
+    }
+
+    /// <summary>Resets the engine, points it at the game's Assets folder and a data folder, and registers the scenes.</summary>
+    public static void Start(string dataFolder)
+    {
+        Engine.Reset();
+        Engine.DataFolder = dataFolder;
+        Application.dataPath = FindAssets();
+        HostScenes.Register();
+        SceneManager.LoadScene(0);
+    }
+
+    /// <summary>Runs frames until the start is done: the next scene has been asked for and nothing is left to load.</summary>
+    public static void RunStart()
+    {
+        for (int i = 0; i < StartFrames && !Engine.QuitRequested && !HostScenes.StartDone(); i++)
+        {
+            Engine.Frame();
+        }
+    }
+
+    static string FindAssets()
+    {
+        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+        {
+            if (Directory.Exists(Path.Combine(dir.FullName, "Assets", "DataTable")))
+            {
+                return Path.Combine(dir.FullName, "Assets");
+            }
+        }
+        return Path.Combine(Directory.GetCurrentDirectory(), "Assets");
+    }
+
+    public static void Command(string line)
+    {
+        string[] parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0)
+        {
+            return;
+        }
+        switch (parts[0])
+        {
+            case "tap":
+                Tap(parts[1], parts.Length > 2 ? parts[2] : null);
+                break;
+            case "frames":
+                Engine.Frames(int.Parse(parts[1]));
+                break;
+            case "scenes":
+                foreach (Scene scene in Engine.Scenes())
+                {
+                    Console.WriteLine("scene " + scene.buildIndex + " '" + scene.name + "'" + (scene == SceneManager.GetActiveScene() ? " (active)" : ""));
+                    foreach (GameObject root in scene.GetRootGameObjects())
+                    {
+                        Console.WriteLine("  " + root.name + (root.activeSelf ? "" : " (inactive)"));
+                    }
+                }
+                break;
+            case "quit":
+                Engine.QuitRequested = true;
+                break;
+            default:
+                Console.WriteLine("unknown command: " + line);
+                break;
+        }
+    }
+
+    /// <summary>Calls Type.Method on the live component of that type, with the argument converted to the parameter's type.</summary>
+    public static void Tap(string target, string arg)
+    {
+        int dot = target.LastIndexOf('.');
+        string typeName = target.Substring(0, dot);
+        string methodName = target.Substring(dot + 1);
+        Component component = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().FirstOrDefault(c => c.GetType().Name == typeName);
+        if (component == null)
+        {
+            Console.WriteLine("tap: no live " + typeName);
+            return;
+        }
+        MethodInfo method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == (arg == null ? 0 : 1));
+        if (method == null)
+        {
+            Console.WriteLine("tap: " + typeName + " has no public " + methodName + (arg == null ? "()" : "(arg)"));
+            return;
+        }
+        object[] values = null;
+        if (arg != null)
+        {
+            Type type = method.GetParameters()[0].ParameterType;
+            values = new[] { type.IsEnum ? Enum.Parse(type, arg) : Convert.ChangeType(arg, type) };
+        }
+        Console.WriteLine("tap " + target + (arg == null ? "" : " " + arg));
+        try
+        {
+            method.Invoke(component, values);
+        }
+        catch (TargetInvocationException e)
+        {
+            Debug.LogException(e.InnerException);
+        }
+    }
+}

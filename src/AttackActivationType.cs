@@ -1,0 +1,10 @@
+/// <summary>
+/// What switches an entity's attacking on, per game mode (see GameModeToActivationTypeMapping).
+/// </summary>
+public enum AttackActivationType
+{
+    Always,
+    OnDamageTaken,
+    OnBaseTurretDestroyed,
+    DamageTakenOrTowerDestroyed
+}

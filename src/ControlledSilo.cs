@@ -1,0 +1,5 @@
+public enum ControlledSilo
+{
+    Left,
+    Right
+}

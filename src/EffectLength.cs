@@ -1,0 +1,5 @@
+public enum EffectLength
+{
+    LifeTimeLength,
+    RemoveAfterOneCast
+}

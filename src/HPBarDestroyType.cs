@@ -1,0 +1,7 @@
+/// <summary>
+/// When a health bar goes away.
+/// </summary>
+public enum HPBarDestroyType
+{
+    WithEntity
+}

@@ -1,0 +1,6 @@
+public enum HangarState
+{
+    Closed,
+    Open,
+    WaitingForDrones
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A popup that its entries can close.
+/// </summary>
+public interface IClosablePopup
+{
+    void ClosePopup();
+}

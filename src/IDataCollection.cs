@@ -1,0 +1,6 @@
+/// <summary>
+/// A backend-compatible key-value collection (DataCollection).
+/// </summary>
+public interface IDataCollection
+{
+}

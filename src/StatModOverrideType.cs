@@ -1,0 +1,5 @@
+public enum StatModOverrideType
+{
+    Replace,
+    ResetLifeTime
+}

@@ -1,0 +1,7 @@
+namespace Stratosphere
+{
+    public class CreateClanResult : AlmeliaResult
+    {
+        public string clanID { get; set; }
+    }
+}

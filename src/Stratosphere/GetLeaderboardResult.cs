@@ -1,0 +1,7 @@
+namespace Stratosphere
+{
+    public class GetLeaderboardResult : AlmeliaResult
+    {
+        public LadderInfo ladder { get; set; }
+    }
+}

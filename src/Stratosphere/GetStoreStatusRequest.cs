@@ -1,0 +1,7 @@
+namespace Stratosphere
+{
+    public class GetStoreStatusRequest : AlmeliaRequest
+    {
+        public string localDate { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Stratosphere
+{
+    public class GetStoreStatusResult : AlmeliaResult
+    {
+        public StoreStatus storeStatus { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Stratosphere
+{
+    public class PostLeaderboardScoreRequest : AlmeliaRequest
+    {
+        public int trophies { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Stratosphere
+{
+    public class PostLeaderboardScoreResult : AlmeliaResult
+    {
+    }
+}

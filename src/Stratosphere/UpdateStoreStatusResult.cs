@@ -1,0 +1,7 @@
+namespace Stratosphere
+{
+    public class UpdateStoreStatusResult : AlmeliaResult
+    {
+        public StoreStatus storeStatus { get; set; }
+    }
+}
