@@ -1,18 +1,44 @@
 // The host's scenes: each builds the root objects that the game's scripts need, from the game's own classes,
-// with their serialized references set as the editor would.
+// with their serialized references set as the editor would (SceneLinker).
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using static SceneLinker;
 
 public static class HostScenes
 {
     public static void Register()
     {
+        // The stand-in server keeps its player record beside the player's own data.
+        GameSparks.GameSparksStandInService.DataFolder = Engine.DataFolder;
         Engine.RegisterScene(0, "Boot", () => new GameObject("BootLoader").AddComponent<BootLoader>());
+        Engine.RegisterScene(1, "Splash", () =>
+        {
+            // The backend object starts inactive: GlobalAppData activates it once the data tables are Ready.
+            GameObject app = Root(typeof(GlobalAppData));
+            GameObject backend = Root(typeof(BackendManager), typeof(GameSparksUnity));
+            backend.transform.SetParent(app.transform, false);
+            backend.SetActive(false);
+            Root(typeof(GameManager)).transform.SetParent(app.transform, false);
+            Build(Of(typeof(NetLauncher)), Of(typeof(SoundManager)), Of(typeof(AssetProvider)),
+                Of(typeof(LuckyBoxProvider)), Of(typeof(AchievementDataCollectorHandler)), Of(typeof(PlayerDataCollectorHandler)),
+                Of(typeof(GlobalAnalyticsManager)), Of(typeof(GlobalColors)), Of(typeof(Warzone.Systems.MessengerHub)),
+                Of(typeof(SplashScreenHandler)));
+        });
+        Engine.RegisterScene(2, GameManager.c_sceneMainMenu, () => Build(Of(typeof(UIManager)),
+            Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)), Of(typeof(StoreScreenHandler)),
+            Of(typeof(ReplayScreenHandler))));
     }
 
-    /// <summary>The start is done once the boot has handed over to scene 1.</summary>
+    /// <summary>
+    /// The start is done once the main menu is up (UIManager has started its screens), or, for a new player, once
+    /// the splash waits on the player's skip-tutorial choice.
+    /// </summary>
     public static bool StartDone()
     {
-        return SceneManager.GetActiveScene().buildIndex == 1;
+        SkipTutorialPopupHandler skip = Object.FindObjectOfType<SkipTutorialPopupHandler>();
+        // UIManager raises its loading overlay (the placeholder SceneLinker names after the field) on Awake and
+        // lowers it when StartUI has initialised the header and the screens.
+        bool menuUp = UIManager.instance != null && !UIManager.instance.transform.Find("loadingOverlay").gameObject.activeSelf;
+        return menuUp || (skip != null && skip.gameObject.activeInHierarchy);
     }
 }

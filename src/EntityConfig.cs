@@ -237,7 +237,7 @@ public class EntityConfig
             var splitStatModIds = data.statModEffects.Split(':');
             foreach (var splitStatModId in splitStatModIds)
             {
-                var statModDef = StatModData.GetStatModDefForId(splitStatModId, level);
+                var statModDef = StatModData.GetStatModDefForId(splitStatModId, level: level);
                 entityConfig.StatModEffects.Add(statModDef);
             }
         }

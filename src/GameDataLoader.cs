@@ -45,13 +45,13 @@ public class GameDataLoader
     /// </summary>
     public IEnumerator LoadAssetBundleJSONFile<T>(string bundleName, List<T> container)
     {
-        string file = Path.Combine(TableFolder, bundleName + ".json");
-        if (!File.Exists(file))
+        TextAsset table = AssetBundle.LoadFromFile(TableFolder).LoadAsset<TextAsset>(bundleName);
+        if (table == null)
         {
-            Debug.LogError("GameDataLoader: missing data table " + file);
+            Debug.LogError("GameDataLoader: missing data table " + bundleName + " in " + TableFolder);
             yield break;
         }
-        container.AddRange(JsonMapper.ToObject<List<T>>(File.ReadAllText(file)));
+        container.AddRange(JsonMapper.ToObject<List<T>>(table.text));
         yield return null;
     }
 

@@ -172,7 +172,7 @@ public class GlobalAppData : MonoBehaviour
     public UpgradeData[] upgrades { get; private set; }
     const string activeDeckIndexID = "activeDeckIndex";
 
-    public LuckyBox.LuckyBoxStatus luckyBoxStatus = new LuckyBox.LuckyBoxStatus();//this is used to determin if the player can open a lucky box
+    public LuckyBox.LuckyBoxStatus luckyBoxStatus;//this is used to determin if the player can open a lucky box
 
     System.Action<bool> saveProfileCallback;
 

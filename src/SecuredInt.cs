@@ -4,6 +4,7 @@ using System;
 /// An int kept in memory only as the value XOR a random key, so a memory scanner can't find it.
 /// Converts to and from int.
 /// </summary>
+[Serializable]
 public struct SecuredInt
 {
     private static readonly Random keySource = new Random();

@@ -5,19 +5,26 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using GameSparks.Core;
+using UnityEngine;
 
 namespace GameSparks
 {
     /// <summary>
     /// The record is one JSON object: playerId, deviceId, displayName, userName, currency1..3, "custom"
-    /// (the profile that CC_UpdateUserDataV3 uploads), "events" (the attributes last sent with each event
-    /// key) and "answers" (script data to answer an event key with, e.g. from the seed file).
+    /// (the profile that CC_UpdateUserDataV3 uploads), "config" (CC_PartialUpdateUserConfig's values),
+    /// "completedConditionalTutorials", "inbox" (mail objects), the collections the client uploads
+    /// (playerDataCollection, achievementDataCollection, collectedSteps), "events" (the attributes last
+    /// sent with each event key) and "answers" (script data to answer an event key with).
+    /// CC_CreateNewUser fills a new player's record from the seed: a JSON object in the record's layout,
+    /// SeedFile or else the Seed.json embedded with the stand-in.
     /// </summary>
     public static class GameSparksStandInService
     {
         const string RecordFileName = "GameSparksStandIn.json";
+        const string SeedResource = "GameSparks.Seed.json";
 
-        static string s_dataFolder = Directory.GetCurrentDirectory();
+        static string s_dataFolder;
+        static string s_recordPath;
         static Dictionary<string, object> s_record;
         static bool s_authenticated;
 
@@ -27,13 +34,24 @@ namespace GameSparks
         public static readonly Dictionary<string, Func<Dictionary<string, object>, Dictionary<string, object>>> EventHandlers =
             new Dictionary<string, Func<Dictionary<string, object>, Dictionary<string, object>>>
             {
-                { "CC_UpdateUserDataV3", UpdateUserData }
+                { "CC_CreateNewUser", CreateNewUser },
+                { "CC_UpdateUserDataV3", UpdateUserData },
+                { "CC_PartialUpdateUserConfig", PartialUpdateUserConfig },
+                { "CC_GetServerTime", a => Script("timeStamp", (double)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()) },
+                { "CC_GetAllCompletedConditionalTutorials", a => Script("result", List("completedConditionalTutorials")) },
+                { "CC_UpdateConditionalTutorial", UpdateConditionalTutorial },
+                { "CC_GetInboxStatus", InboxStatus },
+                { "CC_GetCollectedPlayerData", a => Script("playerDataCollection", Field("playerDataCollection") ?? new Dictionary<string, object>()) },
+                { "CC_UpdateCollectedPlayerData", a => Keep(a, "playerDataCollection") },
+                { "CC_GetCollectedAchievementDataV2", CollectedAchievementData },
+                { "CC_UpdateCollectedAchievementData", a => Keep(a, "achievementDataCollection", "collectedSteps") }
             };
 
-        /// <summary>Folder of the record file. Setting it starts the service afresh from that folder.</summary>
+        /// <summary>Folder of the record file, by default the engine's data folder. Setting it starts the
+        /// service afresh from that folder.</summary>
         public static string DataFolder
         {
-            get { return s_dataFolder; }
+            get { return s_dataFolder ?? Application.persistentDataPath; }
             set
             {
                 s_dataFolder = value;
@@ -42,19 +60,22 @@ namespace GameSparks
             }
         }
 
-        /// <summary>A JSON file in the record's layout that a new player's record starts from; none if null.</summary>
+        /// <summary>A JSON file in the record's layout to seed new players from, instead of the embedded Seed.json.</summary>
         public static string SeedFile { get; set; }
 
         /// <summary>While set, every authentication answers an error.</summary>
         public static bool RefuseAuthentication { get; set; }
 
+        /// <summary>The record of the data folder; another folder's record is read afresh, unauthenticated.</summary>
         public static Dictionary<string, object> Record
         {
             get
             {
-                if (s_record == null)
+                if (s_record == null || s_recordPath != RecordPath)
                 {
-                    s_record = ReadObject(RecordPath) ?? new Dictionary<string, object>();
+                    s_recordPath = RecordPath;
+                    s_record = ReadObject(File.Exists(s_recordPath) ? File.ReadAllText(s_recordPath) : null) ?? new Dictionary<string, object>();
+                    s_authenticated = false;
                 }
                 return s_record;
             }
@@ -62,13 +83,14 @@ namespace GameSparks
 
         static string RecordPath
         {
-            get { return Path.Combine(s_dataFolder, RecordFileName); }
+            get { return Path.Combine(DataFolder, RecordFileName); }
         }
 
         public static void Save()
         {
-            Directory.CreateDirectory(s_dataFolder);
-            File.WriteAllText(RecordPath, GSJson.Write(Record, true));
+            Dictionary<string, object> record = Record;
+            Directory.CreateDirectory(DataFolder);
+            File.WriteAllText(RecordPath, GSJson.Write(record, true));
         }
 
         /// <summary>Sends a message (a JSON object with "@class" ".ScriptMessage" or ".TeamChatMessage")
@@ -88,7 +110,7 @@ namespace GameSparks
             {
                 answer = Authenticate(request["deviceId"] as string);
             }
-            else if (!s_authenticated)
+            else if (!s_authenticated || s_recordPath != RecordPath)
             {
                 answer = Error("authentication", "NOTAUTHORIZED");
             }
@@ -136,16 +158,9 @@ namespace GameSparks
             bool newPlayer = Field("playerId") == null || (Field("deviceId") as string) != deviceId;
             if (newPlayer)
             {
-                s_record = (SeedFile != null ? ReadObject(SeedFile) : null) ?? new Dictionary<string, object>();
-                s_record["playerId"] = Guid.NewGuid().ToString("N").Substring(0, 24);
-                s_record["deviceId"] = deviceId;
-                foreach (string currency in new[] { "currency1", "currency2", "currency3" })
-                {
-                    if (!s_record.ContainsKey(currency))
-                    {
-                        s_record[currency] = 0;
-                    }
-                }
+                Record.Clear();
+                Record["playerId"] = Guid.NewGuid().ToString("N").Substring(0, 24);
+                Record["deviceId"] = deviceId;
                 Save();
             }
             s_authenticated = true;
@@ -169,9 +184,9 @@ namespace GameSparks
             {
                 { "userId", Record["playerId"] },
                 { "displayName", Field("displayName") },
-                { "currency1", Field("currency1") },
-                { "currency2", Field("currency2") },
-                { "currency3", Field("currency3") },
+                { "currency1", Field("currency1") ?? 0 },
+                { "currency2", Field("currency2") ?? 0 },
+                { "currency3", Field("currency3") ?? 0 },
                 { "externalIds", new Dictionary<string, object>() },
                 { "scriptData", scriptData }
             };
@@ -206,16 +221,117 @@ namespace GameSparks
             return answer;
         }
 
+        /// <summary>A new player (a record without a profile) gets every seed entry the record lacks.</summary>
+        static Dictionary<string, object> CreateNewUser(Dictionary<string, object> attributes)
+        {
+            if (!Record.ContainsKey("custom"))
+            {
+                Dictionary<string, object> seed = ReadObject(SeedFile != null ? File.ReadAllText(SeedFile) : EmbeddedSeed());
+                if (seed == null)
+                {
+                    return Error("seed", "MISSING");
+                }
+                foreach (KeyValuePair<string, object> entry in seed)
+                {
+                    if (!Record.ContainsKey(entry.Key))
+                    {
+                        Record[entry.Key] = entry.Value;
+                    }
+                }
+            }
+            return Script(null, null);
+        }
+
         static Dictionary<string, object> UpdateUserData(Dictionary<string, object> attributes)
         {
             Record["custom"] = attributes["userData"];
-            return new Dictionary<string, object> { { "scriptData", new Dictionary<string, object>() } };
+            return Script(null, null);
+        }
+
+        static Dictionary<string, object> PartialUpdateUserConfig(Dictionary<string, object> attributes)
+        {
+            Dictionary<string, object> config = Field("config") as Dictionary<string, object> ?? new Dictionary<string, object>();
+            config[attributes["path"] as string] = attributes.ContainsKey("value") ? attributes["value"] : null;
+            Record["config"] = config;
+            return Script(null, null);
+        }
+
+        static Dictionary<string, object> UpdateConditionalTutorial(Dictionary<string, object> attributes)
+        {
+            List<object> completed = List("completedConditionalTutorials");
+            string tutorialId = attributes["tutorialID"] as string;
+            completed.Remove(tutorialId);
+            if ((attributes["played"] as string) != "0")
+            {
+                completed.Add(tutorialId);
+            }
+            Record["completedConditionalTutorials"] = completed;
+            return Script(null, null);
+        }
+
+        static Dictionary<string, object> InboxStatus(Dictionary<string, object> attributes)
+        {
+            int total = 0;
+            int unread = 0;
+            foreach (object item in List("inbox"))
+            {
+                Dictionary<string, object> mail = item as Dictionary<string, object>;
+                if (mail != null && !true.Equals(Value(mail, "deleted")))
+                {
+                    total++;
+                    unread += true.Equals(Value(mail, "read")) ? 0 : 1;
+                }
+            }
+            return Script("result", new Dictionary<string, object> { { "totalCount", total }, { "unreadCount", unread } });
+        }
+
+        /// <summary>Answers the uploaded achievement collections, or the script's error message while
+        /// the client has not uploaded any.</summary>
+        static Dictionary<string, object> CollectedAchievementData(Dictionary<string, object> attributes)
+        {
+            if (Field("achievementDataCollection") == null)
+            {
+                return Script("ERROR_MSG", "No achievement data for this player.");
+            }
+            Dictionary<string, object> answer = Script("achievementDataCollection", Field("achievementDataCollection"));
+            ((Dictionary<string, object>)answer["scriptData"])["collectedSteps"] = Field("collectedSteps") ?? new Dictionary<string, object>();
+            return answer;
+        }
+
+        /// <summary>Keeps the attributes named, each the JSON text of an object, in the record.</summary>
+        static Dictionary<string, object> Keep(Dictionary<string, object> attributes, params string[] keys)
+        {
+            foreach (string key in keys)
+            {
+                Record[key] = ReadObject(Value(attributes, key) as string) ?? new Dictionary<string, object>();
+            }
+            return Script(null, null);
+        }
+
+        static Dictionary<string, object> Script(string key, object value)
+        {
+            Dictionary<string, object> scriptData = new Dictionary<string, object>();
+            if (key != null)
+            {
+                scriptData[key] = value;
+            }
+            return new Dictionary<string, object> { { "scriptData", scriptData } };
+        }
+
+        static List<object> List(string key)
+        {
+            return Field(key) as List<object> ?? new List<object>();
         }
 
         static object Field(string key)
         {
+            return Value(Record, key);
+        }
+
+        static object Value(Dictionary<string, object> data, string key)
+        {
             object value;
-            return Record.TryGetValue(key, out value) ? value : null;
+            return data.TryGetValue(key, out value) ? value : null;
         }
 
         static Dictionary<string, object> Error(string key, string value)
@@ -223,9 +339,17 @@ namespace GameSparks
             return new Dictionary<string, object> { { "error", new Dictionary<string, object> { { key, value } } } };
         }
 
-        static Dictionary<string, object> ReadObject(string path)
+        static string EmbeddedSeed()
         {
-            return File.Exists(path) ? GSJson.Parse(File.ReadAllText(path), false) as Dictionary<string, object> : null;
+            using (Stream stream = typeof(GameSparksStandInService).Assembly.GetManifestResourceStream(SeedResource))
+            {
+                return stream == null ? null : new StreamReader(stream).ReadToEnd();
+            }
+        }
+
+        static Dictionary<string, object> ReadObject(string json)
+        {
+            return string.IsNullOrEmpty(json) ? null : GSJson.Parse(json, false) as Dictionary<string, object>;
         }
     }
 }
