@@ -95,13 +95,14 @@ public static class Host
         }
     }
 
-    /// <summary>Calls Type.Method on the live component of that type, with the argument converted to the parameter's type.</summary>
+    /// <summary>Calls Type.Method on the newest live component of that type (the one a later scene put on top), with the
+    /// argument converted to the parameter's type.</summary>
     public static void Tap(string target, string arg)
     {
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot);
         string methodName = target.Substring(dot + 1);
-        Component component = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().FirstOrDefault(c => c.GetType().Name == typeName);
+        Component component = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().LastOrDefault(c => c.GetType().Name == typeName);
         if (component == null)
         {
             Console.WriteLine("tap: no live " + typeName);

@@ -37,6 +37,16 @@ public static class SceneLinker
         return go;
     }
 
+    /// <summary>Makes a prefab asset with those components, linked, under the holder that outlives scenes.</summary>
+    public static GameObject Prefab(string name, params Type[] components)
+    {
+        GameObject prefab = Root(components);
+        prefab.name = name;
+        prefab.transform.SetParent(PrefabHolder(), false);
+        Build();
+        return prefab;
+    }
+
     /// <summary>Makes one object per entry, then links every object made for this scene.</summary>
     public static void Build(params Type[][] objects)
     {
@@ -147,13 +157,7 @@ public static class SceneLinker
         GameObject child = new GameObject(name);
         if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
         {
-            if (s_prefabs == null)
-            {
-                s_prefabs = new GameObject("Prefabs");
-                s_prefabs.SetActive(false);
-                UnityEngine.Object.DontDestroyOnLoad(s_prefabs);
-            }
-            child.transform.SetParent(s_prefabs.transform, false);
+            child.transform.SetParent(PrefabHolder(), false);
             return child;
         }
         child.transform.SetParent(owner, false);
@@ -162,6 +166,17 @@ public static class SceneLinker
             child.SetActive(false);
         }
         return child;
+    }
+
+    static Transform PrefabHolder()
+    {
+        if (s_prefabs == null)
+        {
+            s_prefabs = new GameObject("Prefabs");
+            s_prefabs.SetActive(false);
+            UnityEngine.Object.DontDestroyOnLoad(s_prefabs);
+        }
+        return s_prefabs.transform;
     }
 
     static bool IsEngineType(Type t)

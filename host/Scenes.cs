@@ -1,5 +1,6 @@
 // The host's scenes: each builds the root objects that the game's scripts need, from the game's own classes,
 // with their serialized references set as the editor would (SceneLinker).
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using static SceneLinker;
@@ -10,6 +11,7 @@ public static class HostScenes
     {
         // The stand-in server keeps its player record beside the player's own data.
         GameSparks.GameSparksStandInService.DataFolder = Engine.DataFolder;
+        Resources.Register("FloatingElement", Prefab("FloatingElement", typeof(FloatingElementHandler)));
         Engine.RegisterScene(0, "Boot", () => new GameObject("BootLoader").AddComponent<BootLoader>());
         Engine.RegisterScene(1, "Splash", () =>
         {
@@ -27,6 +29,20 @@ public static class HostScenes
         Engine.RegisterScene(2, GameManager.c_sceneMainMenu, () => Build(Of(typeof(UIManager)),
             Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)), Of(typeof(StoreScreenHandler)),
             Of(typeof(ReplayScreenHandler))));
+        Engine.RegisterScene(3, "LuckyBoxScene", () =>
+        {
+            Build(Of(typeof(LuckyBoxLootDisplayHandler)));
+            NameBoxes();
+        });
+    }
+
+    /// <summary>Names the placeholder boxes of the lucky-box scene after the box they show, as the scene's art is named.</summary>
+    static void NameBoxes()
+    {
+        LuckyBoxLootDisplayHandler display = SceneManager.GetSceneByName("LuckyBoxScene").GetRootGameObjects()[0].GetComponent<LuckyBoxLootDisplayHandler>();
+        GameObject box = ((GameObject[])typeof(LuckyBoxLootDisplayHandler).GetField("luckyBoxPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(display))[0];
+        box.name = "reward_box";
+        box.AddComponent<Animator>();
     }
 
     /// <summary>

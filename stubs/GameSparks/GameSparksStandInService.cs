@@ -44,7 +44,12 @@ namespace GameSparks
                 { "CC_GetCollectedPlayerData", a => Script("playerDataCollection", Field("playerDataCollection") ?? new Dictionary<string, object>()) },
                 { "CC_UpdateCollectedPlayerData", a => Keep(a, "playerDataCollection") },
                 { "CC_GetCollectedAchievementDataV2", CollectedAchievementData },
-                { "CC_UpdateCollectedAchievementData", a => Keep(a, "achievementDataCollection", "collectedSteps") }
+                { "CC_UpdateCollectedAchievementData", a => Keep(a, "achievementDataCollection", "collectedSteps") },
+                { "CC_GetBoughtSpecialOffers", a => Script("boughtSpecialOffers", List("boughtSpecialOffers")) },
+                { "CC_GetPlayersReplays", a => Script("playerReplays", List("replays")) },
+                { "CC_GetStoreStatus", a => Script("result", StoreStatus(a)) },
+                { "CC_UpdateStoreStatus", UpdateStoreStatus },
+                { "CC_SkipTutorial", SkipTutorial }
             };
 
         /// <summary>Folder of the record file, by default the engine's data folder. Setting it starts the
@@ -63,8 +68,9 @@ namespace GameSparks
         /// <summary>A JSON file in the record's layout to seed new players from, instead of the embedded Seed.json.</summary>
         public static string SeedFile { get; set; }
 
-        /// <summary>While set, every authentication answers an error.</summary>
-        public static bool RefuseAuthentication { get; set; }
+        /// <summary>While set, every authentication answers an error. A test sets it, or the environment variable
+        /// GAMESPARKS_STANDIN_REFUSE_AUTH=1 for a host process.</summary>
+        public static bool RefuseAuthentication { get; set; } = Environment.GetEnvironmentVariable("GAMESPARKS_STANDIN_REFUSE_AUTH") == "1";
 
         /// <summary>The record of the data folder; another folder's record is read afresh, unauthenticated.</summary>
         public static Dictionary<string, object> Record
@@ -283,6 +289,50 @@ namespace GameSparks
                 }
             }
             return Script("result", new Dictionary<string, object> { { "totalCount", total }, { "unreadCount", unread } });
+        }
+
+        /// <summary>The cards the client has bought on its local date; a new date starts with none.</summary>
+        static Dictionary<string, object> StoreStatus(Dictionary<string, object> attributes)
+        {
+            Dictionary<string, object> status = Field("storeStatus") as Dictionary<string, object>;
+            if (status == null || !Equals(Value(status, "date"), Value(attributes, "localDate")))
+            {
+                status = new Dictionary<string, object> { { "date", Value(attributes, "localDate") }, { "cardPurchases", new Dictionary<string, object>() } };
+                Record["storeStatus"] = status;
+            }
+            return status;
+        }
+
+        static Dictionary<string, object> UpdateStoreStatus(Dictionary<string, object> attributes)
+        {
+            Dictionary<string, object> purchases = (Dictionary<string, object>)StoreStatus(attributes)["cardPurchases"];
+            string cardId = Value(attributes, "cardID") as string;
+            purchases[cardId] = Convert.ToInt32(Value(purchases, cardId) ?? 0) + Convert.ToInt32(Value(attributes, "amount") ?? 0);
+            return Script("result", Record["storeStatus"]);
+        }
+
+        /// <summary>Skipping marks the seed's tutorial progress as done and answers the player's hand, cards and
+        /// currencies as the record holds them, with the seed's box contents.</summary>
+        static Dictionary<string, object> SkipTutorial(Dictionary<string, object> attributes)
+        {
+            Dictionary<string, object> profile = (Dictionary<string, object>)Field("custom");
+            Dictionary<string, object> seed = (Dictionary<string, object>)((Dictionary<string, object>)Field("answers"))["CC_SkipTutorial"];
+            Dictionary<string, object> progress = Value(profile, "campaignMissionStats") as Dictionary<string, object> ?? new Dictionary<string, object>();
+            foreach (KeyValuePair<string, object> mission in (Dictionary<string, object>)seed["updatedCampaignProgress"])
+            {
+                progress[mission.Key] = mission.Value;
+            }
+            profile["campaignMissionStats"] = progress;
+            Dictionary<string, object> answer = new Dictionary<string, object>(seed)
+            {
+                { "updatedAchievementHighestArena", Value(profile, "arenaLevel") ?? 0 },
+                { "newMainHand", ((List<object>)profile["hands"])[0] },
+                { "updatedCardCollection", profile["cardCollection"] },
+                { "updatedSCAmount", Field("currency1") ?? 0 },
+                { "updatedHCAmount", Field("currency2") ?? 0 }
+            };
+            answer["updatedCampaignProgress"] = progress;
+            return new Dictionary<string, object> { { "scriptData", answer } };
         }
 
         /// <summary>Answers the uploaded achievement collections, or the script's error message while

@@ -106,6 +106,7 @@ namespace UnityEngine
             FrameStarted = null;
             QuitRequested = false;
             Time.Reset();
+            Resources.Reset();
         }
 
         public static void Frame()

@@ -295,8 +295,21 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly HashSet<string> s_art = new HashSet<string> { "Sprite", "Texture", "Texture2D", "AudioClip", "Material" };
+        static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 
-        /// <summary>Art is missing here: Load answers a blank placeholder for art, and null for prefabs and data.</summary>
+        /// <summary>Puts an asset that the host builds (a prefab made from the game's own classes) at a Resources path.</summary>
+        public static void Register(string path, Object asset)
+        {
+            s_assets[path] = asset;
+        }
+
+        internal static void Reset()
+        {
+            s_assets.Clear();
+        }
+
+        /// <summary>Art is missing here: Load answers what the host registered, else a blank placeholder for art, and null
+        /// for other prefabs and data.</summary>
         public static T Load<T>(string path) where T : Object
         {
             return (T)Load(path, typeof(T));
@@ -309,6 +322,10 @@ namespace UnityEngine
 
         public static Object Load(string path, Type type)
         {
+            if (s_assets.TryGetValue(path, out Object asset) && asset != null && type.IsInstanceOfType(asset))
+            {
+                return asset;
+            }
             if (!s_art.Contains(type.Name))
             {
                 return null;
