@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using static SceneLinker;
 
-public static class HostScenes
+public static partial class HostScenes
 {
     public static void Register()
     {
@@ -34,7 +34,13 @@ public static class HostScenes
             Build(Of(typeof(LuckyBoxLootDisplayHandler)));
             NameBoxes();
         });
+        RegisterMatchScenes();
+        RegisterClanScenes();
     }
+
+    // The scenes of the match jobs and of the clan city, each in a file of its own (Scenes.<Area>.cs).
+    static partial void RegisterMatchScenes();
+    static partial void RegisterClanScenes();
 
     /// <summary>Names the placeholder boxes of the lucky-box scene after the box they show, as the scene's art is named.</summary>
     static void NameBoxes()

@@ -18,7 +18,7 @@ namespace GameSparks
     /// CC_CreateNewUser fills a new player's record from the seed: a JSON object in the record's layout,
     /// SeedFile or else the Seed.json embedded with the stand-in.
     /// </summary>
-    public static class GameSparksStandInService
+    public static partial class GameSparksStandInService
     {
         const string RecordFileName = "GameSparksStandIn.json";
         const string SeedResource = "GameSparks.Seed.json";
@@ -51,6 +51,28 @@ namespace GameSparks
                 { "CC_UpdateStoreStatus", UpdateStoreStatus },
                 { "CC_SkipTutorial", SkipTutorial }
             };
+
+        // Each area's events are answered in a file of its own, GameSparksStandInService.<Area>.cs.
+        static GameSparksStandInService()
+        {
+            AddMenuHandlers();
+            AddDeckHandlers();
+            AddLootBoxHandlers();
+            AddStoreHandlers();
+            AddClanHandlers();
+            AddSocialHandlers();
+            AddMatchHandlers();
+            AddMultiplayerHandlers();
+        }
+
+        static partial void AddMenuHandlers();
+        static partial void AddDeckHandlers();
+        static partial void AddLootBoxHandlers();
+        static partial void AddStoreHandlers();
+        static partial void AddClanHandlers();
+        static partial void AddSocialHandlers();
+        static partial void AddMatchHandlers();
+        static partial void AddMultiplayerHandlers();
 
         /// <summary>Folder of the record file, by default the engine's data folder. Setting it starts the
         /// service afresh from that folder.</summary>
