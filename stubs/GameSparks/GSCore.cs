@@ -206,7 +206,18 @@ namespace GameSparks.Core
 
         internal static void Send(string requestJson, Action<GSData> deliver)
         {
-            Later(() => deliver((GSData)GSJson.Parse(GameSparks.GameSparksStandInService.Handle(requestJson), true)));
+            Debug.Log("[GameSparks] request " + Shorten(requestJson));
+            Later(() =>
+            {
+                string answer = GameSparks.GameSparksStandInService.Handle(requestJson);
+                Debug.Log("[GameSparks] answer " + Shorten(answer));
+                deliver((GSData)GSJson.Parse(answer, true));
+            });
+        }
+
+        static string Shorten(string json)
+        {
+            return json.Length > 400 ? json.Substring(0, 400) + "..." : json;
         }
 
         internal static void Post(string messageJson)
