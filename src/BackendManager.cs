@@ -1113,7 +1113,7 @@ public class BackendManager : MonoBehaviour
 
 	/// <summary>
 	/// The prize table always comes from the "player" season config, for both social and global
-	/// ladders.
+	/// ladders; the global ladder also ranks the NPCs of CC_GetNPCLeaderboard.
 	/// </summary>
 	public void GetLeaderboard(string seasonType, bool isSocial, Action<LadderInfo> callback)
     {
@@ -1131,8 +1131,13 @@ public class BackendManager : MonoBehaviour
                         }
                         else
                         {
-                            CreateLadderPrizeInfo(leaderboardResult.ladder, "player");
-                            callback(leaderboardResult.ladder);
+                            // The global ladder ranks the season's NPCs among the players.
+                            GetNPCLeaderboard(npcs =>
+                            {
+                                MergeNPCsIntoPlayerLadder(npcs, leaderboardResult.ladder.leaderboard);
+                                CreateLadderPrizeInfo(leaderboardResult.ladder, "player");
+                                callback(leaderboardResult.ladder);
+                            });
                         }
                     }
                     else
