@@ -1,0 +1,198 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The match jobs, run from the start by taps in the host, and the rules the match rests on: the outcome from
+// the battle points, the battle-point calculators and the match conditions.
+public class MatchJobTests
+{
+    const string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\n" +
+        "frames 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
+
+    static List<string> RunHost(string input)
+    {
+        ProcessStartInfo start = new ProcessStartInfo("dotnet")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            UseShellExecute = false
+        };
+        start.ArgumentList.Add(typeof(Host).Assembly.Location);
+        start.ArgumentList.Add(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+        using (Process host = Process.Start(start))
+        {
+            host.StandardInput.Write(SkipTutorial + input + "quit\n");
+            host.StandardInput.Close();
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
+        }
+    }
+
+    static int After(List<string> log, int from, string line)
+    {
+        int at = log.FindIndex(from, l => l.StartsWith(line));
+        Assert.True(at > from, "expected after line " + from + ": " + line);
+        return at;
+    }
+
+    [Fact]
+    public void ACampaignMissionAgainstTheAIRunsToTimeUpAndOvertimeThenReturnsToTheCampaignMap()
+    {
+        List<string> log = RunHost("tap FightScreenHandler.OnStartSinglePlayer\nframes 60\ntap CampaingMapUIHandler.ShowMissionDetails\n" +
+            "tap MissionInfoPopupHandler.OnButtonPress confirm\nframes 9000\ntap MatchOverUIHandler.ReturnToMenu\nframes 300\n");
+
+        int at = After(log, 0, "[Engine] Loading scene 10 'MissionMapScene'");
+        at = After(log, at, "[Engine] Loading scene 11 'LoadToMatchScene' (Additive)");
+        at = After(log, at, "[Engine] Scene Arena1_Match requested (Single)");
+        // The AI side plays cards from its energy; its units are prefabs, which the level cannot load.
+        at = After(log, at, "Starting Match");
+        int played = After(log, at, "Played Card: ");
+        After(log, played, "Error: Level: couldn't load prefab for prefab-id: ");
+        at = After(log, at, "Going into Overtime: 60");
+        at = After(log, at, "EndMatch has been called");
+        at = After(log, at, "Won? False");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SendAnalyticsData\"");
+        Assert.Contains("\"playerscore\":2,\"opponentscore\":2", log[at]);
+        at = After(log, at, "[Engine] Loading scene 12 'ReturnFromMatch'");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateUserDataV3\"");
+        After(log, at, "[Engine] Loading scene 10 'MissionMapScene'");
+    }
+}
+
+// Rules of the match, through the game's own classes on plain players.
+public class MatchRuleTests : RuleTestBase, System.IDisposable
+{
+    readonly Level level;
+
+    public MatchRuleTests()
+    {
+        GameObject go = new GameObject("Level");
+        go.SetActive(false);
+        level = go.AddComponent<Level>();
+        typeof(Level).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, level);
+        GameObject manager = new GameObject("GameManager");
+        manager.SetActive(false);
+        typeof(GameManager).GetProperty("Instance").SetValue(null, manager.AddComponent<GameManager>());
+        level.Players = new List<Player> { NewPlayer(PlayerSlot.Player1), NewPlayer(PlayerSlot.Player2) };
+    }
+
+    public new void Dispose()
+    {
+        typeof(Level).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(GameManager).GetProperty("Instance").SetValue(null, null);
+        base.Dispose();
+    }
+
+    static Player NewPlayer(PlayerSlot slot)
+    {
+        return new Player { Slot = slot, BaseEntitites = new List<Entity>() };
+    }
+
+    static Entity Building(string id)
+    {
+        GameObject go = new GameObject(id);
+        go.SetActive(false);
+        Entity entity = go.AddComponent<Entity>();
+        entity.EntityId = id;
+        return entity;
+    }
+
+    [Theory]
+    [InlineData(PlayerSlot.Player1, 2, 1, MatchResultType.Win, true)]
+    [InlineData(PlayerSlot.Player1, 1, 3, MatchResultType.Lose, false)]
+    [InlineData(PlayerSlot.Player1, 2, 2, MatchResultType.Draw, false)]
+    [InlineData(PlayerSlot.Player2, 2, 1, MatchResultType.Lose, false)]
+    public void TheOutcomeComparesTheLocalPlayersBattlePointsWithTheOthers(PlayerSlot local, int points1, int points2, MatchResultType result, bool won)
+    {
+        GameManager.Instance.LocalPlayerFaction = local;
+        level.Player1.BattlePointsCount = points1;
+        level.Player2.BattlePointsCount = points2;
+
+        typeof(Level).GetMethod("DetermineOutcome", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(level, null);
+
+        MatchResult outcome = GameManager.Instance.LastMatchResult;
+        Assert.Equal(result, outcome.Result);
+        Assert.Equal(won, outcome.PlayerWon);
+        Assert.Equal(local == PlayerSlot.Player1 ? points1 : points2, outcome.LocalPlayerBattlePoints);
+    }
+
+    [Fact]
+    public void TowersScoreOnePointEachForTheirDestroyerAndADestroyedBaseScoresThree()
+    {
+        level.Player1.BaseEntitites.AddRange(new[] { Building("ud_0_01"), Building("ud_0_02") });
+        level.Player2.BaseEntitites.AddRange(new[] { Building("ud_0_01"), Building("ud_0_02"), Building("ud_0_02") });
+        BattlePointHandler handler = new BattlePointHandler();
+        handler.Setup(BattlePointCalculatorType.DestroyedTowers);
+
+        handler.UpdatePlayerBattlePoints();
+        Assert.Equal(new[] { 0, 1 }, new[] { level.Player1.BattlePointsCount, level.Player2.BattlePointsCount });
+
+        level.Player1.BaseDestroyed = true;
+        handler.UpdatePlayerBattlePoints();
+        Assert.Equal(new[] { 0, 3 }, new[] { level.Player1.BattlePointsCount, level.Player2.BattlePointsCount });
+    }
+
+    [Fact]
+    public void ConqueredBuildingsScoreForTheirHolderWhileTheEnemyBaseStands()
+    {
+        level.Player1.BaseEntitites.AddRange(new[] { Building("ud_0_01"), Building("ud_7_01"), Building("ud_7_02_1"), Building("ud_7_04") });
+        level.Player2.BaseEntitites.Add(Building("ud_7_02_2"));
+        BPCalc_ConqueredEntities calculator = new BPCalc_ConqueredEntities();
+
+        Assert.Equal(2, calculator.CalculateBattlePointsForPlayer(PlayerSlot.Player1));
+        Assert.Equal(1, calculator.CalculateBattlePointsForPlayer(PlayerSlot.Player2));
+        level.Player1.BaseDestroyed = true;
+        Assert.Equal(3, calculator.CalculateBattlePointsForPlayer(PlayerSlot.Player2));
+    }
+
+    [Fact]
+    public void ConditionsReadTheTowerCountsAndADestroyedBaseWinsAtOnce()
+    {
+        MatchDefinition definition = new MatchDefinition
+        {
+            ImmediateWinConditionSelection = new MatchConditionDefinition { ConditionType = MatchConditionType.PlayerBaseDestroyed },
+            GoToOvertimeConditionSelection = new MatchConditionDefinition { ConditionType = MatchConditionType.PlayersEqualAmountOfBunkers },
+            OvertimeWinConditionSelection = new MatchConditionDefinition { ConditionType = MatchConditionType.PlayerHasMoreBunkers }
+        };
+        int immediate = 0;
+        int overtime = 0;
+        definition.OnImmediateWinConditionFullfilled += () => immediate++;
+        definition.OnOvertimeWinConditionFullfilled += () => overtime++;
+        definition.Setup(level.Player1, level.Player2);
+
+        Assert.True(definition.GoToOvertimeConditionFullfilled);
+        level.Player2.HandleBunkerDestroyed(Building("ud_0_02"));
+        Assert.False(definition.GoToOvertimeConditionFullfilled);
+        Assert.Equal(new[] { 0, 1 }, new[] { immediate, overtime });
+
+        level.Player1.HandleBaseDestroyed(Building("ud_0_01"));
+        Assert.Equal(new[] { 1, 2 }, new[] { immediate, overtime });
+    }
+
+    [Theory]
+    [InlineData(MatchConditionType.PlayerOwnsAmountOfConqueredTowers, 2, 1, 2, true)]
+    [InlineData(MatchConditionType.PlayerOwnsAmountOfConqueredTowers, 1, 1, 2, false)]
+    [InlineData(MatchConditionType.BothPlayersLessThanAmountConqueredTowers, 1, 1, 2, true)]
+    [InlineData(MatchConditionType.BothPlayersLessThanAmountConqueredTowers, 2, 0, 2, false)]
+    [InlineData(MatchConditionType.PlayersEqualAmountOfConqueredTowers, 1, 1, 0, true)]
+    [InlineData(MatchConditionType.PlayerHasMoreConqueredTowers, 1, 1, 0, false)]
+    public void ConquestConditionsCountTheNeutralBuildingsEachPlayerHolds(MatchConditionType type, int owned1, int owned2, int reference, bool met)
+    {
+        MatchDefinition definition = new MatchDefinition
+        {
+            ImmediateWinConditionSelection = new MatchConditionDefinition { ConditionType = type, ReferenceValue1 = reference },
+            GoToOvertimeConditionSelection = new MatchConditionDefinition { ConditionType = MatchConditionType.Never },
+            OvertimeWinConditionSelection = new MatchConditionDefinition { ConditionType = MatchConditionType.Always }
+        };
+        definition.Setup(level.Player1, level.Player2);
+        level.Player1.OwnedNeutralBuildingsCnt = owned1;
+        level.Player2.OwnedNeutralBuildingsCnt = owned2;
+
+        Assert.Equal(met, definition.ImmediateWinConditionFullfilled);
+    }
+}
