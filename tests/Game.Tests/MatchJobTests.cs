@@ -62,6 +62,31 @@ public class MatchJobTests
         at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateUserDataV3\"");
         After(log, at, "[Engine] Loading scene 10 'MissionMapScene'");
     }
+
+    [Fact]
+    public void ANewPlayersMultiplayerMatchIsPlayedAgainstTheNPCTheServerNamesAndItsResultIsPosted()
+    {
+        List<string> log = RunHost("tap FightScreenHandler.OnJoinGame\nframes 9000\ntap MatchOverUIHandler.ReturnToMenu\nframes 30\n" +
+            "tap ArenaUpPopupHandler.Close\nframes 300\n");
+
+        // Fewer than four multiplayer matches: the loading screen waits, then asks the server for an NPC.
+        int at = After(log, 0, "[Engine] Loading scene 11 'LoadToMatchScene' (Additive)");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_MatchWithNPC\",\"matchForChallenge\":\"0\"");
+        at = After(log, at, "[Engine] Scene Arena1_Match requested (Single)");
+        // The bot plays the deck of its row in multiplayerBotData.
+        at = After(log, at, "GameManager.Instance.MatchedNPC.NPCId: bot_1_01");
+        at = After(log, at, "Played Card: ud_1_0");
+        at = After(log, at, "Going into Overtime: 60");
+        at = After(log, at, "Won? False");
+        // A draw (win 2) of a vs-NPC match (type 2), with the towers as battle points; then the trophies the server holds.
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateMatchResult_V2\",\"win\":2,\"enemyTrophies\":0,\"towers\":2,\"matchType\":2,\"npcId\":\"bot_1_01\"");
+        at = After(log, at, "[SSLog] PostMatchResult is done.  enemyTrophies: 0 earned: 0");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateLeaderboardScore\",\"trophies\":0}");
+        at = After(log, at, "[Engine] Loading scene 12 'ReturnFromMatch'");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SaveReplayForPlayer\"");
+        at = After(log, at, "tap ArenaUpPopupHandler.Close");
+        After(log, at, "[Engine] Loading scene 2 'IntroScene'");
+    }
 }
 
 // Rules of the match, through the game's own classes on plain players.
