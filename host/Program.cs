@@ -3,6 +3,7 @@
 //   tap Type.Method [arg]   calls that public method on the live component, as a button wired to it would
 //   frames N                runs N frames
 //   scenes                  prints the loaded scenes and their root objects
+//   show Type               prints what the player sees of the newest component of that type (host/Show.cs)
 //   quit
 // With no input it runs the start and quits.
 using System;
@@ -85,6 +86,9 @@ public static class Host
                         Console.WriteLine("  " + root.name + (root.activeSelf ? "" : " (inactive)"));
                     }
                 }
+                break;
+            case "show":
+                HostShow.Show(parts[1]);
                 break;
             case "quit":
                 Engine.QuitRequested = true;

@@ -25,10 +25,16 @@ public static partial class HostScenes
                 Of(typeof(LuckyBoxProvider)), Of(typeof(AchievementDataCollectorHandler)), Of(typeof(PlayerDataCollectorHandler)),
                 Of(typeof(GlobalAnalyticsManager)), Of(typeof(GlobalColors)), Of(typeof(Warzone.Systems.MessengerHub)),
                 Of(typeof(SplashScreenHandler)));
+            // The popup manager holds the message popups and stays up; each popup shows only while it is open.
+            app.GetComponent<GlobalAppData>().popupManagerInstance.gameObject.SetActive(true);
         });
-        Engine.RegisterScene(2, GameManager.c_sceneMainMenu, () => Build(Of(typeof(UIManager)),
-            Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)), Of(typeof(StoreScreenHandler)),
-            Of(typeof(ReplayScreenHandler))));
+        Engine.RegisterScene(2, GameManager.c_sceneMainMenu, () =>
+        {
+            Build(Of(typeof(UIManager)),
+                Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)), Of(typeof(StoreScreenHandler)),
+                Of(typeof(ReplayScreenHandler)), Of(typeof(OptionsMenuHandler)), Of(typeof(GoogleConnectHandler)));
+            MenuLayout();
+        });
         Engine.RegisterScene(3, "LuckyBoxScene", () =>
         {
             Build(Of(typeof(LuckyBoxLootDisplayHandler)));

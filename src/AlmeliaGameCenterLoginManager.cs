@@ -7,8 +7,8 @@ public class AlmeliaGameCenterLoginManager {
     }
 
     /// <summary>
-    /// Only the device-login mismatch path invokes the callback; otherwise it returns without
-    /// calling it.
+    /// Unless forced, a device-login session is refused with E_MethodMismatch; a sign-in while the
+    /// platform's social user (Game Center) is not signed in is refused with E_SigninFailed.
     /// </summary>
     public static void Login (bool bForce, bool bSwitch, Action<LoginResult> callback) {
         var dummy = new LoginResult();
@@ -19,6 +19,12 @@ public class AlmeliaGameCenterLoginManager {
             dummy.errorType = LoginErrorType.E_MethodMismatch;
             callback(dummy);
             return;
+        }
+        if (!UnityEngine.Social.localUser.authenticated)
+        {
+            dummy.success = false;
+            dummy.errorType = LoginErrorType.E_SigninFailed;
+            callback(dummy);
         }
     }
 

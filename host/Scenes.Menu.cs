@@ -1,0 +1,81 @@
+// The main menu's parts that the editor places and no reference makes: the options popup that the fight screen
+// opens (with the Google connect button on it), the fight screen's mail badge, the screens' order, canvases and
+// slide curve, and the talking heads of the menu's dialogue boxes.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static partial class HostScenes
+{
+    /// <summary>
+    /// The options popup takes the place of the fight screen's blank "optionsPopup", under the menu's UIManager,
+    /// hidden until the fight screen's "options" button opens it; the Google connect button lies on it. The screens
+    /// get their navigation indices, canvases and canvas groups; the dialogue boxes their heads.
+    /// </summary>
+    static void MenuLayout()
+    {
+        GameObject[] roots = SceneManager.GetSceneByName(GameManager.c_sceneMainMenu).GetRootGameObjects();
+        GameObject ui = Array.Find(roots, go => go.GetComponent<UIManager>() != null);
+        GameObject options = Array.Find(roots, go => go.GetComponent<OptionsMenuHandler>() != null);
+        FightScreenHandler fight = Array.Find(roots, go => go.GetComponent<FightScreenHandler>() != null).GetComponent<FightScreenHandler>();
+        UnityEngine.Object.DestroyImmediate((GameObject)typeof(FightScreenHandler).GetField("optionsPopup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fight));
+        Set(fight, typeof(FightScreenHandler), "optionsPopup", options);
+        options.name = "optionsPopup";
+        options.SetActive(false);
+        options.transform.SetParent(ui.transform, false);
+        Array.Find(roots, go => go.GetComponent<GoogleConnectHandler>() != null).transform.SetParent(options.transform, false);
+        // The unread-mail counter sits on a badge that the fight screen hides while nothing is unread.
+        GameObject badge = new GameObject("inboxBadge", typeof(RectTransform));
+        badge.transform.SetParent(fight.transform, false);
+        ((Component)typeof(FightScreenHandler).GetField("inboxMessageCounterTF", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fight)).transform.SetParent(badge.transform, false);
+        // The screens in their navigation order, store (-2) to replays (2), the fight screen (0) in the middle.
+        Type[] order = { typeof(StoreScreenHandler), typeof(DeckScreenHandler), typeof(FightScreenHandler), typeof(ClanScreenHandler), typeof(ReplayScreenHandler) };
+        ScreenHandlerBase[] screens = new ScreenHandlerBase[order.Length];
+        for (int i = 0; i < order.Length; i++)
+        {
+            screens[i] = (ScreenHandlerBase)Array.Find(roots, go => go.GetComponent(order[i]) != null).GetComponent(order[i]);
+            Set(screens[i], typeof(ScreenHandlerBase), "index", i - 2);
+        }
+        Set(ui.GetComponent<UIManager>(), typeof(UIManager), "screens", screens);
+        foreach (GameObject root in roots)
+        {
+            foreach (MenuScreenScrollManager scroll in root.GetComponentsInChildren<MenuScreenScrollManager>(true))
+            {
+                Set(scroll, typeof(MenuScreenScrollManager), "screens", screens);
+                // The curve the screens slide along, as the editor's curve field holds it.
+                Set(scroll, typeof(MenuScreenScrollManager), "screenAnimCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+            }
+            // Each root is a canvas of the menu's UI; each screen fades as a canvas group.
+            root.AddComponent<Canvas>();
+            foreach (ScreenHandlerBase screen in root.GetComponentsInChildren<ScreenHandlerBase>(true))
+            {
+                screen.gameObject.AddComponent<CanvasGroup>();
+            }
+            foreach (DialogBoxElementBase box in root.GetComponentsInChildren<DialogBoxElementBase>(true))
+            {
+                TalkingHeads(box);
+            }
+        }
+    }
+
+    /// <summary>A dialogue box (a UI object, so a RectTransform) with its heads, one of each kind, each a blank head
+    /// object with its animator.</summary>
+    static void TalkingHeads(DialogBoxElementBase box)
+    {
+        box.gameObject.AddComponent<RectTransform>();
+        box.TalkingHeads = new List<TalkingHead>();
+        foreach (TalkingHeadType type in Enum.GetValues(typeof(TalkingHeadType)))
+        {
+            GameObject head = new GameObject(type.ToString(), typeof(RectTransform));
+            head.transform.SetParent(box.transform, false);
+            box.TalkingHeads.Add(new TalkingHead { Type = type, GroupRootGO = head, AniTalkingHead = head.AddComponent<Animator>() });
+        }
+    }
+
+    static void Set(object target, Type type, string field, object value)
+    {
+        type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+}

@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+/// <summary>
+/// The menu's jobs, each run from the start by taps in the host: choosing a name, linking and unlinking social
+/// accounts, and the options with the language. The host's "show" lines give the screen's state.
+/// </summary>
+public class MenuJobTests
+{
+    const string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\n" +
+        "frames 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
+
+    // A new player names themself, then follows the clan hints (the clan button, twice) and comes back to the fight screen.
+    const string NameAndClanHints = "tap InputField.set_text Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 30\n" +
+        "tap UIManager.OnButtonPressed 1\nframes 40\ntap UIManager.OnButtonPressed 1\nframes 10\ntap UIManager.OnButtonPressed 0\nframes 40\n";
+
+    const string OpenOptions = "tap FightScreenHandler.OnButtonPressed options\nframes 2\nshow OptionsMenuHandler\n";
+
+    static string NewDevice()
+    {
+        return Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+    }
+
+    /// <summary>Runs the host as its own process on the device's data folder with the given input; answers its output lines.</summary>
+    static List<string> RunHost(string dataFolder, string input)
+    {
+        ProcessStartInfo start = new ProcessStartInfo("dotnet")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            UseShellExecute = false
+        };
+        start.ArgumentList.Add(typeof(Host).Assembly.Location);
+        start.ArgumentList.Add(dataFolder);
+        using (Process host = Process.Start(start))
+        {
+            host.StandardInput.Write(input + "quit\n");
+            host.StandardInput.Close();
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
+        }
+    }
+
+    /// <summary>The state a "show" line gives for the field, in the first show after the given line.</summary>
+    static string Shown(List<string> log, string after, string field)
+    {
+        int from = log.IndexOf(after);
+        Assert.True(from >= 0, "the host ran: " + after);
+        return log.Skip(from + 1).First(line => line.StartsWith("  " + field + ": ")).Substring(field.Length + 4);
+    }
+
+    [Fact]
+    public void AnEmptyNameIsRefusedWithTheErrorPopupAndAGivenNameIsSavedToTheProfile()
+    {
+        List<string> log = RunHost(NewDevice(), SkipTutorial +
+            "tap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 5\nshow PopupMessageHandler\ntap PopupMessageHandler.OnClick true\n" +
+            NameAndClanHints + "show EnterNamePopup\n");
+
+        Assert.DoesNotContain(log, line => line.Contains("Exception"));
+        // The empty name sends nothing and shows the error popup.
+        List<string> refused = log.SkipWhile(line => line != "tap EnterNamePopup.SetPlayerName").TakeWhile(line => !line.StartsWith("tap InputField")).ToList();
+        Assert.DoesNotContain(refused, line => line.Contains("CC_UpdateUserDataV3"));
+        Assert.Equal("\"That name can't be used.\"", Shown(log, "show PopupMessageHandler", "bodyTF"));
+        // The given name is uploaded with the profile; once saved, the popup closes.
+        int named = log.IndexOf("tap InputField.set_text Bob1");
+        Assert.Contains(log.Skip(named), line => line.StartsWith("[GameSparks] request") && line.Contains("\"eventKey\":\"CC_UpdateUserDataV3\"") && line.Contains("\"username\":\"Bob1\""));
+        Assert.Contains("SAVE SUCCESS", log.Skip(named));
+        Assert.Contains("show EnterNamePopup (hidden)", log);
+    }
+
+    [Fact]
+    public void SignInsAreRefusedAndUnlinkingAnAccountTheServiceHasNoLinkForIsRefusedByTheService()
+    {
+        string device = NewDevice();
+        RunHost(device, SkipTutorial + NameAndClanHints);
+        // The saved profile says Facebook is linked, as a client that had linked it uploaded it.
+        string recordPath = Path.Combine(device, "GameSparksStandIn.json");
+        JsonNode record = JsonNode.Parse(File.ReadAllText(recordPath));
+        record["custom"]["isFacebookConnected"] = true;
+        File.WriteAllText(recordPath, record.ToJsonString());
+
+        List<string> log = RunHost(device, OpenOptions +
+            "tap OptionsMenuHandler.OnButtonPressed googlePlay\nframes 5\ntap OptionsMenuHandler.OnButtonPressed gameCenter\nframes 5\n" +
+            "tap GoogleConnectHandler.OnGoogleConnectPressed\nframes 5\nshow GoogleConnectHandler\n" +
+            "tap OptionsMenuHandler.OnButtonPressed facebook\nframes 5\nshow OptionsMenuHandler\n");
+
+        Assert.DoesNotContain(log, line => line.Contains("Exception"));
+        Assert.Equal("\"Disconnect\"", Shown(log, "show OptionsMenuHandler", "facebookTF"));
+        // Google Play and Game Center refuse the sign-in: the buttons take taps again and still offer to connect.
+        Assert.Equal(2, log.SkipWhile(line => !line.StartsWith("tap OptionsMenuHandler")).Count(line => line == "[SSLog] Authenticate result:False"));
+        Assert.Contains("show GoogleConnectHandler", log);
+        string after = "tap OptionsMenuHandler.OnButtonPressed facebook";
+        Assert.Equal("\"Connect\"", Shown(log, after, "googlePlayTF"));
+        Assert.Equal("takes taps", Shown(log, after, "googlePlayButton"));
+        Assert.Equal("takes taps", Shown(log, after, "gameCenterButton"));
+        // Unlinking Facebook goes through BackendManager to the service, which has no link to remove.
+        List<string> unlink = log.Skip(log.IndexOf(after)).ToList();
+        Assert.Contains(unlink, line => line.StartsWith("[GameSparks] request {\"@class\":\".SocialDisconnectRequest\",\"systemId\":\"FB\"}"));
+        Assert.Contains(unlink, line => line.StartsWith("[GameSparks] answer {\"error\":{\"systemId\":\"NOT_CONNECTED\"}"));
+        Assert.Contains("[SSLog] BackendManager.SocialDisconnect:False", unlink);
+        Assert.Equal("\"Disconnect\"", Shown(log, after, "facebookTF"));
+        Assert.Equal("takes taps", Shown(log, after, "facebookButton"));
+    }
+
+    [Fact]
+    public void OptionsToggleSoundRangeAndGraphicsAndAChosenLanguageIsSentAndShownAfterTheMenuReloads()
+    {
+        string device = NewDevice();
+        List<string> log = RunHost(device, SkipTutorial + NameAndClanHints + OpenOptions +
+            "tap OptionsMenuHandler.OnButtonPressed sound\ntap OptionsMenuHandler.OnButtonPressed rangeVis\ntap OptionsMenuHandler.OnButtonPressed lowGraphics\n" +
+            "show OptionsMenuHandler\nshow PopupMessageHandler\ntap PopupMessageHandler.OnClick true\n" +
+            "tap Dropdown.set_value 1\ntap OptionsMenuHandler.OnLanguageChanged\nframes 40\n" + OpenOptions);
+
+        Assert.DoesNotContain(log, line => line.Contains("Exception"));
+        Assert.Equal("\"Turn On\"", Shown(log, "tap FightScreenHandler.OnButtonPressed options", "soundTF"));
+        Assert.Equal("\"Turn On\"", Shown(log, "tap FightScreenHandler.OnButtonPressed options", "rangeVisTF"));
+        Assert.Equal("\"English\"", Shown(log, "tap FightScreenHandler.OnButtonPressed options", "languageSelection"));
+        string toggled = "tap OptionsMenuHandler.OnButtonPressed lowGraphics";
+        Assert.Equal("\"Turn Off\"", Shown(log, toggled, "soundTF"));
+        Assert.Equal("\"Turn Off\"", Shown(log, toggled, "rangeVisTF"));
+        Assert.Equal("\"Turn On\"", Shown(log, toggled, "lowGraphicButtonTF"));
+        Assert.Equal("\"Restart needed\"", Shown(log, toggled, "headerTF"));
+        // The language goes to the service's config, then the menu reloads with the German strings.
+        string chosen = "tap OptionsMenuHandler.OnLanguageChanged";
+        List<string> change = log.Skip(log.IndexOf(chosen)).ToList();
+        Assert.Contains("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_PartialUpdateUserConfig\",\"path\":\"langID\",\"value\":\"DE\"}", change);
+        Assert.Contains("[Engine] Loading scene 2 'IntroScene' (Single)", change);
+        Assert.Equal("\"Deutsch\"", Shown(log, chosen, "languageSelection"));
+        Assert.Equal("\"Aus\"", Shown(log, chosen, "soundTF"));
+        Assert.Equal("\"Ein\"", Shown(log, chosen, "lowGraphicButtonTF"));
+        Assert.Equal("\"Verbinden\"", Shown(log, chosen, "facebookTF"));
+        Assert.Contains("\"LocalisationID\":3", File.ReadAllText(Path.Combine(device, "PlayerPrefs.json")));
+    }
+}
