@@ -63,6 +63,7 @@ namespace GameSparks
             AddSocialHandlers();
             AddMatchHandlers();
             AddMultiplayerHandlers();
+            AddToolsHandlers();
         }
 
         static partial void AddMenuHandlers();
@@ -73,6 +74,7 @@ namespace GameSparks
         static partial void AddSocialHandlers();
         static partial void AddMatchHandlers();
         static partial void AddMultiplayerHandlers();
+        static partial void AddToolsHandlers();
 
         /// <summary>Folder of the record file, by default the engine's data folder. Setting it starts the
         /// service afresh from that folder.</summary>

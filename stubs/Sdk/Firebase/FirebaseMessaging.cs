@@ -1,4 +1,5 @@
-// Stand-in for Firebase Cloud Messaging (outside library): the events exist, but no token or message ever arrives in-process.
+// Stand-in for Firebase Cloud Messaging (outside library): the first subscriber to TokenReceived gets a token it
+// generates, as a device hands the app its token once messaging starts; no message ever arrives in-process.
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +7,23 @@ namespace Firebase.Messaging
 {
     public static class FirebaseMessaging
     {
-        public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
+        private static string token;
+
+        public static event EventHandler<TokenReceivedEventArgs> TokenReceived
+        {
+            add
+            {
+                if (token == null)
+                {
+                    token = Guid.NewGuid().ToString("N");
+                    value(null, new TokenReceivedEventArgs { Token = token });
+                }
+            }
+            remove
+            {
+            }
+        }
+
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
     }
 
