@@ -1,6 +1,8 @@
 // The host: plays the engine's part. It registers the game's scenes (each as the code that makes its root
 // objects), loads scene 0 and runs frames. A player's touch is read as lines on standard input:
 //   tap Type.Method [arg]   calls that public method on the live component, as a button wired to it would
+//   type Name text          types the text into the live input field on the object of that name
+//   show Type               prints the objects shown under the newest live component of that type, with their texts
 //   frames N                runs N frames
 //   scenes                  prints the loaded scenes and their root objects
 //   quit
@@ -73,6 +75,16 @@ public static class Host
             case "tap":
                 Tap(parts[1], parts.Length > 2 ? parts[2] : null);
                 break;
+            case "type":
+                // A field the editor fills is an object named after the field that holds it (clanNameIF...).
+                UnityEngine.UI.InputField field = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>().LastOrDefault(f => f.gameObject.name == parts[1]);
+                Console.WriteLine(field == null ? "type: no live input field " + parts[1] : "type " + parts[1] + " " + (field.text = parts.Length > 2 ? parts[2] : ""));
+                break;
+            case "show":
+                Component shown = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().LastOrDefault(c => c.GetType().Name == parts[1]);
+                Console.WriteLine(shown == null ? "show: no live " + parts[1] : "show " + parts[1]);
+                Show(shown == null ? null : shown.transform, "  ");
+                break;
             case "frames":
                 Engine.Frames(int.Parse(parts[1]));
                 break;
@@ -92,6 +104,23 @@ public static class Host
             default:
                 Console.WriteLine("unknown command: " + line);
                 break;
+        }
+    }
+
+    /// <summary>Prints the active objects under the transform, each with the text it shows, if any.</summary>
+    static void Show(Transform transform, string indent)
+    {
+        if (transform == null || !transform.gameObject.activeInHierarchy)
+        {
+            return;
+        }
+        UnityEngine.UI.Text text = transform.GetComponent<UnityEngine.UI.Text>();
+        UnityEngine.UI.InputField input = transform.GetComponent<UnityEngine.UI.InputField>();
+        string shown = text != null ? text.text : input != null ? input.text : null;
+        Console.WriteLine(indent + transform.name + (string.IsNullOrEmpty(shown) ? "" : ": " + shown));
+        for (int i = 0; i < transform.childCount; i++)
+        {
+            Show(transform.GetChild(i), indent + "  ");
         }
     }
 

@@ -132,6 +132,11 @@ public static class SceneLinker
                 }
                 continue;
             }
+            if (ft == typeof(AnimationCurve) && f.GetValue(component) == null)
+            {
+                // The editor stores a curve field never set as an empty curve.
+                f.SetValue(component, new AnimationCurve());
+            }
             if (!typeof(UnityEngine.Object).IsAssignableFrom(ft) || f.GetValue(component) as UnityEngine.Object != null)
             {
                 continue;
@@ -150,7 +155,7 @@ public static class SceneLinker
 
     /// <summary>
     /// A child object for a reference: a prefab lies under an inactive holder that outlives scenes, as an asset
-    /// does; a popup starts hidden; anything else is an active child of the object that refers to it.
+    /// does; a popup (not a manager of popups) starts hidden; anything else is an active child of the object that refers to it.
     /// </summary>
     static GameObject Child(string name, Type type, Transform owner)
     {
@@ -161,7 +166,7 @@ public static class SceneLinker
             return child;
         }
         child.transform.SetParent(owner, false);
-        if ((name + type.Name).IndexOf("popup", StringComparison.OrdinalIgnoreCase) >= 0)
+        if ((name + type.Name).IndexOf("popup", StringComparison.OrdinalIgnoreCase) >= 0 && !type.Name.EndsWith("Manager"))
         {
             child.SetActive(false);
         }

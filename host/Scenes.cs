@@ -26,9 +26,12 @@ public static partial class HostScenes
                 Of(typeof(GlobalAnalyticsManager)), Of(typeof(GlobalColors)), Of(typeof(Warzone.Systems.MessengerHub)),
                 Of(typeof(SplashScreenHandler)));
         });
-        Engine.RegisterScene(2, GameManager.c_sceneMainMenu, () => Build(Of(typeof(UIManager)),
-            Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)), Of(typeof(StoreScreenHandler)),
-            Of(typeof(ReplayScreenHandler))));
+        Engine.RegisterScene(2, GameManager.c_sceneMainMenu, () =>
+        {
+            Build(Of(typeof(UIManager)), Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)),
+                Of(typeof(StoreScreenHandler)), Of(typeof(ReplayScreenHandler)));
+            PlaceScreens();
+        });
         Engine.RegisterScene(3, "LuckyBoxScene", () =>
         {
             Build(Of(typeof(LuckyBoxLootDisplayHandler)));
@@ -41,6 +44,28 @@ public static partial class HostScenes
     // The scenes of the match jobs and of the clan city, each in a file of its own (Scenes.<Area>.cs).
     static partial void RegisterMatchScenes();
     static partial void RegisterClanScenes();
+
+    /// <summary>
+    /// Gives each menu screen its canvas group and its place on the footer, as the editor sets them: store -2,
+    /// deck -1, fight 0, clan 1, replays 2; the scroll manager holds them in that order.
+    /// </summary>
+    static void PlaceScreens()
+    {
+        System.Type[] order = { typeof(StoreScreenHandler), typeof(DeckScreenHandler), typeof(FightScreenHandler), typeof(ClanScreenHandler), typeof(ReplayScreenHandler) };
+        ScreenHandlerBase[] screens = new ScreenHandlerBase[order.Length];
+        for (int i = 0; i < order.Length; i++)
+        {
+            screens[i] = (ScreenHandlerBase)Object.FindObjectOfType(order[i]);
+            if (screens[i].GetComponent<CanvasGroup>() == null)
+            {
+                screens[i].gameObject.AddComponent<CanvasGroup>();
+            }
+            typeof(ScreenHandlerBase).GetField("index", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(screens[i], i - 2);
+        }
+        // The menu's UI takes its touches through an event system.
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+        typeof(MenuScreenScrollManager).GetField("screens", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Object.FindObjectOfType<MenuScreenScrollManager>(), screens);
+    }
 
     /// <summary>Names the placeholder boxes of the lucky-box scene after the box they show, as the scene's art is named.</summary>
     static void NameBoxes()
