@@ -39,6 +39,8 @@ public static partial class HostScenes
             Set(screens[i], typeof(ScreenHandlerBase), "index", i - 2);
         }
         Set(ui.GetComponent<UIManager>(), typeof(UIManager), "screens", screens);
+        // The menu's UI takes its touches through an event system.
+        new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
         foreach (GameObject root in roots)
         {
             foreach (MenuScreenScrollManager scroll in root.GetComponentsInChildren<MenuScreenScrollManager>(true))
