@@ -27,7 +27,7 @@ namespace GameSparks
             EventHandlers["CC_SetPlayerProfileValue"] = a =>
             {
                 object value = Value(a, "valueContent");
-                Profile()[(string)Value(a, "valueName")] = (string)Value(a, "valueIsSerializedData") == "1" ? GSJson.Parse((string)value, false) : value;
+                Profile[(string)Value(a, "valueName")] = (string)Value(a, "valueIsSerializedData") == "1" ? GSJson.Parse((string)value, false) : value;
                 return Script(null, null);
             };
             // "force" (the developer menu's account reset) starts the player afresh from the seed.
@@ -76,20 +76,9 @@ namespace GameSparks
             {
                 Record[account] = Convert.ToInt32(Field(account) ?? 0) + amount;
             }
-            Dictionary<string, object> profile = Profile();
+            Dictionary<string, object> profile = Profile;
             profile[field] = Convert.ToInt32(Value(profile, field) ?? 0) + amount;
             return Script(null, null);
-        }
-
-        static Dictionary<string, object> Profile()
-        {
-            Dictionary<string, object> profile = Field("custom") as Dictionary<string, object>;
-            if (profile == null)
-            {
-                profile = new Dictionary<string, object>();
-                Record["custom"] = profile;
-            }
-            return profile;
         }
     }
 }
