@@ -26,13 +26,17 @@ public static partial class HostScenes
                 Of(typeof(GlobalAnalyticsManager)), Of(typeof(GlobalColors)), Of(typeof(Warzone.Systems.MessengerHub)),
                 Of(typeof(SplashScreenHandler)));
         });
-        Engine.RegisterScene(2, GameManager.c_sceneMainMenu, () => Build(Of(typeof(UIManager)),
-            Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)), Of(typeof(StoreScreenHandler)),
-            Of(typeof(ReplayScreenHandler))));
+        Engine.RegisterScene(2, GameManager.c_sceneMainMenu, () =>
+        {
+            Build(Of(typeof(UIManager)), Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)),
+                Of(typeof(StoreScreenHandler)), Of(typeof(ReplayScreenHandler)));
+            MenuParts();
+        });
         Engine.RegisterScene(3, "LuckyBoxScene", () =>
         {
             Build(Of(typeof(LuckyBoxLootDisplayHandler)));
             NameBoxes();
+            BoxCards();
         });
         RegisterMatchScenes();
         RegisterClanScenes();

@@ -1,0 +1,135 @@
+// The main menu's parts that the editor sets and SceneLinker can't make from the types alone: the screens' order,
+// indices and canvas groups, the slide curve, the talking head, the inbox badge, the box slots' numbers and the
+// draft-mode field's handler.
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using static SceneLinker;
+
+public static partial class HostScenes
+{
+    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    static void Set(object target, string field, object value)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, Fields).GetValue(target);
+    }
+
+    static void MenuParts()
+    {
+        // The screens by navigation index, -2 to 2 (store, deck, fight, clan, replays), each with its canvas group.
+        ScreenHandlerBase[] screens = new[] { typeof(StoreScreenHandler), typeof(DeckScreenHandler), typeof(FightScreenHandler),
+            typeof(ClanScreenHandler), typeof(ReplayScreenHandler) }.Select(t => (ScreenHandlerBase)UnityEngine.Object.FindObjectOfType(t)).ToArray();
+        for (int i = 0; i < screens.Length; i++)
+        {
+            Set(screens[i], "index", i - 2);
+            screens[i].gameObject.AddComponent<CanvasGroup>();
+        }
+        UIManager ui = UnityEngine.Object.FindObjectOfType<UIManager>();
+        Set(ui, "screens", screens);
+        MenuScreenScrollManager scroll = ui.GetComponentInChildren<MenuScreenScrollManager>(true);
+        Set(scroll, "screens", screens);
+        Set(scroll, "screenAnimCurve", AnimationCurve.Linear(0f, 0f, 1f, 1f));
+
+        // The instructor's head of the talking-head popup.
+        TutorialDialogueBoxHandler dialogue = ui.GetComponentInChildren<TutorialDialogueBoxHandler>(true);
+        dialogue.gameObject.AddComponent<RectTransform>();
+        dialogue.transform.parent.gameObject.AddComponent<Canvas>();
+        TalkingHead head = new TalkingHead { Type = TalkingHeadType.InstructorBot, GroupRootGO = new GameObject("instructorBot") };
+        head.GroupRootGO.AddComponent<RectTransform>();
+        head.GroupRootGO.transform.SetParent(dialogue.transform, false);
+        head.AniTalkingHead = head.GroupRootGO.AddComponent<Animator>();
+        dialogue.TalkingHeads = new System.Collections.Generic.List<TalkingHead> { head };
+
+        // The editor's lists are never null: no tutorial arrows here.
+        Set(ui, "conditionalTutorialAnims", new System.Collections.Generic.List<ConditionalTutorialAnimHandler>());
+
+        // The card colours by rarity: common, rare, epic, legendary.
+        GlobalColors.Instance.CardRarityColors = new[] { Color.white, Color.blue, Color.magenta, Color.yellow };
+        GlobalColors.Instance.CardRarityRimColors = GlobalColors.Instance.CardRarityColors;
+
+        // The inbox counter sits on its badge, which the screen shows while mail is unread.
+        FightScreenHandler fight = (FightScreenHandler)screens[2];
+        Transform counter = Get<Component>(fight, "inboxMessageCounterTF").transform;
+        GameObject badge = new GameObject("inboxBadge");
+        badge.transform.SetParent(fight.transform, false);
+        counter.SetParent(badge.transform, false);
+
+        // Each box slot shows the inventory entry of its own number; slot 0 is the display made last, the one a
+        // host tap reaches.
+        LootboxInventoryHandler inventory = fight.GetComponentInChildren<LootboxInventoryHandler>(true);
+        LootBoxUnlockDisplay[] slots = Get<LootBoxUnlockDisplay[]>(inventory, "inventory").Reverse().ToArray();
+        Set(inventory, "inventory", slots);
+        for (int i = 0; i < slots.Length; i++)
+        {
+            Set(slots[i], "slot", i);
+        }
+
+        // The deck's card prefab is its own (the store's offers hide theirs). Its hand display has its own cards: the
+        // commander's (a commander card), the hero unit's, the special unit's and eight slots, each with its number.
+        // The card popup has no tutorial in the menu.
+        CardInfoPopupHandler cardInfo = screens[1].GetComponentInChildren<CardInfoPopupHandler>(true);
+        UnityEngine.Object.Destroy(Get<Component>(cardInfo, "tutorialManager").gameObject);
+        Set(cardInfo, "tutorialManager", null);
+        Set(screens[1], "UnitCardPrefab", Prefab("UnitCardPrefab", typeof(CardHandler)).GetComponent<CardHandler>());
+        HandDisplayHandler hand = screens[1].GetComponentInChildren<HandDisplayHandler>(true);
+        Func<string, int, CardHandler> card = (name, index) =>
+        {
+            GameObject go = Root(index == -2 ? typeof(CommanderCardHandler) : typeof(CardHandler));
+            go.name = name;
+            go.transform.SetParent(hand.transform, false);
+            Set(go.GetComponent<CardHandler>(), "index", index);
+            return go.GetComponent<CardHandler>();
+        };
+        Set(hand, "currentGeneral", card("currentGeneral", -2));
+        Set(hand, "currentHeroUnit", card("currentHeroUnit", -1));
+        Set(hand, "currentSpecialUnit", card("currentSpecialUnit", -1));
+        Set(hand, "currentPlayerHand", Enumerable.Range(0, 8).Select(i => card("currentPlayerHand" + i, i)).ToArray());
+
+        // The draft-mode field holds the map-ban choice. The box inventory holds the loot-timer refill offer, which no
+        // game code opens: the host opens it with the price for the player's level and a header refresh after.
+        GameObject draft = Root(typeof(DraftModeHandler));
+        draft.transform.SetParent(Get<GameObject>(fight, "draftModeField").transform, false);
+        GameObject refill = Root(typeof(RefillLootBoxesPopupHandler));
+        refill.transform.SetParent(inventory.transform, false);
+        Build();
+        refill.GetComponent<RefillLootBoxesPopupHandler>().Initialise(() => UIManager.instance.RefreshHeader());
+    }
+
+    /// <summary>The lucky-box scene's cards: the card prefab the opening deals, four overview cards, and each card's
+    /// colours by rarity.</summary>
+    static void BoxCards()
+    {
+        LuckyBoxLootDisplayHandler display = UnityEngine.SceneManagement.SceneManager.GetSceneByName("LuckyBoxScene").GetRootGameObjects()[0].GetComponent<LuckyBoxLootDisplayHandler>();
+        GameObject prefab = Prefab("cardPrefab", typeof(LootBoxCardHandler), typeof(Animator));
+        Set(display, "cardPrefab", prefab);
+        LootBoxCardHandler[] overview = new LootBoxCardHandler[4];
+        for (int i = 0; i < overview.Length; i++)
+        {
+            GameObject card = Root(typeof(LootBoxCardHandler));
+            card.transform.SetParent(Get<GameObject>(display, "cardOverview").transform, false);
+            overview[i] = card.GetComponent<LootBoxCardHandler>();
+        }
+        Build();
+        Set(display, "cardOverviewCards", overview);
+        foreach (LootBoxCardHandler card in display.GetComponentsInChildren<LootBoxCardHandler>(true).Concat(prefab.GetComponents<LootBoxCardHandler>()))
+        {
+            card.rarityColors = new[] { new Color32(255, 255, 255, 255), new Color32(0, 0, 255, 255), new Color32(255, 0, 255, 255), new Color32(255, 255, 0, 255) };
+        }
+    }
+}
