@@ -34,11 +34,13 @@ public static partial class HostScenes
                 Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)), Of(typeof(StoreScreenHandler)),
                 Of(typeof(ReplayScreenHandler)), Of(typeof(OptionsMenuHandler)), Of(typeof(GoogleConnectHandler)));
             MenuLayout();
+            MenuParts();
         });
         Engine.RegisterScene(3, "LuckyBoxScene", () =>
         {
             Build(Of(typeof(LuckyBoxLootDisplayHandler)));
             NameBoxes();
+            BoxCards();
         });
         RegisterMatchScenes();
         RegisterClanScenes();

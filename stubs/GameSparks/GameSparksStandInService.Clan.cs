@@ -57,11 +57,6 @@ namespace GameSparks
             return Field("clan") as Dictionary<string, object>;
         }
 
-        static Dictionary<string, object> Profile
-        {
-            get { return (Dictionary<string, object>)Field("custom"); }
-        }
-
         static string PlayerName
         {
             get { return Value(Profile, "username") as string ?? Field("displayName") as string ?? ""; }

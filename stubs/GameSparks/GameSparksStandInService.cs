@@ -397,6 +397,12 @@ namespace GameSparks
             return Field(key) as List<object> ?? new List<object>();
         }
 
+        /// <summary>The profile the client uploads (CC_UpdateUserDataV3).</summary>
+        static Dictionary<string, object> Profile
+        {
+            get { return (Dictionary<string, object>)Field("custom"); }
+        }
+
         static object Field(string key)
         {
             return Value(Record, key);
