@@ -150,7 +150,8 @@ public static class SceneLinker
 
     /// <summary>
     /// A child object for a reference: a prefab lies under an inactive holder that outlives scenes, as an asset
-    /// does; a popup starts hidden; anything else is an active child of the object that refers to it.
+    /// does; a popup starts hidden (not the popup manager, which shows them); anything else is an active child of the
+    /// object that refers to it.
     /// </summary>
     static GameObject Child(string name, Type type, Transform owner)
     {
@@ -161,7 +162,7 @@ public static class SceneLinker
             return child;
         }
         child.transform.SetParent(owner, false);
-        if ((name + type.Name).IndexOf("popup", StringComparison.OrdinalIgnoreCase) >= 0)
+        if ((name + type.Name).IndexOf("popup", StringComparison.OrdinalIgnoreCase) >= 0 && type != typeof(PopupManager))
         {
             child.SetActive(false);
         }
@@ -192,6 +193,11 @@ public static class SceneLinker
             GameObject child = Child(name, type, parent);
             if (type == typeof(GameObject))
             {
+                // An object named as a button is one: the code reads its Button.
+                if (name.EndsWith("Button", StringComparison.OrdinalIgnoreCase))
+                {
+                    child.AddComponent<UnityEngine.UI.Button>();
+                }
                 return child;
             }
             if (type == typeof(Transform) || type == typeof(Component))

@@ -1,5 +1,6 @@
 // The host's scenes: each builds the root objects that the game's scripts need, from the game's own classes,
 // with their serialized references set as the editor would (SceneLinker).
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -49,6 +50,13 @@ public static partial class HostScenes
         GameObject box = ((GameObject[])typeof(LuckyBoxLootDisplayHandler).GetField("luckyBoxPrefabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(display))[0];
         box.name = "reward_box";
         box.AddComponent<Animator>();
+        // The reward card the box deals (a card tile with its animator), and each card tile's colour per rarity (0 to 3).
+        GameObject cardPrefab = Prefab("cardPrefab", typeof(LootBoxCardHandler), typeof(Animator));
+        typeof(LuckyBoxLootDisplayHandler).GetField("cardPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(display, cardPrefab);
+        foreach (LootBoxCardHandler card in display.GetComponentsInChildren<LootBoxCardHandler>(true).Append(cardPrefab.GetComponent<LootBoxCardHandler>()))
+        {
+            card.rarityColors = new Color32[ListLength];
+        }
     }
 
     /// <summary>

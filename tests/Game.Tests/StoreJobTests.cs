@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+/// <summary>The store's jobs and the maintenance, update and ban gate, each from the main menu by taps on the host.</summary>
+public class StoreJobTests
+{
+    const string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\n" +
+        "frames 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
+
+    static List<string> RunHost(string dataFolder, string input)
+    {
+        ProcessStartInfo start = new ProcessStartInfo("dotnet")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            UseShellExecute = false
+        };
+        start.ArgumentList.Add(typeof(Host).Assembly.Location);
+        start.ArgumentList.Add(dataFolder);
+        using (Process host = Process.Start(start))
+        {
+            host.StandardInput.Write(input + "quit\n");
+            host.StandardInput.Close();
+            string output = host.StandardOutput.ReadToEnd();
+            host.WaitForExit();
+            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
+        }
+    }
+
+    /// <summary>A player who skipped the tutorial (500 soft, 50 hard currency), with the record changed as given
+    /// before the next start.</summary>
+    static string Player(Action<JsonObject> change = null)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+        RunHost(folder, SkipTutorial);
+        if (change != null)
+        {
+            string path = Path.Combine(folder, "GameSparksStandIn.json");
+            JsonObject record = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+            change(record);
+            File.WriteAllText(path, record.ToJsonString());
+        }
+        return folder;
+    }
+
+    static void HardCurrency(JsonObject record, int amount)
+    {
+        record["currency2"] = amount;
+        record["custom"]["hardCurrency"] = amount;
+    }
+
+    /// <summary>The lines after the first one that equals marker.</summary>
+    static List<string> After(List<string> log, string marker)
+    {
+        int at = log.IndexOf(marker);
+        Assert.True(at >= 0, "missing: " + marker);
+        return log.Skip(at + 1).ToList();
+    }
+
+    static void NoException(List<string> log)
+    {
+        Assert.DoesNotContain(log, line => line.Contains("Exception") || line.StartsWith("tap: "));
+    }
+
+    [Fact]
+    public void ADailyCardIsBoughtForItsPriceAndTheNextCopyCostsMore()
+    {
+        List<string> log = RunHost(Player(), "tap cardStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\n" +
+            "frames 20\nshow cardStoreContent/StoreCardHandler\n");
+
+        NoException(log);
+        List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
+        Assert.StartsWith("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_BuyStoreCards\",\"cardId\":\"ud_1_01\",\"amount\":\"1\"", bought[0]);
+        Assert.Contains("\"newSCAmount\":490,\"updatedCardCollection\":{\"ud_1_01\":{\"uniqueID\":\"ud_1_01\",\"level\":1,\"owned\":1", bought[1]);
+        Assert.Contains(bought, line => line.Contains("\"eventKey\":\"CC_UpdateStoreStatus\"") && line.Contains("\"cardID\":\"ud_1_01\",\"amount\":1"));
+        Assert.Contains(bought, line => line.Contains("\"cardPurchases\":{\"ud_1_01\":1}"));
+        // getCurrentPrize: 10 + 1.5 (cardPrizeIncreaseFaktor) x 10 x one bought today.
+        Assert.Contains("  priceTF = \"25\"", After(log, "show cardStoreContent/StoreCardHandler"));
+    }
+
+    [Fact]
+    public void ACrateIsPaidInHardCurrencyAndOpened()
+    {
+        List<string> log = RunHost(Player(r => HardCurrency(r, 300)), "show chestStoreContent/StoreCardHandler\n" +
+            "tap chestStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\nframes 60\nscenes\n");
+
+        NoException(log);
+        Assert.Contains("  priceTF = \"150\"", After(log, "show chestStoreContent/StoreCardHandler"));
+        List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
+        Assert.Contains("\"eventKey\":\"CC_OpenLuckyBox\",\"slotType\":4,\"idBox\":\"lbi_08_1\",\"costSC\":0,\"costHC\":150", bought[0]);
+        Assert.Contains(bought, line => line.StartsWith("[GameSparks] answer {\"userId\"") && line.Contains("\"currency1\":600,\"currency2\":150"));
+        Assert.Contains("scene 3 'LuckyBoxScene'", bought);
+    }
+
+    [Fact]
+    public void ASoftCurrencyBundleIsBoughtWithHardCurrency()
+    {
+        List<string> log = RunHost(Player(r => HardCurrency(r, 300)), "tap softCurrencyStoreContent/StoreCardHandler.OnClick\n" +
+            "tap PurchaseConfirmationHandler.OnConfirm False\nframes 60\nscenes\n");
+
+        NoException(log);
+        List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
+        Assert.Equal("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_PurchaseSCBundle\",\"bundleID\":\"sc_pack_1\"}", bought[0]);
+        Assert.Contains("{\"result\":{\"success\":true,\"amount\":1000,\"priceHC\":60}}", bought[1]);
+        Assert.Contains(bought, line => line.StartsWith("[GameSparks] answer {\"userId\"") && line.Contains("\"currency1\":1500,\"currency2\":240"));
+        Assert.Contains("scene 3 'LuckyBoxScene'", bought);
+    }
+
+    [Fact]
+    public void ASpecialCardOfferIsBoughtOnceAndLeavesTheStore()
+    {
+        List<string> log = RunHost(Player(), "show cardOffersContent/StoreCardHandler\ntap cardOffersContent/StoreCardHandler.OnClick\n" +
+            "tap PurchaseConfirmationHandler.OnConfirm False\nframes 60\nshow cardOffersContent/StoreCardHandler\n");
+
+        NoException(log);
+        List<string> offer = After(log, "show cardOffersContent/StoreCardHandler");
+        Assert.Contains("  priceTF = \"20\"", offer);
+        Assert.Contains("  amountTF = \"x3\"", offer);
+        List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
+        Assert.Equal("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_BuySpecialOffer\",\"specialOfferId\":\"so_2\"}", bought[0]);
+        Assert.Contains("\"updatedHCAmount\":30,\"updatedCollectionEntry\":{\"uniqueID\":\"ud_1_02\",\"level\":1,\"owned\":3", bought[1]);
+        Assert.Contains(bought, line => line.Contains("{\"boughtSpecialOffers\":[\"so_2\"]}"));
+        Assert.Contains("[Engine] Loading scene 3 'LuckyBoxScene' (Additive)", bought);
+        // The store shows it no more.
+        Assert.Equal("show: no live cardOffersContent/StoreCardHandler", log.Last(line => line.StartsWith("show")));
+    }
+
+    [Fact]
+    public void ARealMoneyBundleStaysUnpaidAndNothingIsSentOrGiven()
+    {
+        List<string> log = RunHost(Player(), "tap IAPStoreContent/StoreCardHandler.OnClick\nframes 20\nshow IAPStoreContent/StoreCardHandler\nscenes\n");
+
+        NoException(log);
+        List<string> after = After(log, "tap IAPStoreContent/StoreCardHandler.OnClick");
+        Assert.DoesNotContain(after, line => line.StartsWith("[GameSparks] request") && !line.Contains("CC_GetServiceStatus"));
+        Assert.Contains("  secondaryWorthTF = \"x80\"", after);
+        Assert.DoesNotContain(after, line => line.Contains("LuckyBoxScene"));
+    }
+
+    [Fact]
+    public void PurchasesThePlayerCannotAffordAreRefusedOnTheClient()
+    {
+        // 500 soft and 50 hard currency: all ten daily cards cost 775, the bundle 60, the platinum crate 150, the box offer 60.
+        List<string> log = RunHost(Player(), "tap cardStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm True\n" +
+            "show PopupMessageHandler\ntap softCurrencyStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\n" +
+            "tap chestStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\n" +
+            "tap FirstTimeBuyerPackHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\nframes 5\n");
+
+        NoException(log);
+        List<string> after = After(log, "tap cardStoreContent/StoreCardHandler.OnClick");
+        Assert.DoesNotContain(after, line => line.StartsWith("[GameSparks] request") && !line.Contains("CC_GetServiceStatus"));
+        // The not-enough-currency popup is up.
+        Assert.Contains("  cancelButton hidden", After(log, "show PopupMessageHandler"));
+    }
+
+    [Theory]
+    [InlineData(false, "  headerTF = \"Maintenance\"")]
+    [InlineData(true, "  headerTF = \"Update available\"")]
+    public void ANewerServerVersionGatesTheMenuWithMaintenanceOrUpdate(bool active, string popup)
+    {
+        string folder = Player(r => r["answers"]["CC_GetServiceStatus"] = new JsonObject { ["result"] = new JsonObject { ["active"] = active, ["version"] = "9.9.9" } });
+        List<string> log = RunHost(folder, "show PopupMessageHandler\nframes 2000\nshow PopupMessageHandler\n");
+
+        Assert.Contains(popup, After(log, "show PopupMessageHandler"));
+        // The service checker keeps asking, and raises the popup again.
+        List<string> later = After(log, "show PopupMessageHandler").SkipWhile(line => line.StartsWith("  ")).ToList();
+        Assert.Contains("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_GetServiceStatus\"}", later);
+        Assert.Contains(popup, After(later, "show PopupMessageHandler"));
+    }
+
+    [Fact]
+    public void ABannedPlayerIsToldUntilWhenAndTheGameQuits()
+    {
+        string folder = Player(r =>
+        {
+            r["custom"]["banUntil"] = "2099-01-01 00:00:00";
+            r["custom"]["username"] = "Tester";
+            r["completedConditionalTutorials"] = new JsonArray("ct_001", "ct_002", "ct_003", "ct_005", "ct_006", "ct_007", "ct_008");
+        });
+        List<string> log = RunHost(folder, "show PopupMessageHandler\ntap PopupMessageHandler.OnClick True\nframes 10\nscenes\n");
+
+        List<string> popup = After(log, "show PopupMessageHandler");
+        Assert.Contains("  headerTF = \"Warning\"", popup);
+        Assert.Contains(popup, line => line.StartsWith("  bodyTF = \"Your account is banned until") && line.Contains("2099"));
+        // Confirming quits the game: the host reads no further input.
+        Assert.DoesNotContain("scene 2 'IntroScene' (active)", After(log, "tap PopupMessageHandler.OnClick True"));
+    }
+}
