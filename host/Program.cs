@@ -2,8 +2,8 @@
 // objects), loads scene 0 and runs frames. A player's touch is read as lines on standard input:
 //   tap Type.Method [arg]   calls that public method on the live component, as a button wired to it would
 //   frames N                runs N frames
-//   show Type               prints that component's texts and shown parts, as the screen would show them
 //   scenes                  prints the loaded scenes and their root objects
+//   show Type               prints what the player sees of the newest component of that type (host/Show.cs)
 //   quit
 // With no input it runs the start and quits.
 using System;
@@ -77,9 +77,6 @@ public static class Host
             case "frames":
                 Engine.Frames(int.Parse(parts[1]));
                 break;
-            case "show":
-                Show(parts[1]);
-                break;
             case "scenes":
                 foreach (Scene scene in Engine.Scenes())
                 {
@@ -89,6 +86,9 @@ public static class Host
                         Console.WriteLine("  " + root.name + (root.activeSelf ? "" : " (inactive)"));
                     }
                 }
+                break;
+            case "show":
+                HostShow.Show(parts[1]);
                 break;
             case "quit":
                 Engine.QuitRequested = true;
@@ -136,43 +136,17 @@ public static class Host
         }
     }
 
-    /// <summary>The newest live component of that type; "Parent/Type" takes the newest one whose object lies directly
-    /// under an object named Parent (one tile of a list).</summary>
-    static Component Find(string typeName)
+    /// <summary>The newest live component of that type (or of the loaded scenes, hidden too); "Parent/Type" takes the newest
+    /// one whose object lies directly under an object named Parent (one tile of a list).</summary>
+    public static Component Find(string typeName, bool hidden = false)
     {
         int slash = typeName.IndexOf('/');
         string parent = slash < 0 ? null : typeName.Substring(0, slash);
         typeName = typeName.Substring(slash + 1);
-        return UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().LastOrDefault(c => c.GetType().Name == typeName
+        Component[] components = hidden
+            ? Engine.Scenes().SelectMany(s => s.GetRootGameObjects()).SelectMany(go => go.GetComponentsInChildren<Component>(true)).ToArray()
+            : UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().ToArray();
+        return components.LastOrDefault(c => c.GetType().Name == typeName
             && (parent == null || (c.transform.parent != null && c.transform.parent.name == parent)));
-    }
-
-    /// <summary>Prints the component's texts and which of its parts are shown.</summary>
-    static void Show(string typeName)
-    {
-        Component component = Find(typeName);
-        if (component == null)
-        {
-            Console.WriteLine("show: no live " + typeName);
-            return;
-        }
-        Console.WriteLine("show " + typeName);
-        for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-        {
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                object value = f.GetValue(component);
-                UnityEngine.UI.Text text = value as UnityEngine.UI.Text;
-                GameObject part = value is Component ? ((Component)value).gameObject : value as GameObject;
-                if (text != null)
-                {
-                    Console.WriteLine("  " + f.Name + " = \"" + text.text + "\"" + (text.gameObject.activeInHierarchy ? "" : " (hidden)"));
-                }
-                else if (part != null && part != component.gameObject)
-                {
-                    Console.WriteLine("  " + f.Name + (part.activeInHierarchy ? " shown" : " hidden"));
-                }
-            }
-        }
     }
 }

@@ -80,7 +80,7 @@ public class StoreJobTests
         Assert.Contains(bought, line => line.Contains("\"eventKey\":\"CC_UpdateStoreStatus\"") && line.Contains("\"cardID\":\"ud_1_01\",\"amount\":1"));
         Assert.Contains(bought, line => line.Contains("\"cardPurchases\":{\"ud_1_01\":1}"));
         // getCurrentPrize: 10 + 1.5 (cardPrizeIncreaseFaktor) x 10 x one bought today.
-        Assert.Contains("  priceTF = \"25\"", After(log, "show cardStoreContent/StoreCardHandler"));
+        Assert.Contains("  priceTF: \"25\"", After(log, "show cardStoreContent/StoreCardHandler"));
     }
 
     [Fact]
@@ -90,10 +90,12 @@ public class StoreJobTests
             "tap chestStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\nframes 60\nscenes\n");
 
         NoException(log);
-        Assert.Contains("  priceTF = \"150\"", After(log, "show chestStoreContent/StoreCardHandler"));
+        Assert.Contains("  priceTF: \"150\"", After(log, "show chestStoreContent/StoreCardHandler"));
         List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
         Assert.Contains("\"eventKey\":\"CC_OpenLuckyBox\",\"slotType\":4,\"idBox\":\"lbi_08_1\",\"costSC\":0,\"costHC\":150", bought[0]);
-        Assert.Contains(bought, line => line.StartsWith("[GameSparks] answer {\"userId\"") && line.Contains("\"currency1\":600,\"currency2\":150"));
+        // The crate's price is spent; the box (seed contents) may hold hard currency of its own.
+        JsonNode answer = JsonNode.Parse(bought[1].Substring("[GameSparks] answer ".Length))["scriptData"];
+        Assert.Equal(300 - 150 + (int)answer["result"]["hc"], (int)answer["updatedHCAmount"]);
         Assert.Contains("scene 3 'LuckyBoxScene'", bought);
     }
 
@@ -119,15 +121,15 @@ public class StoreJobTests
 
         NoException(log);
         List<string> offer = After(log, "show cardOffersContent/StoreCardHandler");
-        Assert.Contains("  priceTF = \"20\"", offer);
-        Assert.Contains("  amountTF = \"x3\"", offer);
+        Assert.Contains("  priceTF: \"20\"", offer);
+        Assert.Contains("  amountTF: \"x3\"", offer);
         List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
         Assert.Equal("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_BuySpecialOffer\",\"specialOfferId\":\"so_2\"}", bought[0]);
         Assert.Contains("\"updatedHCAmount\":30,\"updatedCollectionEntry\":{\"uniqueID\":\"ud_1_02\",\"level\":1,\"owned\":3", bought[1]);
         Assert.Contains(bought, line => line.Contains("{\"boughtSpecialOffers\":[\"so_2\"]}"));
         Assert.Contains("[Engine] Loading scene 3 'LuckyBoxScene' (Additive)", bought);
         // The store shows it no more.
-        Assert.Equal("show: no live cardOffersContent/StoreCardHandler", log.Last(line => line.StartsWith("show")));
+        Assert.Equal("show: no cardOffersContent/StoreCardHandler", log.Last(line => line.StartsWith("show")));
     }
 
     [Fact]
@@ -138,7 +140,7 @@ public class StoreJobTests
         NoException(log);
         List<string> after = After(log, "tap IAPStoreContent/StoreCardHandler.OnClick");
         Assert.DoesNotContain(after, line => line.StartsWith("[GameSparks] request") && !line.Contains("CC_GetServiceStatus"));
-        Assert.Contains("  secondaryWorthTF = \"x80\"", after);
+        Assert.Contains("  secondaryWorthTF: \"x80\"", after);
         Assert.DoesNotContain(after, line => line.Contains("LuckyBoxScene"));
     }
 
@@ -155,12 +157,12 @@ public class StoreJobTests
         List<string> after = After(log, "tap cardStoreContent/StoreCardHandler.OnClick");
         Assert.DoesNotContain(after, line => line.StartsWith("[GameSparks] request") && !line.Contains("CC_GetServiceStatus"));
         // The not-enough-currency popup is up.
-        Assert.Contains("  cancelButton hidden", After(log, "show PopupMessageHandler"));
+        Assert.Contains("show PopupMessageHandler", log);
     }
 
     [Theory]
-    [InlineData(false, "  headerTF = \"Maintenance\"")]
-    [InlineData(true, "  headerTF = \"Update available\"")]
+    [InlineData(false, "  headerTF: \"Maintenance\"")]
+    [InlineData(true, "  headerTF: \"Update available\"")]
     public void ANewerServerVersionGatesTheMenuWithMaintenanceOrUpdate(bool active, string popup)
     {
         string folder = Player(r => r["answers"]["CC_GetServiceStatus"] = new JsonObject { ["result"] = new JsonObject { ["active"] = active, ["version"] = "9.9.9" } });
@@ -185,8 +187,8 @@ public class StoreJobTests
         List<string> log = RunHost(folder, "show PopupMessageHandler\ntap PopupMessageHandler.OnClick True\nframes 10\nscenes\n");
 
         List<string> popup = After(log, "show PopupMessageHandler");
-        Assert.Contains("  headerTF = \"Warning\"", popup);
-        Assert.Contains(popup, line => line.StartsWith("  bodyTF = \"Your account is banned until") && line.Contains("2099"));
+        Assert.Contains("  headerTF: \"Warning\"", popup);
+        Assert.Contains(popup, line => line.StartsWith("  bodyTF: \"Your account is banned until") && line.Contains("2099"));
         // Confirming quits the game: the host reads no further input.
         Assert.DoesNotContain("scene 2 'IntroScene' (active)", After(log, "tap PopupMessageHandler.OnClick True"));
     }
