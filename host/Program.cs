@@ -135,7 +135,7 @@ public static class Host
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot);
         string methodName = target.Substring(dot + 1);
-        Component component = UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().LastOrDefault(c => c.GetType().Name == typeName);
+        Component component = Find(typeName);
         if (component == null)
         {
             Console.WriteLine("tap: no live " + typeName);
@@ -163,5 +163,19 @@ public static class Host
         {
             Debug.LogException(e.InnerException);
         }
+    }
+
+    /// <summary>The newest live component of that type (or of the loaded scenes, hidden too); "Parent/Type" takes the newest
+    /// one whose object lies directly under an object named Parent (one tile of a list).</summary>
+    public static Component Find(string typeName, bool hidden = false)
+    {
+        int slash = typeName.IndexOf('/');
+        string parent = slash < 0 ? null : typeName.Substring(0, slash);
+        typeName = typeName.Substring(slash + 1);
+        Component[] components = hidden
+            ? Engine.Scenes().SelectMany(s => s.GetRootGameObjects()).SelectMany(go => go.GetComponentsInChildren<Component>(true)).ToArray()
+            : UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().ToArray();
+        return components.LastOrDefault(c => c.GetType().Name == typeName
+            && (parent == null || (c.transform.parent != null && c.transform.parent.name == parent)));
     }
 }

@@ -197,6 +197,11 @@ public static class SceneLinker
             GameObject child = Child(name, type, parent);
             if (type == typeof(GameObject))
             {
+                // An object named as a button is one: the code reads its Button.
+                if (name.EndsWith("Button", StringComparison.OrdinalIgnoreCase))
+                {
+                    child.AddComponent<UnityEngine.UI.Button>();
+                }
                 return child;
             }
             if (type == typeof(Transform) || type == typeof(Component))

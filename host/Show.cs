@@ -11,8 +11,7 @@ public static class HostShow
 {
     public static void Show(string typeName)
     {
-        Component component = Engine.Scenes().SelectMany(s => s.GetRootGameObjects())
-            .SelectMany(go => go.GetComponentsInChildren<Component>(true)).LastOrDefault(c => c.GetType().Name == typeName);
+        Component component = Host.Find(typeName, true);
         if (component == null)
         {
             Console.WriteLine("show: no " + typeName);
