@@ -55,13 +55,15 @@ public static partial class HostScenes
             Set(slots[i], "slot", i);
         }
 
-        // The deck's card prefab is its own (the store's offers hide theirs). Its hand display has its own cards: the
-        // commander's (a commander card), the hero unit's, the special unit's and eight slots, each with its number.
-        // The card popup has no tutorial in the menu.
+        // The deck's card prefab is its own (the store's offers hide theirs); the clan's gift card picker lists the same.
+        // Its hand display has its own cards: the commander's (a commander card), the hero unit's, the special unit's and
+        // eight slots, each with its number. The card popup has no tutorial in the menu.
         CardInfoPopupHandler cardInfo = screens[1].GetComponentInChildren<CardInfoPopupHandler>(true);
         UnityEngine.Object.Destroy(Get<Component>(cardInfo, "tutorialManager").gameObject);
         Set(cardInfo, "tutorialManager", null);
-        Set(screens[1], "UnitCardPrefab", Prefab("UnitCardPrefab", typeof(CardHandler)).GetComponent<CardHandler>());
+        CardHandler unitCard = Prefab("UnitCardPrefab", typeof(CardHandler)).GetComponent<CardHandler>();
+        Set(screens[1], "UnitCardPrefab", unitCard);
+        Set(screens[3].GetComponentInChildren<ClanCardSelectForGifting>(true), "UnitCardPrefab", unitCard);
         HandDisplayHandler hand = screens[1].GetComponentInChildren<HandDisplayHandler>(true);
         Func<string, int, CardHandler> card = (name, index) =>
         {

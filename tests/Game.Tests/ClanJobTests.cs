@@ -175,7 +175,8 @@ public class ClanJobTests
         Assert.Contains(log, line => line.Contains("\"eventKey\":\"CC_SendClanGiftV2\",\"receiverID\":\"p_dan\",\"itemID\":\"ud_1_01\",\"amountToDonate\":\"1\""));
         Assert.Contains(log, line => line.Contains("\"msgType\":\"ProfileUpdated\"") && line.Contains("\"ud_1_01\":{\"uniqueID\":\"ud_1_01\",\"level\":1,\"owned\":2"));
         Assert.Contains("    giftProgressTF: 3 / 10", After(log, "tree GiftItemNewsEntry"));
-        Assert.Contains(log, line => line.Contains("\"eventKey\":\"CC_PostClanGiftRequest\",\"itemID\":\"ud_1_05\""));
+        // The request asks for the picker's last card, the Flamer (ud_1_07).
+        Assert.Contains(log, line => line.Contains("\"eventKey\":\"CC_PostClanGiftRequest\",\"itemID\":\"ud_1_07\""));
         List<string> news = After(log, "tree ClanNewsDisplay");
         Assert.Contains("        giftProgressTF: 0 / 10", news);
         Assert.Contains("        headerTF: Alice", news);

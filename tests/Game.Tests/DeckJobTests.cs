@@ -13,7 +13,7 @@ public class DeckJobTests
     /// <summary>A new player skips the tutorial, enters a name, follows the clan tutorials and is back on the fight screen.</summary>
     const string ToMenu = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\nframes 40\n" +
         "tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n" +
-        "tap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 40\n" +
+        "type input Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 40\n" +
         "tap UIManager.OnButtonPressed 1\nframes 60\ntap UIManager.OnButtonPressed 1\ntap UIManager.OnButtonPressed 0\nframes 60\n";
 
     /// <summary>Opens the free box and taps through its cards back to the menu.</summary>
@@ -154,7 +154,7 @@ public class DeckJobTests
         string prefs = File.ReadAllText(Path.Combine(device, "PlayerPrefs.json")).Replace("\"activeDeckIndex\":0", "\"activeDeckIndex\":5");
         File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), prefs);
 
-        List<string> log = RunHost(device, "tap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 40\n");
+        List<string> log = RunHost(device, "frames 40\n");
 
         Assert.DoesNotContain(log, line => line.Contains("Exception"));
         Assert.Equal(0, Prefs(device).GetProperty("activeDeckIndex").GetInt32());

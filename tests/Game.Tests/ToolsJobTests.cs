@@ -83,7 +83,7 @@ public class ToolsJobTests
     [Fact]
     public void AnalyticsAndAttributionRunFromTheStartAndTheServiceGetsThePushIdAndTheNewUserFlow()
     {
-        List<string> log = RunHost(NewDevice(), SkipTutorial + EnterName);
+        List<string> log = RunHost(NewDevice(), SkipTutorial + EnterName + "tap UIManager.OnButtonPressed 1\nframes 20\n");
 
         Assert.True(Index(log, "[DeltaDNA] Started") < Index(log, "[DeltaDNA] Record newPlayer {}"));
         Assert.True(Index(log, "[AppsFlyer] init") >= 0 && Index(log, "[AppsFlyer] trackRichEvent af_newArena_1 {arena=1}") >= 0);
@@ -97,7 +97,7 @@ public class ToolsJobTests
         Assert.True(Index(log, "[DeltaDNA] Record newUserFlow {nufProgress=2.1") > name);
         Assert.True(log.IndexOf("[AppsFlyer] trackRichEvent af_newUserFlow_sub_2.1 {}") > name);
         Assert.Contains("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SendPlayerBehaviorData\",\"nufMatch\":2,\"nufProgressStep\":1,\"combinedNufStep\":\"2.1\",\"abTestGroup\":\"A\"}", log);
-        // The menu opening on its fight screen is the first screen click.
+        // The player's first screen tap (the clan button the menu's hint points at) is the first screen click.
         Assert.True(log.IndexOf("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SendPlayerBehaviorData\",\"firstButtonsClicked\":[\"\",\"1\"]}") > log.IndexOf("Clicked: 1"));
         Assert.Contains("Sending Player Behavior Data Sucessfull", log);
     }
