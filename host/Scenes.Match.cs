@@ -139,6 +139,45 @@ public static partial class HostScenes
         AnimatorEnteredState zoomOut = ScriptableObject.CreateInstance<AnimatorEnteredState>();
         zoomOut.StateId = "ZoomOutFinished";
         camera.MainAnimator.AddBehaviour(zoomOut, "Gameover");
+
+        if (GameManager.Instance.CurrentMatchConfig.IsTutorialMach)
+        {
+            TutorialMatch();
+        }
+    }
+
+    /// <summary>
+    /// The tutorial mission's match holds the tutorial's controller with the editor's script: at the start the
+    /// match pauses, the player gets energy and the match resumes; a lost or drawn match is restarted.
+    /// </summary>
+    static void TutorialMatch()
+    {
+        GameObject go = new GameObject("TutorialMatchController");
+        go.SetActive(false);
+        TutorialMatchController tutorial = go.AddComponent<TutorialMatchController>();
+        tutorial.SerializedNUFSteps = new List<SerialzedNUFStepData>
+        {
+            Step("NUFStep1", new[] { TutorialMatchActionType.PauseMatch, TutorialMatchActionType.SetPlayerEnergy, TutorialMatchActionType.ResumeMatch },
+                new float[0], new[] { 0f, 7f }, new float[0]),
+            Step("NUFStep2", new[] { TutorialMatchActionType.RestartMatch }, new float[0])
+        };
+        tutorial.TimeLine = new List<TutorialTimeLineElement> { new TutorialTimeLineElement(0, "NUFStep1") };
+        tutorial.EventListeners = new List<TutorialNUFStepEventListener>
+        {
+            new TutorialNUFStepEventListener { EventType = EventListenType.MatchLostOrDrawn, NUFStep = "NUFStep2", EventCallCount = 1 }
+        };
+        tutorial.UISpots = new List<UISpot>();
+        go.SetActive(true);
+    }
+
+    static SerialzedNUFStepData Step(string name, TutorialMatchActionType[] types, params float[][] fields)
+    {
+        return new SerialzedNUFStepData
+        {
+            Name = name,
+            Actions = types.Select(t => new TutorialMatchActionBase { Type = t }).ToList(),
+            SerializedFields = fields.Select(f => new NUFStepSerializedFields { Elements = f.Select(v => new SerializedField(v)).ToList() }).ToList()
+        };
     }
 
     /// <summary>One player's half: the base and two towers (Player1 at the bottom), each opening a drop zone.</summary>

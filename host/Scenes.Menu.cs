@@ -39,6 +39,8 @@ public static partial class HostScenes
             Set(screens[i], typeof(ScreenHandlerBase), "index", i - 2);
         }
         Set(ui.GetComponent<UIManager>(), typeof(UIManager), "screens", screens);
+        // A replay's entry in the replay list is UI and holds its entry script.
+        ((ReplayScreenHandler)screens[4]).ReplayLogEntryPrefab = SceneLinker.Prefab("ReplayLogEntryPrefab", typeof(RectTransform), typeof(ReplayLogEntryUIHandler));
         // The menu's UI takes its touches through an event system.
         new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
         foreach (GameObject root in roots)

@@ -68,6 +68,14 @@ public class GameDataLoader
     }
 
     /// <summary>
+    /// A T made from a plain JSON value (object, array or scalar); null gives default(T).
+    /// </summary>
+    public static T ValueToObject<T>(object value)
+    {
+        return value == null ? default(T) : (T)ConvertValue(value, typeof(T));
+    }
+
+    /// <summary>
     /// Sets only the members named in data, so target keeps everything else.
     /// </summary>
     public static void CopyDictionaryToObject<T>(T target, IDictionary<string, object> data)

@@ -8,14 +8,13 @@ namespace Stratosphere
         #region ISerializer members
 
         /// <summary>
-        /// The top-level JSON must be an object. An array or scalar gives a null dictionary.
+        /// The top-level JSON may be an object, an array (such as a replay's action list) or a scalar.
         /// </summary>
         public T DeserializeObject<T>(string json)
             where T : new()
         {
             var deserializeJson = Json.Deserialize(json);
-            var dictionary = deserializeJson as Dictionary<string, object>; 
-            var value = GameDataLoader.DictionaryToObject<T>(dictionary); 
+            var value = GameDataLoader.ValueToObject<T>(deserializeJson);
             return value; 
         }
 

@@ -15,6 +15,11 @@ public class MatchJobTests
 
     static List<string> RunHost(string input)
     {
+        return RunHost(SkipTutorial + input, Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+    }
+
+    static List<string> RunHost(string input, string dataFolder)
+    {
         ProcessStartInfo start = new ProcessStartInfo("dotnet")
         {
             RedirectStandardInput = true,
@@ -22,10 +27,10 @@ public class MatchJobTests
             UseShellExecute = false
         };
         start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+        start.ArgumentList.Add(dataFolder);
         using (Process host = Process.Start(start))
         {
-            host.StandardInput.Write(SkipTutorial + input + "quit\n");
+            host.StandardInput.Write(input + "quit\n");
             host.StandardInput.Close();
             string output = host.StandardOutput.ReadToEnd();
             host.WaitForExit();
@@ -86,6 +91,49 @@ public class MatchJobTests
         at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SaveReplayForPlayer\"");
         at = After(log, at, "tap ArenaUpPopupHandler.Close");
         After(log, at, "[Engine] Loading scene 2 'IntroScene'");
+    }
+
+    [Fact]
+    public void TheTutorialMatchRunsItsScriptedStepsAndRestartsAfterADraw()
+    {
+        List<string> log = RunHost("tap SkipTutorialPopupHandler.OnOkBtnClicked\nframes 9300\n",
+            Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+
+        int at = After(log, 0, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
+        at = After(log, at, "Starting Match");
+        // The pause ran first; the energy and the resume follow it in order.
+        at = After(log, at, "Activating action with type: SetPlayerEnergy");
+        at = After(log, at, "Activating action with type: ResumeMatch");
+        at = After(log, at, "Going into Overtime: 60");
+        at = After(log, at, "Won? False");
+        at = After(log, at, "[Engine] Loading scene 12 'ReturnFromMatch'");
+        at = After(log, at, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
+        After(log, at, "Activating action with type: SetPlayerEnergy");
+    }
+
+    [Fact]
+    public void AReplayIsSavedListedAndPlayedBackWithItsSeedAndItsCardsInOrder()
+    {
+        string device = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+        List<string> match = RunHost(SkipTutorial + "tap FightScreenHandler.OnJoinGame\nframes 9000\ntap MatchOverUIHandler.ReturnToMenu\nframes 30\n" +
+            "tap ArenaUpPopupHandler.Close\nframes 300\n", device);
+        string seed = match.First(l => l.StartsWith("Setting seed : "));
+        List<string> played = match.Where(l => l.StartsWith("Played Card: ")).Select(l => l.Split(' ')[2]).ToList();
+        Assert.NotEmpty(played);
+
+        // The returning player opens the replay from the replay list and speeds it up.
+        List<string> log = RunHost("frames 30\ntap ReplayLogEntryUIHandler.HandleReplayButtonClicked\nframes 100\n" +
+            "tap ReplayControlUIHanlder.SetPlaybackSpeed 4\nframes 2500\n", device);
+        int at = After(log, 0, "[GameSparks] answer {\"scriptData\":{\"playerReplays\":[{");
+        at = After(log, at, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
+        at = After(log, at, seed);
+        at = After(log, at, "Starting Match");
+        int end = After(log, at, "Match Over");
+        // Each recorded card comes back in order, at the drop point recorded (its units are prefabs, not here).
+        List<string> replayed = log.Skip(at).Take(end - at).Where(l => l.StartsWith("Error: Cannot create entity: Pooled prefab could not be found for id: "))
+            .Select(l => l.Substring(l.LastIndexOf(' ') + 1)).Distinct().ToList();
+        Assert.Equal(played.Distinct().Take(replayed.Count), replayed);
+        Assert.DoesNotContain(log, l => l.Contains("MatchReplayPlayer"));
     }
 }
 
