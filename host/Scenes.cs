@@ -25,6 +25,8 @@ public static partial class HostScenes
                 Of(typeof(LuckyBoxProvider)), Of(typeof(AchievementDataCollectorHandler)), Of(typeof(PlayerDataCollectorHandler)),
                 Of(typeof(GlobalAnalyticsManager)), Of(typeof(GlobalColors)), Of(typeof(Warzone.Systems.MessengerHub)),
                 Of(typeof(SplashScreenHandler)));
+            // The guest of a friendly battle retries the host's room for the editor's wait before cancelling.
+            Object.FindObjectOfType<NetLauncher>().WaitTimeBeforeCancellingAcceptedFriendlyBattle = 15;
             // The popup manager holds the message popups and stays up; each popup shows only while it is open.
             app.GetComponent<GlobalAppData>().popupManagerInstance.gameObject.SetActive(true);
         });
@@ -33,6 +35,20 @@ public static partial class HostScenes
             Build(Of(typeof(UIManager)),
                 Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)), Of(typeof(StoreScreenHandler)),
                 Of(typeof(ReplayScreenHandler)), Of(typeof(OptionsMenuHandler)), Of(typeof(GoogleConnectHandler)));
+            // The challenge details' special-rule panel: its header, text and icon.
+            foreach (GameObject root in SceneManager.GetSceneByName(GameManager.c_sceneMainMenu).GetRootGameObjects())
+            {
+                foreach (ChallengeDetailRootHandler detail in root.GetComponentsInChildren<ChallengeDetailRootHandler>(true))
+                {
+                    Transform panel = detail.SpecialRuleGroupRoot.transform;
+                    detail.SpecialRulesElements = new SpecialRuleUIElemets
+                    {
+                        TxtHeader = UIPart<UnityEngine.UI.Text>("TxtHeader", panel),
+                        TxtBody = UIPart<UnityEngine.UI.Text>("TxtBody", panel),
+                        ImgIcon = UIPart<UnityEngine.UI.Image>("ImgIcon", panel)
+                    };
+                }
+            }
             MenuLayout();
             MenuParts();
         });
@@ -49,6 +65,13 @@ public static partial class HostScenes
     // The scenes of the match jobs and of the clan city, each in a file of its own (Scenes.<Area>.cs).
     static partial void RegisterMatchScenes();
     static partial void RegisterClanScenes();
+
+    static T UIPart<T>(string name, Transform parent) where T : Component
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
 
     /// <summary>Names the placeholder boxes of the lucky-box scene after the box they show, as the scene's art is named.</summary>
     static void NameBoxes()

@@ -246,6 +246,7 @@ public static class PhotonNetwork
 
     static void Send(string callback, object arg = null)
     {
+        Debug.Log("[Photon] " + callback);
         foreach (MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
         {
             if (behaviour != null)
