@@ -35,6 +35,7 @@ public static partial class HostScenes
                 Of(typeof(ReplayScreenHandler)), Of(typeof(OptionsMenuHandler)), Of(typeof(GoogleConnectHandler)));
             MenuLayout();
             MenuParts();
+            SocialParts();
         });
         Engine.RegisterScene(3, "LuckyBoxScene", () =>
         {

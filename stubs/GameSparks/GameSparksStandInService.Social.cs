@@ -16,11 +16,7 @@ namespace GameSparks
         static partial void AddSocialHandlers()
         {
             EventHandlers["CC_GetTrophiesLeaderboard"] = SocialTrophiesLeaderboard;
-            // The clan area may answer profiles too (its members'); the player's own is answered here otherwise.
-            if (!EventHandlers.ContainsKey("CC_GetPlayerProfile"))
-            {
-                EventHandlers["CC_GetPlayerProfile"] = SocialPlayerProfile;
-            }
+            // Profiles (the player's own and the seed's players) are answered by the clan area's CC_GetPlayerProfile.
             EventHandlers["CC_CollectAchievementStep"] = SocialCollectAchievementStep;
             EventHandlers["CC_GetInbox"] = a => Script("result", new Dictionary<string, object> { { "mails", SocialMails(false) } });
             EventHandlers["CC_ClaimInboxItem"] = SocialClaimInboxItem;
@@ -52,30 +48,6 @@ namespace GameSparks
                 { "clanName", clan == null ? null : Value(clan, "clanName") }
             };
             return Script("result", new Dictionary<string, object> { { "leaderboard", new List<object> { entry } } });
-        }
-
-        /// <summary>Only the record's own player is found, by id (search method 0) or by name (1); anyone else
-        /// gets the script's error message.</summary>
-        static Dictionary<string, object> SocialPlayerProfile(Dictionary<string, object> attributes)
-        {
-            Dictionary<string, object> profile = Field("custom") as Dictionary<string, object>;
-            string lookup = Value(attributes, "lookupName") as string;
-            object own = (Value(attributes, "searchMethod") as string) == "1" ? Value(profile ?? attributes, "username") : Field("playerId");
-            if (profile == null || string.IsNullOrEmpty(lookup) || !Equals(lookup, own))
-            {
-                return Script("ERROR_MSG", "Player not found.");
-            }
-            Dictionary<string, object> clan = SocialClan();
-            Dictionary<string, object> answer = Script("profile", profile);
-            Dictionary<string, object> scriptData = (Dictionary<string, object>)answer["scriptData"];
-            scriptData["isLocalProfile"] = true;
-            scriptData["clanInfo"] = clan == null ? null : new Dictionary<string, object>
-            {
-                { "ClanName", Value(clan, "clanName") },
-                { "ClanEmblemId", Value(clan, "emblemID") ?? 0 },
-                { "MemberRank", SocialRole(clan) }
-            };
-            return answer;
         }
 
         /// <summary>Keeps the collected step and grants the reward and XP the client sends with it.</summary>
@@ -164,22 +136,6 @@ namespace GameSparks
         static Dictionary<string, object> SocialClan()
         {
             return Field("clan") as Dictionary<string, object>;
-        }
-
-        /// <summary>The player's role: the index of the clan's role list that holds the player's id, else 3, a member.</summary>
-        static int SocialRole(Dictionary<string, object> clan)
-        {
-            Dictionary<string, object> roles = Value(clan, "clanRoles") as Dictionary<string, object>;
-            List<object> lists = roles == null ? null : Value(roles, "idList") as List<object>;
-            for (int i = 0; lists != null && i < lists.Count; i++)
-            {
-                List<object> ids = lists[i] as List<object>;
-                if (ids != null && ids.Contains(Field("playerId")))
-                {
-                    return i;
-                }
-            }
-            return 3;
         }
 
         static Dictionary<string, object> SocialFarm(string farmID, int plotIndex)

@@ -63,6 +63,39 @@ public class SocialJobTests
         return folder;
     }
 
+    // A new player names themself and follows the clan hints back to the fight screen: the menu as a player has it.
+    const string NameAndClanHints = "tap InputField.set_text Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 30\n" +
+        "tap UIManager.OnButtonPressed 1\nframes 40\ntap UIManager.OnButtonPressed 1\nframes 10\ntap UIManager.OnButtonPressed 0\nframes 40\n";
+
+    /// <summary>A named player in the menu; the change, if any, is made to the server's record before the next run.</summary>
+    static string NamedPlayer(System.Action<JsonObject> change = null)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+        RunHost(folder, SkipTutorial + NameAndClanHints);
+        if (change != null)
+        {
+            string path = Path.Combine(folder, "GameSparksStandIn.json");
+            JsonObject record = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+            change(record);
+            File.WriteAllText(path, record.ToJsonString());
+        }
+        return folder;
+    }
+
+    /// <summary>The lines from the given one on; none is an exception or a tap the host couldn't make.</summary>
+    static List<string> From(List<string> log, string first)
+    {
+        List<string> lines = log.Skip(log.IndexOf(first)).ToList();
+        Assert.Equal(first, lines.FirstOrDefault());
+        Assert.DoesNotContain(lines, line => line.Contains("Exception") || line.StartsWith("tap: ") || line.StartsWith("show: "));
+        return lines;
+    }
+
+    static bool Sent(string line, string eventKey)
+    {
+        return line.StartsWith("[GameSparks] request") && line.Contains("\"eventKey\":\"" + eventKey + "\"");
+    }
+
     [Fact]
     public void TheClanCityHarvestsChangesAFarmDonatesAndOpensTheStoreAndTheBarracks()
     {
@@ -88,6 +121,132 @@ public class SocialJobTests
         Assert.Contains(jobs, line => line.StartsWith("[GameSparks] answer") && line.Contains("\"barracks\":{\"cardCollection\""));
         Assert.Contains("scene 8 'ClanCityScene' (active)", jobs);
         Assert.Contains("\"farmType\":4", File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")).Replace(" ", "").Replace("\n", ""));
+    }
+
+    [Fact]
+    public void TheLadderRanksTheSeasonsNPCsWithThePlayerAndShowsTheSeasonPrizes()
+    {
+        List<string> jobs = From(RunHost(NamedPlayer(), "tap FightScreenHandler.OnButtonPressed ladder\nframes 10\ntree LadderPopupHandler\n"),
+            "tap FightScreenHandler.OnButtonPressed ladder");
+
+        Assert.Contains(jobs, line => Sent(line, "CC_GetSeasonInfo") && line.Contains("\"seasonType\":\"player\""));
+        Assert.Contains(jobs, line => Sent(line, "CC_GetTrophiesLeaderboard") && line.Contains("\"isSocial\":\"0\""));
+        Assert.Contains(jobs, line => Sent(line, "CC_GetNPCLeaderboard"));
+        // The seed's NPC (40 trophies) ranks above the new player (0); the season config's prizes cover positions 1 and 2-10.
+        List<string> tree = jobs.SkipWhile(line => line != "tree LadderPopupHandler").ToList();
+        int bot = tree.IndexOf("        usernameTF: Sparring Bot");
+        int me = tree.IndexOf("        usernameTF: Bob1");
+        Assert.True(bot > 0 && me > bot);
+        Assert.Equal("        positionTF: 1", tree[bot - 1]);
+        Assert.Equal("        positionTF: 2", tree[me - 1]);
+        Assert.Contains("      positionTF: 2 - 10", tree);
+    }
+
+    [Fact]
+    public void ALadderRowOpensThePlayersProfileWithTheirAchievementCounts()
+    {
+        List<string> jobs = From(RunHost(NamedPlayer(), "tap FightScreenHandler.OnButtonPressed ladder\nframes 10\n" +
+            "tap LeaderboardDisplayHandler.OnElementClicked\nframes 10\nshow PlayerProfilePopup\ntree PlayerProfilePopup\n"),
+            "tap LeaderboardDisplayHandler.OnElementClicked");
+
+        Assert.Contains(jobs, line => Sent(line, "CC_GetPlayerProfile") && line.Contains("\"searchMethod\":\"0\""));
+        Assert.Contains(jobs, line => Sent(line, "CC_GetCollectedAchievementDataV2"));
+        Assert.Contains("show PlayerProfilePopup", jobs);
+        Assert.Contains("  playerNameTF: \"Bob1\"", jobs);
+        Assert.Contains("  clanNameTF: \"No Clan\"", jobs);
+        // The starting collection's five cards, as the client counted and uploaded them.
+        Assert.Contains(jobs, line => line.StartsWith("    statsTF") && line.EndsWith(": 5"));
+    }
+
+    [Fact]
+    public void AReachedAchievementIsClaimedForItsRewardAndShowsCompleted()
+    {
+        // The server's record holds ten donated cards, as the client counted and uploaded them.
+        string folder = NamedPlayer(r => r["achievementDataCollection"]["CardsDonated"] = 10);
+        List<string> log = RunHost(folder, "tap FightScreenHandler.OnButtonPressed achievements\nframes 10\nshow scrollerContent/AchievementDisplayHandler\n" +
+            "tap AchievementDisplayHandler.OnCollectRewardClicked\nframes 10\nshow scrollerContent/AchievementDisplayHandler\n");
+
+        // At the start the client uploads its counts and reports the reached achievement to the platform, which isn't signed in.
+        Assert.Contains(log, line => Sent(line, "CC_UpdateCollectedAchievementData"));
+        Assert.Contains("[Social] ReportProgress avm_ach_5 100: not signed in", log);
+        List<string> jobs = From(log, "tap FightScreenHandler.OnButtonPressed achievements");
+        List<string> before = jobs.TakeWhile(line => !line.StartsWith("tap AchievementDisplayHandler")).ToList();
+        Assert.Contains("  ProgressStatusText: \"10 / 10\"", before);
+        Assert.Contains("  ClaimButtonGO: shown", before);
+        Assert.Contains(jobs, line => Sent(line, "CC_CollectAchievementStep") && line.Contains("AchievementKey\\\":\\\"CardsDonated") && line.Contains("RewardAmount\\\":5"));
+        List<string> after = jobs.SkipWhile(line => !line.StartsWith("tap AchievementDisplayHandler")).ToList();
+        Assert.Contains("  CompletedGO: shown", after);
+        Assert.Contains("  ClaimButtonGO: hidden", after);
+        JsonNode record = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")));
+        Assert.Equal(1, (int)record["collectedSteps"]["CardsDonated"]);
+        Assert.Equal(55, (int)record["currency2"]);
+    }
+
+    [Fact]
+    public void TheInboxShowsTheRecordsMailAndARewardIsClaimedThenDeleted()
+    {
+        string folder = NamedPlayer(r => r["inbox"] = JsonNode.Parse("[{\"_id\":{\"$oid\":\"m_1\"},\"title\":\"Gift\",\"message\":\"A gift for you\"," +
+            "\"registerTime\":1700000000000,\"expireTime\":1900000000000,\"mailType\":\"item\",\"read\":false,\"claimed\":false,\"deleted\":false,\"rewardID\":\"rw_sc_1\"}," +
+            "{\"_id\":{\"$oid\":\"m_2\"},\"title\":\"Hello\",\"message\":\"Plain mail\",\"registerTime\":1700000000000,\"expireTime\":1800000000000,\"mailType\":\"text\"," +
+            "\"read\":false,\"claimed\":false,\"deleted\":false}]"));
+        List<string> log = RunHost(folder, "frames 200\ntap FightScreenHandler.OnButtonPressed news\nframes 10\ntree NewsPopupHandler\n" +
+            "tap RewardedNewsEntryHandler.HandleButtonClicked\nframes 60\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 60\nshow mailContent/RewardedNewsEntryHandler\n" +
+            "tap RewardedNewsEntryHandler.DeleteButtonPressed\nframes 5\ntree NewsPopupHandler\n");
+
+        // The fight screen's badge counts the unread mail; the popup lists both mails and the news table's entry.
+        Assert.Contains(log, line => line.Contains("\"totalCount\":2,\"unreadCount\":2"));
+        List<string> jobs = From(log, "tap FightScreenHandler.OnButtonPressed news");
+        Assert.Contains(jobs, line => Sent(line, "CC_GetInbox"));
+        List<string> opened = jobs.SkipWhile(line => line != "tree NewsPopupHandler").TakeWhile(line => !line.StartsWith("tap Rewarded")).ToList();
+        Assert.Contains("        headerTF: Gift", opened);
+        Assert.Contains("        rewardAmountTF: 50", opened);
+        Assert.Contains("        headerTF: Hello", opened);
+        Assert.Contains("        headerTF: Welcome", opened);
+        // The claim opens the coin box; once it is dismissed the mail shows claimed and can be deleted.
+        Assert.Contains(jobs, line => Sent(line, "CC_ClaimInboxItem") && line.Contains("\"mailID\":\"m_1\""));
+        Assert.Contains("[Engine] Loading scene 3 'LuckyBoxScene' (Additive)", jobs);
+        Assert.Contains("  claimedDisplay: shown", jobs);
+        Assert.Contains("  deleteButton: takes taps", jobs);
+        Assert.Contains(jobs, line => Sent(line, "CC_DeleteInboxItem") && line.Contains("\"mailID\":\"m_1\""));
+        List<string> deleted = jobs.SkipWhile(line => !line.StartsWith("tap RewardedNewsEntryHandler.Delete")).ToList();
+        Assert.DoesNotContain("        headerTF: Gift", deleted);
+        Assert.Contains("        headerTF: Hello", deleted);
+        Assert.Contains("\"deleted\":true", File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")).Replace(" ", ""));
+    }
+
+    [Fact]
+    public void TheClanStoreSellsACardThroughTheConfirmationPopup()
+    {
+        List<string> jobs = From(RunHost(ClanMember(), "tap ClanScreenHandler.OnButtonPress city\nframes 10\ntap ClanBuilding.BuildingClick\nframes 5\n" +
+            "tap ClanShopCardHandler.OnClick\nframes 2\nshow PurchaseConfirmationHandler\ntap PurchaseConfirmationHandler.OnConfirm false\nframes 10\ntree ClanStoreHandler\n"),
+            "tap ClanScreenHandler.OnButtonPress city");
+
+        Assert.Contains("show PurchaseConfirmationHandler", jobs);
+        Assert.Contains(jobs, line => Sent(line, "CC_PurchaseClanStoreItem") && line.Contains("\"storeItemID\":\"clanshop_1\""));
+        // The store table's card: its price rises by its increase and one of its three offers is gone.
+        List<string> store = jobs.SkipWhile(line => line != "tree ClanStoreHandler").ToList();
+        Assert.Contains("        priceTF: 110", store);
+        Assert.Contains("        remainingInventoryTF: 2 !:remaining", store);
+    }
+
+    [Fact]
+    public void ACardChosenFromTheBarracksInfoPopupTakesAHandSlotOfTheClanDeck()
+    {
+        // The clan owns a sixth card, the last the barracks' list shows.
+        string folder = ClanMember();
+        string path = Path.Combine(folder, "GameSparksStandIn.json");
+        JsonObject record = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+        record["clanBarracks"]["cardCollection"]["ud_1_07"] = JsonNode.Parse("{\"uniqueID\":\"ud_1_07\",\"level\":1}");
+        File.WriteAllText(path, record.ToJsonString());
+        List<string> jobs = From(RunHost(folder, "tap ClanScreenHandler.OnButtonPress city\nframes 10\ntap ClanCityUIHandler.OnButtonPress barracks\nframes 5\n" +
+            "tap cardScrollerContent/CardHandler.OnClick\nframes 2\nshow CardInfoPopupHandler\ntap CardInfoPopupHandler.OnButtonPressed select\nframes 2\n" +
+            "tap slot0/CardHandler.OnClick\nframes 5\nshow ClanBarracksHandler\n"), "tap ClanScreenHandler.OnButtonPress city");
+
+        Assert.Contains("  unitNameTF: \"Flamer\"", jobs);
+        Assert.Contains("  selectionButton: takes taps", jobs);
+        Assert.Contains(jobs, line => Sent(line, "CC_UpdateClanDeck") && line.Contains("\"cardID\":\"ud_1_07\",\"slotIndex\":\"0\""));
+        Assert.Contains("  selectedStateUI: hidden", jobs);
+        Assert.Contains("\"unitIDs\":[\"ud_1_07\",\"ud_1_02\"", File.ReadAllText(path).Replace(" ", "").Replace("\n", ""));
     }
 }
 
