@@ -51,6 +51,7 @@ public static partial class HostScenes
             }
             MenuLayout();
             MenuParts();
+            SocialParts();
         });
         Engine.RegisterScene(3, "LuckyBoxScene", () =>
         {
