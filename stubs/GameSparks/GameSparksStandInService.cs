@@ -16,7 +16,7 @@ namespace GameSparks
     /// (playerDataCollection, achievementDataCollection, collectedSteps), "events" (the attributes last
     /// sent with each event key) and "answers" (script data to answer an event key with).
     /// CC_CreateNewUser fills a new player's record from the seed: a JSON object in the record's layout,
-    /// SeedFile or else the Seed.json embedded with the stand-in.
+    /// the Seed.json embedded with the stand-in.
     /// </summary>
     public static partial class GameSparksStandInService
     {
@@ -88,9 +88,6 @@ namespace GameSparks
                 s_authenticated = false;
             }
         }
-
-        /// <summary>A JSON file in the record's layout to seed new players from, instead of the embedded Seed.json.</summary>
-        public static string SeedFile { get; set; }
 
         /// <summary>While set, every authentication answers an error. A test sets it, or the environment variable
         /// GAMESPARKS_STANDIN_REFUSE_AUTH=1 for a host process.</summary>
@@ -256,7 +253,7 @@ namespace GameSparks
         {
             if (!Record.ContainsKey("custom"))
             {
-                Dictionary<string, object> seed = ReadObject(SeedFile != null ? File.ReadAllText(SeedFile) : EmbeddedSeed());
+                Dictionary<string, object> seed = ReadObject(EmbeddedSeed());
                 if (seed == null)
                 {
                     return Error("seed", "MISSING");

@@ -147,11 +147,6 @@ namespace UnityEngine
             return Get(name) is float f ? f : 0f;
         }
 
-        public int GetInteger(string name)
-        {
-            return Get(name) is int i ? i : 0;
-        }
-
         private object Get(string name)
         {
             int i = m_Parameters.FindIndex(p => p.Key == name);
