@@ -119,6 +119,12 @@ public static partial class HostScenes
         IngameUI ui = Object.FindObjectOfType<IngameUI>();
         ui.PlayerCardsBackDrop.AddComponent<Animator>();
         ui.BattlePointersGO.AddComponent<Animator>();
+        // The chat's message buttons open on a tap of its toggle; the text box of each side: the local player's
+        // message shows in Player1's, the other's in Player2's.
+        ui.ChatHandler.MessagesGroup.SetActive(false);
+        ui.ChatHandler.TextBoxElementsPerPlayer = new[] { PlayerSlot.Player1, PlayerSlot.Player2 }
+            .Select(slot => Art(new MatchChatHandler.TextBoxUIElements { PlayerSlot = slot }, Child("TextBox" + slot, ui.ChatHandler.transform).transform))
+            .ToList();
 
         // The result panel: a row for each player and the box won.
         MatchOverUIHandler over = Object.FindObjectOfType<OverlayScreenHandler>().MatchOverHandler;

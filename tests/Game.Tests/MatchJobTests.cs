@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -134,6 +135,71 @@ public class MatchJobTests
             .Select(l => l.Substring(l.LastIndexOf(' ') + 1)).Distinct().ToList();
         Assert.Equal(played.Distinct().Take(replayed.Count), replayed);
         Assert.DoesNotContain(log, l => l.Contains("MatchReplayPlayer"));
+    }
+
+    [Fact]
+    public void AnEmoteSentInTheMatchGoesThroughTheSyncedInputAndShowsInThePlayersTextBox()
+    {
+        List<string> log = RunHost("tap FightScreenHandler.OnJoinGame\nframes 600\ntap MatchChatHandler.ToggleMsgButtonGroup\nshow MatchChatHandler\n" +
+            "tap MatchChatHandler.SendPlayerMessage 2\nframes 5\nshow MatchChatHandler\ntree MatchChatHandler\n");
+
+        int at = After(log, 0, "Starting Match");
+        // The vs-NPC match shows the chat; its toggle opens the message buttons.
+        at = After(log, at, "show MatchChatHandler");
+        Assert.Equal(new[] { "  MessagesGroup: shown", "  BtnMessageBoxToggle: takes taps" }, log.Skip(at + 1).Take(2));
+        // The third message is queued as 3 and comes back on the next synced tick for the local player's slot.
+        at = After(log, at, "tap MatchChatHandler.SendPlayerMessage 2");
+        at = After(log, at, "Message received: Player1 2");
+        at = After(log, at, "show MatchChatHandler");
+        Assert.Equal("  MessagesGroup: hidden", log[at + 1]);
+        List<string> tree = log.Skip(After(log, at, "tree MatchChatHandler")).TakeWhile(l => l != "quit").ToList();
+        int box = tree.IndexOf("    TextBoxPlayer1");
+        Assert.Equal("      TxtTextBoxContent: !:ui_match_msg_3", tree[box + 1]);
+        Assert.Equal("      TxtTextBoxContent", tree[tree.IndexOf("    TextBoxPlayer2") + 1]);
+    }
+
+    [Fact]
+    public void AClanMemberSharesAReplayWithAMessageAndItPlaysFromTheClansNews()
+    {
+        string device = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+        RunHost(SkipTutorial, device);
+        // The player is named and leads a clan of one whose level-up was seen (as the record and the device hold it).
+        string path = Path.Combine(device, "GameSparksStandIn.json");
+        JsonNode record = JsonNode.Parse(File.ReadAllText(path));
+        string me = (string)record["playerId"];
+        record["custom"]["username"] = "Alice";
+        record["custom"]["clanID"] = "cl_home";
+        record["clan"] = JsonNode.Parse("{\"clanID\":\"cl_home\",\"clanName\":\"Home Guard\",\"ownerID\":\"" + me + "\",\"emblemID\":1," +
+            "\"maxPlayerCount\":50,\"clanXP\":0,\"clanAbilities\":1,\"clanCurrency\":0,\"clanRoles\":{\"idList\":[[\"" + me + "\"],[],[],[]]}," +
+            "\"members\":[\"" + me + "\"],\"news\":[]}");
+        File.WriteAllText(path, record.ToJsonString());
+        string prefs = Path.Combine(device, "PlayerPrefs.json");
+        JsonNode devicePrefs = JsonNode.Parse(File.ReadAllText(prefs));
+        devicePrefs["clanLevelUpPopupShowenAtLevel"] = 1;
+        File.WriteAllText(prefs, devicePrefs.ToJsonString());
+        List<string> match = RunHost("tap FightScreenHandler.OnJoinGame\nframes 9000\ntap MatchOverUIHandler.ReturnToMenu\nframes 30\n" +
+            "tap ArenaUpPopupHandler.Close\nframes 300\n", device);
+        string seed = match.First(l => l.StartsWith("Setting seed : "));
+
+        List<string> log = RunHost("frames 30\ntap UIManager.OnButtonPressed 2\nframes 60\ntap ReplayLogEntryUIHandler.OnShareReplay\nframes 5\n" +
+            "show ShareReplayPopupHandler\ntype IPMessage Watch this\ntap ShareReplayPopupHandler.ShareReplay\nframes 10\n" +
+            "tap UIManager.OnButtonPressed 1\nframes 60\ntree ClanNewsDisplay\ntap ClanShareReplayNewsEntry.ShowReplay\nframes 200\n", device);
+        int at = After(log, 0, "show ShareReplayPopupHandler");
+        Assert.Equal(new[] { "  TxtPlayerName: \"Alice\"", "  TxtEnemyName: \"Sparring Bot\"" }, log.Skip(at + 1).Take(2));
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_ShareReplay\",\"replayId\":\"");
+        string replayId = log[at].Split("\"replayId\":\"")[1].Split('"')[0];
+        Assert.EndsWith("\"message\":\"Watch this\"}", log[at]);
+        // The clan's news holds the shared replay with the players' names and the message.
+        at = After(log, at, "tree ClanNewsDisplay");
+        List<string> news = log.Skip(log.IndexOf("    scrollerContent", at)).TakeWhile(l => !l.StartsWith("tap ")).ToList();
+        Assert.Equal(new[] { "      clanShareReplayNewsEntry", "        TxtPlayerName: Alice", "        TxtEnemyName: Sparring Bot",
+            "        TxtMessageName: Watch this", "        headerTF: Shared Replay Header" }, news.Skip(1).Take(5));
+        // Its entry asks for the replay by its id and plays it back with the match's seed.
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_GetReplayWithId\",\"replayId\":\"" + replayId + "\"}");
+        at = After(log, at, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
+        at = After(log, at, seed);
+        After(log, at, "Starting Match");
+        Assert.DoesNotContain(log, l => l.Contains("Exception"));
     }
 }
 
