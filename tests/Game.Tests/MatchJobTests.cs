@@ -313,6 +313,44 @@ public class MatchRuleTests : RuleTestBase, System.IDisposable
         Assert.Equal(new[] { 1, 2 }, new[] { immediate, overtime });
     }
 
+    /// <summary>Raises one of the level's events, as the level does when a card is played or an entity made.</summary>
+    void Raise(string name, params object[] args)
+    {
+        ((System.Delegate)typeof(Level).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(level)).DynamicInvoke(args);
+    }
+
+    [Fact]
+    public void TheRecorderKeepsCardPlaysAndKillsInTheOrderTheyHappenWithTheMatchTime()
+    {
+        Warzone.Systems.Stopwatch clock = new Warzone.Systems.Stopwatch();
+        typeof(Level).GetField("TotalTimeWatch", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(level, clock);
+        GameObject go = new GameObject("unit");
+        Entity unit = go.AddComponent<Entity>();
+        go.AddComponent<PhotonView>().viewID = 1007;
+        unit.Model = go.AddComponent<EntityModel>();
+        typeof(EntityModel).GetProperty("OwnEntity").SetValue(unit.Model, unit);
+        unit.Model.CurrentHealth = 10;
+        MatchSessionRecorder recorder = new MatchSessionRecorder();
+        recorder.Setup();
+        recorder.ReadyForNewMatch();
+
+        clock.TimePassedSinceStart = 2.5f;
+        Raise("OnPlayerUsedCard", new MatchSessionRecorder.CardPlayActionConfig { CardId = "ud_1_01", CardLevel = 2, SpawnPosition = new Vector3(-6f, 6f, 3f), PlayerSlot = PlayerSlot.Player2 });
+        Raise("OnEntityCreated", unit, null);
+        clock.TimePassedSinceStart = 4f;
+        unit.Model.SyncSetHealth(4f, 0f, false);
+        clock.TimePassedSinceStart = 7f;
+        unit.Model.SyncSetHealth(-3f, 0f, false);
+        clock.TimePassedSinceStart = 9f;
+        Raise("OnPlayerUsedCard", new MatchSessionRecorder.CardPlayActionConfig { CardId = "ud_1_03", CardLevel = 1, SpawnPosition = new Vector3(1f, -4f, 0f), PlayerSlot = PlayerSlot.Player1 });
+
+        // A hit that leaves the unit standing is not kept; the one that drops it to zero is, by its view id.
+        Assert.Equal(new[] { "CardPlay 2.5 ud_1_01 2 Player2 -6,6 -1", "EntityKill 7  -1 Neutral - 1007", "CardPlay 9 ud_1_03 1 Player1 1,-4 -1" },
+            recorder.RecordedActions.Select(a => a.Type + " " + a.TimeActionWasPerformed + " " + a.PlayedCardId + " " + a.LevelPlayedOn + " " + a.SlotPlayingCard + " " +
+                (a.SpawnPosition == null ? "-" : a.SpawnPosition.x + "," + a.SpawnPosition.y) + " " + a.EntityPhotonViewId));
+        recorder.Cleanup();
+    }
+
     [Theory]
     [InlineData(MatchConditionType.PlayerOwnsAmountOfConqueredTowers, 2, 1, 2, true)]
     [InlineData(MatchConditionType.PlayerOwnsAmountOfConqueredTowers, 1, 1, 2, false)]
