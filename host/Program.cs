@@ -128,14 +128,15 @@ public static class Host
         }
     }
 
-    /// <summary>Calls Type.Method on the newest live component of that type (the one a later scene put on top), with the
-    /// argument converted to the parameter's type.</summary>
+    /// <summary>Calls Type.Method on the newest live component of that type (the one a later scene put on top), or a hidden
+    /// one if none is live, with the argument converted to the parameter's type.</summary>
     public static void Tap(string target, string arg)
     {
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot);
         string methodName = target.Substring(dot + 1);
-        Component component = Find(typeName);
+        // A button may be wired to a hidden object's method (a popup's Initialise shows it), as the editor's listener is.
+        Component component = Find(typeName) ?? Find(typeName, true);
         if (component == null)
         {
             Console.WriteLine("tap: no live " + typeName);

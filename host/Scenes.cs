@@ -52,6 +52,7 @@ public static partial class HostScenes
             MenuLayout();
             MenuParts();
             SocialParts();
+            MultiplayerParts();
         });
         Engine.RegisterScene(3, "LuckyBoxScene", () =>
         {

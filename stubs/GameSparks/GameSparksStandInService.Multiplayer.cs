@@ -1,8 +1,8 @@
 // Stand-in for the game's GameSparks server (outside service): the challenge and clan friendly-battle events.
 // A challenge is joined from its row in the challenge table (the table the client has too): free while the
 // record's "freeChallenges" holds it, else for the row's hard-currency cost; a match result counts as the
-// client sends it. A friendly battle is kept in the record's "friendlyBattle" as requested, accepted,
-// cancelled or finished.
+// client sends it (a match not won takes a life). A friendly battle is kept in the record's "friendlyBattle"
+// as requested, accepted, cancelled or finished.
 using System;
 using System.Collections.Generic;
 
@@ -56,7 +56,7 @@ namespace GameSparks
             return Script(null, null);
         }
 
-        /// <summary>A win (1) counts a win and a loss (0) takes a life; the challenge ends out of lives or at its wins.</summary>
+        /// <summary>A win (1) counts a win; a loss (0) or a draw (2), a match not won, takes a life; the challenge ends out of lives or at its wins.</summary>
         static Dictionary<string, object> UpdateChallengeMatchResult(Dictionary<string, object> attributes)
         {
             Dictionary<string, object> challenge = Field("myChallenge") as Dictionary<string, object>;
@@ -66,7 +66,7 @@ namespace GameSparks
             }
             int win = Convert.ToInt32(Value(attributes, "win"));
             int won = Convert.ToInt32(challenge["matchesWon"]) + (win == 1 ? 1 : 0);
-            int lives = Convert.ToInt32(challenge["remainingLives"]) - (win == 0 ? 1 : 0);
+            int lives = Convert.ToInt32(challenge["remainingLives"]) - (win == 0 || win == 2 ? 1 : 0);
             challenge["matchesWon"] = won;
             challenge["remainingLives"] = lives;
             Dictionary<string, object> row = StoreTableRow("ChallengeEventData", "uniqueID", challenge["challengeEventID"]);

@@ -124,6 +124,7 @@ public static class PhotonNetwork
     public static bool JoinRandomRoom(ExitGames.Client.Photon.Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers,
         MatchmakingMode matchingType, TypedLobby typedLobby, string sqlLobbyFilter, string[] expectedUsers = null)
     {
+        Debug.Log("[Photon] JoinRandomRoom " + sqlLobbyFilter);
         return Fail("OnPhotonRandomJoinFailed", NoMatchFound, "No match found");
     }
 
