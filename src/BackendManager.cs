@@ -151,6 +151,8 @@ public class BackendManager : MonoBehaviour
         OnCollectCardUpgrade -= AlmeliaDDNAManager.OnCollectCardUpgrade;
 
         Instance = null;
+        // A restart destroys this manager; the next one loads the profile afresh.
+        ProfileIsReady = false;
     }
 
     /// <summary>

@@ -25,7 +25,7 @@ namespace GameSparks
                 return Script("result", new Dictionary<string, object> { { "trophies", Value(a, "trophies") } });
             };
             EventHandlers["CC_SaveReplayForPlayer"] = SaveReplay;
-            EventHandlers["CC_GetReplayWithId"] = a => Script("ReplayInfo", FindReplay(Value(a, "replayId") as string));
+            EventHandlers["CC_GetReplayWithId"] = a => FindReplay(Value(a, "replayId") as string) is Dictionary<string, object> replay ? Script("ReplayInfo", replay) : Error("replayId", "NOT_FOUND");
             EventHandlers["CC_ShareReplay"] = ShareReplay;
         }
 

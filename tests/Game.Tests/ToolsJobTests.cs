@@ -175,4 +175,295 @@ public class ToolsJobTests
         Assert.Equal(750, result[2]);
         Assert.Equal(0, result[3]);
     }
+
+    static readonly List<string> s_log = new List<string>();
+
+    /// <summary>A new player who skipped the tutorial and entered a name, in the menu, with the developer menu placed
+    /// there (nothing in the game shows it); the log from here on is kept.</summary>
+    static GameManagerDebugUIHandler MenuWithDebugMenu(string taps = "")
+    {
+        Host.Start(NewDevice());
+        Host.RunStart();
+        foreach (string line in (SkipTutorial + EnterName + taps).Split('\n'))
+        {
+            Host.Command(line);
+        }
+        UnityEngine.Debug.LogWritten += (text, type) => s_log.Add((type == LogType.Log ? "" : type + ": ") + text);
+        return DebugMenu();
+    }
+
+    static GameManagerDebugUIHandler DebugMenu()
+    {
+        SceneLinker.Build(SceneLinker.Of(typeof(GameManagerDebugUIHandler)));
+        return UnityEngine.Object.FindObjectsOfType<GameManagerDebugUIHandler>().Last();
+    }
+
+    /// <summary>Runs frames until the log shows the line (or the frames run out); answers its index.</summary>
+    static int FramesUntil(string line, int from = 0)
+    {
+        for (int i = 0; i < 600 && s_log.IndexOf(line, from) < 0; i++)
+        {
+            Engine.Frame();
+        }
+        return s_log.IndexOf(line, from);
+    }
+
+    static object[] WinAllMissionsScenario()
+    {
+        GameManagerDebugUIHandler debug = MenuWithDebugMenu();
+        Dictionary<string, int> before = new Dictionary<string, int>(GlobalAppData.instance.playerProfile.campaignMissionStats);
+
+        debug.WinAllMissions();
+        Engine.Frames(5);
+
+        Dictionary<string, object> kept = (Dictionary<string, object>)((Dictionary<string, object>)GameSparksStandInService.Record["custom"])["campaignMissionStats"];
+        return new object[]
+        {
+            Stratosphere.Json.Serialize(before), Stratosphere.Json.Serialize(GlobalAppData.instance.playerProfile.campaignMissionStats),
+            string.Join(",", kept.Select(e => e.Key + "=" + e.Value)), Engine.Exceptions.Count
+        };
+    }
+
+    [Fact]
+    public void TheDebugMenuWinsEveryMissionOfTheCampaignArenasWithThreeStarsAndKeepsTheScoresPlayed()
+    {
+        object[] result = (object[])InFreshApp(nameof(WinAllMissionsScenario));
+
+        // The skipped tutorial left its mission at one star; the arena 0 missions are added with three.
+        Assert.Equal("{\"mi_tut_01\":1}", result[0]);
+        Assert.Equal("{\"mi_tut_01\":1,\"mi_0_01\":3,\"mi_0_02\":3}", result[1]);
+        Assert.Equal("mi_tut_01=1,mi_0_01=3,mi_0_02=3", result[2]);
+        Assert.Equal(0, result[3]);
+    }
+
+    static object[] ResetAccountScenario()
+    {
+        GameManagerDebugUIHandler debug = MenuWithDebugMenu();
+        string device = PlayerPrefs.GetString("DevID");
+
+        debug.ResetAccount();
+        Engine.Frames(600);
+
+        SkipTutorialPopupHandler skip = UnityEngine.Object.FindObjectOfType<SkipTutorialPopupHandler>();
+        return new object[]
+        {
+            device, PlayerPrefs.GetString("DevID"), s_log.ToArray(), skip != null && skip.gameObject.activeInHierarchy,
+            GlobalAppData.instance.playerProfile.username, (int)GlobalAppData.instance.playerProfile.softCurrency, Engine.Exceptions.Count
+        };
+    }
+
+    [Fact]
+    public void TheDebugMenuResetsTheAccountAndTheRestartedAppSignsInANewPlayerOnANewDeviceId()
+    {
+        object[] result = (object[])InFreshApp(nameof(ResetAccountScenario));
+        List<string> log = ((string[])result[2]).ToList();
+
+        string newDevice = (string)result[1];
+        Assert.NotEqual(result[0], newDevice);
+        int at = log.IndexOf("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_CreateNewUser\",\"force\":\"1\"}");
+        Assert.True(at >= 0);
+        // The app restarts and signs in afresh with the new device id: a new player at the tutorial choice.
+        at = log.FindIndex(at, l => l == "[Engine] Loading scene 1 'Splash' (Single)");
+        at = log.FindIndex(at, l => l.StartsWith("[GameSparks] request {\"@class\":\".DeviceAuthenticationRequest\",\"deviceId\":\"" + newDevice + "\""));
+        Assert.True(log.FindIndex(at, l => l.Contains("\"newPlayer\":true")) > at);
+        Assert.True((bool)result[3]);
+        Assert.Equal("", result[4]);
+        Assert.Equal(500, result[5]);
+        Assert.Equal(0, result[6]);
+    }
+
+    static object[] NpcMatchScenario()
+    {
+        GameManagerDebugUIHandler debug = MenuWithDebugMenu();
+
+        debug.HandleStartSpecificSinglePlayerMatch("Arena1_Match");
+        FramesUntil("Starting Match");
+
+        return new object[]
+        {
+            s_log.ToArray(), UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, GameManager.Instance.CurrentMatchConfig.MatchType.ToString(),
+            GameManager.Instance.MatchedNPC.NPCId, Engine.Exceptions.Count
+        };
+    }
+
+    [Fact]
+    public void TheDebugMenuStartsAMatchInTheNamedSceneAgainstTheNPCTheServerNames()
+    {
+        object[] result = (object[])InFreshApp(nameof(NpcMatchScenario));
+        List<string> log = ((string[])result[0]).ToList();
+
+        int at = log.IndexOf("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_MatchWithNPC\",\"matchForChallenge\":\"0\",\"challengeId\":\"\"}");
+        Assert.True(at >= 0);
+        at = log.IndexOf("[Engine] Loading scene 13 'Arena1_Match' (Single)", at);
+        Assert.True(log.IndexOf("GameManager.Instance.MatchedNPC.NPCId: bot_1_01", at) > at);
+        Assert.True(log.IndexOf("Starting Match", at) > at);
+        Assert.Equal("Arena1_Match", result[1]);
+        Assert.Equal("MultiplayerVsNPC", result[2]);
+        Assert.Equal("bot_1_01", result[3]);
+        Assert.Equal(0, result[4]);
+    }
+
+    static object[] ReplaysScenario()
+    {
+        // A match against the NPC saves its replay on the service.
+        GameManagerDebugUIHandler debug = MenuWithDebugMenu("tap FightScreenHandler.OnJoinGame\nframes 9000\ntap MatchOverUIHandler.ReturnToMenu\n" +
+            "frames 30\ntap ArenaUpPopupHandler.Close\nframes 300\n");
+        Dictionary<string, object> saved = (Dictionary<string, object>)((List<object>)GameSparksStandInService.Record["replays"]).Single();
+        string id = (string)saved["replayId"];
+        int exceptions = Engine.Exceptions.Count;
+
+        debug.GetPlayerReplays();
+        debug.TestSharingReplay(id);
+        debug.TestReplayById("missing");
+        Engine.Frames(5);
+        debug.TestReplayById(id);
+        int started = FramesUntil("Starting Match");
+        MatchConfig byId = GameManager.Instance.CurrentMatchConfig;
+        DebugMenu().PlayLatestReplay();
+        FramesUntil("Starting Match", started + 1);
+        MatchConfig latest = GameManager.Instance.CurrentMatchConfig;
+
+        return new object[]
+        {
+            s_log.ToArray(), id, Convert.ToInt32(saved["usedSeed"]), byId.MatchMode + " " + byId.ReplayData.ReplayId + " " + byId.UsedSeed,
+            latest.MatchMode + " " + latest.ReplayData.ReplayId + " " + latest.UsedSeed, Engine.Exceptions.Count - exceptions
+        };
+    }
+
+    [Fact]
+    public void TheDebugMenuListsThePlayersReplaysPlaysTheLatestAndOneByIdAndSharingWithoutAClanIsRefused()
+    {
+        object[] result = (object[])InFreshApp(nameof(ReplaysScenario));
+        List<string> log = ((string[])result[0]).ToList();
+        string id = (string)result[1];
+
+        int at = log.IndexOf("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_GetPlayersReplays\"}");
+        Assert.True(log.FindIndex(at + 1, l => l.StartsWith("[GameSparks] answer {\"scriptData\":{\"playerReplays\":[{\"")) > at);
+        // The player has no clan: the service refuses the share and the game logs it.
+        Assert.Contains("Error: [SSLog] CC_ShareReplay has failed. {\"replay\":\"NO_CLAN\"}", log);
+        // An unknown id runs the game's error path.
+        at = log.IndexOf("Error: BackendManager: There was an error when trying to get a replay with the following id: missing");
+        Assert.Equal("Error: There was an error!", log[at + 1]);
+        // The replay by its id, then the latest replay, each played back in its scene with the seed it was played with.
+        string replay = "Replay " + id + " " + result[2];
+        Assert.Equal(replay, result[3]);
+        Assert.Equal(replay, result[4]);
+        Assert.Equal(2, log.Count(l => l == "[Engine] Loading scene 13 'Arena1_Match' (Single)"));
+        Assert.Equal(0, result[5]);
+    }
+
+    const string CampaignMatch = "tap FightScreenHandler.OnStartSinglePlayer\nframes 60\ntap CampaingMapUIHandler.ShowMissionDetails\n" +
+        "tap MissionInfoPopupHandler.OnButtonPress confirm\n";
+
+    [Fact]
+    public void TheMatchsDebugPanelStopsTheAIMovesTheClockToOvertimeAndEndsTheMatch()
+    {
+        List<string> log = RunHost(NewDevice(), SkipTutorial + CampaignMatch + "frames 120\ntap DebugGUI.OnToggleAI\nshow DebugGUI\nframes 100\n" +
+            "tap DebugGUI.SetTimeToEnd\nframes 200\ntap DebugGUI.OnEndGame\nframes 30\n");
+
+        int toggle = log.IndexOf("tap DebugGUI.OnToggleAI");
+        Assert.True(toggle > log.IndexOf("Starting Match"));
+        // The label names what the next press does.
+        Assert.Equal("  ToggleAIText: \"ToggleAI On\"", log.Find(l => l.StartsWith("  ToggleAIText: ")));
+        int overtime = log.IndexOf("Going into Overtime: 60");
+        // Five seconds before the end: overtime comes within the next 200 frames (at 30 a second).
+        Assert.True(overtime > log.IndexOf("tap DebugGUI.SetTimeToEnd"));
+        int end = log.IndexOf("tap DebugGUI.OnEndGame");
+        Assert.True(end > overtime);
+        Assert.Equal(new[] { "EndMatch has been called", "Won? False", "Match Over" }, log.Skip(end + 1).Take(3));
+        // The match's analytics, set up with the panel, are sent; the AI played nothing after it was stopped.
+        Assert.True(Index(log, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SendAnalyticsData\"") > end);
+        Assert.DoesNotContain(log.Skip(toggle), l => l.StartsWith("Played Card: ") || l.StartsWith("Exception: "));
+    }
+
+    /// <summary>The entity test scene (the tool and the randomizer it seeds) as the engine starts it; then a unit
+    /// spawned by its id, whose prefab is not here, and the loaded unit destroyed.</summary>
+    static object[] EntityIntegrationScenario()
+    {
+        Host.Start(NewDevice());
+        Engine.Reset();
+        UnityEngine.Debug.LogWritten += (text, type) => s_log.Add(text);
+        SceneLinker.Build(SceneLinker.Of(typeof(EntityIntegrationTest)), SceneLinker.Of(typeof(SeededRandomizer)));
+        // The tested entity is what the tool spawns: the scene holds none (the linker gives every reference one).
+        UnityEngine.Object.Destroy(EntityIntegrationTest.Instance.TestedEntity.gameObject);
+        EntityIntegrationTest.Instance.TestedEntity = null;
+        Engine.Frames(2);
+        int started = Engine.Exceptions.Count;
+
+        string thrown = null;
+        try
+        {
+            EntityIntegrationTest.Instance.SpawnUnit("ud_1_01", PlayerSlot.Player1, Vector3.zero);
+        }
+        catch (ArgumentException e)
+        {
+            thrown = e.Message;
+        }
+        EntityIntegrationTest.Instance.DestroyLoadedUnit();
+        Engine.Frames(2);
+
+        return new object[] { s_log.ToArray(), started, thrown, EntityIntegrationTest.Instance.TestedEntity == null, Engine.Exceptions.Count };
+    }
+
+    [Fact]
+    public void TheEntityTestSceneStartsSeededAndAUnitWithoutAPrefabLeavesNoEntityToDestroy()
+    {
+        object[] result = (object[])InFreshApp(nameof(EntityIntegrationScenario));
+        List<string> log = ((string[])result[0]).ToList();
+
+        Assert.StartsWith("Setting seed : ", log[0]);
+        Assert.Equal(0, result[1]);
+        // Neither Units/ nor Tests/ holds the prefab: the engine refuses to instantiate nothing, as the code expects.
+        Assert.Equal("The Object you want to instantiate is null.", result[2]);
+        Assert.True((bool)result[3]);
+        Assert.Equal("Cannot destroy entity. Entity has not been created and is null!", log.Last());
+        Assert.Equal(0, result[4]);
+    }
+
+    /// <summary>The cluster tool in a running campaign match: the local player's own entities, then three units side
+    /// by side and one apart (the units' prefabs are not here, so they stand as bare entities).</summary>
+    static object[] ClusterScenario()
+    {
+        Host.Start(NewDevice());
+        Host.RunStart();
+        UnityEngine.Debug.LogWritten += (text, type) => s_log.Add(text);
+        foreach (string line in (SkipTutorial + CampaignMatch).Split('\n'))
+        {
+            Host.Command(line);
+        }
+        FramesUntil("Starting Match");
+        ClusterSystemTest tool = new GameObject("ClusterSystemTest").AddComponent<ClusterSystemTest>();
+        tool.SlotToTest = PlayerSlot.Player1;
+        tool.TestRadius = 1f;
+        tool.ClusterSize = 2f;
+        List<Entity> owned = Level.Instance.GetPlayerForSlot(PlayerSlot.Player1).OwnedEntities;
+        int ownBefore = owned.Count;
+        int exceptions = Engine.Exceptions.Count;
+
+        tool.FindClustersForAllEntitiesOfPlayer();
+        foreach (Vector3 at in new[] { new Vector3(0f, -5f, 0f), new Vector3(1f, -5f, 0f), new Vector3(2f, -5f, 0f), new Vector3(8f, -5f, 0f) })
+        {
+            GameObject go = new GameObject("unit");
+            go.SetActive(false);
+            go.transform.position = at;
+            owned.Add(go.AddComponent<Entity>());
+        }
+        tool.FindClustersForAllEntitiesOfPlayer();
+
+        List<int> sizes = ClusterSystem.CalculateClustersForEntities(owned, tool.TestRadius).Select(c => c.Elements.Count).OrderBy(n => n).ToList();
+        return new object[] { ownBefore, string.Join(",", sizes), Engine.Exceptions.Count - exceptions };
+    }
+
+    [Fact]
+    public void TheClusterToolRunsInAMatchOnThePlayersEntitiesAndFindsTheUnitsStandingTogether()
+    {
+        object[] result = (object[])InFreshApp(nameof(ClusterScenario));
+
+        // No unit of the player stands in the match yet (their prefabs are not here).
+        Assert.Equal(0, result[0]);
+        // The three units within twice the radius of each other form one cluster (drawn, being bigger than two); the
+        // one apart is a cluster of its own.
+        Assert.Equal("1,3", result[1]);
+        Assert.Equal(0, result[2]);
+    }
 }
