@@ -25,6 +25,7 @@ public static partial class HostScenes
             loading.BG_Animator.AddBehaviour(ScriptableObject.CreateInstance<AnimatorEnteredState>(), "FadeIn");
             loading.BG_Animator.AddBehaviour(ScriptableObject.CreateInstance<AnimatorFinished>(), "Finished");
         });
+        Engine.RegisterScene(9, GameManager.c_tutorialMenu, BuildTutorialMenu);
         Engine.RegisterScene(12, GameManager.c_ReturnFromMatch, () => Build(Of(typeof(ReturnFromMatchHandler))));
         int index = 13;
         foreach (string scene in MatchSceneNames())
@@ -51,6 +52,32 @@ public static partial class HostScenes
         map.MissionTargetInfoRoot.AddComponent<RectTransform>();
         // The camera glides to the selected mission along the editor's curve.
         map.CameraLerper.LerpCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        // The line to the next mission sends arrows along it, each with its head.
+        new GameObject("ArrowHead").transform.SetParent(Object.FindObjectOfType<NextMissionLineHandler>().FxPrefab.transform, false);
+    }
+
+    /// <summary>
+    /// The tutorial's menu: the campaign map with a deck screen beside it, and the tutorial's first phase, which
+    /// guides the player to the deck and back to the map, one stage (with its instructor message) per button.
+    /// </summary>
+    static void BuildTutorialMenu()
+    {
+        Root(typeof(TutorialUIManager));
+        TutorialDialogueBoxHandler box = Root(typeof(TutorialDialogueBoxHandler)).GetComponent<TutorialDialogueBoxHandler>();
+        GameObject phase = Root(typeof(TutorialPhaseHandler));
+        phase.SetActive(false);
+        foreach (string button in new[] { "btnDeck", "btnMap" })
+        {
+            GameObject stage = new GameObject("Stage_" + button);
+            stage.transform.SetParent(phase.transform, false);
+            stage.SetActive(false);
+            stage.AddComponent<TutorialStageHandler>().buttonID = button;
+            Field(stage.GetComponent<TutorialStageHandler>(), "textID", "nuf_0_" + button);
+        }
+        BuildMissionMap();
+        // The instructor's box lies on the tutorial's own canvas.
+        box.gameObject.AddComponent<Canvas>();
+        TalkingHeads(box);
     }
 
     /// <summary>
