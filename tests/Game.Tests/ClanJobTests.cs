@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Xunit;
+using static HostRun;
 
 // The clan jobs, each run from the start by taps in the host, and the rules they rest on. The player comes back to
 // the menu having chosen the name "Alice", seen the menu's hints, won 500 trophies and collected 3 extra Riflemen
@@ -13,8 +13,6 @@ using Xunit;
 public class ClanJobTests
 {
     const string ToClan = "tap UIManager.OnButtonPressed 1\nframes 60\n";
-    const string JoinAlpha = ToClan + "tap ClanScreenHandler.OnButtonPress join\nframes 5\ntype clanSearchField alpha\n" +
-        "tap ClanSelectPopup.OnButtonPress search\nframes 5\ntap ClanScrollerEntry.OnClick\nframes 5\ntap ClanInfoPopup.OnButtonPress join\nframes 20\n";
     const string Create = ToClan + "tap ClanScreenHandler.OnButtonPress create\nframes 5\ntype clanNameIF Red Foxes\n" +
         "tap ClanCreatePopup.OnButtonPress create\nframes 20\n";
 
@@ -22,59 +20,21 @@ public class ClanJobTests
 
     static string MakePlayer()
     {
-        string device = Path.Combine(Path.GetTempPath(), "game-tests-clan-" + Path.GetRandomFileName());
-        RunHost(device, "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\nframes 40\n" +
-            "tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n");
-        string path = Path.Combine(device, "GameSparksStandIn.json");
-        JsonNode record = JsonNode.Parse(File.ReadAllText(path));
-        record["custom"]["username"] = "Alice";
-        record["custom"]["trophies"] = 500;
-        record["custom"]["cardCollection"]["ud_1_01"]["owned"] = 3;
-        record["completedConditionalTutorials"] = new JsonArray("ct_001", "ct_002", "ct_003", "ct_005", "ct_006", "ct_007", "ct_008");
-        File.WriteAllText(path, record.ToJsonString());
-        return device;
+        return NewPlayer(SkipTutorial, record =>
+        {
+            record["custom"]["username"] = "Alice";
+            record["custom"]["trophies"] = 500;
+            record["custom"]["cardCollection"]["ud_1_01"]["owned"] = 3;
+            record["completedConditionalTutorials"] = new JsonArray("ct_001", "ct_002", "ct_003", "ct_005", "ct_006", "ct_007", "ct_008");
+        });
     }
 
     /// <summary>Runs the host on a copy of the player's device with the given taps; answers the output lines from
     /// the first tap on.</summary>
     static List<string> Play(string input)
     {
-        string device = s_player.Value + "-" + Path.GetRandomFileName();
-        Directory.CreateDirectory(device);
-        foreach (string file in Directory.GetFiles(s_player.Value))
-        {
-            File.Copy(file, Path.Combine(device, Path.GetFileName(file)));
-        }
-        List<string> log = RunHost(device, input);
+        List<string> log = RunHost(CopyOf(s_player.Value), input);
         return log.Skip(log.FindIndex(line => line.StartsWith("tap "))).ToList();
-    }
-
-    static List<string> RunHost(string dataFolder, string input)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(dataFolder);
-        using (Process host = Process.Start(start))
-        {
-            host.StandardInput.Write(input + "quit\n");
-            host.StandardInput.Close();
-            string output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
-            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
-        }
-    }
-
-    /// <summary>The lines after the first line that starts with the marker.</summary>
-    static List<string> After(List<string> log, string marker)
-    {
-        int at = log.FindIndex(line => line.StartsWith(marker));
-        Assert.True(at >= 0, "no line starts with " + marker);
-        return log.Skip(at + 1).ToList();
-    }
-
-    static void NoException(List<string> log)
-    {
-        Assert.DoesNotContain(log, line => line.Contains("Exception"));
     }
 
     [Fact]

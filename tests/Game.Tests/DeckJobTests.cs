@@ -1,19 +1,17 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.Json;
 using Xunit;
+using static HostRun;
 
 /// <summary>The deck, card-upgrade and lucky-box jobs, each run from the start by taps on the host, and the client-side
 /// rules they rest on.</summary>
 public class DeckJobTests
 {
     /// <summary>A new player skips the tutorial, enters a name, follows the clan tutorials and is back on the fight screen.</summary>
-    const string ToMenu = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\nframes 40\n" +
-        "tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n" +
-        "type input Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 40\n" +
+    const string ToMenu = SkipTutorial + "type input Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 40\n" +
         "tap UIManager.OnButtonPressed 1\nframes 60\ntap UIManager.OnButtonPressed 1\ntap UIManager.OnButtonPressed 0\nframes 60\n";
 
     /// <summary>Opens the free box and taps through its cards back to the menu.</summary>
@@ -24,31 +22,6 @@ public class DeckJobTests
 
     /// <summary>The deck screen, then the card the scroller lists (the one card not in the hand).</summary>
     const string ScrollerCard = "tap UIManager.OnButtonPressed -1\nframes 30\ntap CardHandler.OnClick\n";
-
-    static string NewDevice()
-    {
-        return Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-    }
-
-    static List<string> RunHost(string dataFolder, string input)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            UseShellExecute = false
-        };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(dataFolder);
-        using (Process host = Process.Start(start))
-        {
-            host.StandardInput.Write(input + "quit\n");
-            host.StandardInput.Close();
-            string output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
-            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
-        }
-    }
 
     /// <summary>The stand-in service's record of the player: the profile the client uploaded, under "custom".</summary>
     static JsonElement Record(string dataFolder)

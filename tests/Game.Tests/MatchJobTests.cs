@@ -1,49 +1,20 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 // The match jobs, run from the start by taps in the host, and the rules the match rests on: the outcome from
 // the battle points, the battle-point calculators and the match conditions.
 public class MatchJobTests
 {
-    const string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\n" +
-        "frames 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
-
-    static List<string> RunHost(string input)
+    /// <summary>Runs the host on the device; on a new device that skipped the tutorial when none is given.</summary>
+    static List<string> RunHost(string input, string device = null)
     {
-        return RunHost(SkipTutorial + input, Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
-    }
-
-    static List<string> RunHost(string input, string dataFolder)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            UseShellExecute = false
-        };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(dataFolder);
-        using (Process host = Process.Start(start))
-        {
-            host.StandardInput.Write(input + "quit\n");
-            host.StandardInput.Close();
-            string output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
-            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
-        }
-    }
-
-    static int After(List<string> log, int from, string line)
-    {
-        int at = log.FindIndex(from, l => l.StartsWith(line));
-        Assert.True(at > from, "expected after line " + from + ": " + line);
-        return at;
+        return device == null ? HostRun.RunHost(NewDevice(), SkipTutorial + input) : HostRun.RunHost(device, input);
     }
 
     [Fact]
@@ -97,8 +68,7 @@ public class MatchJobTests
     [Fact]
     public void TheTutorialMatchRunsItsScriptedStepsAndRestartsAfterADraw()
     {
-        List<string> log = RunHost("tap SkipTutorialPopupHandler.OnOkBtnClicked\nframes 9300\n",
-            Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
+        List<string> log = RunHost("tap SkipTutorialPopupHandler.OnOkBtnClicked\nframes 9300\n", NewDevice());
 
         int at = After(log, 0, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
         at = After(log, at, "Starting Match");
@@ -115,7 +85,7 @@ public class MatchJobTests
     [Fact]
     public void AReplayIsSavedListedAndPlayedBackWithItsSeedAndItsCardsInOrder()
     {
-        string device = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
+        string device = NewDevice();
         List<string> match = RunHost(SkipTutorial + "tap FightScreenHandler.OnJoinGame\nframes 9000\ntap MatchOverUIHandler.ReturnToMenu\nframes 30\n" +
             "tap ArenaUpPopupHandler.Close\nframes 300\n", device);
         string seed = match.First(l => l.StartsWith("Setting seed : "));
@@ -161,18 +131,16 @@ public class MatchJobTests
     [Fact]
     public void AClanMemberSharesAReplayWithAMessageAndItPlaysFromTheClansNews()
     {
-        string device = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-        RunHost(SkipTutorial, device);
         // The player is named and leads a clan of one whose level-up was seen (as the record and the device hold it).
-        string path = Path.Combine(device, "GameSparksStandIn.json");
-        JsonNode record = JsonNode.Parse(File.ReadAllText(path));
-        string me = (string)record["playerId"];
-        record["custom"]["username"] = "Alice";
-        record["custom"]["clanID"] = "cl_home";
-        record["clan"] = JsonNode.Parse("{\"clanID\":\"cl_home\",\"clanName\":\"Home Guard\",\"ownerID\":\"" + me + "\",\"emblemID\":1," +
-            "\"maxPlayerCount\":50,\"clanXP\":0,\"clanAbilities\":1,\"clanCurrency\":0,\"clanRoles\":{\"idList\":[[\"" + me + "\"],[],[],[]]}," +
-            "\"members\":[\"" + me + "\"],\"news\":[]}");
-        File.WriteAllText(path, record.ToJsonString());
+        string device = NewPlayer(SkipTutorial, record =>
+        {
+            string me = (string)record["playerId"];
+            record["custom"]["username"] = "Alice";
+            record["custom"]["clanID"] = "cl_home";
+            record["clan"] = JsonNode.Parse("{\"clanID\":\"cl_home\",\"clanName\":\"Home Guard\",\"ownerID\":\"" + me + "\",\"emblemID\":1," +
+                "\"maxPlayerCount\":50,\"clanXP\":0,\"clanAbilities\":1,\"clanCurrency\":0,\"clanRoles\":{\"idList\":[[\"" + me + "\"],[],[],[]]}," +
+                "\"members\":[\"" + me + "\"],\"news\":[]}");
+        });
         string prefs = Path.Combine(device, "PlayerPrefs.json");
         JsonNode devicePrefs = JsonNode.Parse(File.ReadAllText(prefs));
         devicePrefs["clanLevelUpPopupShowenAtLevel"] = 1;

@@ -172,41 +172,16 @@ public class MatchRuleTests2 : RuleTestBase, System.IDisposable
 // The tutorial's menu, where a player who has played but not finished the tutorial is sent.
 public class TutorialMenuTests
 {
-    static List<string> RunHost(string input, string dataFolder)
-    {
-        System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            UseShellExecute = false
-        };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(dataFolder);
-        using (System.Diagnostics.Process host = System.Diagnostics.Process.Start(start))
-        {
-            host.StandardInput.Write(input + "quit\n");
-            host.StandardInput.Close();
-            string output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
-            return new List<string>(output.Replace("\r", "").Split('\n'));
-        }
-    }
-
     [Fact]
     public void APlayerWithCampaignProgressButNoTutorialGetsTheTutorialsPhaseOneStageAtATime()
     {
-        string device = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests-" + System.IO.Path.GetRandomFileName());
-        RunHost("tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\nframes 40\n" +
-            "tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n", device);
         // The record holds the first campaign mission played, but not the tutorial's completion mission.
-        string path = System.IO.Path.Combine(device, "GameSparksStandIn.json");
-        System.Text.Json.Nodes.JsonNode record = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(path));
-        record["custom"]["campaignMissionStats"] = System.Text.Json.Nodes.JsonNode.Parse("{\"mi_0_01\":1}");
-        System.IO.File.WriteAllText(path, record.ToJsonString());
+        string device = HostRun.NewPlayer(HostRun.SkipTutorial, record =>
+            record["custom"]["campaignMissionStats"] = System.Text.Json.Nodes.JsonNode.Parse("{\"mi_0_01\":1}"));
 
-        List<string> log = RunHost("frames 30\ntree TutorialDialogueBoxHandler\ntap TutorialUIManager.OnTutorialButtonPressed btnMap\n" +
+        List<string> log = HostRun.RunHost(device, "frames 30\ntree TutorialDialogueBoxHandler\ntap TutorialUIManager.OnTutorialButtonPressed btnMap\n" +
             "tap TutorialUIManager.OnTutorialButtonPressed btnDeck\nframes 90\ntree TutorialDialogueBoxHandler\n" +
-            "tap TutorialUIManager.OnTutorialButtonPressed btnMap\nframes 5\ntree TutorialPhaseHandler\n", device);
+            "tap TutorialUIManager.OnTutorialButtonPressed btnMap\nframes 5\ntree TutorialPhaseHandler\n");
 
         int at = log.IndexOf("[Engine] Loading scene 9 'TutorialScene' (Single)");
         Assert.True(at > 0);

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
+using static HostRun;
 
 /// <summary>
 /// The menu's jobs, each run from the start by taps in the host: choosing a name, linking and unlinking social
@@ -11,48 +11,7 @@ using Xunit;
 /// </summary>
 public class MenuJobTests
 {
-    const string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\n" +
-        "frames 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
-
-    // A new player names themself, then follows the clan hints (the clan button, twice) and comes back to the fight screen.
-    const string NameAndClanHints = "tap InputField.set_text Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 30\n" +
-        "tap UIManager.OnButtonPressed 1\nframes 40\ntap UIManager.OnButtonPressed 1\nframes 10\ntap UIManager.OnButtonPressed 0\nframes 40\n";
-
     const string OpenOptions = "tap FightScreenHandler.OnButtonPressed options\nframes 2\nshow OptionsMenuHandler\n";
-
-    static string NewDevice()
-    {
-        return Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-    }
-
-    /// <summary>Runs the host as its own process on the device's data folder with the given input; answers its output lines.</summary>
-    static List<string> RunHost(string dataFolder, string input)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            UseShellExecute = false
-        };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(dataFolder);
-        using (Process host = Process.Start(start))
-        {
-            host.StandardInput.Write(input + "quit\n");
-            host.StandardInput.Close();
-            string output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
-            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
-        }
-    }
-
-    /// <summary>The state a "show" line gives for the field, in the first show after the given line.</summary>
-    static string Shown(List<string> log, string after, string field)
-    {
-        int from = log.IndexOf(after);
-        Assert.True(from >= 0, "the host ran: " + after);
-        return log.Skip(from + 1).First(line => line.StartsWith("  " + field + ": ")).Substring(field.Length + 4);
-    }
 
     [Fact]
     public void AnEmptyNameIsRefusedWithTheErrorPopupAndAGivenNameIsSavedToTheProfile()
@@ -76,13 +35,8 @@ public class MenuJobTests
     [Fact]
     public void SignInsAreRefusedAndUnlinkingAnAccountTheServiceHasNoLinkForIsRefusedByTheService()
     {
-        string device = NewDevice();
-        RunHost(device, SkipTutorial + NameAndClanHints);
         // The saved profile says Facebook is linked, as a client that had linked it uploaded it.
-        string recordPath = Path.Combine(device, "GameSparksStandIn.json");
-        JsonNode record = JsonNode.Parse(File.ReadAllText(recordPath));
-        record["custom"]["isFacebookConnected"] = true;
-        File.WriteAllText(recordPath, record.ToJsonString());
+        string device = NewPlayer(SkipTutorial + NameAndClanHints, record => record["custom"]["isFacebookConnected"] = true);
 
         List<string> log = RunHost(device, OpenOptions +
             "tap OptionsMenuHandler.OnButtonPressed googlePlay\nframes 5\ntap OptionsMenuHandler.OnButtonPressed gameCenter\nframes 5\n" +

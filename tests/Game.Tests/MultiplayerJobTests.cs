@@ -1,85 +1,24 @@
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 // The multiplayer jobs (ranked match, challenge, clan friendly battle as host and as guest), run by taps in the
 // host over the loopback Photon stand-in (no second player ever joins), the client's challenge entry rule, and the
 // connect status changes they rest on.
 public class MultiplayerJobTests
 {
-    const string ToMenu = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\nframes 40\n" +
-        "tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n" +
-        "tap InputField.set_text Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 30\n" +
-        "tap UIManager.OnButtonPressed 1\nframes 40\ntap UIManager.OnButtonPressed 1\nframes 10\ntap UIManager.OnButtonPressed 0\nframes 40\n";
-
-    const string JoinAlpha = "tap UIManager.OnButtonPressed 1\nframes 60\ntap ClanScreenHandler.OnButtonPress join\nframes 5\n" +
-        "type clanSearchField alpha\ntap ClanSelectPopup.OnButtonPress search\nframes 5\ntap ClanScrollerEntry.OnClick\nframes 5\n" +
-        "tap ClanInfoPopup.OnButtonPress join\nframes 20\n";
     const string ToChallenge = "tap FightScreenHandler.OnButtonPressed challenges\nframes 5\ntap ChallengeButtonHandler.OnClick\nframes 2\n";
 
-    static readonly System.Lazy<string> s_menu = new System.Lazy<string>(() =>
-    {
-        string device = NewDevice();
-        RunHost(device, ToMenu);
-        return device;
-    });
-
-    static string NewDevice()
-    {
-        return Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-    }
+    static readonly System.Lazy<string> s_menu = new System.Lazy<string>(() => NewPlayer(SkipTutorial + NameAndClanHints));
 
     /// <summary>A copy of the device of a player who has come to the menu (named Bob1, the menu's hints seen).</summary>
     static string AtMenu()
     {
-        string device = NewDevice();
-        Directory.CreateDirectory(device);
-        foreach (string file in Directory.GetFiles(s_menu.Value))
-        {
-            File.Copy(file, Path.Combine(device, Path.GetFileName(file)));
-        }
-        return device;
-    }
-
-    /// <summary>Changes the stand-in service's record of the player on the device.</summary>
-    static void EditRecord(string device, System.Action<JsonObject> edit)
-    {
-        string record = Path.Combine(device, "GameSparksStandIn.json");
-        JsonObject json = JsonNode.Parse(File.ReadAllText(record)).AsObject();
-        edit(json);
-        File.WriteAllText(record, json.ToJsonString());
-    }
-
-    static List<string> RunHost(string dataFolder, string input)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            UseShellExecute = false
-        };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(dataFolder);
-        using (Process host = Process.Start(start))
-        {
-            host.StandardInput.Write(input + "quit\n");
-            host.StandardInput.Close();
-            string output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
-            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
-        }
-    }
-
-    static int After(List<string> log, int from, string line)
-    {
-        int at = log.FindIndex(from, l => l.StartsWith(line));
-        Assert.True(at > from, "expected after line " + from + ": " + line);
-        return at;
+        return CopyOf(s_menu.Value);
     }
 
     [Fact]

@@ -1,85 +1,45 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
+using static HostRun;
 
 // The social jobs from the menu (the clan city), and the ladder's prize ranges they rest on.
 public class SocialJobTests
 {
-    const string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\n" +
-        "frames 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
-
-    /// <summary>Runs the host as its own process on the data folder with the given input; answers its output lines.</summary>
-    static List<string> RunHost(string dataFolder, string input)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            UseShellExecute = false
-        };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(dataFolder);
-        using (Process host = Process.Start(start))
-        {
-            host.StandardInput.Write(input + "quit\n");
-            host.StandardInput.Close();
-            string output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
-            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
-        }
-    }
-
     /// <summary>
     /// A player who skipped the tutorial and is a co-leader of a clan (as the server's record holds it): the clan
     /// with its three plots (an empty one, a locked one and a full gold farm), its store and its barracks.
     /// </summary>
     static string ClanMember()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-        RunHost(folder, SkipTutorial);
-        string path = Path.Combine(folder, "GameSparksStandIn.json");
-        JsonObject record = JsonNode.Parse(File.ReadAllText(path)).AsObject();
-        string me = (string)record["playerId"];
-        record["custom"]["clanID"] = "cl_home";
-        record["clan"] = JsonNode.Parse("{\"clanID\":\"cl_home\",\"clanName\":\"Home Guard\",\"ownerID\":\"p_lead\",\"emblemID\":1,\"maxPlayerCount\":50," +
-            "\"clanXP\":100,\"clanAbilities\":1,\"clanCurrency\":1500,\"clanStoreOpenTime\":\"2020-01-01T00:00:00\"," +
-            "\"clanRoles\":{\"idList\":[[\"p_lead\"],[\"" + me + "\"],[],[]]},\"members\":[\"p_lead\",\"" + me + "\"],\"news\":[]," +
-            "\"buildingPlots\":[{\"farmID\":\"farm_1\",\"farmType\":1,\"level\":0},{\"farmID\":\"farm_2\",\"farmType\":0,\"level\":0}," +
-            "{\"farmID\":\"farm_3\",\"farmType\":3,\"level\":1,\"myHarvestTimer\":\"2020-01-01T00:00:00\"}]}");
-        JsonObject clanInfo = record["clan"].DeepClone().AsObject();
-        clanInfo.Remove("members");
-        clanInfo.Remove("news");
-        record["answers"]["CC_GetClanInfo"] = new JsonObject { ["result"] = clanInfo };
-        record["clanStore"] = JsonNode.Parse("{\"storeID\":\"st_1\",\"bundleID\":1,\"resetTimer\":\"2030-01-01T00:00:00\",\"itemStatus\":{}}");
-        record["clanBarracks"] = JsonNode.Parse("{\"cardCollection\":{\"ud_1_01\":{\"uniqueID\":\"ud_1_01\",\"level\":1},\"ud_1_02\":{\"uniqueID\":\"ud_1_02\",\"level\":1}," +
-            "\"ud_1_03\":{\"uniqueID\":\"ud_1_03\",\"level\":1},\"ud_1_04\":{\"uniqueID\":\"ud_1_04\",\"level\":1},\"ud_1_05\":{\"uniqueID\":\"ud_1_05\",\"level\":1}}," +
-            "\"hand\":{\"generalID\":\"gen_01\",\"specialUnitID\":\"ud_1_06\",\"unitIDs\":[\"ud_1_01\",\"ud_1_02\",\"ud_1_03\",\"ud_1_04\"]}}");
-        File.WriteAllText(path, record.ToJsonString());
-        return folder;
+        return NewPlayer(SkipTutorial, record =>
+        {
+            string me = (string)record["playerId"];
+            record["custom"]["clanID"] = "cl_home";
+            record["clan"] = JsonNode.Parse("{\"clanID\":\"cl_home\",\"clanName\":\"Home Guard\",\"ownerID\":\"p_lead\",\"emblemID\":1,\"maxPlayerCount\":50," +
+                "\"clanXP\":100,\"clanAbilities\":1,\"clanCurrency\":1500,\"clanStoreOpenTime\":\"2020-01-01T00:00:00\"," +
+                "\"clanRoles\":{\"idList\":[[\"p_lead\"],[\"" + me + "\"],[],[]]},\"members\":[\"p_lead\",\"" + me + "\"],\"news\":[]," +
+                "\"buildingPlots\":[{\"farmID\":\"farm_1\",\"farmType\":1,\"level\":0},{\"farmID\":\"farm_2\",\"farmType\":0,\"level\":0}," +
+                "{\"farmID\":\"farm_3\",\"farmType\":3,\"level\":1,\"myHarvestTimer\":\"2020-01-01T00:00:00\"}]}");
+            JsonObject clanInfo = record["clan"].DeepClone().AsObject();
+            clanInfo.Remove("members");
+            clanInfo.Remove("news");
+            record["answers"]["CC_GetClanInfo"] = new JsonObject { ["result"] = clanInfo };
+            record["clanStore"] = JsonNode.Parse("{\"storeID\":\"st_1\",\"bundleID\":1,\"resetTimer\":\"2030-01-01T00:00:00\",\"itemStatus\":{}}");
+            record["clanBarracks"] = JsonNode.Parse("{\"cardCollection\":{\"ud_1_01\":{\"uniqueID\":\"ud_1_01\",\"level\":1},\"ud_1_02\":{\"uniqueID\":\"ud_1_02\",\"level\":1}," +
+                "\"ud_1_03\":{\"uniqueID\":\"ud_1_03\",\"level\":1},\"ud_1_04\":{\"uniqueID\":\"ud_1_04\",\"level\":1},\"ud_1_05\":{\"uniqueID\":\"ud_1_05\",\"level\":1}}," +
+                "\"hand\":{\"generalID\":\"gen_01\",\"specialUnitID\":\"ud_1_06\",\"unitIDs\":[\"ud_1_01\",\"ud_1_02\",\"ud_1_03\",\"ud_1_04\"]}}");
+        });
     }
-
-    // A new player names themself and follows the clan hints back to the fight screen: the menu as a player has it.
-    const string NameAndClanHints = "tap InputField.set_text Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 30\n" +
-        "tap UIManager.OnButtonPressed 1\nframes 40\ntap UIManager.OnButtonPressed 1\nframes 10\ntap UIManager.OnButtonPressed 0\nframes 40\n";
 
     /// <summary>A named player in the menu; the change, if any, is made to the server's record before the next run.</summary>
     static string NamedPlayer(System.Action<JsonObject> change = null)
     {
-        string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-        RunHost(folder, SkipTutorial + NameAndClanHints);
-        if (change != null)
-        {
-            string path = Path.Combine(folder, "GameSparksStandIn.json");
-            JsonObject record = JsonNode.Parse(File.ReadAllText(path)).AsObject();
-            change(record);
-            File.WriteAllText(path, record.ToJsonString());
-        }
-        return folder;
+        return NewPlayer(SkipTutorial + NameAndClanHints, change);
     }
 
     /// <summary>The lines from the given one on; none is an exception or a tap the host couldn't make.</summary>
@@ -234,10 +194,7 @@ public class SocialJobTests
     {
         // The clan owns a sixth card, the last the barracks' list shows.
         string folder = ClanMember();
-        string path = Path.Combine(folder, "GameSparksStandIn.json");
-        JsonObject record = JsonNode.Parse(File.ReadAllText(path)).AsObject();
-        record["clanBarracks"]["cardCollection"]["ud_1_07"] = JsonNode.Parse("{\"uniqueID\":\"ud_1_07\",\"level\":1}");
-        File.WriteAllText(path, record.ToJsonString());
+        EditRecord(folder, record => record["clanBarracks"]["cardCollection"]["ud_1_07"] = JsonNode.Parse("{\"uniqueID\":\"ud_1_07\",\"level\":1}"));
         List<string> jobs = From(RunHost(folder, "tap ClanScreenHandler.OnButtonPress city\nframes 10\ntap ClanCityUIHandler.OnButtonPress barracks\nframes 5\n" +
             "tap cardScrollerContent/CardHandler.OnClick\nframes 2\nshow CardInfoPopupHandler\ntap CardInfoPopupHandler.OnButtonPressed select\nframes 2\n" +
             "tap slot0/CardHandler.OnClick\nframes 5\nshow ClanBarracksHandler\n"), "tap ClanScreenHandler.OnButtonPress city");
@@ -246,7 +203,7 @@ public class SocialJobTests
         Assert.Contains("  selectionButton: takes taps", jobs);
         Assert.Contains(jobs, line => Sent(line, "CC_UpdateClanDeck") && line.Contains("\"cardID\":\"ud_1_07\",\"slotIndex\":\"0\""));
         Assert.Contains("  selectedStateUI: hidden", jobs);
-        Assert.Contains("\"unitIDs\":[\"ud_1_07\",\"ud_1_02\"", File.ReadAllText(path).Replace(" ", "").Replace("\n", ""));
+        Assert.Contains("\"unitIDs\":[\"ud_1_07\",\"ud_1_02\"", File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")).Replace(" ", "").Replace("\n", ""));
     }
 }
 

@@ -1,45 +1,10 @@
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using Xunit;
+using static HostRun;
 
 public class StartToMenuTests
 {
-    const string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\n" +
-        "frames 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
-
-    static string NewDevice()
-    {
-        return Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-    }
-
-    /// <summary>Runs the host as its own process (the app on a device whose data lies in dataFolder) with the given
-    /// input; answers its output lines.</summary>
-    static List<string> RunHost(string dataFolder, string input, bool refuseLogin = false)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            UseShellExecute = false
-        };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(dataFolder);
-        if (refuseLogin)
-        {
-            start.Environment["GAMESPARKS_STANDIN_REFUSE_AUTH"] = "1";
-        }
-        using (Process host = Process.Start(start))
-        {
-            host.StandardInput.Write(input + "quit\n");
-            host.StandardInput.Close();
-            string output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
-            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
-        }
-    }
-
     [Fact]
     public void TheStartLoadsTheTablesLogsInOnTheDeviceAndOffersANewPlayerTheTutorialChoice()
     {

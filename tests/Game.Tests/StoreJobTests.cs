@@ -1,70 +1,24 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
+using static HostRun;
 
 /// <summary>The store's jobs and the maintenance, update and ban gate, each from the main menu by taps on the host.</summary>
 public class StoreJobTests
 {
-    const string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\n" +
-        "frames 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
-
-    static List<string> RunHost(string dataFolder, string input)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            UseShellExecute = false
-        };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(dataFolder);
-        using (Process host = Process.Start(start))
-        {
-            host.StandardInput.Write(input + "quit\n");
-            host.StandardInput.Close();
-            string output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
-            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
-        }
-    }
-
     /// <summary>A player who skipped the tutorial (500 soft, 50 hard currency), with the record changed as given
     /// before the next start.</summary>
     static string Player(Action<JsonObject> change = null)
     {
-        string folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-        RunHost(folder, SkipTutorial);
-        if (change != null)
-        {
-            string path = Path.Combine(folder, "GameSparksStandIn.json");
-            JsonObject record = JsonNode.Parse(File.ReadAllText(path)).AsObject();
-            change(record);
-            File.WriteAllText(path, record.ToJsonString());
-        }
-        return folder;
+        return NewPlayer(SkipTutorial, change);
     }
 
     static void HardCurrency(JsonObject record, int amount)
     {
         record["currency2"] = amount;
         record["custom"]["hardCurrency"] = amount;
-    }
-
-    /// <summary>The lines after the first one that equals marker.</summary>
-    static List<string> After(List<string> log, string marker)
-    {
-        int at = log.IndexOf(marker);
-        Assert.True(at >= 0, "missing: " + marker);
-        return log.Skip(at + 1).ToList();
-    }
-
-    static void NoException(List<string> log)
-    {
-        Assert.DoesNotContain(log, line => line.Contains("Exception") || line.StartsWith("tap: "));
     }
 
     [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,38 +8,11 @@ using GameSparks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static HostRun;
 
 public class ToolsJobTests
 {
-    const string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\n" +
-        "frames 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
     const string EnterName = "tap InputField.set_text Tester\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 20\n";
-
-    static string NewDevice()
-    {
-        return Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName());
-    }
-
-    /// <summary>Runs the host as its own process on a device whose data lies in dataFolder; answers its output lines.</summary>
-    static List<string> RunHost(string dataFolder, string input)
-    {
-        ProcessStartInfo start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            UseShellExecute = false
-        };
-        start.ArgumentList.Add(typeof(Host).Assembly.Location);
-        start.ArgumentList.Add(dataFolder);
-        using (Process host = Process.Start(start))
-        {
-            host.StandardInput.Write(input + "quit\n");
-            host.StandardInput.Close();
-            string output = host.StandardOutput.ReadToEnd();
-            host.WaitForExit();
-            return output.Split('\n').Select(line => line.TrimEnd('\r')).ToList();
-        }
-    }
 
     /// <summary>A fresh load of the game's assemblies: their statics start afresh, as in a new app process.</summary>
     class FreshApp : AssemblyLoadContext
