@@ -153,7 +153,8 @@ public static class Host
         if (arg != null)
         {
             Type type = method.GetParameters()[0].ParameterType;
-            values = new[] { type.IsEnum ? Enum.Parse(type, arg) : Convert.ChangeType(arg, type) };
+            // An object argument (as the editor's listener passes one) is named by its type: the newest live one.
+            values = new[] { typeof(Component).IsAssignableFrom(type) ? Find(arg) : type.IsEnum ? Enum.Parse(type, arg) : Convert.ChangeType(arg, type) };
         }
         Console.WriteLine("tap " + target + (arg == null ? "" : " " + arg));
         try

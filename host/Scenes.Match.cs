@@ -181,35 +181,56 @@ public static partial class HostScenes
 
     /// <summary>
     /// The tutorial mission's match holds the tutorial's controller with the editor's script: at the start the
-    /// match pauses, the player gets energy and the match resumes; a lost or drawn match is restarted.
+    /// match pauses, the instructor's box tells of energy and waits for a tap, the player gets energy, an indicator
+    /// points at the energy bar and the match resumes; a lost or drawn match hides the indicators and is restarted.
     /// </summary>
     static void TutorialMatch()
     {
+        // The dialog boxes lie on the match's canvas; each is made from the box prefab, with its heads.
+        DialogUIHandler dialogs = Object.FindObjectOfType<DialogUIHandler>();
+        dialogs.gameObject.AddComponent<Canvas>();
+        dialogs.DialogBoxPrefab = Prefab("DialogBoxPrefab", typeof(DialogBoxUIElementHandler));
+        TalkingHeads(dialogs.DialogBoxPrefab.GetComponent<DialogBoxUIElementHandler>());
+        // The indicators are made from their prefab under their own root on the in-match UI.
+        IngameUI ui = Object.FindObjectOfType<IngameUI>();
+        ui.UIElementConfigs = new List<UIElementConfig>
+        {
+            new UIElementConfig
+            {
+                Type = DynamicUIElementType.Indicator,
+                Prefab = Prefab("IndicatorPrefab", typeof(RectTransform), typeof(IndicatorUIElement)),
+                RootPos = Child("IndicatorRoot", ui.transform).AddComponent<RectTransform>()
+            }
+        };
+
         GameObject go = new GameObject("TutorialMatchController");
         go.SetActive(false);
         TutorialMatchController tutorial = go.AddComponent<TutorialMatchController>();
+        // The box's fields: its message, the head on the left, the box in the centre, closed once read.
         tutorial.SerializedNUFSteps = new List<SerialzedNUFStepData>
         {
-            Step("NUFStep1", new[] { TutorialMatchActionType.PauseMatch, TutorialMatchActionType.SetPlayerEnergy, TutorialMatchActionType.ResumeMatch },
-                new float[0], new[] { 0f, 7f }, new float[0]),
-            Step("NUFStep2", new[] { TutorialMatchActionType.RestartMatch }, new float[0])
+            Step("NUFStep1", new[] { TutorialMatchActionType.PauseMatch, TutorialMatchActionType.ShowDialogForNUFStep,
+                    TutorialMatchActionType.SetPlayerEnergy, TutorialMatchActionType.ShowIndicator, TutorialMatchActionType.ResumeMatch },
+                new object[0], new object[] { "nuf_1_energy", 0f, 1f, 1f }, new object[] { 0f, 7f }, new object[] { "energyBar", "energyHint" }, new object[0]),
+            Step("NUFStep2", new[] { TutorialMatchActionType.HideAllIndicators, TutorialMatchActionType.RestartMatch }, new object[0], new object[0])
         };
         tutorial.TimeLine = new List<TutorialTimeLineElement> { new TutorialTimeLineElement(0, "NUFStep1") };
         tutorial.EventListeners = new List<TutorialNUFStepEventListener>
         {
             new TutorialNUFStepEventListener { EventType = EventListenType.MatchLostOrDrawn, NUFStep = "NUFStep2", EventCallCount = 1 }
         };
-        tutorial.UISpots = new List<UISpot>();
+        tutorial.UISpots = new List<UISpot> { new UISpot { Id = "energyBar", RectTransform = ui.CommandPointsBar.gameObject.AddComponent<RectTransform>() } };
         go.SetActive(true);
     }
 
-    static SerialzedNUFStepData Step(string name, TutorialMatchActionType[] types, params float[][] fields)
+    /// <summary>A step of the script: its actions, each with its fields (texts and numbers).</summary>
+    static SerialzedNUFStepData Step(string name, TutorialMatchActionType[] types, params object[][] fields)
     {
         return new SerialzedNUFStepData
         {
             Name = name,
             Actions = types.Select(t => new TutorialMatchActionBase { Type = t }).ToList(),
-            SerializedFields = fields.Select(f => new NUFStepSerializedFields { Elements = f.Select(v => new SerializedField(v)).ToList() }).ToList()
+            SerializedFields = fields.Select(f => new NUFStepSerializedFields { Elements = f.Select(v => v is string ? new SerializedField((string)v) : new SerializedField((float)v)).ToList() }).ToList()
         };
     }
 

@@ -97,18 +97,27 @@ public class MatchJobTests
     [Fact]
     public void TheTutorialMatchRunsItsScriptedStepsAndRestartsAfterADraw()
     {
-        List<string> log = RunHost("tap SkipTutorialPopupHandler.OnOkBtnClicked\nframes 9300\n",
+        const string Tap = "tap DialogUIHandler.ProcessNextStep DialogBoxUIElementHandler";
+        List<string> log = RunHost("tap SkipTutorialPopupHandler.OnOkBtnClicked\nframes 400\n" + Tap + "\nframes 9300\n" + Tap + "\nframes 5\n",
             Path.Combine(Path.GetTempPath(), "game-tests-" + Path.GetRandomFileName()));
 
         int at = After(log, 0, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
         at = After(log, at, "Starting Match");
-        // The pause ran first; the energy and the resume follow it in order.
+        // The pause ran first; the instructor's box waits for the player's tap, then the energy, the indicator
+        // and the resume follow in order.
+        at = After(log, at, "Activating action with type: ShowDialogForNUFStep");
+        at = After(log, at, Tap);
         at = After(log, at, "Activating action with type: SetPlayerEnergy");
+        at = After(log, at, "Activating action with type: ShowIndicator");
         at = After(log, at, "Activating action with type: ResumeMatch");
         at = After(log, at, "Going into Overtime: 60");
         at = After(log, at, "Won? False");
+        // The indicators are hidden, then the match restarts.
+        at = After(log, at, "Activating action with type: RestartMatch");
         at = After(log, at, "[Engine] Loading scene 12 'ReturnFromMatch'");
         at = After(log, at, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
+        at = After(log, at, "Activating action with type: ShowDialogForNUFStep");
+        at = After(log, at, Tap);
         After(log, at, "Activating action with type: SetPlayerEnergy");
     }
 
