@@ -69,13 +69,7 @@ public class MatchJobTests
     public void TheTutorialMatchRunsItsScriptedStepsAndRestartsAfterADraw()
     {
         const string Tap = "tap DialogUIHandler.ProcessNextStep DialogBoxUIElementHandler";
-        List<string> log = RunHost("tap SkipTutorialPopupHandler.OnOkBtnClicked
-frames 400
-" + Tap + "
-frames 9300
-" + Tap + "
-frames 5
-", NewDevice());
+        List<string> log = RunHost("tap SkipTutorialPopupHandler.OnOkBtnClicked\nframes 400\n" + Tap + "\nframes 9300\n" + Tap + "\nframes 5\n", NewDevice());
 
         int at = After(log, 0, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
         at = After(log, at, "Starting Match");
