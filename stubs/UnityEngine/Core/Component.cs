@@ -155,11 +155,6 @@ namespace UnityEngine
             Engine.StopCoroutines(this, c => c.methodName == methodName);
         }
 
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this, c => true);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Engine.AddInvoke(this, methodName, time, -1f);
@@ -185,10 +180,6 @@ namespace UnityEngine
             return Engine.IsInvoking(this, methodName);
         }
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class ScriptableObject : Object

@@ -192,8 +192,6 @@ namespace UnityEngine
             get { return isDone ? 1f : 0f; }
         }
 
-        public bool allowSceneActivation { get; set; } = true;
-
         public event Action<AsyncOperation> completed;
 
         internal void Complete()

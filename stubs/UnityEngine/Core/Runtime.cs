@@ -17,8 +17,6 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-
         internal static void Advance(float step)
         {
             frameCount++;
@@ -243,11 +241,6 @@ namespace UnityEngine
         public static bool HasKey(string key)
         {
             return s_values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            s_values.Remove(key);
         }
 
         public static void DeleteAll()
