@@ -179,7 +179,6 @@ namespace UnityEngine
         {
             return Engine.IsInvoking(this, methodName);
         }
-
     }
 
     public class ScriptableObject : Object
