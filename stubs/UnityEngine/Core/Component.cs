@@ -174,11 +174,6 @@ namespace UnityEngine
         {
             Engine.CancelInvokes(this, methodName);
         }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.IsInvoking(this, methodName);
-        }
     }
 
     public class ScriptableObject : Object
