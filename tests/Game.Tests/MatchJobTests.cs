@@ -18,6 +18,19 @@ public class MatchJobTests
     }
 
     [Fact]
+    public void TheMenusConditionalHintsAreMarkedDoneAtTheServiceAndComeBackOnTheNextStart()
+    {
+        string device = NewDevice();
+        List<string> first = HostRun.RunHost(device, SkipTutorial + NameAndClanHints);
+        List<string> second = HostRun.RunHost(device, "");
+
+        Assert.Contains(first, line => line.Contains("\"eventKey\":\"CC_UpdateConditionalTutorial\",\"tutorialID\":\"ct_005\",\"played\":\"1\""));
+        Assert.Contains(first, line => line.Contains("\"eventKey\":\"CC_UpdateConditionalTutorial\",\"tutorialID\":\"ct_006\",\"played\":\"1\""));
+        int asked = second.FindIndex(line => line.Contains("\"eventKey\":\"CC_GetAllCompletedConditionalTutorials\""));
+        Assert.Contains(second.Skip(asked), line => line.StartsWith("[GameSparks] answer {\"scriptData\":{\"result\":[\"ct_005\",\"ct_006\"]}"));
+    }
+
+    [Fact]
     public void ACampaignMissionAgainstTheAIRunsToTimeUpAndOvertimeThenReturnsToTheCampaignMap()
     {
         List<string> log = RunHost("tap FightScreenHandler.OnStartSinglePlayer\nframes 60\ntap CampaingMapUIHandler.ShowMissionDetails\n" +
