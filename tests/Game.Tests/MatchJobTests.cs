@@ -194,27 +194,11 @@ public class MatchJobTests
 }
 
 // Rules of the match, through the game's own classes on plain players.
-public class MatchRuleTests : RuleTestBase, System.IDisposable
+public class MatchRuleTests : MatchRuleTestBase
 {
-    readonly Level level;
-
     public MatchRuleTests()
     {
-        GameObject go = new GameObject("Level");
-        go.SetActive(false);
-        level = go.AddComponent<Level>();
-        typeof(Level).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, level);
-        GameObject manager = new GameObject("GameManager");
-        manager.SetActive(false);
-        typeof(GameManager).GetProperty("Instance").SetValue(null, manager.AddComponent<GameManager>());
         level.Players = new List<Player> { NewPlayer(PlayerSlot.Player1), NewPlayer(PlayerSlot.Player2) };
-    }
-
-    public new void Dispose()
-    {
-        typeof(Level).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        typeof(GameManager).GetProperty("Instance").SetValue(null, null);
-        base.Dispose();
     }
 
     static Player NewPlayer(PlayerSlot slot)

@@ -5,27 +5,16 @@ using Xunit;
 
 // More rules of the match through the game's own classes: the AI side's card choice from its energy,
 // and an entity's health against its stat mods and shield.
-public class MatchRuleTests2 : RuleTestBase, System.IDisposable
+public class MatchRuleTests2 : MatchRuleTestBase, System.IDisposable
 {
-    readonly Level level;
-
     public MatchRuleTests2()
     {
-        GameObject go = new GameObject("Level");
-        go.SetActive(false);
-        level = go.AddComponent<Level>();
-        typeof(Level).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, level);
-        GameObject manager = new GameObject("GameManager");
-        manager.SetActive(false);
-        typeof(GameManager).GetProperty("Instance").SetValue(null, manager.AddComponent<GameManager>());
         NewAppData().playerProfile = new ProfileData();
         GameManager.Instance.CurrentMatchConfig = new MatchConfig(string.Empty, "Arena1_Match", MatchMode.PvP, GameMode.Random, MatchType.MultiplayerVsNPC);
     }
 
     public new void Dispose()
     {
-        typeof(Level).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        typeof(GameManager).GetProperty("Instance").SetValue(null, null);
         SpawnFormationsLevelDefinition.instance = null;
         base.Dispose();
     }

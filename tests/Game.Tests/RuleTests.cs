@@ -34,6 +34,30 @@ public abstract class RuleTestBase : IDisposable
     }
 }
 
+// A match's Level and GameManager, inactive (no Awake), set as the singletons the match code reads.
+public abstract class MatchRuleTestBase : RuleTestBase, IDisposable
+{
+    protected readonly Level level;
+
+    protected MatchRuleTestBase()
+    {
+        GameObject go = new GameObject("Level");
+        go.SetActive(false);
+        level = go.AddComponent<Level>();
+        typeof(Level).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, level);
+        GameObject manager = new GameObject("GameManager");
+        manager.SetActive(false);
+        typeof(GameManager).GetProperty("Instance").SetValue(null, manager.AddComponent<GameManager>());
+    }
+
+    public new void Dispose()
+    {
+        typeof(Level).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(GameManager).GetProperty("Instance").SetValue(null, null);
+        base.Dispose();
+    }
+}
+
 public class StatModRuleTests : RuleTestBase
 {
     static readonly OriginDefinition Origin = OriginDefinition.GetStandardUndefinedOrigin();
