@@ -25,7 +25,7 @@ public class ClanJobTests
             record["custom"]["username"] = "Alice";
             record["custom"]["trophies"] = 500;
             record["custom"]["cardCollection"]["ud_1_01"]["owned"] = 3;
-            record["completedConditionalTutorials"] = new JsonArray("ct_001", "ct_002", "ct_003", "ct_005", "ct_006", "ct_007", "ct_008");
+            record["completedConditionalTutorials"] = new JsonArray("ct_001", "ct_005", "ct_006");
         });
     }
 
