@@ -1,5 +1,6 @@
 // Stand-in for the game's GameSparks server (outside service): the clan events, answered from the player's record
-// (the player's own clan, kept as the requests send it) and from the seed's clans and players.
+// (the player's own clan, kept as the requests send it) and from the seed's clans and players. It keeps one rule
+// of the game's tables: creating a clan costs the player GlobalVariables' clanCreationCost in hard currency.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +12,9 @@ namespace GameSparks
     /// The record's "clan" is the player's clan: its fields as ClanData reads them, "members" (player ids, the
     /// player's own among them) and "news" (entries as CC_GetClanNews answers them). The seed's "clanSeed" holds
     /// "players" (profiles by id), "clans" (the other clans, in the same layout), "newClan" (the fields and seed
-    /// members a created clan starts with) and "giftRequestAmount" (the cards a gift request asks for).
+    /// members a created clan starts with), "store" and "barracks" (the clan store and barracks a clan the player
+    /// enters starts with, kept in the record's "clanStore" and "clanBarracks") and "giftRequestAmount" (the cards
+    /// a gift request asks for).
     /// </summary>
     public static partial class GameSparksStandInService
     {
@@ -119,9 +122,15 @@ namespace GameSparks
             return role < 0 ? 3 : role;
         }
 
-        /// <summary>Makes the clan the player's own (null: none), and keeps its id in the player's profile.</summary>
+        /// <summary>Makes the clan the player's own (null: none), and keeps its id in the player's profile. A clan the
+        /// player enters comes with the seed's store and barracks.</summary>
         static Dictionary<string, object> SetClan(Dictionary<string, object> clan)
         {
+            if (clan != OwnClan())
+            {
+                Record["clanStore"] = clan == null ? null : ReadObject(GSJson.Write(Value(ClanSeed, "store"), false));
+                Record["clanBarracks"] = clan == null ? null : ReadObject(GSJson.Write(Value(ClanSeed, "barracks"), false));
+            }
             Record["clan"] = clan;
             Profile["clanID"] = clan == null ? "" : clan["clanID"];
             return Script("result", new Dictionary<string, object> { { "clanID", Profile["clanID"] } });
@@ -137,14 +146,44 @@ namespace GameSparks
             return entry;
         }
 
-        /// <summary>"cr" makes a clan led by the player, with the seed's members; "ed" changes the player's clan.
-        /// Either keeps the name, description, emblem, trophy minimum and privacy as sent.</summary>
+        /// <summary>Tells the clan's chat of a change to the clan: the body's type with the clan's fields named. A
+        /// kept one is a news entry too.</summary>
+        static void PushClanUpdate(Dictionary<string, object> clan, Dictionary<string, object> body, bool keep, params string[] fields)
+        {
+            body["clanData"] = fields.ToDictionary(f => f, f => clan[f]);
+            Dictionary<string, object> entry = keep ? AddNews(clan, "", GSJson.Write(body, false))
+                : new Dictionary<string, object> { { "id", Guid.NewGuid().ToString("N") }, { "header", "" }, { "body", GSJson.Write(body, false) } };
+            PushMessage(new Dictionary<string, object>
+            {
+                { "@class", ".TeamChatMessage" }, { "chatMessageId", entry["id"] }, { "who", entry["header"] }, { "message", entry["body"] }
+            });
+        }
+
+        /// <summary>Tells the client the profile's fields named, as they now stand.</summary>
+        static void PushProfileUpdate(params string[] fields)
+        {
+            PushMessage(new Dictionary<string, object>
+            {
+                { "@class", ".ScriptMessage" },
+                { "data", new Dictionary<string, object> { { "msgType", "ProfileUpdated" }, { "profileData", fields.ToDictionary(f => f, f => Profile[f]) } } }
+            });
+        }
+
+        /// <summary>"cr" makes a clan led by the player, with the seed's members, for the creation cost; "ed" changes
+        /// the player's clan. Either keeps the name, description, emblem, trophy minimum and privacy as sent.</summary>
         static Dictionary<string, object> UpsertClan(Dictionary<string, object> a)
         {
             Dictionary<string, object> clan = OwnClan();
             string playerId = (string)Field("playerId");
             if ((string)Value(a, "commandType") == "cr")
             {
+                int cost = Int(Table("GlobalVariables").First(r => Equals(r["uniqueID"], "clanCreationCost"))["Value"]);
+                if (Currency(2) < cost)
+                {
+                    return Error("currency2", "NOT_ENOUGH");
+                }
+                SetCurrency(2, Currency(2) - cost);
+                PushProfileUpdate("hardCurrency");
                 clan = ReadObject(GSJson.Write(Value(ClanSeed, "newClan") ?? new Dictionary<string, object>(), false));
                 List<object> members = new List<object> { playerId };
                 members.AddRange(Value(clan, "members") as List<object> ?? new List<object>());

@@ -2,6 +2,7 @@
 // profiles, achievement steps, the inbox and the clan city), answered from the one player's record.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GameSparks.Core;
 
 namespace GameSparks
@@ -10,6 +11,10 @@ namespace GameSparks
     /// The clan city reads the record's "clan" (ClanData's layout, with its "buildingPlots"), "clanStore"
     /// (ClanStoreData's layout) and "clanBarracks" (ClanBarracks' layout). The season and the NPCs of the
     /// ladder are server data: the record's "answers" hold them (CC_GetSeasonInfo, CC_GetNPCLeaderboard).
+    /// The clan city keeps the rules of the game's tables, as the client shows and checks them: a harvest yields
+    /// what clanFarmDataMatrix's row has filled since the harvest timer; a donation is clanDonationData's row; a
+    /// clan store item costs ClanStore's price and priceIncrease; a build costs the matrix row's upgCostSC and
+    /// lasts its upgTime hours. A reward box (rewardData's "lb") opens as CC_OpenLuckyBox opens one.
     /// </summary>
     public static partial class GameSparksStandInService
     {
@@ -22,10 +27,9 @@ namespace GameSparks
             EventHandlers["CC_ClaimInboxItem"] = SocialClaimInboxItem;
             EventHandlers["CC_DeleteInboxItem"] = a => SocialMarkMail(a, "deleted");
             EventHandlers["CC_UnlockClanFarm"] = SocialUnlockClanFarm;
-            EventHandlers["CC_HarvestClanFarm"] = a => SocialFarmAnswer(a);
+            EventHandlers["CC_HarvestClanFarm"] = SocialHarvestClanFarm;
             EventHandlers["CC_RushClanFarm"] = a => SocialFarmAnswer(a);
-            EventHandlers["CC_DonateClanCurrency"] = a => SocialClan() == null ? Error("clan", "NOT_IN_CLAN")
-                : Script("result", new Dictionary<string, object> { { "donationID", Value(a, "donationID") } });
+            EventHandlers["CC_DonateClanCurrency"] = SocialDonateClanCurrency;
             EventHandlers["CC_GetClanStoreData"] = a => Script("result", SocialStoreAnswer());
             EventHandlers["CC_PurchaseClanStoreItem"] = SocialPurchaseClanStoreItem;
             EventHandlers["CC_GetClanBarracks"] = a => Script("result", new Dictionary<string, object> { { "barracks", Field("clanBarracks") } });
@@ -153,28 +157,121 @@ namespace GameSparks
             return null;
         }
 
-        /// <summary>Harvest and rush answer the farm as the record holds it: what they yield and cost is the server's rule.</summary>
+        /// <summary>A rush answers the farm as the record holds it: what it costs is not kept here.</summary>
         static Dictionary<string, object> SocialFarmAnswer(Dictionary<string, object> attributes)
         {
             Dictionary<string, object> farm = SocialFarm(Value(attributes, "farmID") as string, -1);
             return farm == null ? Error("farmID", "NOT_FOUND") : Script("result", farm);
         }
 
-        /// <summary>Keeps the farm type the client chose for the plot (type 0 asks for an upgrade and changes no type).</summary>
+        /// <summary>The farm table's row of that level for a farm type (ClanFarmType's XP, gold and chest farms are
+        /// "xp", "sc" and "card"; no type: the first row of that level).</summary>
+        static Dictionary<string, object> SocialFarmRow(int farmType, int level)
+        {
+            string type = farmType >= 2 && farmType <= 4 ? new[] { "xp", "sc", "card" }[farmType - 2] : null;
+            return Table("clanFarmDataMatrix").FirstOrDefault(r => Int(r["farmLevel"]) == level && (farmType == 0 || Equals(r["farmType"], type)));
+        }
+
+        /// <summary>The farm yields what it has filled, as the client counts it: max in max / production hours, until
+        /// the harvest timer. A gold farm's yield is the player's soft currency, an XP farm's the player's XP (a chest
+        /// farm's box is not rolled here); the clan gains the row's clanXPawarded and the timer starts a new fill.</summary>
+        static Dictionary<string, object> SocialHarvestClanFarm(Dictionary<string, object> attributes)
+        {
+            Dictionary<string, object> farm = SocialFarm(Value(attributes, "farmID") as string, -1);
+            Dictionary<string, object> row = farm == null ? null : SocialFarmRow(Int(farm["farmType"]), Int(farm["level"]));
+            if (row == null)
+            {
+                return Error("farmID", "NOT_FOUND");
+            }
+            double fillHours = (double)Int(row["max"]) / Int(row["production"]);
+            string timer = Value(farm, "myHarvestTimer") as string;
+            double leftHours = string.IsNullOrEmpty(timer) ? fillHours : Math.Max(0, (DateTime.Parse(timer) - DateTime.Now).TotalHours);
+            int amount = (int)Math.Floor((fillHours - leftHours) * Int(row["production"]));
+            if (Int(farm["farmType"]) == 3)
+            {
+                SetCurrency(1, Currency(1) + amount);
+                PushProfileUpdate("softCurrency");
+            }
+            else if (Int(farm["farmType"]) == 2)
+            {
+                Profile["xp"] = Int(Value(Profile, "xp")) + amount;
+                PushProfileUpdate("xp");
+            }
+            Dictionary<string, object> clan = SocialClan();
+            clan["clanXP"] = Int(Value(clan, "clanXP")) + Int(row["clanXPawarded"]);
+            farm["myHarvestTimer"] = DateTime.UtcNow.AddHours(fillHours).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            PushClanUpdate(clan, new Dictionary<string, object> { { "type", "ClanFarmUpdate" }, { "farmID", farm["farmID"] } }, false, "buildingPlots", "clanXP");
+            return Script("result", farm);
+        }
+
+        /// <summary>Builds on the plot, paid from the clan's currency: a type chosen for an empty plot costs that type's
+        /// level 1 row, a farm's new type (isChangingType) its row at the farm's level, an upgrade (type 0) the next
+        /// level's first row, as the client shows them; the plot builds for the row's upgTime hours.</summary>
         static Dictionary<string, object> SocialUnlockClanFarm(Dictionary<string, object> attributes)
         {
-            Dictionary<string, object> plot = SocialFarm(null, Convert.ToInt32(Value(attributes, "plotIndex")));
-            if (plot == null)
+            Dictionary<string, object> clan = SocialClan();
+            Dictionary<string, object> plot = SocialFarm(null, Int(Value(attributes, "plotIndex")));
+            int farmType = Int(Value(attributes, "farmType"));
+            bool changing = (Value(attributes, "isChangingType") as string) == "1";
+            Dictionary<string, object> row = plot == null ? null
+                : SocialFarmRow(farmType, farmType == 0 ? Int(plot["level"]) + 1 : changing ? Int(plot["level"]) : 1);
+            if (row == null)
             {
                 return Error("plotIndex", "NOT_FOUND");
             }
-            int farmType = Convert.ToInt32(Value(attributes, "farmType"));
+            int cost = Int(row["upgCostSC"]);
+            if (Int(Value(clan, "clanCurrency")) < cost)
+            {
+                return Error("clanCurrency", "NOT_ENOUGH");
+            }
+            clan["clanCurrency"] = Int(clan["clanCurrency"]) - cost;
             if (farmType != 0)
             {
                 plot["farmType"] = farmType;
             }
-            plot["isChangingType"] = (Value(attributes, "isChangingType") as string) == "1";
+            plot["isChangingType"] = changing;
+            plot["upgradeTimer"] = DateTime.UtcNow.AddHours(Int(row["upgTime"])).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            PushClanUpdate(clan, new Dictionary<string, object> { { "type", "ClanFarmUpdate" }, { "farmID", plot["farmID"] } }, false, "buildingPlots", "clanCurrency");
             return Script("result", plot);
+        }
+
+        /// <summary>A donation of the clan donation table: the player gives its donateSCAmount to the clan's currency,
+        /// the clan gains its clanXP (the clan's news tells of it) and the player gets its reward's box.</summary>
+        static Dictionary<string, object> SocialDonateClanCurrency(Dictionary<string, object> attributes)
+        {
+            Dictionary<string, object> clan = SocialClan();
+            Dictionary<string, object> row = Table("clanDonationData").FirstOrDefault(r => Equals(r["uniqueID"], Value(attributes, "donationID")));
+            if (clan == null || row == null)
+            {
+                return Error("donationID", "NOT_FOUND");
+            }
+            int amount = Int(row["donateSCAmount"]);
+            if (Currency(1) < amount)
+            {
+                // The client reads the refusal's BackendErrorCode (13: not enough currency).
+                Dictionary<string, object> refusal = Error("currency1", "NOT_ENOUGH");
+                refusal["scriptData"] = new Dictionary<string, object> { { "result", new Dictionary<string, object> { { "errorCode", 13 } } } };
+                return refusal;
+            }
+            SetCurrency(1, Currency(1) - amount);
+            PushProfileUpdate("softCurrency");
+            clan["clanCurrency"] = Int(Value(clan, "clanCurrency")) + amount;
+            clan["clanXP"] = Int(Value(clan, "clanXP")) + Int(row["clanXP"]);
+            PushClanUpdate(clan, new Dictionary<string, object> { { "type", "ClanDonation" }, { "playerID", Field("playerId") }, { "playerName", PlayerName }, { "amount", amount } },
+                true, "clanCurrency", "clanXP");
+            return Script("result", new Dictionary<string, object> { { "donationID", row["uniqueID"] }, { "luckyBoxData", SocialRewardBox(row["reward"]) } });
+        }
+
+        /// <summary>The box a reward of the reward table gives, opened as CC_OpenLuckyBox opens one (null: no box).</summary>
+        static object SocialRewardBox(object rewardId)
+        {
+            Dictionary<string, object> reward = Table("rewardData").FirstOrDefault(r => Equals(r["uniqueID"], rewardId));
+            if (reward == null || !Equals(reward["type"], "lb"))
+            {
+                return null;
+            }
+            Dictionary<string, object> opened = EventHandlers["CC_OpenLuckyBox"](new Dictionary<string, object> { { "idBox", reward["itemID"] }, { "boxSlot", -1 } });
+            return Value((Dictionary<string, object>)opened["scriptData"], "result");
         }
 
         static Dictionary<string, object> SocialStoreAnswer()
@@ -187,24 +284,53 @@ namespace GameSparks
             return answer;
         }
 
-        /// <summary>Counts the purchase in the store's item status and answers the store and the balances as the
-        /// record holds them; prices are the server's rule.</summary>
+        /// <summary>An item of the clan store table, up to timesOffered: it costs its price and priceIncrease for each
+        /// one bought before, from the player's soft or hard currency (the clan's for "clanSC"), and gives the player
+        /// its playerReward (that card, amount times; a box reward's box). The clan members' reward is not kept here.</summary>
         static Dictionary<string, object> SocialPurchaseClanStoreItem(Dictionary<string, object> attributes)
         {
             Dictionary<string, object> store = Field("clanStore") as Dictionary<string, object>;
+            Dictionary<string, object> clan = SocialClan();
             string itemID = Value(attributes, "storeItemID") as string;
-            if (store == null || itemID == null)
+            Dictionary<string, object> row = Table("ClanStore").FirstOrDefault(r => Equals(r["uniqueID"], itemID));
+            if (store == null || clan == null || row == null)
             {
                 return Error("storeItemID", "NOT_FOUND");
             }
             Dictionary<string, object> status = Value(store, "itemStatus") as Dictionary<string, object> ?? new Dictionary<string, object>();
             Dictionary<string, object> item = Value(status, itemID) as Dictionary<string, object> ?? new Dictionary<string, object>();
-            item["purchaseCount"] = Convert.ToInt32(Value(item, "purchaseCount") ?? 0) + 1;
+            int bought = Int(Value(item, "purchaseCount"));
+            int price = Int(row["price"]) + bought * Int(row["priceIncrease"]);
+            string currency = (string)row["currencyType"];
+            int balance = currency == "clanSC" ? Int(Value(clan, "clanCurrency")) : Currency(currency == "hc" ? 2 : 1);
+            if (bought >= Int(row["timesOffered"]) || balance < price)
+            {
+                return Error("storeItemID", "NOT_AVAILABLE");
+            }
+            if (currency == "clanSC")
+            {
+                clan["clanCurrency"] = balance - price;
+                PushClanUpdate(clan, new Dictionary<string, object> { { "type", "GeneralClanUpdate" } }, false, "clanCurrency");
+            }
+            else
+            {
+                SetCurrency(currency == "hc" ? 2 : 1, balance - price);
+            }
+            item["purchaseCount"] = bought + 1;
             status[itemID] = item;
             store["itemStatus"] = status;
             Dictionary<string, object> answer = SocialStoreAnswer();
-            answer["balance"] = new Dictionary<string, object> { { "sc", Field("currency1") ?? 0 }, { "hc", Field("currency2") ?? 0 } };
-            answer["cost"] = new Dictionary<string, object> { { "sc", 0 }, { "hc", 0 } };
+            string reward = (string)row["playerReward"];
+            if (Equals(row["type"], "card"))
+            {
+                answer["updatedCardCollection"] = new Dictionary<string, object> { { reward, StoreAddCards(reward, Int(row["amount"])) } };
+            }
+            else
+            {
+                answer["luckyBoxData"] = SocialRewardBox(reward);
+            }
+            answer["balance"] = new Dictionary<string, object> { { "sc", Currency(1) }, { "hc", Currency(2) } };
+            answer["cost"] = new Dictionary<string, object> { { "sc", currency == "sc" ? price : 0 }, { "hc", currency == "hc" ? price : 0 } };
             return Script("result", answer);
         }
 

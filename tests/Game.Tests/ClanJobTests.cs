@@ -42,15 +42,21 @@ public class ClanJobTests
     {
         List<string> log = Play(Create + "tree ClanInfoHeader\ntap ClanInfoHeader.ShowClanInfo\nframes 10\ntap ClanInfoPopup.OnButtonPress edit\n" +
             "type clanDescriptionIF We play every day\ntap ClanCreatePopup.UpdateTrophiesNeeded 0.1\ntap ClanCreatePopup.OnButtonPress create\nframes 20\n" +
-            "tap ClanInfoHeader.ShowClanInfo\nframes 10\ntree ClanInfoPopup\n");
+            "tap ClanInfoHeader.ShowClanInfo\nframes 10\ntree ClanInfoPopup\n" +
+            "tap ClanScreenHandler.OnButtonPress city\nframes 10\ntap ClanBuilding.BuildingClick\nframes 5\ntap ClanCityUIHandler.OnButtonPress barracks\nframes 5\n");
 
         NoException(log);
         Assert.Contains(log, line => line.Contains("\"eventKey\":\"CC_UpsertClan\",\"clanName\":\"Red Foxes\"") && line.Contains("\"commandType\":\"cr\""));
+        // The creation costs the 50 credits the popup shows (the global variables' clanCreationCost).
+        Assert.Contains(log, line => line.Contains("\"profileData\":{\"hardCurrency\":0}"));
         Assert.Contains("    clanNameTF: Red Foxes", After(log, "tree ClanInfoHeader"));
         Assert.Contains(log, line => line.Contains("\"clanDesc\":\"We play every day\",\"emblemID\":0,\"minTrophies\":400") && line.Contains("\"commandType\":\"ed\""));
         List<string> info = After(log, "tree ClanInfoPopup");
         Assert.Contains("    clanDescriptionTF: We play every day", info);
         Assert.Contains("    clanTrophiesNeededTF: 400", info);
+        // The new clan's city opens its store and barracks.
+        Assert.Contains(log, line => line.StartsWith("[GameSparks] answer") && line.Contains("\"storeData\":{\"storeID\""));
+        Assert.Contains(log, line => line.StartsWith("[GameSparks] answer") && line.Contains("\"barracks\":{\"cardCollection\""));
     }
 
     [Fact]
@@ -58,9 +64,11 @@ public class ClanJobTests
     {
         List<string> log = Play(ToClan + "tap ClanScreenHandler.OnButtonPress join\nframes 5\ntree ClanSelectPopup\ntype clanSearchField alpha\n" +
             "tap ClanSelectPopup.OnButtonPress search\nframes 5\ntree ClanSelectPopup\ntap ClanScrollerEntry.OnClick\nframes 5\n" +
-            "tap ClanInfoPopup.OnButtonPress join\nframes 20\ntree ClanInfoHeader\n");
+            "tap ClanInfoPopup.OnButtonPress join\nframes 20\ntree ClanInfoHeader\ntap ClanScreenHandler.OnButtonPress city\nframes 10\n");
 
+        // Nothing faults, in the clan's city either.
         NoException(log);
+        Assert.Contains("[Engine] Loading scene 8 'ClanCityScene' (Additive)", log);
         Assert.Contains(log, line => line.StartsWith("[GameSparks] request") && line.Contains("CC_GetClanList"));
         List<string> list = After(log, "tree ClanSelectPopup");
         Assert.Equal(new[] { "Alpha Wolves", "Iron Guard" }, list.TakeWhile(line => !line.StartsWith("type")).Where(line => line.Contains("clanNameTF")).Select(line => line.Split(": ")[1]));

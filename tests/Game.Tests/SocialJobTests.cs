@@ -11,14 +11,18 @@ using static HostRun;
 public class SocialJobTests
 {
     /// <summary>
-    /// A player who skipped the tutorial and is a co-leader of a clan (as the server's record holds it): the clan
-    /// with its three plots (an empty one, a locked one and a full gold farm), its store and its barracks.
+    /// A player named Alice with 1000 soft currency, who skipped the tutorial (its box waits in the first slot) and
+    /// is a co-leader of a clan (as the server's record holds it): the clan with its 1500 gold and three plots (an
+    /// empty one, a locked one and a full level 1 gold farm), its store and its barracks.
     /// </summary>
     static string ClanMember()
     {
         return NewPlayer(SkipTutorial, record =>
         {
             string me = (string)record["playerId"];
+            record["custom"]["username"] = "Alice";
+            record["currency1"] = 1000;
+            record["custom"]["softCurrency"] = 1000;
             record["custom"]["clanID"] = "cl_home";
             record["clan"] = JsonNode.Parse("{\"clanID\":\"cl_home\",\"clanName\":\"Home Guard\",\"ownerID\":\"p_lead\",\"emblemID\":1,\"maxPlayerCount\":50," +
                 "\"clanXP\":100,\"clanAbilities\":1,\"clanCurrency\":1500,\"clanStoreOpenTime\":\"2020-01-01T00:00:00\"," +
@@ -57,30 +61,34 @@ public class SocialJobTests
     }
 
     [Fact]
-    public void TheClanCityHarvestsChangesAFarmDonatesAndOpensTheStoreAndTheBarracks()
+    public void TheClanCityHarvestsChangesAFarmAndTakesADonationByTheClanTables()
     {
+        // The clan member starts on the fight screen behind the hint to unlock the box; the clan button then opens the city.
         string folder = ClanMember();
-        List<string> log = RunHost(folder, "tap ClanScreenHandler.OnButtonPress city\nframes 10\n" +
-            "tap BuildingPlotUIButtonHandler.OnCollectClicked\nframes 5\n" +
+        List<string> jobs = From(RunHost(folder, "tap LootBoxUnlockDisplay.OnClick\ntap LootBoxInfoAndUnlockPopupHandler.OnButtonPressed\nframes 20\n" +
+            "tap UIManager.OnButtonPressed 1\nframes 20\ntap BuildingPlotUIButtonHandler.OnCollectClicked\nframes 5\n" +
             "tap BuildingPlotUIButtonHandler.OnClick\ntap BuildingInfoPopupHandler.ChangeButtonPressed\nframes 2\ntap FarmTypeButton.OnClick\nframes 5\n" +
-            "tap ClanCityUIHandler.OnButtonPress donateSC\ntap ClanCurrencyDonationButton.OnClick\ntap PurchaseConfirmationHandler.OnConfirm false\nframes 5\n" +
-            "tap ClanBuilding.BuildingClick\nframes 5\n" +
-            "tap ClanCityUIHandler.OnButtonPress barracks\nframes 5\nscenes\n");
+            "tree ClanCityInfoDisplayHandler\ntap ClanCityUIHandler.OnButtonPress donateSC\ntap ClanCurrencyDonationButton.OnClick\n" +
+            "tap PurchaseConfirmationHandler.OnConfirm false\nframes 5\n"), "tap LootBoxUnlockDisplay.OnClick");
 
-        List<string> jobs = log.Skip(log.IndexOf("tap ClanScreenHandler.OnButtonPress city")).ToList();
-        Assert.DoesNotContain(jobs, line => line.Contains("Exception") || line.StartsWith("tap: "));
+        Assert.Contains(jobs, line => Sent(line, "CC_UpdateConditionalTutorial") && line.Contains("\"tutorialID\":\"ct_002\""));
         Assert.Contains("[Engine] Loading scene 8 'ClanCityScene' (Additive)", jobs);
-        // The full gold farm (plot 3) is harvested, then changed to a chest farm (the last type button) through its info popup's type buttons.
-        Assert.Contains(jobs, line => line.Contains("\"eventKey\":\"CC_HarvestClanFarm\",\"farmID\":\"farm_3\""));
-        Assert.Contains(jobs, line => line.Contains("\"eventKey\":\"CC_UnlockClanFarm\",\"plotIndex\":\"2\",\"farmType\":\"4\",\"isChangingType\":\"1\""));
-        Assert.Contains(jobs, line => line.StartsWith("[GameSparks] answer") && line.Contains("\"farmID\":\"farm_3\",\"farmType\":4"));
-        // A donation of the last option, then the transaction the client reports from its donation table.
-        Assert.Contains(jobs, line => line.Contains("\"eventKey\":\"CC_DonateClanCurrency\",\"donationID\":\"cd_4\""));
-        Assert.Contains(jobs, line => line.Contains("\"eventKey\":\"CC_SendTransactionData\",\"currencyUsed\":\"sc\",\"currencyAmount\":\"1000\""));
-        Assert.Contains(jobs, line => line.StartsWith("[GameSparks] answer") && line.Contains("\"storeData\":{\"storeID\":\"st_1\""));
-        Assert.Contains(jobs, line => line.StartsWith("[GameSparks] answer") && line.Contains("\"barracks\":{\"cardCollection\""));
-        Assert.Contains("scene 8 'ClanCityScene' (active)", jobs);
-        Assert.Contains("\"farmType\":4", File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")).Replace(" ", "").Replace("\n", ""));
+        // The full gold farm (plot 3) yields its row's 100 and 10 clan XP, and fills again in 10 hours.
+        Assert.Contains(jobs, line => Sent(line, "CC_HarvestClanFarm") && line.Contains("\"farmID\":\"farm_3\""));
+        Assert.Contains(jobs, line => line.Contains("\"profileData\":{\"softCurrency\":1100}"));
+        // It changes to a chest farm (the last type button) for the chest row's 1000 clan gold, building for 3600 hours.
+        Assert.Contains(jobs, line => Sent(line, "CC_UnlockClanFarm") && line.Contains("\"plotIndex\":\"2\",\"farmType\":\"4\",\"isChangingType\":\"1\""));
+        Assert.Contains("    clanCurrencyTF: 500", After(jobs, "tree ClanCityInfoDisplayHandler"));
+        // The last donation gives the clan 1000 gold and 100 XP, and the player its reward's box.
+        Assert.Contains(jobs, line => Sent(line, "CC_DonateClanCurrency") && line.Contains("\"donationID\":\"cd_4\""));
+        Assert.Contains(jobs, line => line.Contains("\"profileData\":{\"softCurrency\":100}"));
+        Assert.Contains("[Engine] Loading scene 3 'LuckyBoxScene' (Additive)", jobs);
+        JsonNode clan = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")))["clan"];
+        Assert.Equal((1500, 210), ((int)clan["clanCurrency"], (int)clan["clanXP"]));
+        JsonNode farm = clan["buildingPlots"][2];
+        Assert.Equal(4, (int)farm["farmType"]);
+        Assert.InRange((System.DateTime.Parse((string)farm["myHarvestTimer"]) - System.DateTime.Now).TotalHours, 9.9, 10);
+        Assert.InRange((System.DateTime.Parse((string)farm["upgradeTimer"]) - System.DateTime.Now).TotalHours, 3599.9, 3600);
     }
 
     [Fact]
@@ -177,7 +185,8 @@ public class SocialJobTests
     [Fact]
     public void TheClanStoreSellsACardThroughTheConfirmationPopup()
     {
-        List<string> jobs = From(RunHost(ClanMember(), "tap ClanScreenHandler.OnButtonPress city\nframes 10\ntap ClanBuilding.BuildingClick\nframes 5\n" +
+        string folder = ClanMember();
+        List<string> jobs = From(RunHost(folder, "tap ClanScreenHandler.OnButtonPress city\nframes 10\ntap ClanBuilding.BuildingClick\nframes 5\n" +
             "tap ClanShopCardHandler.OnClick\nframes 2\nshow PurchaseConfirmationHandler\ntap PurchaseConfirmationHandler.OnConfirm false\nframes 10\ntree ClanStoreHandler\n"),
             "tap ClanScreenHandler.OnButtonPress city");
 
@@ -187,6 +196,10 @@ public class SocialJobTests
         List<string> store = jobs.SkipWhile(line => line != "tree ClanStoreHandler").ToList();
         Assert.Contains("        priceTF: 110", store);
         Assert.Contains("        remainingInventoryTF: 2 !:remaining", store);
+        // The player paid the 100 and has the card.
+        JsonNode record = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")));
+        Assert.Equal(900, (int)record["currency1"]);
+        Assert.Equal(1, (int)record["custom"]["cardCollection"]["ud_1_05"]["owned"]);
     }
 
     [Fact]
