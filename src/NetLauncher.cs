@@ -546,6 +546,7 @@ public class NetLauncher : Photon.PunBehaviour
         }, () => {
 
         });
+        GameManager.Instance.LeaveMatch();
         GameManager.Instance.AfterMatchCleanup();
     }
     #endregion

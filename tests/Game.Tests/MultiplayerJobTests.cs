@@ -69,7 +69,7 @@ public class MultiplayerJobTests
         // Two lives lost before: this match, not won, takes the last one.
         EditRecord(device, json => json["myChallenge"]["remainingLives"] = 1);
         List<string> log = RunHost(device, ToChallenge + "show ChallengeButtonHandler\ntap ChallengesPopupHandler.OnButtonPress fight\nframes 9000\n" +
-            "tap MatchOverUIHandler.ReturnToMenu\nframes 300\nshow ChallengeEndedPopupHandler\n");
+            "tap MatchOverUIHandler.ReturnToMenu\nframes 300\nshow ChallengeEndedPopupHandler\ntap FightScreenHandler.OnButtonPressed news\nframes 10\n");
 
         // The challenge's tile shows the crate its wins have reached (lb_1: 40 soft currency, 4 cards) and what the next win adds (gold).
         at = After(log, 0, "show ChallengeButtonHandler");
@@ -88,17 +88,20 @@ public class MultiplayerJobTests
         at = After(log, at, "[GameSparks] answer {\"scriptData\":{\"result\":{\"ended\":true}}");
         at = After(log, at, "tap MatchOverUIHandler.ReturnToMenu");
         at = After(log, at, "[Engine] Loading scene 2 'IntroScene'");
-        // Back in the menu, the notice that the challenge has ended.
+        // Back in the menu, the notice that the challenge has ended; the crate the tile showed waits in the inbox.
         at = After(log, at, "show ChallengeEndedPopupHandler");
         Assert.Equal("  popup: shown", log[at + 1]);
+        at = After(log, at, "[GameSparks] answer {\"scriptData\":{\"result\":{\"mails\":[{");
+        Assert.Contains("\"title\":\"Weekly Challenge\",\"message\":\"\"", log[at]);
+        Assert.Contains("\"mailType\":\"item\",\"rewardID\":\"rw_lb_1\"", log[at]);
     }
 
     [Fact]
     public void AClanFriendlyBattleIsRequestedInItsRoomAndCancelledWhenNoGuestComesInTime()
     {
         List<string> log = RunHost(AtMenu(), JoinAlpha + "tap FriendlyBattlePopupHandler.Initialise\ntap FriendlyBattlePopupHandler/Dropdown.set_value 3\n" +
-            "show FriendlyBattlePopupHandler\ntap FriendlyBattlePopupHandler.OnFightButtonPressed\nframes 30\nshow ClanScreenHandler\nframes 1800\n" +
-            "show ClanScreenHandler\n");
+            "show FriendlyBattlePopupHandler\ntap FriendlyBattlePopupHandler.OnFightButtonPressed\nframes 30\nshow ClanScreenHandler\ntree ClanNewsDisplay\nframes 1800\n" +
+            "show ClanScreenHandler\nshow scrollerContent/FriendlyBattleRequestNewsEntry\n");
 
         // The clan header's friendly-battle button opens the popup: the fourth mode is Siege.
         int at = After(log, 0, "show FriendlyBattlePopupHandler");
@@ -112,18 +115,25 @@ public class MultiplayerJobTests
         at = After(log, at, "[Photon] OnCreatedRoom");
         at = After(log, at, "show ClanScreenHandler");
         Assert.Equal("  BtnFriendlyBattleReuqest: takes no taps", log[After(log, at, "  BtnFriendlyBattleReuqest:")]);
+        // The request stands last in the clan's news: the player's own, which only the player can cancel.
+        List<string> news = log.Skip(After(log, at, "tree ClanNewsDisplay")).TakeWhile(line => line != "show ClanScreenHandler").ToList();
+        Assert.Equal("        TxtsChallengerNames0: Bob1", news.Last(line => line.Contains("TxtsChallengerNames0: ")));
+        Assert.Equal("        BtnCancelChallenge", news.Last(line => line.Contains("Btn")));
         // No guest in WaitForFriendlyBattleMaxTime (60 s): the clan screen leaves the room and cancels the battle.
         at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_CancelFriendlyBattle\",\"battleId\":\"" + battleId + "\"}");
         at = After(log, at, "[Photon] OnDisconnectedFromPhoton");
         at = After(log, at, "show ClanScreenHandler");
         Assert.Equal("  BtnFriendlyBattleReuqest: takes taps", log[After(log, at, "  BtnFriendlyBattleReuqest:")]);
+        Assert.Equal("  bodyTF: \"!:ui_frbat_request_cancelled\"", log[After(log, at, "  bodyTF:")]);
     }
 
     [Fact]
     public void AClanMatesFriendlyBattleIsAcceptedFromTheNewsAndItsRoomRetriedUntilTheWaitRunsOut()
     {
         List<string> log = RunHost(AtMenu(), JoinAlpha + "tap FriendlyBattleRequestNewsEntry.OnAcceptChallengeBtnClicked\nframes 30\n" +
-            "show ClanScreenHandler\nframes 600\nshow ClanScreenHandler\n");
+            "show ClanScreenHandler\nframes 600\nshow ClanScreenHandler\nshow scrollerContent/FriendlyBattleRequestNewsEntry\n" +
+            "tap FriendlyBattlePopupHandler.Initialise\ntap FriendlyBattlePopupHandler.OnFightButtonPressed\nframes 30\n" +
+            "tap FriendlyBattleRequestNewsEntry.OnCancelChallengeBtnClicked\nframes 5\n");
 
         int at = After(log, 0, "tap FriendlyBattleRequestNewsEntry.OnAcceptChallengeBtnClicked");
         // Dan's request in the clan's news: battle fb_dan01, Siege.
@@ -139,12 +149,22 @@ public class MultiplayerJobTests
         // Each failed join is retried on the next frame while the timer runs (15 s of 30 frames), and none after it ran out.
         Assert.Equal(15 * 30, log.Skip(first).Take(cancel - first).Count(line => line.StartsWith("NetLauncher: Trying to find room for friendly battle")));
         Assert.DoesNotContain(log.Skip(cancel), line => line.StartsWith("NetLauncher: Trying to find room"));
-        at = After(log, cancel, "show ClanScreenHandler");
+        // The guest leaves Photon, and Dan's request shows cancelled in the news.
+        at = After(log, cancel, "[Photon] OnDisconnectedFromPhoton");
+        at = After(log, at, "show ClanScreenHandler");
         Assert.Equal("  BtnFriendlyBattleReuqest: takes taps", log[After(log, at, "  BtnFriendlyBattleReuqest:")]);
+        Assert.Equal("  bodyTF: \"!:ui_frbat_request_cancelled\"", log[After(log, at, "  bodyTF:")]);
+        // The player's own request then connects afresh and hosts its room; its Cancel in the news ends it.
+        at = After(log, at, "[GameSparks] answer {\"scriptData\":{\"battleId\":\"fb_");
+        string battleId = (string)JsonNode.Parse(log[at].Substring("[GameSparks] answer ".Length))["scriptData"]["battleId"];
+        at = After(log, at, "[Photon] OnJoinedLobby");
+        at = After(log, at, "[Photon] OnCreatedRoom");
+        at = After(log, at, "tap FriendlyBattleRequestNewsEntry.OnCancelChallengeBtnClicked");
+        Assert.Equal("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_CancelFriendlyBattle\",\"battleId\":\"" + battleId + "\"}", log[at + 1]);
     }
 
     [Fact]
-    public void AChallengeEntryThatIsNotFreeShowsItsPriceAndIsRefusedWithoutTheHardCurrency()
+    public void AChallengeEntryThatIsNotFreeShowsItsPriceIsRefusedWithoutTheHardCurrencyAndPaidWithIt()
     {
         string device = AtMenu();
         // The free entry used up; 5 hard currency, ch_1's entry costs 10.
@@ -163,6 +183,19 @@ public class MultiplayerJobTests
         at = After(log, at, "tree PopupMessageHandler");
         Assert.Contains("    bodyTF: Popup Text Out Of Credits", log.Skip(at));
         Assert.DoesNotContain(log, line => line.Contains("CC_JoinChallenge"));
+
+        // With 25 the entry is paid: the client reloads its balance, and the profile it saves after the match keeps the 15 left.
+        EditRecord(device, json =>
+        {
+            json["currency2"] = 25;
+            json["custom"]["hardCurrency"] = 25;
+        });
+        log = RunHost(device, ToChallenge + "tap ChallengesPopupHandler.OnButtonPress join\nframes 10\ntap ChallengesPopupHandler.OnButtonPress fight\n" +
+            "frames 9000\ntap MatchOverUIHandler.ReturnToMenu\nframes 60\n");
+        at = After(log, 0, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_GetCurrencies\"}");
+        Assert.Contains("\"hc\":15", log[After(log, at, "[GameSparks] answer {\"scriptData\":{\"result\":{\"currencies\":")]);
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateUserDataV3\"");
+        Assert.Contains("\"hardCurrency\":15,", log[at]);
     }
 }
 
