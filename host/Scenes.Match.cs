@@ -87,6 +87,7 @@ public static partial class HostScenes
     /// </summary>
     static void BuildMatch()
     {
+        MatchTools();
         Root(typeof(LevelRPCHandler), typeof(PhotonView));
         Build(Of(typeof(AlmeliaTrueSyncManager)), Of(typeof(SeededRandomizer)), Of(typeof(AnalyticsDataManager)),
             Of(typeof(MatchPhotonHandler), typeof(PhotonView)), Of(typeof(InputHandler)), Of(typeof(IngameUI)),

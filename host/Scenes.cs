@@ -53,6 +53,7 @@ public static partial class HostScenes
             MenuParts();
             SocialParts();
             MultiplayerParts();
+            DebugMenu();
         });
         Engine.RegisterScene(3, "LuckyBoxScene", () =>
         {
@@ -62,6 +63,7 @@ public static partial class HostScenes
         });
         RegisterMatchScenes();
         RegisterClanScenes();
+        RegisterToolScenes();
     }
 
     // The scenes of the match jobs and of the clan city, each in a file of its own (Scenes.<Area>.cs).

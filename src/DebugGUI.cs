@@ -47,6 +47,8 @@ public class DebugGUI : MonoBehaviour
 
     public void ToggleDebugMenue()
     {
+        SetDebugMenuState(!Content.activeSelf);
+        OnDebugGUIOpened();
     }
 
     private void SetDebugMenuState(bool newState)
