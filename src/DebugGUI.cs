@@ -48,7 +48,8 @@ public class DebugGUI : MonoBehaviour
     public void ToggleDebugMenue()
     {
         SetDebugMenuState(!Content.activeSelf);
-        OnDebugGUIOpened();
+        if (Content.activeSelf)
+            OnDebugGUIOpened();
     }
 
     private void SetDebugMenuState(bool newState)
