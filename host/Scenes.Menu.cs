@@ -62,6 +62,9 @@ public static partial class HostScenes
                 TalkingHeads(box);
             }
         }
+        // The store's purchase feedback shows a bought-all's "+N" on a text of its own.
+        PurchaseConfirmationHandler confirm = screens[0].GetComponentInChildren<PurchaseConfirmationHandler>(true);
+        UIPart<UnityEngine.UI.Text>("amountTF", ((Component)typeof(PurchaseConfirmationHandler).GetField("boughtCardAmountPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(confirm)).transform);
     }
 
     /// <summary>A dialogue box (a UI object, so a RectTransform) with its heads, one of each kind, each a blank head

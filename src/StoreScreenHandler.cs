@@ -722,6 +722,7 @@ public class StoreScreenHandler : ScreenHandlerBase
 		}
 		else 
 		{
+			purchaseConfirmPopup.PurchaseCompleteCallback(false);
 			ShowErrorMessage(errorMessageHeader.localisedString,errorMessageNotEnoughCurrency.localisedString);
 		}
 	}

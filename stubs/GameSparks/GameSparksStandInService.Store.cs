@@ -1,5 +1,7 @@
 // Stand-in for the game's GameSparks server (outside service): the store's events. Prices are the game's data
-// tables' (the client sends only what it buys); what a purchase changes is kept in the player's record.
+// tables' (the client sends only what it buys): a daily card costs its cardStore priceSC, raised by
+// GlobalVariables' cardPrizeIncreaseFaktor times that price for each copy bought that day (the store status);
+// a bundle and a special offer cost their rows' prices. What a purchase changes is kept in the player's record.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,16 +17,23 @@ namespace GameSparks
             EventHandlers.Add("CC_BuyStoreCards", BuyStoreCards);
             EventHandlers.Add("CC_PurchaseSCBundle", PurchaseSoftCurrencyBundle);
             EventHandlers.Add("CC_BuySpecialOffer", BuySpecialOffer);
-            // A store crate opens as any box does: the loot-box area's answer takes this one's place where it has one.
-            EventHandlers.TryAdd("CC_OpenLuckyBox", OpenStoreBox);
         }
 
-        /// <summary>Cards of the daily store, at the card store table's price each.</summary>
+        /// <summary>Cards of the daily store: each copy costs the card store table's price plus the increase factor
+        /// times that price for every copy bought before it that day, the sum rounded as the client shows it.</summary>
         static Dictionary<string, object> BuyStoreCards(Dictionary<string, object> attributes)
         {
             string cardId = Value(attributes, "cardId") as string;
             int amount = Convert.ToInt32(Value(attributes, "amount"));
-            int cost = Convert.ToInt32(Value(StoreTableRow("cardStore", "unitDataID", cardId), "priceSC")) * amount;
+            int price = Convert.ToInt32(Value(StoreTableRow("cardStore", "unitDataID", cardId), "priceSC"));
+            float factor = Convert.ToSingle(Value(StoreTableRow("GlobalVariables", "uniqueID", "cardPrizeIncreaseFaktor"), "Value"), System.Globalization.CultureInfo.InvariantCulture);
+            int bought = Convert.ToInt32(Value((Dictionary<string, object>)StoreStatus(attributes)["cardPurchases"], cardId) ?? 0);
+            float sum = 0;
+            for (int i = bought; i < bought + amount; i++)
+            {
+                sum += price + factor * price * i;
+            }
+            int cost = (int)(sum + 0.5f);
             Dictionary<string, object> answer = Script("newSCAmount", StoreAddCurrency(-cost, 0)[0]);
             Dictionary<string, object> scriptData = (Dictionary<string, object>)answer["scriptData"];
             scriptData["updatedCardCollection"] = new Dictionary<string, object> { { cardId, StoreAddCards(cardId, amount) } };
@@ -57,29 +66,6 @@ namespace GameSparks
             scriptData["updatedHCAmount"] = balances[1];
             scriptData["updatedCollectionEntry"] = StoreAddCards(Value(offer, "id") as string, Convert.ToInt32(Value(offer, "amount")));
             scriptData["updatedBoughtSpecialOffers"] = bought;
-            return answer;
-        }
-
-        /// <summary>Opens a box: spends the cost the client sends and gives the seed's box contents (the record's
-        /// answer to CC_OpenLuckyBox), named after the box's table row.</summary>
-        static Dictionary<string, object> OpenStoreBox(Dictionary<string, object> attributes)
-        {
-            Dictionary<string, object> seed = (Dictionary<string, object>)((Dictionary<string, object>)Field("answers"))["CC_OpenLuckyBox"];
-            Dictionary<string, object> contents = new Dictionary<string, object>((Dictionary<string, object>)seed["result"]);
-            string boxId = Value(attributes, "idBox") as string;
-            contents["boxID"] = boxId;
-            contents["name"] = Value(StoreTableRow("luckyBoxData", "uniqueID", boxId), "name");
-            foreach (KeyValuePair<string, object> drop in (Dictionary<string, object>)contents["cardDrops"])
-            {
-                foreach (Dictionary<string, object> card in (List<object>)drop.Value)
-                {
-                    StoreAddCards(card["id"] as string, Convert.ToInt32(card["amount"]));
-                }
-            }
-            int[] balances = StoreAddCurrency(Convert.ToInt32(contents["sc"]) - Convert.ToInt32(Value(attributes, "costSC")),
-                Convert.ToInt32(contents["hc"]) - Convert.ToInt32(Value(attributes, "costHC")));
-            Dictionary<string, object> answer = Script("result", contents);
-            ((Dictionary<string, object>)answer["scriptData"])["updatedHCAmount"] = balances[1];
             return answer;
         }
 

@@ -312,11 +312,13 @@ namespace GameSparks
             return Script("result", new Dictionary<string, object> { { "totalCount", total }, { "unreadCount", unread } });
         }
 
-        /// <summary>The cards the client has bought on its local date; a new date starts with none.</summary>
+        /// <summary>The cards the client has bought on its local date (the day of the local time it sends); a new date starts
+        /// with none.</summary>
         static Dictionary<string, object> StoreStatus(Dictionary<string, object> attributes)
         {
             Dictionary<string, object> status = Field("storeStatus") as Dictionary<string, object>;
-            if (status == null || !Equals(Value(status, "date"), Value(attributes, "localDate")))
+            DateTime kept, sent;
+            if (status == null || !DateTime.TryParse(Value(status, "date") as string, out kept) || !DateTime.TryParse(Value(attributes, "localDate") as string, out sent) || kept.Date != sent.Date)
             {
                 status = new Dictionary<string, object> { { "date", Value(attributes, "localDate") }, { "cardPurchases", new Dictionary<string, object>() } };
                 Record["storeStatus"] = status;

@@ -22,32 +22,40 @@ public class StoreJobTests
     }
 
     [Fact]
-    public void ADailyCardIsBoughtForItsPriceAndTheNextCopyCostsMore()
+    public void DailyCardsCostMoreForEachCopyBoughtThatDayAndBuyAllTakesTheRest()
     {
-        List<string> log = RunHost(Player(), "tap cardStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\n" +
-            "frames 20\nshow cardStoreContent/StoreCardHandler\n");
+        string folder = Player(r => { r["currency1"] = 1000; r["custom"]["softCurrency"] = 1000; });
+        List<string> log = RunHost(folder, "tap cardStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\n" +
+            "frames 20\nshow cardStoreContent/StoreCardHandler\ntap PurchaseConfirmationHandler.OnConfirm True\nframes 20\nshow cardStoreContent/StoreCardHandler\n");
 
         NoException(log);
         List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
         Assert.StartsWith("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_BuyStoreCards\",\"cardId\":\"ud_1_01\",\"amount\":\"1\"", bought[0]);
-        Assert.Contains("\"newSCAmount\":490,\"updatedCardCollection\":{\"ud_1_01\":{\"uniqueID\":\"ud_1_01\",\"level\":1,\"owned\":1", bought[1]);
+        Assert.Contains("\"newSCAmount\":990,\"updatedCardCollection\":{\"ud_1_01\":{\"uniqueID\":\"ud_1_01\",\"level\":1,\"owned\":1", bought[1]);
         Assert.Contains(bought, line => line.Contains("\"eventKey\":\"CC_UpdateStoreStatus\"") && line.Contains("\"cardID\":\"ud_1_01\",\"amount\":1"));
-        Assert.Contains(bought, line => line.Contains("\"cardPurchases\":{\"ud_1_01\":1}"));
         // getCurrentPrize: 10 + 1.5 (cardPrizeIncreaseFaktor) x 10 x one bought today.
         Assert.Contains("  priceTF: \"25\"", After(log, "show cardStoreContent/StoreCardHandler"));
+        // The other nine cost what the client checks (getPrizeForRemainingCards): 25 + 40 + ... + 145.
+        List<string> all = After(log, "tap PurchaseConfirmationHandler.OnConfirm True");
+        Assert.Contains("\"amount\":\"9\"", all[0]);
+        Assert.Contains("\"newSCAmount\":225,\"updatedCardCollection\":{\"ud_1_01\":{\"uniqueID\":\"ud_1_01\",\"level\":1,\"owned\":10", all[1]);
+        Assert.Contains("  priceTF: \"Sold Out\"", After(all, "show cardStoreContent/StoreCardHandler"));
+        // The day's purchases are kept at the next start.
+        Assert.Contains("  priceTF: \"Sold Out\"", After(RunHost(folder, "show cardStoreContent/StoreCardHandler\n"), "show cardStoreContent/StoreCardHandler"));
     }
 
     [Fact]
-    public void ACrateIsPaidInHardCurrencyAndOpened()
+    public void ACrateIsPaidInHardCurrencyAndOpenedAfterARefusedBuyAll()
     {
-        List<string> log = RunHost(Player(r => HardCurrency(r, 300)), "show chestStoreContent/StoreCardHandler\n" +
-            "tap chestStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\nframes 60\nscenes\n");
+        List<string> log = RunHost(Player(r => HardCurrency(r, 300)), "tap cardStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm True\n" +
+            "show chestStoreContent/StoreCardHandler\ntap chestStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\nframes 60\nscenes\n");
 
         NoException(log);
         Assert.Contains("  priceTF: \"150\"", After(log, "show chestStoreContent/StoreCardHandler"));
+        // The ten daily cards (775) are refused on the client; the crate's confirm goes through after it.
         List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
         Assert.Contains("\"eventKey\":\"CC_OpenLuckyBox\",\"slotType\":4,\"idBox\":\"lbi_08_1\",\"costSC\":0,\"costHC\":150", bought[0]);
-        // The crate's price is spent; the box (seed contents) may hold hard currency of its own.
+        // The crate's price is spent; the box may hold hard currency of its own.
         JsonNode answer = JsonNode.Parse(bought[1].Substring("[GameSparks] answer ".Length))["scriptData"];
         Assert.Equal(300 - 150 + (int)answer["result"]["hc"], (int)answer["updatedHCAmount"]);
         Assert.Contains("scene 3 'LuckyBoxScene'", bought);
