@@ -14,11 +14,9 @@ public class DeckJobTests
     const string ToMenu = SkipTutorial + "type input Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 40\n" +
         "tap UIManager.OnButtonPressed 1\nframes 60\ntap UIManager.OnButtonPressed 1\ntap UIManager.OnButtonPressed 0\nframes 60\n";
 
-    /// <summary>Opens the free box and taps through its cards back to the menu.</summary>
-    const string FreeBox = "tap LootCrateDisplayHandler.OnFreeChestClick\nframes 5\n" +
-        "tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n" +
-        "tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n" +
-        "tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
+    /// <summary>Opens the free box and taps through it back to the menu: the gems, up to four kinds of card, the overview.</summary>
+    static readonly string FreeBox = "tap LootCrateDisplayHandler.OnFreeChestClick\nframes 5\n" +
+        string.Concat(Enumerable.Repeat("tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n", 7));
 
     /// <summary>The deck screen, then the card the scroller lists (the one card not in the hand).</summary>
     const string ScrollerCard = "tap UIManager.OnButtonPressed -1\nframes 30\ntap CardHandler.OnClick\n";
@@ -69,21 +67,35 @@ public class DeckJobTests
     }
 
     [Fact]
-    public void AnUpgradeWithoutTheCardsIsRefusedAndAfterABoxItCostsTheMatrixRow()
+    public void AnUpgradeWithoutTheCardsIsRefusedAndWithThemItCostsTheMatrixRow()
     {
-        string device = NewDevice();
-        List<string> log = RunHost(device, ToMenu + ScrollerCard + "tap CardInfoPopupHandler.OnButtonPressed upgrade\nframes 5\n" +
-            "tap CardInfoPopupHandler.OnButtonPressed close\ntap UIManager.OnButtonPressed 0\nframes 30\n" + FreeBox + ScrollerCard +
-            "tap CardInfoPopupHandler.OnButtonPressed upgrade\nframes 20\n");
+        string device = NewPlayer(ToMenu);
+        List<string> log = RunHost(device, ScrollerCard + "tap CardInfoPopupHandler.OnButtonPressed upgrade\nframes 5\n");
+        EditRecord(device, r => r["custom"]["cardCollection"]["ud_1_07"]["owned"] = 4);
+        log.AddRange(RunHost(device, ScrollerCard + "tap CardInfoPopupHandler.OnButtonPressed upgrade\nframes 20\n"));
 
         Assert.DoesNotContain(log, line => line.Contains("Exception"));
         // The player owns none of the four cards the next level takes: the code's own error path runs.
         Assert.Contains(log, line => line.Contains("There was an error when upgrading card with id: ud_1_07"));
-        // After the box (four of the card, 30 soft currency) the level-1 card costs the matrix's second common row.
+        // With four of the card the level-1 card costs the matrix's second common row.
         int second = log.FindLastIndex(line => line.Contains("\"eventKey\":\"CC_UpgradeCardSimple\""));
         Assert.Contains("\"updatedCardCollectionEntry\":{\"uniqueID\":\"ud_1_07\",\"level\":2,\"owned\":0", log[second + 1]);
-        Assert.Contains("\"newXPAmount\":5,\"newSCAmount\":510", log[second + 1]);
-        Assert.Equal(510, Record(device).GetProperty("currency1").GetInt32());
+        Assert.Contains("\"newXPAmount\":5,\"newSCAmount\":480", log[second + 1]);
+        Assert.Equal(480, Record(device).GetProperty("currency1").GetInt32());
+    }
+
+    /// <summary>The contents of the box an answer opened; they hold what its luckyBoxData row gives.</summary>
+    static JsonElement Contents(string answer, string name, int scMin, int scMax, int cards, int rares)
+    {
+        JsonElement result = JsonDocument.Parse(answer.Substring("[GameSparks] answer ".Length)).RootElement.GetProperty("scriptData").GetProperty("result");
+        Assert.Equal(name, result.GetProperty("name").GetString());
+        Assert.InRange(result.GetProperty("sc").GetInt32(), scMin, scMax);
+        Assert.InRange(result.GetProperty("hc").GetInt32(), 0, 2);
+        JsonElement[] drops = result.GetProperty("cardDrops").EnumerateObject().SelectMany(group => group.Value.EnumerateArray()).ToArray();
+        Assert.Equal(cards, drops.Sum(drop => drop.GetProperty("amount").GetInt32()));
+        int rare = result.GetProperty("cardDrops").TryGetProperty("rare", out JsonElement group) ? group.EnumerateArray().Sum(drop => drop.GetProperty("amount").GetInt32()) : 0;
+        Assert.True(rare >= rares, "rare cards: " + rare);
+        return result;
     }
 
     [Fact]
@@ -96,15 +108,48 @@ public class DeckJobTests
             "tap RefillLootBoxesPopupHandler.OnClick\nframes 20\n");
 
         Assert.DoesNotContain(log, line => line.Contains("Exception"));
-        Assert.Contains("\"cardDrops\":{\"common\":[{\"id\":\"ud_1_07\",\"amount\":4}", AnswerTo(log, "\"slotType\":1,\"idBox\":\"lbi_01_1\""));
+        // The free box's row: 20 to 40 soft currency, four common cards; the gold box's: 120 to 240, six, one of them rare.
+        JsonElement free = Contents(AnswerTo(log, "\"slotType\":1,\"idBox\":\"lbi_01_1\""), "lb_1", 20, 40, 4, 0);
         Assert.Contains("[Engine] Loading scene 3 'LuckyBoxScene' (Additive)", log);
         Assert.Contains("\"bUnlockStarted\":true", AnswerTo(log, "\"eventKey\":\"CC_StartUnlockingLuckyBox\",\"boxSlot\":\"0\""));
         // Six hours left on the gold box: GetSkipHCCosts puts it at 39 credits.
-        Assert.Contains("\"updatedHCAmount\":13", AnswerTo(log, "\"slotType\":2,\"idBox\":\"lbi_06_1\",\"costSC\":0,\"costHC\":39"));
-        Assert.Contains("\"updatedHCAmount\":3", AnswerTo(log, "\"eventKey\":\"CC_ResetLootTimer\",\"costHC\":\"10\""));
+        string rush = AnswerTo(log, "\"slotType\":2,\"idBox\":\"lbi_06_1\",\"costSC\":0,\"costHC\":39");
+        int gems = 50 + free.GetProperty("hc").GetInt32() - 39 + Contents(rush, "gold_box", 120, 240, 6, 1).GetProperty("hc").GetInt32();
+        Assert.Contains("\"updatedHCAmount\":" + gems, rush);
+        Assert.Contains("\"updatedHCAmount\":" + (gems - 10), AnswerTo(log, "\"eventKey\":\"CC_ResetLootTimer\",\"costHC\":\"10\""));
         JsonElement record = Record(device);
         Assert.Equal(JsonValueKind.Null, record.GetProperty("custom").GetProperty("luckyBoxInventory")[0].ValueKind);
-        Assert.Equal(8, record.GetProperty("custom").GetProperty("cardCollection").GetProperty("ud_1_07").GetProperty("owned").GetInt32());
+        Assert.Equal(10, record.GetProperty("custom").GetProperty("cardCollection").EnumerateObject().Sum(card => card.Value.GetProperty("owned").GetInt32()));
+    }
+
+    [Fact]
+    public void TheTwoFreeBoxesRunOutAndTheNextComesAfterTheRefillTime()
+    {
+        List<string> log = RunHost(NewDevice(), ToMenu + FreeBox + FreeBox + "show LootCrateDisplayHandler\n" +
+            "tap LootCrateDisplayHandler.OnFreeChestClick\nframes 20\n");
+
+        Assert.Equal(2, log.Count(line => line.StartsWith("[GameSparks] answer {\"scriptData\":{\"result\":{\"name\":\"lb_1\"")));
+        // Both are back eight hours on: the next comes in four (freeBoxRefillSpeed, 240 minutes).
+        Assert.Equal("takes no taps", Shown(log, "show LootCrateDisplayHandler", "freeChestButton"));
+        Assert.StartsWith("\"3:59:", Shown(log, "show LootCrateDisplayHandler", "freeChestTimeRemainingTF"));
+        // A third is refused at the service.
+        Assert.Contains("[GameSparks] answer {\"error\":{\"freeBox\":\"NONE_LEFT\"},\"@class\":\".LogEventResponse\"}", log);
+    }
+
+    [Fact]
+    public void ARushTheServiceRefusesLeavesTheBoxInItsSlot()
+    {
+        // The client shows the account's 50 credits (a profile balance of 0 reads as unset); the service holds 0.
+        string device = NewPlayer(ToMenu, r => r["custom"]["hardCurrency"] = 0);
+        List<string> log = RunHost(device, "tap LootBoxUnlockDisplay.OnClick\ntap LootBoxInfoAndUnlockPopupHandler.OnButtonPressed\nframes 20\n" +
+            "tap LootBoxUnlockDisplay.OnClick\nframes 2\ntap LootBoxInfoAndUnlockPopupHandler.OnButtonPressed\nframes 20\n" +
+            ScrollerCard + "tap CardInfoPopupHandler.OnButtonPressed select\ntap CardHandler.OnClick\nframes 20\n");
+
+        Assert.Contains("[GameSparks] answer {\"error\":{\"currency\":\"NOT_ENOUGH\"},\"@class\":\".LogEventResponse\"}", log);
+        Assert.Single(log, line => line == "Error: boxInfo was null");
+        // The next profile save (the hand with the swapped card) keeps the box.
+        Assert.Contains(log, line => line.Contains("\"eventKey\":\"CC_UpdateUserDataV3\""));
+        Assert.Equal("lbi_06_1", Record(device).GetProperty("custom").GetProperty("luckyBoxInventory")[0].GetProperty("luckyBoxID").GetString());
     }
 
     [Fact]
