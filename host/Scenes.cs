@@ -28,7 +28,13 @@ public static partial class HostScenes
             // The guest of a friendly battle retries the host's room for the editor's wait before cancelling.
             Object.FindObjectOfType<NetLauncher>().WaitTimeBeforeCancellingAcceptedFriendlyBattle = 15;
             // The box display is the box scene's, which the provider takes when it loads it: it holds none of its own.
-            Object.DestroyImmediate(Object.FindObjectOfType<LuckyBoxProvider>().GetComponentInChildren<LuckyBoxLootDisplayHandler>(true).gameObject);
+            foreach (LuckyBoxProvider provider in Object.FindObjectsOfType<LuckyBoxProvider>())
+            {
+                foreach (LuckyBoxLootDisplayHandler display in provider.GetComponentsInChildren<LuckyBoxLootDisplayHandler>(true))
+                {
+                    Object.DestroyImmediate(display.gameObject);
+                }
+            }
             // The popup manager holds the message popups and stays up; each popup shows only while it is open.
             app.GetComponent<GlobalAppData>().popupManagerInstance.gameObject.SetActive(true);
         });
