@@ -1115,7 +1115,7 @@ public class BackendManager : MonoBehaviour
 
 	/// <summary>
 	/// The prize table always comes from the "player" season config, for both social and global
-	/// ladders; the global ladder also ranks the NPCs of CC_GetNPCLeaderboard.
+	/// ladders.
 	/// </summary>
 	public void GetLeaderboard(string seasonType, bool isSocial, Action<LadderInfo> callback)
     {
@@ -1133,13 +1133,8 @@ public class BackendManager : MonoBehaviour
                         }
                         else
                         {
-                            // The global ladder ranks the season's NPCs among the players.
-                            GetNPCLeaderboard(npcs =>
-                            {
-                                MergeNPCsIntoPlayerLadder(npcs, leaderboardResult.ladder.leaderboard);
-                                CreateLadderPrizeInfo(leaderboardResult.ladder, "player");
-                                callback(leaderboardResult.ladder);
-                            });
+                            CreateLadderPrizeInfo(leaderboardResult.ladder, "player");
+                            callback(leaderboardResult.ladder);
                         }
                     }
                     else

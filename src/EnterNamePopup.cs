@@ -30,8 +30,8 @@ public class EnterNamePopup : MonoBehaviour {
 		
 		// Pass is reset on every edit, so confirm uses only the last edited text.
 		bRegexPass = false;
-		// ensure a name is given and no special characters are submittied 
-		if(System.Text.RegularExpressions.Regex.IsMatch(playerName, "^[a-zA-Z0-9ÄÖÜäöü]+$")) {
+		// ensure no special characters are submittied 
+		if(!System.Text.RegularExpressions.Regex.IsMatch(playerName, "[^a-zA-Z0-9ÄÖÜäöü]")) {
 				bRegexPass = true;
 		}
 	}

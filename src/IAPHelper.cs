@@ -1,18 +1,12 @@
 using System;
 
 /// <summary>
-/// The game's billing helper: buys a currency bundle from the platform store, has the backend
-/// verify the purchase and reports it to analytics. The store behind it is a stand-in that never
-/// takes payment, so a purchase fails unpaid unless a test approves it through TestApprovesPurchases.
+/// The game's billing helper: buys a currency bundle from the platform store. The platform store
+/// takes no payment, so every purchase fails unpaid.
 /// </summary>
 public class IAPHelper
 {
     private static IAPHelper instance;
-
-    /// <summary>
-    /// Test hook, off by default: while set, the store stand-in reports purchases as paid.
-    /// </summary>
-    public static bool TestApprovesPurchases;
 
     private bool initialized;
 
@@ -34,35 +28,12 @@ public class IAPHelper
     }
 
     /// <summary>
-    /// callback gets success, the hard currency received and the transaction id (or the error).
+    /// callback gets success, the hard currency received and the transaction id (or the error). The
+    /// store takes no payment, so the callback gets a failure.
     /// </summary>
     public void Purchase(string productId, Action<bool, int, string> callback)
     {
-        if (!initialized || !TestApprovesPurchases)
-        {
-            callback(false, 0, "Purchase of " + productId + " failed: unpaid");
-            return;
-        }
-
-        // The store's receipt: the signed purchase data the backend verifies.
-        string orderId = Guid.NewGuid().ToString();
-        string receipt = Stratosphere.Json.Serialize(new System.Collections.Generic.Dictionary<string, object>
-        {
-            { "orderId", orderId },
-            { "productId", productId },
-            { "purchaseTime", JavaScriptDateConverter.Convert(DateTime.UtcNow) }
-        });
-        BackendManager.Instance.PurchaseCurrencyBundle_Google(productId, receipt, string.Empty, (success, transactionId, currencyReceived) =>
-        {
-            if (success)
-            {
-                var bundle = GlobalAppData.instance.currencyBundles.Find(x => x.GetBundleID() == productId);
-                GlobalAnalyticsManager.PostIAPTransactionEvent(productId, bundle != null ? bundle.localizedPriceString : string.Empty,
-                    bundle != null ? (double)bundle.localizedPrice : 0, bundle != null ? bundle.isoCurrencyCode : string.Empty,
-                    (int)currencyReceived, transactionId, receipt, string.Empty);
-            }
-            callback(success, (int)currencyReceived, success ? transactionId : "Purchase of " + productId + " was not verified");
-        });
+        callback(false, 0, "Purchase of " + productId + " failed: unpaid");
     }
 
     /// <summary>

@@ -14,14 +14,14 @@ public class MenuJobTests
     const string OpenOptions = "tap FightScreenHandler.OnButtonPressed options\nframes 2\nshow OptionsMenuHandler\n";
 
     [Fact]
-    public void AnEmptyNameIsRefusedWithTheErrorPopupAndAGivenNameIsSavedToTheProfile()
+    public void ANameWithASpecialCharacterIsRefusedWithTheErrorPopupAndAGivenNameIsSavedToTheProfile()
     {
         List<string> log = RunHost(NewDevice(), SkipTutorial +
-            "tap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 5\nshow PopupMessageHandler\ntap PopupMessageHandler.OnClick true\n" +
+            "tap InputField.set_text Bob!\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 5\nshow PopupMessageHandler\ntap PopupMessageHandler.OnClick true\n" +
             NameAndClanHints + "show EnterNamePopup\n");
 
         Assert.DoesNotContain(log, line => line.Contains("Exception"));
-        // The empty name sends nothing and shows the error popup.
+        // The name with a special character sends nothing and shows the error popup.
         List<string> refused = log.SkipWhile(line => line != "tap EnterNamePopup.SetPlayerName").TakeWhile(line => !line.StartsWith("tap InputField")).ToList();
         Assert.DoesNotContain(refused, line => line.Contains("CC_UpdateUserDataV3"));
         Assert.Equal("\"That name can't be used.\"", Shown(log, "show PopupMessageHandler", "bodyTF"));

@@ -84,21 +84,18 @@ public class SocialJobTests
     }
 
     [Fact]
-    public void TheLadderRanksTheSeasonsNPCsWithThePlayerAndShowsTheSeasonPrizes()
+    public void TheLadderRanksThePlayerAndShowsTheSeasonPrizes()
     {
         List<string> jobs = From(RunHost(NamedPlayer(), "tap FightScreenHandler.OnButtonPressed ladder\nframes 10\ntree LadderPopupHandler\n"),
             "tap FightScreenHandler.OnButtonPressed ladder");
 
         Assert.Contains(jobs, line => Sent(line, "CC_GetSeasonInfo") && line.Contains("\"seasonType\":\"player\""));
         Assert.Contains(jobs, line => Sent(line, "CC_GetTrophiesLeaderboard") && line.Contains("\"isSocial\":\"0\""));
-        Assert.Contains(jobs, line => Sent(line, "CC_GetNPCLeaderboard"));
-        // The seed's NPC (40 trophies) ranks above the new player (0); the season config's prizes cover positions 1 and 2-10.
+        // The player ranks first; the season config's prizes cover positions 1 and 2-10.
         List<string> tree = jobs.SkipWhile(line => line != "tree LadderPopupHandler").ToList();
-        int bot = tree.IndexOf("        usernameTF: Sparring Bot");
         int me = tree.IndexOf("        usernameTF: Bob1");
-        Assert.True(bot > 0 && me > bot);
-        Assert.Equal("        positionTF: 1", tree[bot - 1]);
-        Assert.Equal("        positionTF: 2", tree[me - 1]);
+        Assert.True(me > 0);
+        Assert.Equal("        positionTF: 1", tree[me - 1]);
         Assert.Contains("      positionTF: 2 - 10", tree);
     }
 
