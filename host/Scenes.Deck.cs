@@ -77,6 +77,15 @@ public static partial class HostScenes
         Set(hand, "currentHeroUnit", card("currentHeroUnit", -1));
         Set(hand, "currentSpecialUnit", card("currentSpecialUnit", -1));
         Set(hand, "currentPlayerHand", Enumerable.Range(0, 8).Select(i => card("currentPlayerHand" + i, i)).ToArray());
+        // The hand select popup shows the hands on a display of its own, with the same cards.
+        HandSelectPopupHandler handSelect = screens[1].GetComponentInChildren<HandSelectPopupHandler>(true);
+        hand = Root(typeof(HandDisplayHandler)).GetComponent<HandDisplayHandler>();
+        hand.transform.SetParent(handSelect.transform, false);
+        Set(handSelect, "handDisplay", hand);
+        Set(hand, "currentGeneral", card("currentGeneral", -2));
+        Set(hand, "currentHeroUnit", card("currentHeroUnit", -1));
+        Set(hand, "currentSpecialUnit", card("currentSpecialUnit", -1));
+        Set(hand, "currentPlayerHand", Enumerable.Range(0, 8).Select(i => card("currentPlayerHand" + i, i)).ToArray());
 
         // The draft-mode field holds the map-ban choice. The box inventory holds the loot-timer refill offer, which no
         // game code opens: the host opens it with the price for the player's level and a header refresh after.

@@ -51,7 +51,8 @@ public class DeckJobTests
             "tap CardInfoPopupHandler.OnButtonPressed toggleSkin\ntap CardInfoPopupHandler.OnButtonPressed close\nframes 20\n" +
             "tap CardHandler.OnClick\ntap CardInfoPopupHandler.OnButtonPressed select\ntap CardHandler.OnClick\nframes 20\n" +
             "tap CommanderCardHandler.OnClick\ntap CommanderInfoPopupHandler.OnButtonPressed select\ntap CommanderCardHandler.OnClick\nframes 20\n" +
-            "tap DeckScreenHandler.OpenSelectHandPopup\ntap HandSelectPopupHandler.CreateNewHand 1\ntap HandSelectPopupHandler.OnSelectClicked\nframes 20\n");
+            "tap DeckScreenHandler.OpenSelectHandPopup\ntap HandSelectPopupHandler.CreateNewHand 1\ntap HandSelectPopupHandler.OnSelectClicked\nframes 20\n" +
+            "tap DeckScreenHandler.OpenSelectHandPopup\ntap HandSelectPopupHandler.OnSelectClicked\ntap handDisplay/CommanderCardHandler.OnClick\nshow CommanderInfoPopupHandler\n");
 
         Assert.DoesNotContain(log, line => line.Contains("Exception"));
         Assert.Contains(log, line => line.Contains("\"eventKey\":\"CC_UpdateSkinIndex\",\"cardID\":\"ud_1_07\",\"skinIndex\":\"1\""));
@@ -66,6 +67,8 @@ public class DeckJobTests
         Assert.Contains("ud_1_07", hands[0].GetProperty("unitIDs").EnumerateArray().Select(id => id.GetString()));
         Assert.Equal(1, Prefs(device).GetProperty("bannedMap").GetInt32());
         Assert.Equal(1, Prefs(device).GetProperty("activeDeckIndex").GetInt32());
+        // The popup shows the hands on its own display: the deck's hand still takes taps after it closes.
+        Assert.Contains("show CommanderInfoPopupHandler", log);
     }
 
     [Fact]
