@@ -356,16 +356,18 @@ namespace GameSparks
             return new Dictionary<string, object> { { "scriptData", answer } };
         }
 
-        /// <summary>Answers the uploaded achievement collections, or the script's error message while
-        /// the client has not uploaded any.</summary>
+        /// <summary>Answers the asked player's achievement collections: the player's own as uploaded, or a seed
+        /// player's as the seed holds them; the script's error message while there are none.</summary>
         static Dictionary<string, object> CollectedAchievementData(Dictionary<string, object> attributes)
         {
-            if (Field("achievementDataCollection") == null)
+            string playerId = Value(attributes, "playerID") as string;
+            Dictionary<string, object> holder = playerId == null || playerId == (string)Field("playerId") ? Record : Player(playerId) ?? new Dictionary<string, object>();
+            if (Value(holder, "achievementDataCollection") == null)
             {
                 return Script("ERROR_MSG", "No achievement data for this player.");
             }
-            Dictionary<string, object> answer = Script("achievementDataCollection", Field("achievementDataCollection"));
-            ((Dictionary<string, object>)answer["scriptData"])["collectedSteps"] = Field("collectedSteps") ?? new Dictionary<string, object>();
+            Dictionary<string, object> answer = Script("achievementDataCollection", Value(holder, "achievementDataCollection"));
+            ((Dictionary<string, object>)answer["scriptData"])["collectedSteps"] = Value(holder, "collectedSteps") ?? new Dictionary<string, object>();
             return answer;
         }
 

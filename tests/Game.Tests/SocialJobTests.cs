@@ -100,10 +100,12 @@ public class SocialJobTests
     }
 
     [Fact]
-    public void ALadderRowOpensThePlayersProfileWithTheirAchievementCounts()
+    public void ALadderRowOrAClanMatesRowOpensThatPlayersProfileWithTheirAchievementCounts()
     {
-        List<string> jobs = From(RunHost(NamedPlayer(), "tap FightScreenHandler.OnButtonPressed ladder\nframes 10\n" +
-            "tap LeaderboardDisplayHandler.OnElementClicked\nframes 10\nshow PlayerProfilePopup\ntree PlayerProfilePopup\n"),
+        // The player has more trophies than the seed clan's members, so a clan mate's row is the clan list's last.
+        List<string> jobs = From(RunHost(NamedPlayer(r => r["custom"]["trophies"] = 1000), "tap FightScreenHandler.OnButtonPressed ladder\nframes 10\n" +
+            "tap LeaderboardDisplayHandler.OnElementClicked\nframes 10\nshow PlayerProfilePopup\ntree PlayerProfilePopup\n" + JoinAlpha +
+            "tap ClanInfoHeader.ShowClanInfo\nframes 10\ntap LeaderboardDisplayHandler.OnElementClicked\nframes 10\ntree PlayerProfilePopup\n"),
             "tap LeaderboardDisplayHandler.OnElementClicked");
 
         Assert.Contains(jobs, line => Sent(line, "CC_GetPlayerProfile") && line.Contains("\"searchMethod\":\"0\""));
@@ -112,7 +114,12 @@ public class SocialJobTests
         Assert.Contains("  playerNameTF: \"Bob1\"", jobs);
         Assert.Contains("  clanNameTF: \"No Clan\"", jobs);
         // The starting collection's five cards, as the client counted and uploaded them.
-        Assert.Contains(jobs, line => line.StartsWith("    statsTF") && line.EndsWith(": 5"));
+        Assert.Contains(jobs.TakeWhile(line => line != "tap ClanInfoHeader.ShowClanInfo"), line => line.StartsWith("    statsTF1") && line.EndsWith(": 5"));
+        // The clan mate's profile shows the clan mate's counts, as the seed holds them.
+        List<string> mate = After(jobs, "tap ClanInfoHeader.ShowClanInfo");
+        Assert.Contains(mate, line => Sent(line, "CC_GetCollectedAchievementDataV2") && line.Contains("\"playerID\":\"p_dan\""));
+        Assert.Contains("    playerNameTF: Dan", mate);
+        Assert.Contains(mate, line => line.StartsWith("    statsTF1") && line.EndsWith(": 6"));
     }
 
     [Fact]
