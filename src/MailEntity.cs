@@ -25,12 +25,9 @@ public class MailEntity : ITitledMessage
         return JavaScriptDateConverter.Convert(registerTime);
     }
 
-    /// <summary>
-    /// Gives the raw millisecond number as text, not a formatted date, unlike GetRegisterTime.
-    /// </summary>
     public string GetTime()
     {
-        return registerTime.ToString();
+        return GetRegisterTime().ToString();
     }
 
     public DateTime GetExpireTime()

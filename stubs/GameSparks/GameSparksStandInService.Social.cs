@@ -121,8 +121,9 @@ namespace GameSparks
             return Script("result", mail);
         }
 
-        /// <summary>Marks the mail claimed; a mail claimed before answers the script's error. What the reward
-        /// gives is the server's rule, not kept here.</summary>
+        /// <summary>Marks the mail claimed and gives its reward by the reward table's row: currency, cards or a skin
+        /// into the record, a box as its id (with the mail's arena level, or 1, where the row says so) for the client
+        /// to open. A mail claimed before answers the script's error.</summary>
         static Dictionary<string, object> SocialClaimInboxItem(Dictionary<string, object> attributes)
         {
             Dictionary<string, object> mail = SocialMail(attributes);
@@ -130,7 +131,38 @@ namespace GameSparks
             {
                 return Script("result", new Dictionary<string, object> { { "error", "ALREADY_CLAIMED" } });
             }
-            return SocialMarkMail(attributes, "claimed");
+            Dictionary<string, object> answer = SocialMarkMail(attributes, "claimed");
+            Dictionary<string, object> reward = mail == null ? null : Table("rewardData").Find(r => Equals(r["uniqueID"], Value(mail, "rewardID")));
+            string type = reward == null ? null : reward["type"] as string;
+            string itemID = reward == null ? null : reward["itemID"] as string;
+            int amount = reward == null ? 0 : Int(reward["amount"]);
+            if (type == "sc" || type == "hc")
+            {
+                SetCurrency(type == "sc" ? 1 : 2, Currency(type == "sc" ? 1 : 2) + amount);
+            }
+            else if (type == "card")
+            {
+                Dictionary<string, object> cards = (Dictionary<string, object>)Profile["cardCollection"];
+                Dictionary<string, object> card = Value(cards, itemID) as Dictionary<string, object>
+                    ?? new Dictionary<string, object> { { "uniqueID", itemID }, { "level", 1 }, { "owned", 0 }, { "skinIndex", 0 } };
+                card["owned"] = Int(Value(card, "owned")) + amount;
+                cards[itemID] = card;
+            }
+            else if (type == "skin")
+            {
+                List<object> skins = Value(Profile, "ownedSkins") as List<object> ?? new List<object>();
+                skins.Add(itemID);
+                Profile["ownedSkins"] = skins;
+            }
+            else if (type == "lb" || type == "plb")
+            {
+                string arena = Value(mail, "arenaLevel") as string;
+                answer = Script("result", new Dictionary<string, object>(mail)
+                {
+                    ["luckyBoxID"] = itemID + (true.Equals(reward["useArenaLevel"]) ? (string.IsNullOrEmpty(arena) ? "1" : arena) : "")
+                });
+            }
+            return answer;
         }
 
         static Dictionary<string, object> SocialClan()

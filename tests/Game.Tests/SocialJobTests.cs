@@ -166,6 +166,8 @@ public class SocialJobTests
         Assert.Contains("        rewardAmountTF: 50", opened);
         Assert.Contains("        headerTF: Hello", opened);
         Assert.Contains("        headerTF: Welcome", opened);
+        // The mail's time is its date, not the server's milliseconds.
+        Assert.Contains(opened, line => line.StartsWith("        timeTF: ") && line.Contains("2023"));
         // The claim opens the coin box; once it is dismissed the mail shows claimed and can be deleted.
         Assert.Contains(jobs, line => Sent(line, "CC_ClaimInboxItem") && line.Contains("\"mailID\":\"m_1\""));
         Assert.Contains("[Engine] Loading scene 3 'LuckyBoxScene' (Additive)", jobs);
@@ -175,7 +177,10 @@ public class SocialJobTests
         List<string> deleted = jobs.SkipWhile(line => !line.StartsWith("tap RewardedNewsEntryHandler.Delete")).ToList();
         Assert.DoesNotContain("        headerTF: Gift", deleted);
         Assert.Contains("        headerTF: Hello", deleted);
-        Assert.Contains("\"deleted\":true", File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")).Replace(" ", ""));
+        // The reward table's 50 soft currency are in the record.
+        JsonNode record = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")));
+        Assert.True((bool)record["inbox"][0]["deleted"]);
+        Assert.Equal(550, (int)record["currency1"]);
     }
 
     [Fact]
