@@ -32,7 +32,7 @@ public static partial class HostScenes
 
     static void MenuParts()
     {
-        // After MenuLayout: the screens by navigation index, -2 to 2 (store, deck, fight, clan, replays).
+        // After MenuLayout: the screens by navigation index, -2 to 1 (store, deck, fight, clan).
         UIManager ui = UnityEngine.Object.FindObjectOfType<UIManager>();
         ScreenHandlerBase[] screens = Get<ScreenHandlerBase[]>(ui, "screens");
 

@@ -3,6 +3,7 @@
 // slide curve, and the talking heads of the menu's dialogue boxes.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -38,7 +39,8 @@ public static partial class HostScenes
             screens[i] = (ScreenHandlerBase)Array.Find(roots, go => go.GetComponent(order[i]) != null).GetComponent(order[i]);
             Set(screens[i], typeof(ScreenHandlerBase), "index", i - 2);
         }
-        Set(ui.GetComponent<UIManager>(), typeof(UIManager), "screens", screens);
+        // The UIManager initialises the screens up to the clan's; the replay screen initialises itself when it starts.
+        Set(ui.GetComponent<UIManager>(), typeof(UIManager), "screens", screens.Take(4).ToArray());
         // A replay's entry in the replay list is UI and holds its entry script.
         ((ReplayScreenHandler)screens[4]).ReplayLogEntryPrefab = SceneLinker.Prefab("ReplayLogEntryPrefab", typeof(RectTransform), typeof(ReplayLogEntryUIHandler));
         // The menu's UI takes its touches through an event system.

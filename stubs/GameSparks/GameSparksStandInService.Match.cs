@@ -67,7 +67,8 @@ namespace GameSparks
             return (Dictionary<string, object>)List("replays").Find(r => Equals(((Dictionary<string, object>)r)["replayId"], replayId));
         }
 
-        /// <summary>Posts the replay with the player's message in the player's clan news.</summary>
+        /// <summary>Posts the replay with the player's message in the player's clan news and sends it to the clan's
+        /// chat, as a chat message is (the chat's message has an id of its own).</summary>
         static Dictionary<string, object> ShareReplay(Dictionary<string, object> a)
         {
             Dictionary<string, object> replay = FindReplay(Value(a, "replayId") as string);
@@ -76,12 +77,16 @@ namespace GameSparks
             {
                 return Error("replay", replay == null ? "NOT_FOUND" : "NO_CLAN");
             }
-            AddNews(clan, "", GSJson.Write(new Dictionary<string, object>
+            Dictionary<string, object> entry = AddNews(clan, "", GSJson.Write(new Dictionary<string, object>
             {
                 { "type", "ClanSharedReplayEntry" }, { "ownerID", Field("playerId") }, { "ownerName", PlayerName },
                 { "playerName", replay["playerName"] }, { "enemyName", replay["enemyName"] },
                 { "replayId", replay["replayId"] }, { "message", Value(a, "message") }
             }, false));
+            PushMessage(new Dictionary<string, object>
+            {
+                { "@class", ".TeamChatMessage" }, { "chatMessageId", Guid.NewGuid().ToString("N") }, { "who", entry["header"] }, { "message", entry["body"] }
+            });
             return Script(null, null);
         }
     }

@@ -171,14 +171,21 @@ public class MatchJobTests
             "tap ArenaUpPopupHandler.Close\nframes 300\n", device);
         string seed = match.First(l => l.StartsWith("Setting seed : "));
 
-        List<string> log = RunHost("frames 30\ntap UIManager.OnButtonPressed 2\nframes 60\ntap ReplayLogEntryUIHandler.OnShareReplay\nframes 5\n" +
+        List<string> log = RunHost("frames 30\ntap UIManager.OnButtonPressed 2\nframes 60\ntree ReplayScreenHandler\ntap ReplayLogEntryUIHandler.OnShareReplay\nframes 5\n" +
             "show ShareReplayPopupHandler\ntype IPMessage Watch this\ntap ShareReplayPopupHandler.ShareReplay\nframes 10\n" +
             "tap UIManager.OnButtonPressed 1\nframes 60\ntree ClanNewsDisplay\ntap ClanShareReplayNewsEntry.ShowReplay\nframes 200\n", device);
+        // The replay list shows the replay once, with each side's name and battle points.
+        List<string> list = log.Skip(log.IndexOf("tree ReplayScreenHandler")).TakeWhile(l => !l.StartsWith("tap ")).ToList();
+        Assert.Single(list, l => l == "      ReplayLogEntryPrefab");
+        Assert.Contains("          TxtName: Alice", list);
+        Assert.Equal(2, list.Count(l => l.StartsWith("          TxtBattlePoints: ")));
         int at = After(log, 0, "show ShareReplayPopupHandler");
         Assert.Equal(new[] { "  TxtPlayerName: \"Alice\"", "  TxtEnemyName: \"Sparring Bot\"" }, log.Skip(at + 1).Take(2));
         at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_ShareReplay\",\"replayId\":\"");
         string replayId = log[at].Split("\"replayId\":\"")[1].Split('"')[0];
         Assert.EndsWith("\"message\":\"Watch this\"}", log[at]);
+        // The clan's chat gets it at once, as it gets a chat message.
+        Assert.True(After(log, at, "GameSparks.Api.Messages.TeamChatMessage") < log.IndexOf("tap UIManager.OnButtonPressed 1"));
         // The clan's news holds the shared replay with the players' names and the message.
         at = After(log, at, "tree ClanNewsDisplay");
         List<string> news = log.Skip(log.IndexOf("    scrollerContent", at)).TakeWhile(l => !l.StartsWith("tap ")).ToList();

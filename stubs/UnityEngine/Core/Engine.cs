@@ -695,7 +695,8 @@ namespace UnityEngine
                 return map.TryGetValue(o, out Object mapped) ? mapped : o;
             }
             Type t = value.GetType();
-            if (t.IsValueType || t == typeof(string) || value is Delegate)
+            // A serializable struct is copied as a serializable class is: its references inside the copy point at the copy.
+            if ((t.IsValueType && !t.IsDefined(typeof(SerializableAttribute), false)) || t.IsPrimitive || t.IsEnum || t == typeof(string) || value is Delegate)
             {
                 return value;
             }
