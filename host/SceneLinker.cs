@@ -212,7 +212,10 @@ public static class SceneLinker
         }
         if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
         {
-            return ScriptableObject.CreateInstance(type);
+            // Named after its field, as every blank asset is (a localisation entry's name is its string's key).
+            ScriptableObject data = ScriptableObject.CreateInstance(type);
+            data.name = name;
+            return data;
         }
         if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
         {

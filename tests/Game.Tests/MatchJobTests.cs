@@ -146,7 +146,7 @@ public class MatchJobTests
         Assert.Equal("  MessagesGroup: hidden", log[at + 1]);
         List<string> tree = log.Skip(After(log, at, "tree MatchChatHandler")).TakeWhile(l => l != "quit").ToList();
         int box = tree.IndexOf("    TextBoxPlayer1");
-        Assert.Equal("      TxtTextBoxContent: !:ui_match_msg_3", tree[box + 1]);
+        Assert.Equal("      TxtTextBoxContent: Good luck!", tree[box + 1]);
         Assert.Equal("      TxtTextBoxContent", tree[tree.IndexOf("    TextBoxPlayer2") + 1]);
     }
 

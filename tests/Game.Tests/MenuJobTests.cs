@@ -30,6 +30,8 @@ public class MenuJobTests
         Assert.Contains(log.Skip(named), line => line.StartsWith("[GameSparks] request") && line.Contains("\"eventKey\":\"CC_UpdateUserDataV3\"") && line.Contains("\"username\":\"Bob1\""));
         Assert.Contains("SAVE SUCCESS", log.Skip(named));
         Assert.Contains("show EnterNamePopup (hidden)", log);
+        // Every string the menu shows is in the string table.
+        Assert.DoesNotContain(log, line => line.Contains("Missing Loca"));
     }
 
     [Fact]

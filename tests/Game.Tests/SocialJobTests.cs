@@ -195,7 +195,7 @@ public class SocialJobTests
         // The store table's card: its price rises by its increase and one of its three offers is gone.
         List<string> store = jobs.SkipWhile(line => line != "tree ClanStoreHandler").ToList();
         Assert.Contains("        priceTF: 110", store);
-        Assert.Contains("        remainingInventoryTF: 2 !:remaining", store);
+        Assert.Contains("        remainingInventoryTF: 2 left", store);
     }
 
     [Fact]
