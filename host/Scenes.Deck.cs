@@ -32,7 +32,7 @@ public static partial class HostScenes
 
     static void MenuParts()
     {
-        // After MenuLayout: the screens by navigation index, -2 to 2 (store, deck, fight, clan, replays).
+        // After MenuLayout: the screens by navigation index, -2 to 1 (store, deck, fight, clan).
         UIManager ui = UnityEngine.Object.FindObjectOfType<UIManager>();
         ScreenHandlerBase[] screens = Get<ScreenHandlerBase[]>(ui, "screens");
 
@@ -73,6 +73,15 @@ public static partial class HostScenes
             Set(go.GetComponent<CardHandler>(), "index", index);
             return go.GetComponent<CardHandler>();
         };
+        Set(hand, "currentGeneral", card("currentGeneral", -2));
+        Set(hand, "currentHeroUnit", card("currentHeroUnit", -1));
+        Set(hand, "currentSpecialUnit", card("currentSpecialUnit", -1));
+        Set(hand, "currentPlayerHand", Enumerable.Range(0, 8).Select(i => card("currentPlayerHand" + i, i)).ToArray());
+        // The hand select popup shows the hands on a display of its own, with the same cards.
+        HandSelectPopupHandler handSelect = screens[1].GetComponentInChildren<HandSelectPopupHandler>(true);
+        hand = Root(typeof(HandDisplayHandler)).GetComponent<HandDisplayHandler>();
+        hand.transform.SetParent(handSelect.transform, false);
+        Set(handSelect, "handDisplay", hand);
         Set(hand, "currentGeneral", card("currentGeneral", -2));
         Set(hand, "currentHeroUnit", card("currentHeroUnit", -1));
         Set(hand, "currentSpecialUnit", card("currentSpecialUnit", -1));

@@ -92,29 +92,28 @@ public class SocialJobTests
     }
 
     [Fact]
-    public void TheLadderRanksTheSeasonsNPCsWithThePlayerAndShowsTheSeasonPrizes()
+    public void TheLadderRanksThePlayerAndShowsTheSeasonPrizes()
     {
         List<string> jobs = From(RunHost(NamedPlayer(), "tap FightScreenHandler.OnButtonPressed ladder\nframes 10\ntree LadderPopupHandler\n"),
             "tap FightScreenHandler.OnButtonPressed ladder");
 
         Assert.Contains(jobs, line => Sent(line, "CC_GetSeasonInfo") && line.Contains("\"seasonType\":\"player\""));
         Assert.Contains(jobs, line => Sent(line, "CC_GetTrophiesLeaderboard") && line.Contains("\"isSocial\":\"0\""));
-        Assert.Contains(jobs, line => Sent(line, "CC_GetNPCLeaderboard"));
-        // The seed's NPC (40 trophies) ranks above the new player (0); the season config's prizes cover positions 1 and 2-10.
+        // The player ranks first; the season config's prizes cover positions 1 and 2-10.
         List<string> tree = jobs.SkipWhile(line => line != "tree LadderPopupHandler").ToList();
-        int bot = tree.IndexOf("        usernameTF: Sparring Bot");
         int me = tree.IndexOf("        usernameTF: Bob1");
-        Assert.True(bot > 0 && me > bot);
-        Assert.Equal("        positionTF: 1", tree[bot - 1]);
-        Assert.Equal("        positionTF: 2", tree[me - 1]);
+        Assert.True(me > 0);
+        Assert.Equal("        positionTF: 1", tree[me - 1]);
         Assert.Contains("      positionTF: 2 - 10", tree);
     }
 
     [Fact]
-    public void ALadderRowOpensThePlayersProfileWithTheirAchievementCounts()
+    public void ALadderRowOrAClanMatesRowOpensThatPlayersProfileWithTheirAchievementCounts()
     {
-        List<string> jobs = From(RunHost(NamedPlayer(), "tap FightScreenHandler.OnButtonPressed ladder\nframes 10\n" +
-            "tap LeaderboardDisplayHandler.OnElementClicked\nframes 10\nshow PlayerProfilePopup\ntree PlayerProfilePopup\n"),
+        // The player has more trophies than the seed clan's members, so a clan mate's row is the clan list's last.
+        List<string> jobs = From(RunHost(NamedPlayer(r => r["custom"]["trophies"] = 1000), "tap FightScreenHandler.OnButtonPressed ladder\nframes 10\n" +
+            "tap LeaderboardDisplayHandler.OnElementClicked\nframes 10\nshow PlayerProfilePopup\ntree PlayerProfilePopup\n" + JoinAlpha +
+            "tap ClanInfoHeader.ShowClanInfo\nframes 10\ntap LeaderboardDisplayHandler.OnElementClicked\nframes 10\ntree PlayerProfilePopup\n"),
             "tap LeaderboardDisplayHandler.OnElementClicked");
 
         Assert.Contains(jobs, line => Sent(line, "CC_GetPlayerProfile") && line.Contains("\"searchMethod\":\"0\""));
@@ -123,7 +122,12 @@ public class SocialJobTests
         Assert.Contains("  playerNameTF: \"Bob1\"", jobs);
         Assert.Contains("  clanNameTF: \"No Clan\"", jobs);
         // The starting collection's five cards, as the client counted and uploaded them.
-        Assert.Contains(jobs, line => line.StartsWith("    statsTF") && line.EndsWith(": 5"));
+        Assert.Contains(jobs.TakeWhile(line => line != "tap ClanInfoHeader.ShowClanInfo"), line => line.StartsWith("    statsTF1") && line.EndsWith(": 5"));
+        // The clan mate's profile shows the clan mate's counts, as the seed holds them.
+        List<string> mate = After(jobs, "tap ClanInfoHeader.ShowClanInfo");
+        Assert.Contains(mate, line => Sent(line, "CC_GetCollectedAchievementDataV2") && line.Contains("\"playerID\":\"p_dan\""));
+        Assert.Contains("    playerNameTF: Dan", mate);
+        Assert.Contains(mate, line => line.StartsWith("    statsTF1") && line.EndsWith(": 6"));
     }
 
     [Fact]
@@ -170,6 +174,8 @@ public class SocialJobTests
         Assert.Contains("        rewardAmountTF: 50", opened);
         Assert.Contains("        headerTF: Hello", opened);
         Assert.Contains("        headerTF: Welcome", opened);
+        // The mail's time is its date, not the server's milliseconds.
+        Assert.Contains(opened, line => line.StartsWith("        timeTF: ") && line.Contains("2023"));
         // The claim opens the coin box; once it is dismissed the mail shows claimed and can be deleted.
         Assert.Contains(jobs, line => Sent(line, "CC_ClaimInboxItem") && line.Contains("\"mailID\":\"m_1\""));
         Assert.Contains("[Engine] Loading scene 3 'LuckyBoxScene' (Additive)", jobs);
@@ -179,7 +185,10 @@ public class SocialJobTests
         List<string> deleted = jobs.SkipWhile(line => !line.StartsWith("tap RewardedNewsEntryHandler.Delete")).ToList();
         Assert.DoesNotContain("        headerTF: Gift", deleted);
         Assert.Contains("        headerTF: Hello", deleted);
-        Assert.Contains("\"deleted\":true", File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")).Replace(" ", ""));
+        // The reward table's 50 soft currency are in the record.
+        JsonNode record = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")));
+        Assert.True((bool)record["inbox"][0]["deleted"]);
+        Assert.Equal(550, (int)record["currency1"]);
     }
 
     [Fact]
@@ -195,7 +204,7 @@ public class SocialJobTests
         // The store table's card: its price rises by its increase and one of its three offers is gone.
         List<string> store = jobs.SkipWhile(line => line != "tree ClanStoreHandler").ToList();
         Assert.Contains("        priceTF: 110", store);
-        Assert.Contains("        remainingInventoryTF: 2 !:remaining", store);
+        Assert.Contains("        remainingInventoryTF: 2 left", store);
         // The player paid the 100 and has the card.
         JsonNode record = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")));
         Assert.Equal(900, (int)record["currency1"]);
