@@ -124,7 +124,7 @@ public class MultiplayerJobTests
         at = After(log, at, "[Photon] OnDisconnectedFromPhoton");
         at = After(log, at, "show ClanScreenHandler");
         Assert.Equal("  BtnFriendlyBattleReuqest: takes taps", log[After(log, at, "  BtnFriendlyBattleReuqest:")]);
-        Assert.Equal("  bodyTF: \"!:ui_frbat_request_cancelled\"", log[After(log, at, "  bodyTF:")]);
+        Assert.Equal("  bodyTF: \"Cancelled\"", log[After(log, at, "  bodyTF:")]);
     }
 
     [Fact]
@@ -153,7 +153,7 @@ public class MultiplayerJobTests
         at = After(log, cancel, "[Photon] OnDisconnectedFromPhoton");
         at = After(log, at, "show ClanScreenHandler");
         Assert.Equal("  BtnFriendlyBattleReuqest: takes taps", log[After(log, at, "  BtnFriendlyBattleReuqest:")]);
-        Assert.Equal("  bodyTF: \"!:ui_frbat_request_cancelled\"", log[After(log, at, "  bodyTF:")]);
+        Assert.Equal("  bodyTF: \"Cancelled\"", log[After(log, at, "  bodyTF:")]);
         // The player's own request then connects afresh and hosts its room; its Cancel in the news ends it.
         at = After(log, at, "[GameSparks] answer {\"scriptData\":{\"battleId\":\"fb_");
         string battleId = (string)JsonNode.Parse(log[at].Substring("[GameSparks] answer ".Length))["scriptData"]["battleId"];
