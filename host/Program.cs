@@ -3,6 +3,9 @@
 //   tap Type.Method [arg]   calls that public method on the live component, as a button wired to it would
 //   type Name text          types the text into the live input field on the object of that name
 //   tree Type               prints the objects shown under the newest live component of that type, with their texts
+//   touch down|move X Y     puts the finger down on (or moves it to) that position of the field, in field units
+//   touch up                lifts the finger
+//   field                   prints the units on the match's field (host/Scenes.Units.cs)
 //   frames N                runs N frames
 //   scenes                  prints the loaded scenes and their root objects
 //   show Type               prints what the player sees of the newest component of that type (host/Show.cs)
@@ -86,6 +89,9 @@ public static class Host
                 Console.WriteLine(shown == null ? "tree: no live " + parts[1] : "tree " + parts[1]);
                 Show(shown == null ? null : shown.transform, "  ");
                 break;
+            case "touch":
+                Touch(parts[1], parts.Length > 2 ? parts[2] : null);
+                break;
             case "frames":
                 Engine.Frames(int.Parse(parts[1]));
                 break;
@@ -102,12 +108,43 @@ public static class Host
             case "show":
                 HostShow.Show(parts[1]);
                 break;
+            case "field":
+                HostScenes.ShowField();
+                break;
             case "quit":
                 Engine.QuitRequested = true;
                 break;
             default:
                 Console.WriteLine("unknown command: " + line);
                 break;
+        }
+    }
+
+    /// <summary>The player's finger, through the engine's Input: a field position is the screen point the main camera
+    /// shows it at.</summary>
+    static void Touch(string action, string at)
+    {
+        Camera camera = Camera.main;
+        if (camera == null)
+        {
+            Console.WriteLine("touch: no camera");
+            return;
+        }
+        Console.WriteLine("touch " + action + (at == null ? "" : " " + at));
+        if (action == "up")
+        {
+            Input.Lift();
+            return;
+        }
+        float[] xy = at.Split(' ').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+        Vector3 screen = camera.WorldToScreenPoint(new Vector3(xy[0], xy[1], 0f));
+        if (action == "down")
+        {
+            Input.Press(screen);
+        }
+        else
+        {
+            Input.Move(screen);
         }
     }
 

@@ -173,7 +173,7 @@ public static class SceneLinker
         return child;
     }
 
-    static Transform PrefabHolder()
+    public static Transform PrefabHolder()
     {
         if (s_prefabs == null)
         {

@@ -15,6 +15,9 @@ public static partial class HostScenes
 {
     static partial void RegisterMatchScenes()
     {
+        RegisterUnitPrefabs();
+        // The units' team colours, which the level loads when the scene sets none.
+        Resources.Register("LevelUnitColors_default", ScriptableObject.CreateInstance<LevelUnitColorInfo>());
         Engine.RegisterScene(10, GameManager.c_campaign, BuildMissionMap);
         Engine.RegisterScene(11, GameManager.c_sceneLoading, () =>
         {
@@ -81,7 +84,7 @@ public static partial class HostScenes
     }
 
     /// <summary>
-    /// A match arena: the level with both players' bases and drop zones, its managers and its in-match UI.
+    /// A match arena: the level with both players' bases, drop zones and lanes, its managers and its in-match UI.
     /// Siege: a destroyed base wins at once, equal destroyed towers at time-up go to overtime, and in overtime
     /// a lead in towers wins; each tower taken is a battle point.
     /// </summary>
@@ -92,7 +95,7 @@ public static partial class HostScenes
             Of(typeof(MatchPhotonHandler), typeof(PhotonView)), Of(typeof(InputHandler)), Of(typeof(IngameUI)),
             Of(typeof(InGameCameraController)), Of(typeof(MatchIntroScreenHandler)), Of(typeof(OverlayScreenHandler)),
             Of(typeof(WaypointHandler)), Of(typeof(SpawnFormationsLevelDefinition)), Of(typeof(MapAreaHandler)), Of(typeof(DialogUIHandler)), Of(typeof(DebugGUI)), Of(typeof(PlayerCardsHandler)),
-            Of(typeof(CardDragHandler)));
+            Of(typeof(CardDragHandler)), Of(typeof(PlayerDeckInputHandler)), Of(typeof(MatchGamesparksHandler)), Of(typeof(DropZoneHandler)));
 
         // Where the units of a card stand around the drop point, for cards of one to five units.
         Object.FindObjectOfType<SpawnFormationsLevelDefinition>().SpawnFormations = Enumerable.Range(1, 5)
@@ -112,12 +115,27 @@ public static partial class HostScenes
             GoToOvertimeConditionSelection = new MatchConditionDefinition { ConditionType = MatchConditionType.PlayersEqualAmountOfBunkers },
             OvertimeWinConditionSelection = new MatchConditionDefinition { ConditionType = MatchConditionType.PlayerHasMoreBunkers }
         };
-        level.CamPlayer1 = new GameObject("CamPlayer1").AddComponent<Camera>();
-        level.CamPlayer2 = new GameObject("CamPlayer2").AddComponent<Camera>();
+        // Each player's camera looks down on the whole field from its own side; Player2's is switched on only
+        // when Player2 plays here.
+        level.CamPlayer1 = FieldCamera("CamPlayer1", 0f);
+        level.CamPlayer2 = FieldCamera("CamPlayer2", 180f);
+        level.CamPlayer2.gameObject.SetActive(false);
         level.MainCamera = level.CamPlayer1;
         level.Formations = Object.FindObjectOfType<SpawnFormationsLevelDefinition>();
         level.TotalLevelDimensions = Zone("TotalLevelDimensions", Vector2.zero, new Vector2(20f, 32f));
-        level.PlayerConfigs = new List<PlayerConfig> { Side(PlayerSlot.Player1, -1f), Side(PlayerSlot.Player2, 1f) };
+        // The ground the pointer's ray finds under the finger; nothing is dragged before the finger drags it.
+        GameObject ground = new GameObject("Ground");
+        ground.tag = "Ground";
+        ground.layer = LayerMask.NameToLayer("Ground");
+        ground.transform.localScale = new Vector3(20f, 32f, 1f);
+        ground.AddComponent<Collider>();
+        InputHandler input = Object.FindObjectOfType<InputHandler>();
+        input.LayerMask = 1 << ground.layer;
+        Object.DestroyImmediate(input.CurrentlyDraggedEntity.gameObject);
+        input.CurrentlyDraggedEntity = null;
+        Object.FindObjectOfType<IngameUI>().Canvas.worldCamera = level.CamPlayer1;
+        Dictionary<Vector2, Waypoint> waypoints = Lanes();
+        level.PlayerConfigs = new List<PlayerConfig> { Side(PlayerSlot.Player1, -1f, waypoints), Side(PlayerSlot.Player2, 1f, waypoints) };
         level.NeutralDropZones = new List<DropZoneDefinition>
         {
             new DropZoneDefinition { Id = "dropblock", LinkedDropZones = new List<DropZone>() }
@@ -135,15 +153,26 @@ public static partial class HostScenes
             {
                 GameObject spot = new GameObject("Spot_" + lane + "_" + type);
                 spot.transform.SetParent(spots.transform, false);
-                spot.transform.position = new Vector3(((int)lane - 1) * 6f, 6f, 0f);
+                spot.transform.position = new Vector3(((int)lane - 1) * 6f, 8f, 0f);
                 SpawnPositionInfo info = spot.AddComponent<SpawnPositionInfo>();
                 info.lane = lane;
                 info.type = type;
             }
         }
 
-        // The in-match panels that animate in and out.
+        // The in-match panels that animate in and out; the energy bar shows the local player's energy.
         IngameUI ui = Object.FindObjectOfType<IngameUI>();
+        ui.CommandPointsBar.PlayerClientTypeToRepresent = PlayerClientType.Server;
+        ui.CommandPointsBar.CostIndicatorData = Art(new CommandoPointsBar.UnitCostIndicatorData(), ui.CommandPointsBar.transform);
+        // The cards in the hand are UI, each laid out by its rect.
+        ui.PlayerCardsHandler.CardHandlers.ForEach(card => card.gameObject.AddComponent<RectTransform>());
+        // A unit held over the field shows its name and cost; a card played shows the energy it took, then goes.
+        ui.UIElementConfigs = new List<UIElementConfig>
+        {
+            UIElement(ui, DynamicUIElementType.UnitInfo, Prefab("UnitInfoPrefab", typeof(RectTransform), typeof(UnitInfoElementHandler))),
+            UIElement(ui, DynamicUIElementType.EnergyPoints, Prefab("EnergyPointsPrefab", typeof(RectTransform), typeof(EnergyCostsElement)))
+        };
+        ui.UIElementConfigs[1].Prefab.GetComponent<EnergyCostsElement>().Animator.AddBehaviour(ScriptableObject.CreateInstance<AnimatorFinished>());
         ui.PlayerCardsBackDrop.AddComponent<Animator>();
         ui.BattlePointersGO.AddComponent<Animator>();
         // The chat's message buttons open on a tap of its toggle; the text box of each side: the local player's
@@ -193,15 +222,7 @@ public static partial class HostScenes
         TalkingHeads(dialogs.DialogBoxPrefab.GetComponent<DialogBoxUIElementHandler>());
         // The indicators are made from their prefab under their own root on the in-match UI.
         IngameUI ui = Object.FindObjectOfType<IngameUI>();
-        ui.UIElementConfigs = new List<UIElementConfig>
-        {
-            new UIElementConfig
-            {
-                Type = DynamicUIElementType.Indicator,
-                Prefab = Prefab("IndicatorPrefab", typeof(RectTransform), typeof(IndicatorUIElement)),
-                RootPos = Child("IndicatorRoot", ui.transform).AddComponent<RectTransform>()
-            }
-        };
+        ui.UIElementConfigs.Add(UIElement(ui, DynamicUIElementType.Indicator, Prefab("IndicatorPrefab", typeof(RectTransform), typeof(IndicatorUIElement))));
 
         GameObject go = new GameObject("TutorialMatchController");
         go.SetActive(false);
@@ -234,8 +255,68 @@ public static partial class HostScenes
         };
     }
 
-    /// <summary>One player's half: the base and two towers (Player1 at the bottom), each opening a drop zone.</summary>
-    static PlayerConfig Side(PlayerSlot slot, float side)
+    /// <summary>An element of the in-match UI made from its prefab under its own root.</summary>
+    static UIElementConfig UIElement(IngameUI ui, DynamicUIElementType type, GameObject prefab)
+    {
+        return new UIElementConfig { Type = type, Prefab = prefab, RootPos = Child(type + "Root", ui.transform).AddComponent<RectTransform>() };
+    }
+
+    /// <summary>A camera tagged as the main one, above the field's middle and turned to face it from one side.</summary>
+    static Camera FieldCamera(string name, float turn)
+    {
+        GameObject go = new GameObject(name);
+        go.tag = "MainCamera";
+        go.transform.position = new Vector3(0f, 0f, -10f);
+        go.transform.rotation = Quaternion.Euler(0f, 0f, turn);
+        Camera camera = go.AddComponent<Camera>();
+        camera.orthographicSize = 16f;
+        return camera;
+    }
+
+    /// <summary>
+    /// The lanes: a left and a right one (x -6 and 6) with waypoints at y -6, 0 and 6, each end linked to a
+    /// waypoint before a base (y -11 and 11). Every link goes both ways, with its length as its distance.
+    /// </summary>
+    static Dictionary<Vector2, Waypoint> Lanes()
+    {
+        Dictionary<Vector2, Waypoint> waypoints = new Dictionary<Vector2, Waypoint>();
+        WaypointHandler handler = Object.FindObjectOfType<WaypointHandler>();
+        Waypoint At(float x, float y)
+        {
+            Vector2 at = new Vector2(x, y);
+            if (!waypoints.ContainsKey(at))
+            {
+                GameObject go = new GameObject("Waypoint_" + x + "_" + y);
+                go.transform.SetParent(handler.transform, false);
+                go.transform.position = at;
+                CircleCollider2D touch = go.AddComponent<CircleCollider2D>();
+                touch.isTrigger = true;
+                waypoints[at] = go.AddComponent<Waypoint>();
+            }
+            return waypoints[at];
+        }
+        void Link(Waypoint a, Waypoint b)
+        {
+            float distance = Vector2.Distance(a.transform.position, b.transform.position);
+            handler.WaypointRelations.Add(new WaypointRelation(a, b, distance));
+            handler.WaypointRelations.Add(new WaypointRelation(b, a, distance));
+        }
+        foreach (float x in new[] { -6f, 6f })
+        {
+            Link(At(0f, -11f), At(x, -6f));
+            Link(At(x, -6f), At(x, 0f));
+            Link(At(x, 0f), At(x, 6f));
+            Link(At(x, 6f), At(0f, 11f));
+        }
+        return waypoints;
+    }
+
+    /// <summary>
+    /// One player's half: the base and two towers (Player1 at the bottom), each opening a drop zone in front of
+    /// it for its owner once it stands; the enemy may drop there too once it has destroyed the building. A unit
+    /// dropped in its own zone starts on the nearest lane waypoint of that half, an enemy's on the one before the base.
+    /// </summary>
+    static PlayerConfig Side(PlayerSlot slot, float side, Dictionary<Vector2, Waypoint> waypoints)
     {
         PlayerConfig config = new PlayerConfig
         {
@@ -249,16 +330,29 @@ public static partial class HostScenes
         string[] ids = { "base", "towerLeft", "towerRight" };
         string[] entities = { "ud_0_01", "ud_0_02", "ud_0_02" };
         float[] xs = { 0f, -6f, 6f };
+        Transform zones = Object.FindObjectOfType<DropZoneHandler>().transform;
         for (int i = 0; i < ids.Length; i++)
         {
             Transform location = new GameObject(slot + "_" + ids[i]).transform;
             location.position = new Vector3(xs[i], side * (i == 0 ? 14f : 10f), 0f);
-            config.BaseBuildingPositions.Add(new BaseBuildingPosition { Id = ids[i], EntityId = entities[i], Location = location });
-            // The building's drop zone lies in front of it. It opens for the building's owner once the building
-            // stands, and works out its paths from the enemy's base; the buildings are unit prefabs, which are
-            // not here, so the zone stays unlinked.
-            Zone(slot + "_" + ids[i] + "_zone", new Vector2(xs[i], side * 8f), new Vector2(6f, 8f)).AllowForPlayerOnEntitySetup = true;
-            config.DropZones.Add(new DropZoneDefinition { Id = ids[i], LinkedDropZones = new List<DropZone>() });
+            config.BaseBuildingPositions.Add(new BaseBuildingPosition
+            {
+                Id = ids[i], EntityId = entities[i], Location = location, AdditionalDataCollection = new List<StringToStringMapping>()
+            });
+            DropZone zone = Zone(slot + "_" + ids[i] + "_zone", new Vector2(xs[i], side * 8f), new Vector2(6f, 8f));
+            zone.transform.SetParent(zones, true);
+            zone.AllowForPlayerOnEntitySetup = true;
+            zone.WinZoneConditionConfigs.Add(new WinZoneConditionConfig
+            {
+                Type = DropZoneType.AllowOtherPlayerOnDestroy, InfluenceType = ConditionInfluenceType.AND, OriginalPlayerOwner = slot, EntityCountNeededToWinZone = 1
+            });
+            List<Waypoint> starts = (i == 0 ? new[] { -6f, 6f } : new[] { xs[i] }).Select(x => waypoints[new Vector2(x, side * 6f)]).ToList();
+            Field(zone, "InitialWaypointsPerPlayer", new List<InitialWaypointsForPlayer>
+            {
+                new InitialWaypointsForPlayer { PlayerSlot = slot, InitialPathWaypoints = starts },
+                new InitialWaypointsForPlayer { PlayerSlot = Player.GetEnemySlotForSlot(slot), InitialPathWaypoints = new List<Waypoint> { waypoints[new Vector2(0f, side * 11f)] } }
+            });
+            config.DropZones.Add(new DropZoneDefinition { Id = ids[i], LinkedDropZones = new List<DropZone> { zone } });
         }
         return config;
     }

@@ -1,6 +1,12 @@
-// Stand-in for the game's GameSparks server (outside service): the match events. A match result is answered
-// from the record (the profile's trophies, which only the client's own upload changes); the leaderboard keeps
-// the trophies the client posts. The NPC to play comes from the seed's answers, as the server's choice.
+// Stand-in for the game's GameSparks server (outside service): the match events. Before a match the server
+// answers the player's trophies from the record, and the box the next multiplayer win brings: the player's
+// arena's boxes of the luckyBoxData table in turn, one per multiplayer match the record counts as played. The
+// win then puts that box, locked, in the first empty slot of the record's box inventory (none when all are full).
+// A match result changes the record's trophies by one rule: a draw changes nothing; a win earns 20 and 5 per
+// tower taken, a loss costs 20 less 5 per tower taken, and either moves by one for every 20 trophies the enemy
+// has over the player (a win earns more, a loss costs less), by at least 1; the total never falls below 0.
+// The leaderboard keeps the trophies the client posts. The NPC to play comes from the seed's answers, as the
+// server's choice.
 // A saved replay keeps what the client sends, with the player's side from the record; the player's replays
 // and a shared one are answered from the record's "replays".
 using System;
@@ -14,11 +20,10 @@ namespace GameSparks
     {
         static partial void AddMatchHandlers()
         {
-            EventHandlers["CC_UpdateMatchResult_V2"] = a => Script("result", new Dictionary<string, object>
-            {
-                { "totalTrophies", Value((Dictionary<string, object>)Field("custom"), "trophies") ?? 0 },
-                { "earnedTrophies", 0 }
-            });
+            EventHandlers["CC_PreMatchTrophyUpdate_V2"] = a => Script("newTrophyCount", Int(Value(Profile, "trophies")));
+            EventHandlers["CC_GetNextMultiplayerBoxInfo"] = NextMultiplayerBox;
+            EventHandlers["CC_CollectMultiplayerLuckyBox"] = CollectMultiplayerBox;
+            EventHandlers["CC_UpdateMatchResult_V2"] = UpdateMatchResult;
             EventHandlers["CC_UpdateLeaderboardScore"] = a =>
             {
                 Record["leaderboardTrophies"] = Value(a, "trophies");
@@ -27,6 +32,54 @@ namespace GameSparks
             EventHandlers["CC_SaveReplayForPlayer"] = SaveReplay;
             EventHandlers["CC_GetReplayWithId"] = a => FindReplay(Value(a, "replayId") as string) is Dictionary<string, object> replay ? Script("ReplayInfo", replay) : Error("replayId", "NOT_FOUND");
             EventHandlers["CC_ShareReplay"] = ShareReplay;
+        }
+
+        static Dictionary<string, object> NextMultiplayerBox(Dictionary<string, object> a)
+        {
+            List<Dictionary<string, object>> boxes = Table("luckyBoxData").FindAll(r => Int(r["arenaLevel"]) == Int(Value(Profile, "arenaLevel")));
+            if (boxes.Count == 0)
+            {
+                return Error("boxId", "NO_BOX");
+            }
+            Record["nextMultiplayerBox"] = boxes[Int(Collected("numMultiplayerMatchesPlayed")) % boxes.Count]["uniqueID"];
+            return Script("boxId", Record["nextMultiplayerBox"]);
+        }
+
+        static object Collected(string key)
+        {
+            Dictionary<string, object> collected = Field("playerDataCollection") as Dictionary<string, object>;
+            return collected == null ? null : Value(collected, key);
+        }
+
+        static Dictionary<string, object> CollectMultiplayerBox(Dictionary<string, object> a)
+        {
+            List<object> inventory = Value(Profile, "luckyBoxInventory") as List<object> ?? new List<object>();
+            int slot = inventory.FindIndex(box => box == null);
+            if (slot < 0 || Field("nextMultiplayerBox") == null)
+            {
+                return Script("type", "none");
+            }
+            inventory[slot] = new Dictionary<string, object>
+            {
+                { "luckyBoxID", Field("nextMultiplayerBox") }, { "unlockTimeRaw", "" }, { "bUnlockStarted", false },
+                { "arenaCollectedIn", Int(Value(Profile, "arenaLevel")) }, { "winStreakWhenCollected", Int(Collected("numCurrentMatchesWonInStreak")) }
+            };
+            Dictionary<string, object> answer = Script("type", "lockedLB");
+            ((Dictionary<string, object>)answer["scriptData"])["reward"] = inventory[slot];
+            ((Dictionary<string, object>)answer["scriptData"])["slot"] = slot;
+            return answer;
+        }
+
+        /// <summary>The trophy change by the rule above, kept in the record's profile.</summary>
+        static Dictionary<string, object> UpdateMatchResult(Dictionary<string, object> a)
+        {
+            int trophies = Int(Value(Profile, "trophies"));
+            int win = Int(Value(a, "win"));
+            int towers = Int(Value(a, "towers"));
+            int edge = (Int(Value(a, "enemyTrophies")) - trophies) / 20;
+            int earned = win == 1 ? Math.Max(1, 20 + 5 * towers + edge) : win == 0 ? -Math.Min(trophies, Math.Max(1, 20 - 5 * towers - edge)) : 0;
+            Profile["trophies"] = trophies + earned;
+            return Script("result", new Dictionary<string, object> { { "totalTrophies", trophies + earned }, { "earnedTrophies", earned } });
         }
 
         /// <summary>Keeps the replay as sent (the JSON texts under the names the client reads back, the numbers as

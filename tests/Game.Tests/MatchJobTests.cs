@@ -30,59 +30,126 @@ public class MatchJobTests
         Assert.Contains(second.Skip(asked), line => line.StartsWith("[GameSparks] answer {\"scriptData\":{\"result\":[\"ct_005\",\"ct_006\"]}"));
     }
 
-    [Fact]
-    public void ACampaignMissionAgainstTheAIRunsToTimeUpAndOvertimeThenReturnsToTheCampaignMap()
-    {
-        List<string> log = RunHost("tap FightScreenHandler.OnStartSinglePlayer\nframes 60\ntap CampaingMapUIHandler.ShowMissionDetails\n" +
-            "tap MissionInfoPopupHandler.OnButtonPress confirm\nframes 9000\ntap MatchOverUIHandler.ReturnToMenu\nframes 300\n");
+    const string Mission = "tap FightScreenHandler.OnStartSinglePlayer\nframes 60\ntap CampaingMapUIHandler.ShowMissionDetails\n" +
+        "tap MissionInfoPopupHandler.OnButtonPress confirm\nframes 300\n";
 
-        int at = After(log, 0, "[Engine] Loading scene 10 'MissionMapScene'");
-        at = After(log, at, "[Engine] Loading scene 11 'LoadToMatchScene' (Additive)");
-        at = After(log, at, "[Engine] Scene Arena1_Match requested (Single)");
-        // The AI side plays cards from its energy; its units are prefabs, which the level cannot load.
-        at = After(log, at, "Starting Match");
-        int played = After(log, at, "Played Card: ");
-        After(log, played, "Error: Level: couldn't load prefab for prefab-id: ");
-        at = After(log, at, "Going into Overtime: 60");
-        at = After(log, at, "EndMatch has been called");
-        at = After(log, at, "Won? False");
-        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SendAnalyticsData\"");
-        Assert.Contains("\"playerscore\":2,\"opponentscore\":2", log[at]);
-        at = After(log, at, "[Engine] Loading scene 12 'ReturnFromMatch'");
-        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateUserDataV3\"");
-        After(log, at, "[Engine] Loading scene 10 'MissionMapScene'");
+    /// <summary>The player takes a card of the hand and puts the finger down on the field there, where its units are dropped.</summary>
+    static string Drop(int card, string at)
+    {
+        return "tap PlayerCardsHandler.CardClicked " + card + "\ntouch down " + at + "\nframes 2\ntouch up\nframes 3\nshow CommandoPointsBar\nfield\n";
+    }
+
+    /// <summary>The units the first "field" line after the given line printed.</summary>
+    static List<string> Field(List<string> log, int from)
+    {
+        int at = log.FindIndex(from + 1, l => l == "field");
+        Assert.True(at > from, "no field after line " + from);
+        return log.Skip(at + 1).TakeWhile(l => l.StartsWith("  ud_")).ToList();
     }
 
     [Fact]
-    public void ANewPlayersMultiplayerMatchIsPlayedAgainstTheNPCTheServerNamesAndItsResultIsPosted()
+    public void CardsDroppedOnTheFieldSpawnTheirUnitsForTheirEnergyAndTheAIsUnitsTakeTheTowersAndTheHQ()
     {
-        List<string> log = RunHost("tap FightScreenHandler.OnJoinGame\nframes 9000\ntap MatchOverUIHandler.ReturnToMenu\nframes 30\n" +
-            "tap ArenaUpPopupHandler.Close\nframes 300\n");
+        List<string> log = RunHost(Mission + "field\nshow CommandoPointsBar\n" + Drop(0, "-6 -7") + Drop(1, "6 -7") + Drop(2, "0 -7") + "frames 600\nfield\n" +
+            "frames 3000\nshow IngameUI\nfield\ntap MatchOverUIHandler.ReturnToMenu\nframes 300\n");
+
+        // Both sides' headquarters and towers stand when the match begins; the player has full energy.
+        int at = After(log, 0, "Starting Match");
+        Assert.Equal(new[] { "  ud_0_01 Player1 (0.0, -14.0) 3000 Idle", "  ud_0_02 Player1 (-6.0, -10.0) 1500 Idle", "  ud_0_02 Player1 (6.0, -10.0) 1500 Idle",
+            "  ud_0_01 Player2 (0.0, 14.0) 3000 Idle", "  ud_0_02 Player2 (-6.0, 10.0) 1500 Idle", "  ud_0_02 Player2 (6.0, 10.0) 1500 Idle" }, Field(log, at).Take(6));
+        Assert.Equal("\"10\"", Shown(log, "field", "commandoPointTF"));
+        // The first card's three riflemen stand around the drop point for three energy, the second's sniper for four.
+        at = After(log, at, "touch down -6 -7");
+        Assert.Equal("\"7\"", Shown(log, "touch down -6 -7", "commandoPointTF"));
+        Assert.Equal(new[] { "  ud_1_01 Player1 (-7.0, -7.0) 300 Deploying", "  ud_1_01 Player1 (-6.0, -7.0) 300 Deploying",
+            "  ud_1_01 Player1 (-5.0, -7.0) 300 Deploying" }, Field(log, at).Where(u => u.Contains(" Player1 (") && u.StartsWith("  ud_1")));
+        at = After(log, at, "touch down 6 -7");
+        Assert.Equal("\"3\"", Shown(log, "touch down 6 -7", "commandoPointTF"));
+        Assert.Contains("  ud_1_05 Player1 (6.0, -7.0) 280 Deploying", Field(log, at));
+        // The third card costs more than the three left: the game refuses it, and no unit comes.
+        at = After(log, at, "touch down 0 -7");
+        Assert.Equal("\"3\"", Shown(log, "touch down 0 -7", "commandoPointTF"));
+        List<string> dropped = Field(log, at).Where(u => u.Contains(" Player1 (") && u.StartsWith("  ud_1")).ToList();
+        Assert.Equal(4, dropped.Count);
+        // Twenty seconds on, they no longer all stand unhurt where they came: they walk their lane, fight and fall.
+        at = After(log, at, "field");
+        List<string> later = Field(log, at);
+        Assert.False(dropped.All(u => later.Any(l => l.StartsWith(u.Substring(0, u.LastIndexOf(' ') + 1)))));
+        // The AI's units take the towers and the headquarters, which ends the match lost.
+        at = After(log, at, "Match definition says immedaite win condition met! End Game.");
+        Assert.Equal(new[] { "EndMatch has been called", "Won? False" }, log.Skip(at + 1).Take(2));
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SendAnalyticsData\"");
+        Assert.Contains("\"opponentscore\":3", log[at]);
+        Assert.Equal("\"3\"", Shown(log, "show IngameUI", "BattlePointCounterP2"));
+        List<string> end = Field(log, log.IndexOf("show IngameUI"));
+        Assert.DoesNotContain(end, u => u.StartsWith("  ud_0_01 Player1 "));
+        Assert.True(end.Count(u => u.StartsWith("  ud_0_02 Player1 ")) < 2, "a tower of the player's fell");
+        at = After(log, at, "[Engine] Loading scene 12 'ReturnFromMatch'");
+        After(log, at, "[Engine] Loading scene 10 'MissionMapScene'");
+        NoException(log);
+    }
+
+    [Fact]
+    public void AMissionWonByDestroyingTheEnemyHeadquartersGivesItsStarsAndRewardsAndSendsTheProgress()
+    {
+        // The match's debug panel destroys the enemy's headquarters at once, through its health.
+        string device = NewDevice();
+        List<string> log = RunHost(SkipTutorial + Mission + "tap DebugGUI.OnWinGame\nframes 60\ntap MatchOverUIHandler.ReturnToMenu\nframes 100\n" +
+            string.Concat(Enumerable.Repeat("tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n", 5)) + "frames 200\n", device);
+
+        int at = After(log, 0, "tap DebugGUI.OnWinGame");
+        Assert.Equal(new[] { "Match definition says immedaite win condition met! End Game.", "EndMatch has been called", "Won? True" }, log.Skip(at + 1).Take(3));
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SendAnalyticsData\"");
+        Assert.Contains("\"playerscore\":3,\"opponentscore\":0", log[at]);
+        // Its three stars bring the mission's rewards in a box, then the progress is sent and the map comes back.
+        at = After(log, at, "[Engine] Loading scene 3 'LuckyBoxScene' (Additive)");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateCampaignProgress\",\"missionName\":\"mi_0_01\",\"missionProgress\":\"3\"}");
+        After(log, at, "[Engine] Loading scene 10 'MissionMapScene'");
+        JsonNode record = JsonNode.Parse(File.ReadAllText(Path.Combine(device, "GameSparksStandIn.json")));
+        Assert.Equal(3, (int)record["custom"]["campaignMissionStats"]["mi_0_01"]);
+        NoException(log);
+    }
+
+    [Fact]
+    public void ANewPlayersMultiplayerMatchAgainstTheNPCTheServerNamesIsWonForTrophiesAndABox()
+    {
+        string device = NewDevice();
+        List<string> log = RunHost(SkipTutorial + "tap FightScreenHandler.OnJoinGame\nframes 420\ntap DebugGUI.OnWinGame\nframes 60\n" +
+            "tap MatchOverUIHandler.ReturnToMenu\nframes 30\ntap ArenaUpPopupHandler.Close\nframes 300\n", device);
 
         // Fewer than four multiplayer matches: the loading screen waits, then asks the server for an NPC.
         int at = After(log, 0, "[Engine] Loading scene 11 'LoadToMatchScene' (Additive)");
         at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_MatchWithNPC\",\"matchForChallenge\":\"0\"");
         at = After(log, at, "[Engine] Scene Arena1_Match requested (Single)");
+        // Before it begins the server names the box a win brings and the trophies the player holds.
+        After(log, at, "[GameSparks] answer {\"scriptData\":{\"boxId\":\"lb_1\"}");
+        After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_PreMatchTrophyUpdate_V2\",\"otherPlayerTrophies\":\"0\",\"matchType\":\"2\",\"npcId\":\"bot_1_01\"}");
         // The bot plays the deck of its row in multiplayerBotData.
         at = After(log, at, "GameManager.Instance.MatchedNPC.NPCId: bot_1_01");
         at = After(log, at, "Played Card: ud_1_0");
-        at = After(log, at, "Going into Overtime: 60");
-        at = After(log, at, "Won? False");
-        // A draw (win 2) of a vs-NPC match (type 2), with the towers as battle points; then the trophies the server holds.
-        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateMatchResult_V2\",\"win\":2,\"enemyTrophies\":0,\"towers\":2,\"matchType\":2,\"npcId\":\"bot_1_01\"");
-        at = After(log, at, "[SSLog] PostMatchResult is done.  enemyTrophies: 0 earned: 0");
-        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateLeaderboardScore\",\"trophies\":0}");
+        at = After(log, at, "Won? True");
+        // A win (1) of a vs-NPC match (type 2) with the headquarters taken (3 battle points): 20 trophies and 5 a point.
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateMatchResult_V2\",\"win\":1,\"enemyTrophies\":0,\"towers\":3,\"matchType\":2,\"npcId\":\"bot_1_01\"");
+        at = After(log, at, "[SSLog] PostMatchResult is done.  enemyTrophies: 0 earned: 35");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateLeaderboardScore\",\"trophies\":35}");
         at = After(log, at, "[Engine] Loading scene 12 'ReturnFromMatch'");
         at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SaveReplayForPlayer\"");
         at = After(log, at, "tap ArenaUpPopupHandler.Close");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_CollectMultiplayerLuckyBox\"");
         After(log, at, "[Engine] Loading scene 2 'IntroScene'");
+        // The record keeps the trophies, and the box the server named lies locked in the first empty slot.
+        JsonNode profile = JsonNode.Parse(File.ReadAllText(Path.Combine(device, "GameSparksStandIn.json")))["custom"];
+        Assert.Equal(35, (int)profile["trophies"]);
+        Assert.Equal("lb_1", (string)profile["luckyBoxInventory"][1]["luckyBoxID"]);
+        NoException(log);
     }
 
     [Fact]
-    public void TheTutorialMatchRunsItsScriptedStepsAndRestartsAfterADraw()
+    public void TheTutorialMatchRunsItsScriptedStepsAndRestartsAfterALoss()
     {
         const string Tap = "tap DialogUIHandler.ProcessNextStep DialogBoxUIElementHandler";
-        List<string> log = RunHost("tap SkipTutorialPopupHandler.OnOkBtnClicked\nframes 400\n" + Tap + "\nframes 9300\n" + Tap + "\nframes 5\n", NewDevice());
+        List<string> log = RunHost("tap SkipTutorialPopupHandler.OnOkBtnClicked\nframes 400\n" + Tap + "\nframes 60\ntap DebugGUI.OnLoseGame\nframes 200\n" +
+            Tap + "\nframes 5\n", NewDevice());
 
         int at = After(log, 0, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
         at = After(log, at, "Starting Match");
@@ -93,7 +160,8 @@ public class MatchJobTests
         at = After(log, at, "Activating action with type: SetPlayerEnergy");
         at = After(log, at, "Activating action with type: ShowIndicator");
         at = After(log, at, "Activating action with type: ResumeMatch");
-        at = After(log, at, "Going into Overtime: 60");
+        // The player's headquarters falls (the match's debug panel destroys it): the match is lost.
+        at = After(log, at, "tap DebugGUI.OnLoseGame");
         at = After(log, at, "Won? False");
         // The indicators are hidden, then the match restarts.
         at = After(log, at, "Activating action with type: RestartMatch");
@@ -108,24 +176,25 @@ public class MatchJobTests
     public void AReplayIsSavedListedAndPlayedBackWithItsSeedAndItsCardsInOrder()
     {
         string device = NewDevice();
-        List<string> match = RunHost(SkipTutorial + "tap FightScreenHandler.OnJoinGame\nframes 9000\ntap MatchOverUIHandler.ReturnToMenu\nframes 30\n" +
-            "tap ArenaUpPopupHandler.Close\nframes 300\n", device);
+        List<string> match = RunHost(SkipTutorial + "tap FightScreenHandler.OnJoinGame\nframes 420\n" + Drop(0, "-6 -7") +
+            "frames 60\ntap DebugGUI.OnWinGame\nframes 60\ntap MatchOverUIHandler.ReturnToMenu\nframes 30\ntap ArenaUpPopupHandler.Close\nframes 300\n", device);
         string seed = match.First(l => l.StartsWith("Setting seed : "));
         List<string> played = match.Where(l => l.StartsWith("Played Card: ")).Select(l => l.Split(' ')[2]).ToList();
-        Assert.NotEmpty(played);
+        string dropped = Field(match, After(match, 0, "touch down -6 -7")).Single(u => u.Contains(" Player1 (-6.0, -7.0) "));
 
         // The returning player opens the replay from the replay list and speeds it up.
         List<string> log = RunHost("frames 30\ntap ReplayLogEntryUIHandler.HandleReplayButtonClicked\nframes 100\n" +
-            "tap ReplayControlUIHanlder.SetPlaybackSpeed 4\nframes 2500\n", device);
+            "tap ReplayControlUIHanlder.SetPlaybackSpeed 4\nframes 120\nfield\n", device);
         int at = After(log, 0, "[GameSparks] answer {\"scriptData\":{\"playerReplays\":[{");
         at = After(log, at, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
         at = After(log, at, seed);
         at = After(log, at, "Starting Match");
-        int end = After(log, at, "Match Over");
-        // Each recorded card comes back in order, at the drop point recorded (its units are prefabs, not here).
-        List<string> replayed = log.Skip(at).Take(end - at).Where(l => l.StartsWith("Error: Cannot create entity: Pooled prefab could not be found for id: "))
-            .Select(l => l.Substring(l.LastIndexOf(' ') + 1)).Distinct().ToList();
+        // The bot's cards come back in order, and the player's card at its drop point.
+        List<string> field = Field(log, at);
+        List<string> replayed = field.Where(u => u.StartsWith("  ud_1") && u.Contains(" Player2 (")).Select(u => u.Split(' ')[2]).Distinct().ToList();
+        Assert.NotEmpty(replayed);
         Assert.Equal(played.Distinct().Take(replayed.Count), replayed);
+        Assert.Contains(field, u => u.StartsWith(dropped.Substring(0, dropped.IndexOf(')') + 1)));
         Assert.DoesNotContain(log, l => l.Contains("MatchReplayPlayer"));
     }
 
@@ -167,8 +236,8 @@ public class MatchJobTests
         JsonNode devicePrefs = JsonNode.Parse(File.ReadAllText(prefs));
         devicePrefs["clanLevelUpPopupShowenAtLevel"] = 1;
         File.WriteAllText(prefs, devicePrefs.ToJsonString());
-        List<string> match = RunHost("tap FightScreenHandler.OnJoinGame\nframes 9000\ntap MatchOverUIHandler.ReturnToMenu\nframes 30\n" +
-            "tap ArenaUpPopupHandler.Close\nframes 300\n", device);
+        List<string> match = RunHost("tap FightScreenHandler.OnJoinGame\nframes 420\ntap DebugGUI.OnLoseGame\nframes 60\n" +
+            "tap MatchOverUIHandler.ReturnToMenu\nframes 30\ntap ArenaUpPopupHandler.Close\nframes 300\n", device);
         string seed = match.First(l => l.StartsWith("Setting seed : "));
 
         List<string> log = RunHost("frames 30\ntap UIManager.OnButtonPressed 2\nframes 60\ntap ReplayLogEntryUIHandler.OnShareReplay\nframes 5\n" +

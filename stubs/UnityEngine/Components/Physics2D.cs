@@ -3,6 +3,7 @@
 // forces put on them; casts and overlaps are computed from the same shapes.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -10,7 +11,7 @@ namespace UnityEngine
     {
         protected Collider2D()
         {
-            Physics2D.Hook();
+            Physics2D.Hook(this);
         }
 
         /// <summary>Not set by src: art marks its trigger areas, so a host or test sets it as the editor would.</summary>
@@ -70,7 +71,7 @@ namespace UnityEngine
 
         public Rigidbody2D()
         {
-            Physics2D.Hook();
+            Physics2D.Hook(this);
         }
 
         public float mass { get; set; } = 1f;
@@ -130,10 +131,22 @@ namespace UnityEngine
 
         private static readonly Dictionary<long, Collider2D[]> s_Contacts = new Dictionary<long, Collider2D[]>();
 
-        internal static void Hook()
+        // Every collider and body made, in the order made; a destroyed one is dropped when next looked at.
+        private static readonly List<Collider2D> s_Colliders = new List<Collider2D>();
+        private static readonly List<Rigidbody2D> s_Bodies = new List<Rigidbody2D>();
+
+        internal static void Hook(Component made)
         {
             Engine.FrameStarted -= Step;
             Engine.FrameStarted += Step;
+            if (made is Collider2D collider)
+            {
+                s_Colliders.Add(collider);
+            }
+            else
+            {
+                s_Bodies.Add((Rigidbody2D)made);
+            }
         }
 
         public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
@@ -194,9 +207,10 @@ namespace UnityEngine
         private static List<Collider2D> Live(bool query)
         {
             List<Collider2D> live = new List<Collider2D>();
-            foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
+            s_Colliders.RemoveAll(c => c == null);
+            foreach (Collider2D c in s_Colliders)
             {
-                if (c.enabled && (!query || (DefaultRaycastLayers & (1 << c.gameObject.layer)) != 0))
+                if (c.enabled && c.gameObject.activeInHierarchy && (!query || (DefaultRaycastLayers & (1 << c.gameObject.layer)) != 0))
                 {
                     live.Add(c);
                 }
@@ -208,7 +222,8 @@ namespace UnityEngine
         // or a parent's Rigidbody2D, as src's entities carry); colliders of one object or one body never meet.
         private static void Step()
         {
-            foreach (Rigidbody2D body in Object.FindObjectsOfType<Rigidbody2D>())
+            s_Bodies.RemoveAll(b => b == null);
+            foreach (Rigidbody2D body in s_Bodies.Where(b => b.gameObject.activeInHierarchy).ToList())
             {
                 body.Move(Time.deltaTime);
             }
@@ -383,7 +398,8 @@ namespace UnityEngine
             float along = Vector2.Dot(target.center - query.center, dir);
             float t0 = Math.Max(0f, along - reach);
             float t1 = Math.Min(distance, along + reach);
-            if (dir == Vector2.zero || t0 > t1)
+            // A target farther from the line of the sweep than both shapes reach is never met.
+            if (dir == Vector2.zero || t0 > t1 || (target.center - query.center - dir * along).magnitude > reach)
             {
                 return false;
             }
