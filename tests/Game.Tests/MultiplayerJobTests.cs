@@ -84,7 +84,7 @@ public class MultiplayerJobTests
         at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_MatchWithNPC\",\"matchForChallenge\":\"1\",\"challengeId\":\"ch_1\"}");
         at = After(log, at, "[Engine] Scene Arena1_Match requested (Single)");
         at = After(log, at, "Won? False");
-        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateChallengeMatchResult\",\"win\":2,\"challengeInstanceID\":\"ci_");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateChallengeMatchResult\",\"win\":0,\"challengeInstanceID\":\"ci_");
         at = After(log, at, "[GameSparks] answer {\"scriptData\":{\"result\":{\"ended\":true}}");
         at = After(log, at, "tap MatchOverUIHandler.ReturnToMenu");
         at = After(log, at, "[Engine] Loading scene 2 'IntroScene'");

@@ -172,7 +172,7 @@ public class ToolsJobTests
     public void TheMatchsDebugPanelOpensStopsTheAIMovesTheClockToOvertimeAndEndsTheMatchWithoutItsAnalytics()
     {
         List<string> log = RunHost(NewDevice(), SkipTutorial + CampaignMatch + "frames 120\ntap DebugGUI.ToggleDebugMenue\nshow DebugGUI\n" +
-            "tap DebugGUI.OnToggleAI\nshow DebugGUI\nframes 100\ntap DebugGUI.SetTimeToEnd\nframes 200\ntap ClusterSystemTest.FindClustersForAllEntitiesOfPlayer\n" +
+            "tap DebugGUI.OnToggleAI\nshow DebugGUI\ntap DebugGUI.SpawnRandomUnit\ntap DebugGUI.SpawnRandomUnit\ntap DebugGUI.SpawnRandomUnit\nframes 100\nfield\ntap DebugGUI.SetTimeToEnd\nframes 200\ntap ClusterSystemTest.FindClustersForAllEntitiesOfPlayer\n" +
             "tap DebugGUI.OnEndGame\nframes 30\n");
 
         // The panel starts closed; its toggle opens it.
@@ -180,6 +180,8 @@ public class ToolsJobTests
         Assert.Equal("  Content: shown", log[toggle + 2]);
         // The label names what the next press does.
         Assert.Equal("  ToggleAIText: \"ToggleAI On\"", log.Skip(toggle).Last(l => l.StartsWith("  ToggleAIText: ")));
+        // Each random unit of the AI's list stands on the field beside the AI's three buildings.
+        Assert.True(After(log, "field").TakeWhile(l => l.StartsWith("  ")).Count(l => l.Contains(" Player2 ")) >= 6);
         // Five seconds before the end: overtime comes within the next 200 frames (at 30 a second).
         int overtime = After(log, After(log, toggle, "tap DebugGUI.SetTimeToEnd"), "Going into Overtime: 60");
         // The cluster tool stands in the match and works on the player's entities.
