@@ -1,6 +1,8 @@
 // Stand-in for the game's GameSparks server (outside service): a plain in-process service that keeps one
 // player's record in a JSON file. It authenticates by device id, answers account details, keeps what the
-// client uploads, and answers events from the record. It holds no game rules.
+// client uploads, and answers events from the record. Where the server would apply a rule of the game's
+// tables (a price, a cost, a box's contents, a reward), it applies that table's row, as the client shows and
+// checks it; each area file (GameSparksStandInService.<Area>.cs) states at its top the rules it keeps.
 using System;
 using System.Collections.Generic;
 using System.IO;
