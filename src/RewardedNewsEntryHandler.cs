@@ -84,6 +84,11 @@ public class RewardedNewsEntryHandler : NewsEntryHandler {
 				CollectLootBoxWithId( itemId, false );
 				break;
 			case RewardType.HardCurrency:
+				LuckyBoxProvider.Instance.ShowHardCurrencyBoxAsync( reward.amount, () => UIManager.instance.SetCameraActivationState( false ), () => {
+					boxWithCardsShowen();
+					coinBoxShowen();
+				} );
+				break;
 			case RewardType.Card:
 				updateProfileAndOpenBoxWithCards();
 				break;

@@ -158,7 +158,7 @@ public class SocialJobTests
     public void TheInboxShowsTheRecordsMailAndARewardIsClaimedThenDeleted()
     {
         string folder = NamedPlayer(r => r["inbox"] = JsonNode.Parse("[{\"_id\":{\"$oid\":\"m_1\"},\"title\":\"Gift\",\"message\":\"A gift for you\"," +
-            "\"registerTime\":1700000000000,\"expireTime\":1900000000000,\"mailType\":\"item\",\"read\":false,\"claimed\":false,\"deleted\":false,\"rewardID\":\"rw_sc_1\"}," +
+            "\"registerTime\":1700000000000,\"expireTime\":1900000000000,\"mailType\":\"item\",\"read\":false,\"claimed\":false,\"deleted\":false,\"rewardID\":\"rw_hc_1\"}," +
             "{\"_id\":{\"$oid\":\"m_2\"},\"title\":\"Hello\",\"message\":\"Plain mail\",\"registerTime\":1700000000000,\"expireTime\":1800000000000,\"mailType\":\"text\"," +
             "\"read\":false,\"claimed\":false,\"deleted\":false}]"));
         List<string> log = RunHost(folder, "frames 200\ntap FightScreenHandler.OnButtonPressed news\nframes 10\ntree NewsPopupHandler\n" +
@@ -171,12 +171,12 @@ public class SocialJobTests
         Assert.Contains(jobs, line => Sent(line, "CC_GetInbox"));
         List<string> opened = jobs.SkipWhile(line => line != "tree NewsPopupHandler").TakeWhile(line => !line.StartsWith("tap Rewarded")).ToList();
         Assert.Contains("        headerTF: Gift", opened);
-        Assert.Contains("        rewardAmountTF: 50", opened);
+        Assert.Contains("        rewardAmountTF: 5", opened);
         Assert.Contains("        headerTF: Hello", opened);
         Assert.Contains("        headerTF: Welcome", opened);
         // The mail's time is its date, not the server's milliseconds.
         Assert.Contains(opened, line => line.StartsWith("        timeTF: ") && line.Contains("2023"));
-        // The claim opens the coin box; once it is dismissed the mail shows claimed and can be deleted.
+        // The claim opens the box of gems; once it is dismissed the mail shows claimed and can be deleted.
         Assert.Contains(jobs, line => Sent(line, "CC_ClaimInboxItem") && line.Contains("\"mailID\":\"m_1\""));
         Assert.Contains("[Engine] Loading scene 3 'LuckyBoxScene' (Additive)", jobs);
         Assert.Contains("  claimedDisplay: shown", jobs);
@@ -185,10 +185,10 @@ public class SocialJobTests
         List<string> deleted = jobs.SkipWhile(line => !line.StartsWith("tap RewardedNewsEntryHandler.Delete")).ToList();
         Assert.DoesNotContain("        headerTF: Gift", deleted);
         Assert.Contains("        headerTF: Hello", deleted);
-        // The reward table's 50 soft currency are in the record.
+        // The reward table's 5 gems are in the record.
         JsonNode record = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")));
         Assert.True((bool)record["inbox"][0]["deleted"]);
-        Assert.Equal(550, (int)record["currency1"]);
+        Assert.Equal(55, (int)record["currency2"]);
     }
 
     [Fact]
