@@ -95,7 +95,7 @@ public class MatchJobTests
         // The match's debug panel destroys the enemy's headquarters at once, through its health.
         string device = NewDevice();
         List<string> log = RunHost(SkipTutorial + Mission + "tap DebugGUI.OnWinGame\nframes 60\ntap MatchOverUIHandler.ReturnToMenu\nframes 100\n" +
-            string.Concat(Enumerable.Repeat("tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n", 5)) + "frames 200\n", device);
+            string.Concat(Enumerable.Repeat("tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n", 7)) + "frames 200\n", device);
 
         int at = After(log, 0, "tap DebugGUI.OnWinGame");
         Assert.Equal(new[] { "Match definition says immedaite win condition met! End Game.", "EndMatch has been called", "Won? True" }, log.Skip(at + 1).Take(3));
@@ -107,7 +107,8 @@ public class MatchJobTests
         After(log, at, "[Engine] Loading scene 10 'MissionMapScene'");
         JsonNode record = JsonNode.Parse(File.ReadAllText(Path.Combine(device, "GameSparksStandIn.json")));
         Assert.Equal(3, (int)record["custom"]["campaignMissionStats"]["mi_0_01"]);
-        NoException(log);
+        // The box's rolled contents take five to seven taps; a tap after it is gone finds none.
+        Assert.DoesNotContain(log, line => line.Contains("Exception") || (line.StartsWith("tap: ") && line != "tap: no live LuckyBoxLootDisplayHandler"));
     }
 
     [Fact]
