@@ -162,12 +162,12 @@ namespace GameSparks
             };
         }
 
-        /// <summary>Accepts a clan mate's request waiting in the clan's news: its battle and map, as the request holds them.</summary>
+        /// <summary>Accepts a clan mate's request in the clan's news: its battle and map, as the request holds them.</summary>
         static Dictionary<string, object> AcceptFriendlyBattle(Dictionary<string, object> attributes)
         {
             string battleId = Value(attributes, "battleId") as string;
             Dictionary<string, object> body;
-            if (FriendlyBattleRequest(battleId, out body) != null && Convert.ToInt32(Value(body, "friendlyBattleStatus")) == 0)
+            if (FriendlyBattleRequest(battleId, out body) != null)
             {
                 return FriendlyBattle(battleId, Value(body, "selectedMap"), "accepted");
             }
