@@ -205,7 +205,7 @@ public static class Host
     }
 
     /// <summary>The newest live component of that type (or of the loaded scenes, hidden too); "Parent/Type" takes the newest
-    /// one whose object lies directly under an object named Parent (one tile of a list).</summary>
+    /// one on an object named Parent or directly under it (one tile of a list).</summary>
     public static Component Find(string typeName, bool hidden = false)
     {
         int slash = typeName.IndexOf('/');
@@ -214,7 +214,8 @@ public static class Host
         Component[] components = hidden
             ? Engine.Scenes().SelectMany(s => s.GetRootGameObjects()).SelectMany(go => go.GetComponentsInChildren<Component>(true)).ToArray()
             : UnityEngine.Object.FindObjectsOfType(typeof(Component)).Cast<Component>().ToArray();
-        return components.LastOrDefault(c => c.GetType().Name == typeName
-            && (parent == null || (c.transform.parent != null && c.transform.parent.name == parent)));
+        // A prefab is an asset, no object of a scene.
+        return components.LastOrDefault(c => c.GetType().Name == typeName && c.transform.root != SceneLinker.PrefabHolder()
+            && (parent == null || c.gameObject.name == parent || (c.transform.parent != null && c.transform.parent.name == parent)));
     }
 }

@@ -56,13 +56,24 @@ public static class SceneLinker
         }
         List<Component> scene = s_made.SelectMany(go => go.GetComponentsInChildren<Component>(true)).Distinct().ToList();
         s_made.Clear();
-        // The scene holds every game component its objects refer to: a missing one is a child of the referrer.
+        // The scene holds every game component its objects refer to: a missing one is a child of the referrer. Where a
+        // component has more than one field of a type, each field has an object of its own, named after it, unless the
+        // type is one the scene holds once (a manager or a screen); a list holds none of these.
+        Dictionary<(Component, string), Component> own = new Dictionary<(Component, string), Component>();
         for (int i = 0; i < scene.Count; i++)
         {
-            foreach (FieldInfo f in SerializedFields(scene[i].GetType()))
+            List<FieldInfo> fields = SerializedFields(scene[i].GetType()).ToList();
+            foreach (FieldInfo f in fields)
             {
                 Type type = ElementType(f.FieldType) ?? f.FieldType;
-                if (typeof(Component).IsAssignableFrom(type) && !IsEngineType(type) && !type.IsAbstract && !scene.Any(c => type.IsInstanceOfType(c)))
+                if (ElementType(f.FieldType) == null && typeof(Component).IsAssignableFrom(type) && !IsEngineType(type) && !type.IsAbstract && f.GetValue(scene[i]) as UnityEngine.Object == null
+                    && fields.Count(g => (ElementType(g.FieldType) ?? g.FieldType) == type) > 1
+                    && !type.Name.EndsWith("Manager") && !typeof(ScreenHandlerBase).IsAssignableFrom(type))
+                {
+                    own[(scene[i], f.Name)] = Child(f.Name, type, scene[i].transform).AddComponent(type);
+                    scene.Add(own[(scene[i], f.Name)]);
+                }
+                else if (typeof(Component).IsAssignableFrom(type) && !IsEngineType(type) && !type.IsAbstract && !scene.Any(c => type.IsInstanceOfType(c) && (ElementType(f.FieldType) == null || !own.ContainsValue(c))))
                 {
                     for (int n = 0; n < (ElementType(f.FieldType) == null ? 1 : ListLength); n++)
                     {
@@ -73,7 +84,7 @@ public static class SceneLinker
         }
         foreach (Component c in scene.ToList())
         {
-            Link(c, scene);
+            Link(c, scene, own);
         }
     }
 
@@ -96,7 +107,7 @@ public static class SceneLinker
         return ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : null;
     }
 
-    static void Link(Component component, List<Component> scene)
+    static void Link(Component component, List<Component> scene, Dictionary<(Component, string), Component> own)
     {
         foreach (FieldInfo f in SerializedFields(component.GetType()))
         {
@@ -109,7 +120,7 @@ public static class SceneLinker
                 if (current == null || current.Count == 0)
                 {
                     IList all = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-                    foreach (Component c in scene.Where(c => element.IsInstanceOfType(c) && c != component))
+                    foreach (Component c in scene.Where(c => element.IsInstanceOfType(c) && c != component && !own.ContainsValue(c)))
                     {
                         all.Add(c);
                     }
@@ -141,7 +152,8 @@ public static class SceneLinker
             {
                 continue;
             }
-            UnityEngine.Object value = IsEngineType(ft) ? null : scene.FirstOrDefault(c => ft.IsInstanceOfType(c) && c != component);
+            UnityEngine.Object value = IsEngineType(ft) ? null : own.TryGetValue((component, f.Name), out Component mine) ? mine
+                : scene.Where(c => ft.IsInstanceOfType(c) && c != component).OrderBy(c => own.ContainsValue(c)).FirstOrDefault();
             if (value == null && (IsEngineType(ft) || typeof(ScriptableObject).IsAssignableFrom(ft)))
             {
                 value = Placeholder(ft, f.Name, component.transform);
@@ -154,13 +166,13 @@ public static class SceneLinker
     }
 
     /// <summary>
-    /// A child object for a reference: a prefab lies under an inactive holder that outlives scenes, as an asset
+    /// A child object for a reference: a prefab (or a list's entry) lies under an inactive holder that outlives scenes, as an asset
     /// does; a popup (not a manager of popups) starts hidden; anything else is an active child of the object that refers to it.
     /// </summary>
     static GameObject Child(string name, Type type, Transform owner)
     {
         GameObject child = new GameObject(name);
-        if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+        if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 || name.EndsWith("Entry"))
         {
             child.transform.SetParent(PrefabHolder(), false);
             return child;

@@ -61,12 +61,19 @@ public static partial class HostScenes
         CardInfoPopupHandler cardInfo = screens[1].GetComponentInChildren<CardInfoPopupHandler>(true);
         UnityEngine.Object.Destroy(Get<Component>(cardInfo, "tutorialManager").gameObject);
         Set(cardInfo, "tutorialManager", null);
+        UnityEngine.Object.DestroyImmediate(Get<CardHandler>(screens[1], "UnitCardPrefab").gameObject);
         CardHandler unitCard = Prefab("UnitCardPrefab", typeof(CardHandler)).GetComponent<CardHandler>();
         Set(screens[1], "UnitCardPrefab", unitCard);
         Set(screens[3].GetComponentInChildren<ClanCardSelectForGifting>(true), "UnitCardPrefab", unitCard);
         HandDisplayHandler hand = screens[1].GetComponentInChildren<HandDisplayHandler>(true);
         Func<string, int, CardHandler> card = (name, index) =>
         {
+            // It takes the place of the blank card the linker made for its field.
+            Transform blank = hand.transform.Find(name);
+            if (blank != null)
+            {
+                UnityEngine.Object.DestroyImmediate(blank.gameObject);
+            }
             GameObject go = Root(index == -2 ? typeof(CommanderCardHandler) : typeof(CardHandler));
             go.name = name;
             go.transform.SetParent(hand.transform, false);

@@ -164,6 +164,8 @@ public static partial class HostScenes
         // The in-match panels that animate in and out; the energy bar shows the local player's energy.
         IngameUI ui = Object.FindObjectOfType<IngameUI>();
         ui.CommandPointsBar.PlayerClientTypeToRepresent = PlayerClientType.Server;
+        // The commanders' panels: the local player's and the opponent's.
+        ui.EnemyCommanderDisplayHandler.PlayerTypeRepresenting = PlayerClientType.OtherPlayer;
         ui.CommandPointsBar.CostIndicatorData = Art(new CommandoPointsBar.UnitCostIndicatorData(), ui.CommandPointsBar.transform);
         // The cards in the hand are UI, each laid out by its rect.
         ui.PlayerCardsHandler.CardHandlers.ForEach(card => card.gameObject.AddComponent<RectTransform>());

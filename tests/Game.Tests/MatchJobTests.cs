@@ -50,7 +50,7 @@ public class MatchJobTests
     [Fact]
     public void CardsDroppedOnTheFieldSpawnTheirUnitsForTheirEnergyAndTheAIsUnitsTakeTheTowersAndTheHQ()
     {
-        List<string> log = RunHost(Mission + "field\nshow CommandoPointsBar\n" + Drop(0, "-6 -7") + Drop(1, "6 -7") + Drop(2, "0 -7") + "frames 600\nfield\n" +
+        List<string> log = RunHost(Mission + "tree IngameUI\ntree PlayerCardsHandler\nfield\nshow CommandoPointsBar\n" + Drop(0, "-6 -7") + Drop(1, "6 -7") + Drop(2, "0 -7") + "frames 600\nfield\n" +
             "frames 3000\nshow IngameUI\nfield\ntap MatchOverUIHandler.ReturnToMenu\nframes 300\n");
 
         // Both sides' headquarters and towers stand when the match begins; the player has full energy.
@@ -58,6 +58,9 @@ public class MatchJobTests
         Assert.Equal(new[] { "  ud_0_01 Player1 (0.0, -14.0) 3000 Idle", "  ud_0_02 Player1 (-6.0, -10.0) 1500 Idle", "  ud_0_02 Player1 (6.0, -10.0) 1500 Idle",
             "  ud_0_01 Player2 (0.0, 14.0) 3000 Idle", "  ud_0_02 Player2 (-6.0, 10.0) 1500 Idle", "  ud_0_02 Player2 (6.0, 10.0) 1500 Idle" }, Field(log, at).Take(6));
         Assert.Equal("\"10\"", Shown(log, "field", "commandoPointTF"));
+        // Each commander's panel names its player; the first card of the hand shows the three energy it takes.
+        Assert.Equal(new[] { "      PlayerName:  - 1", "      PlayerName: Outpost Bot - 1" }, After(log, "tree IngameUI").Where(l => l.StartsWith("      PlayerName")).Take(2));
+        Assert.Equal("      CardCosts: 3", After(log, "tree PlayerCardsHandler").First(l => l.StartsWith("      CardCosts")));
         // The first card's three riflemen stand around the drop point for three energy, the second's sniper for four.
         at = After(log, at, "touch down -6 -7");
         Assert.Equal("\"7\"", Shown(log, "touch down -6 -7", "commandoPointTF"));

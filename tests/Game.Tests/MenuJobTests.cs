@@ -18,7 +18,7 @@ public class MenuJobTests
     {
         List<string> log = RunHost(NewDevice(), SkipTutorial +
             "tap InputField.set_text Bob!\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 5\nshow PopupMessageHandler\ntap PopupMessageHandler.OnClick true\n" +
-            NameAndClanHints + "show EnterNamePopup\n");
+            NameAndClanHints + "show EnterNamePopup\ntree HeaderHandler\n");
 
         Assert.DoesNotContain(log, line => line.Contains("Exception"));
         // The name with a special character sends nothing and shows the error popup.
@@ -30,6 +30,9 @@ public class MenuJobTests
         Assert.Contains(log.Skip(named), line => line.StartsWith("[GameSparks] request") && line.Contains("\"eventKey\":\"CC_UpdateUserDataV3\"") && line.Contains("\"username\":\"Bob1\""));
         Assert.Contains("SAVE SUCCESS", log.Skip(named));
         Assert.Contains("show EnterNamePopup (hidden)", log);
+        // The menu's header shows the soft and the hard currency, each on its own display.
+        Assert.Equal(new[] { "    scDisplay", "      textField: 500", "    hcDisplay", "      textField: 50" },
+            After(log, "tree HeaderHandler").SkipWhile(line => line != "    scDisplay").Take(4));
         // Every string the menu shows is in the string table.
         Assert.DoesNotContain(log, line => line.Contains("Missing Loca"));
     }

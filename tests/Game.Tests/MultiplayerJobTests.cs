@@ -68,11 +68,11 @@ public class MultiplayerJobTests
 
         // Two lives lost before: this match, not won, takes the last one.
         EditRecord(device, json => json["myChallenge"]["remainingLives"] = 1);
-        List<string> log = RunHost(device, ToChallenge + "show ChallengeButtonHandler\ntap ChallengesPopupHandler.OnButtonPress fight\nframes 9000\n" +
+        List<string> log = RunHost(device, ToChallenge + "show challengeButton/ChallengeButtonHandler\ntap ChallengesPopupHandler.OnButtonPress fight\nframes 9000\n" +
             "tap MatchOverUIHandler.ReturnToMenu\nframes 300\nshow ChallengeEndedPopupHandler\ntap FightScreenHandler.OnButtonPressed news\nframes 10\n");
 
         // The challenge's tile shows the crate its wins have reached (lb_1: 40 soft currency, 4 cards) and what the next win adds (gold).
-        at = After(log, 0, "show ChallengeButtonHandler");
+        at = After(log, 0, "show challengeButton/ChallengeButtonHandler");
         Assert.Equal(new[] { "  currentSCRewardAmountTF: \"40\"", "  currentCardRewardAmountTF: \"4\"", "  nextSCRewardAmountTF: \"+ 200\"",
             "  nextCardRewardAmountTF: \"+ 2\"" }, log.Skip(at).Take(16).Where(line => line.Contains("RewardAmountTF")));
         at = After(log, at, "tap ChallengesPopupHandler.OnButtonPress fight");

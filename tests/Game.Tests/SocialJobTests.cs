@@ -69,7 +69,8 @@ public class SocialJobTests
             "tap UIManager.OnButtonPressed 1\nframes 20\ntap BuildingPlotUIButtonHandler.OnCollectClicked\nframes 5\n" +
             "tap BuildingPlotUIButtonHandler.OnClick\ntap BuildingInfoPopupHandler.ChangeButtonPressed\nframes 2\ntap FarmTypeButton.OnClick\nframes 5\n" +
             "tree ClanCityInfoDisplayHandler\ntap ClanCityUIHandler.OnButtonPress donateSC\ntap ClanCurrencyDonationButton.OnClick\n" +
-            "tap PurchaseConfirmationHandler.OnConfirm false\nframes 5\n"), "tap LootBoxUnlockDisplay.OnClick");
+            "tap PurchaseConfirmationHandler.OnConfirm false\nframes 5\ntap plot1/BuildingPlotUIButtonHandler.OnClick\nframes 2\ntap FarmTypeButton.OnClick\nframes 5\n"),
+            "tap LootBoxUnlockDisplay.OnClick");
 
         Assert.Contains(jobs, line => Sent(line, "CC_UpdateConditionalTutorial") && line.Contains("\"tutorialID\":\"ct_002\""));
         Assert.Contains("[Engine] Loading scene 8 'ClanCityScene' (Additive)", jobs);
@@ -83,8 +84,10 @@ public class SocialJobTests
         Assert.Contains(jobs, line => Sent(line, "CC_DonateClanCurrency") && line.Contains("\"donationID\":\"cd_4\""));
         Assert.Contains(jobs, line => line.Contains("\"profileData\":{\"softCurrency\":100}"));
         Assert.Contains("[Engine] Loading scene 3 'LuckyBoxScene' (Additive)", jobs);
+        // The empty plot 1 takes its own tap: a farm is built there for another 1000 gold.
+        Assert.Contains(After(jobs, "tap plot1/BuildingPlotUIButtonHandler.OnClick"), line => Sent(line, "CC_UnlockClanFarm") && line.Contains("\"plotIndex\":\"0\""));
         JsonNode clan = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")))["clan"];
-        Assert.Equal((1500, 210), ((int)clan["clanCurrency"], (int)clan["clanXP"]));
+        Assert.Equal((500, 210), ((int)clan["clanCurrency"], (int)clan["clanXP"]));
         JsonNode farm = clan["buildingPlots"][2];
         Assert.Equal(4, (int)farm["farmType"]);
         Assert.InRange((System.DateTime.Parse((string)farm["myHarvestTimer"]) - System.DateTime.Now).TotalHours, 9.9, 10);

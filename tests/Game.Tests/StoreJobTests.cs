@@ -65,11 +65,13 @@ public class StoreJobTests
     public void ASoftCurrencyBundleIsBoughtWithHardCurrency()
     {
         List<string> log = RunHost(Player(r => HardCurrency(r, 300)), "tap softCurrencyStoreContent/StoreCardHandler.OnClick\n" +
-            "tap PurchaseConfirmationHandler.OnConfirm False\nframes 60\nscenes\n");
+            "tap PurchaseConfirmationHandler.OnConfirm False\nframes 60\nscenes\ntree HeaderHandler\n");
 
         NoException(log);
         List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
         Assert.Equal("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_PurchaseSCBundle\",\"bundleID\":\"sc_pack_1\"}", bought[0]);
+        // The header counts each currency on its own display.
+        Assert.Equal(new[] { "      textField: 1500", "      textField: 240" }, After(log, "tree HeaderHandler").Where(line => line.StartsWith("      textField")));
         Assert.Contains("{\"result\":{\"success\":true,\"amount\":1000,\"priceHC\":60}}", bought[1]);
         Assert.Contains(bought, line => line.StartsWith("[GameSparks] answer {\"userId\"") && line.Contains("\"currency1\":1500,\"currency2\":240"));
         Assert.Contains("scene 3 'LuckyBoxScene'", bought);
