@@ -210,7 +210,7 @@ public static partial class HostScenes
     }
 
     /// <summary>
-    /// The tutorial mission's match holds the tutorial's controller with the editor's script: at the start the
+    /// A tutorial mission's match holds the tutorial's controller with the editor's script: at the start the
     /// match pauses, the instructor's box tells of energy and waits for a tap, the player gets energy, an indicator
     /// points at the energy bar and the match resumes; a lost or drawn match hides the indicators and is restarted.
     /// </summary>

@@ -103,10 +103,10 @@ public class MatchJobTests
         Assert.Contains("\"playerscore\":3,\"opponentscore\":0", log[at]);
         // Its three stars bring the mission's rewards in a box, then the progress is sent and the map comes back.
         at = After(log, at, "[Engine] Loading scene 3 'LuckyBoxScene' (Additive)");
-        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateCampaignProgress\",\"missionName\":\"mi_0_01\",\"missionProgress\":\"3\"}");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateCampaignProgress\",\"missionName\":\"mi_1_01\",\"missionProgress\":\"3\"}");
         After(log, at, "[Engine] Loading scene 10 'MissionMapScene'");
         JsonNode record = JsonNode.Parse(File.ReadAllText(Path.Combine(device, "GameSparksStandIn.json")));
-        Assert.Equal(3, (int)record["custom"]["campaignMissionStats"]["mi_0_01"]);
+        Assert.Equal(3, (int)record["custom"]["campaignMissionStats"]["mi_1_01"]);
         // The box's rolled contents take five to seven taps; a tap after it is gone finds none.
         Assert.DoesNotContain(log, line => line.Contains("Exception") || (line.StartsWith("tap: ") && line != "tap: no live LuckyBoxLootDisplayHandler"));
     }
@@ -171,6 +171,39 @@ public class MatchJobTests
         at = After(log, at, "Activating action with type: ShowDialogForNUFStep");
         at = After(log, at, Tap);
         After(log, at, "Activating action with type: SetPlayerEnergy");
+    }
+
+    [Fact]
+    public void AWonTutorialMissionLeadsThroughTheTutorialMenuToTheNextAndTheLastOneToTheMainMenu()
+    {
+        // A tutorial match is won once its instructor's box is read; its box takes five to seven taps.
+        string win = "tap DialogUIHandler.ProcessNextStep DialogBoxUIElementHandler\nframes 60\ntap DebugGUI.OnWinGame\nframes 60\n" +
+            "tap MatchOverUIHandler.ReturnToMenu\nframes 100\n" + string.Concat(Enumerable.Repeat("tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n", 7)) + "frames 200\n";
+        string device = NewDevice();
+        List<string> log = HostRun.RunHost(device, "tap SkipTutorialPopupHandler.OnOkBtnClicked\nframes 400\n" + win +
+            "tree TutorialDialogueBoxHandler\ntap TutorialUIManager.GoToDeckScreen\ntap TutorialUIManager.OnTutorialButtonPressed btnDeck\nframes 90\n" +
+            "tree TutorialDialogueBoxHandler\ntap TutorialUIManager.GoToCampaignMap\ntap TutorialUIManager.OnTutorialButtonPressed btnMap\nframes 30\n" +
+            "tap CampaingMapUIHandler.ShowMissionDetails\nshow MissionInfoPopupHandler\ntap MissionInfoPopupHandler.OnButtonPress confirm\nframes 300\n" + win);
+
+        // The first tutorial mission is won and kept; the tutorial isn't complete, so its menu comes next.
+        int at = After(log, 0, "Won? True");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateCampaignProgress\",\"missionName\":\"mi_tut_01\"");
+        at = After(log, at, "[Engine] Loading scene 9 'TutorialScene' (Single)");
+        // Its first phase sends the player to the deck, then back to the map, and ends there.
+        at = After(log, at, "tree TutorialDialogueBoxHandler");
+        Assert.Equal("    TxtMsgContent: Open your deck to see your cards.", log[at + 2]);
+        at = After(log, at + 1, "tree TutorialDialogueBoxHandler");
+        Assert.Equal("    TxtMsgContent: Now back to the map for your next mission.", log[at + 2]);
+        at = After(log, at, "Warning: END OF CURRENT NUF PHASE");
+        // The map offers the next tutorial mission; won, it completes the tutorial and the main menu follows.
+        Assert.Equal("\"Drill\"", Shown(log, "show MissionInfoPopupHandler", "missionNameTF"));
+        at = After(log, at, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
+        at = After(log, at, "Won? True");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateCampaignProgress\",\"missionName\":\"mi_tut_02\"");
+        at = After(log, at, "[Engine] Loading scene 2 'IntroScene' (Single)");
+        Assert.DoesNotContain(log.Skip(at), l => l.StartsWith("[Engine] Loading scene 9 "));
+        Assert.Equal("{\"mi_tut_01\":3,\"mi_tut_02\":3}", JsonNode.Parse(File.ReadAllText(Path.Combine(device, "GameSparksStandIn.json")))["custom"]["campaignMissionStats"].ToJsonString());
+        Assert.DoesNotContain(log, line => line.Contains("Exception") || (line.StartsWith("tap: ") && line != "tap: no live LuckyBoxLootDisplayHandler"));
     }
 
     [Fact]

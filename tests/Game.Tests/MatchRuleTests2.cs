@@ -164,9 +164,9 @@ public class TutorialMenuTests
     [Fact]
     public void APlayerWithCampaignProgressButNoTutorialGetsTheTutorialsPhaseOneStageAtATime()
     {
-        // The record holds the first campaign mission played, but not the tutorial's completion mission.
+        // The record holds the first tutorial mission played, but not the tutorial's completion mission.
         string device = HostRun.NewPlayer(HostRun.SkipTutorial, record =>
-            record["custom"]["campaignMissionStats"] = System.Text.Json.Nodes.JsonNode.Parse("{\"mi_0_01\":1}"));
+            record["custom"]["campaignMissionStats"] = System.Text.Json.Nodes.JsonNode.Parse("{\"mi_tut_01\":1}"));
 
         List<string> log = HostRun.RunHost(device, "frames 30\ntree TutorialDialogueBoxHandler\ntap TutorialUIManager.OnTutorialButtonPressed btnMap\n" +
             "tap TutorialUIManager.OnTutorialButtonPressed btnDeck\nframes 90\ntree TutorialDialogueBoxHandler\n" +
@@ -174,7 +174,7 @@ public class TutorialMenuTests
 
         int at = log.IndexOf("[Engine] Loading scene 9 'TutorialScene' (Single)");
         Assert.True(at > 0);
-        // One played mission of the first arena: phase 0 begins with its first stage's message.
+        // One played tutorial mission (of arena 0, difficulty 0): phase 0 begins with its first stage's message.
         at = log.IndexOf("tree TutorialDialogueBoxHandler", at);
         Assert.Equal("    TxtMsgContent: Open your deck to see your cards.", log[at + 2]);
         // A button other than the stage's own does nothing; the stage's button moves on to the next.

@@ -103,9 +103,9 @@ public class ToolsJobTests
         string device = AtMenu();
         List<string> log = RunHost(device, DebugMenu + "tap GameManagerDebugUIHandler.WinAllMissions\nframes 5\n");
 
-        // The skipped tutorial left its mission at one star; the arena 0 missions are added with three.
+        // The skipped tutorial left its missions at one star; the campaign's missions are added with three.
         Assert.Contains(log, line => line.StartsWith("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SetPlayerProfileValue\",\"valueName\":\"campaignMissionStats\""));
-        Assert.Equal("{\"mi_tut_01\":1,\"mi_0_01\":3,\"mi_0_02\":3}", Record(device)["custom"]["campaignMissionStats"].ToJsonString());
+        Assert.Equal("{\"mi_tut_01\":1,\"mi_tut_02\":1,\"mi_1_01\":3,\"mi_1_02\":3}", Record(device)["custom"]["campaignMissionStats"].ToJsonString());
         NoException(log);
     }
 
