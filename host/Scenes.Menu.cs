@@ -64,9 +64,12 @@ public static partial class HostScenes
                 TalkingHeads(box);
             }
         }
-        // The store's purchase feedback shows a bought-all's "+N" on a text of its own.
+        // The store's purchase feedback shows a bought-all's "+N" on a text of its own, for a second, as the editor's
+        // prefab does.
         PurchaseConfirmationHandler confirm = screens[0].GetComponentInChildren<PurchaseConfirmationHandler>(true);
-        UIPart<UnityEngine.UI.Text>("amountTF", ((Component)typeof(PurchaseConfirmationHandler).GetField("boughtCardAmountPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(confirm)).transform);
+        TimedPoolableObject feedback = (TimedPoolableObject)typeof(PurchaseConfirmationHandler).GetField("boughtCardAmountPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(confirm);
+        UIPart<UnityEngine.UI.Text>("amountTF", feedback.transform);
+        Set(feedback, typeof(TimedPoolableObject), "LifeTime", 1f);
     }
 
     /// <summary>A dialogue box (a UI object, so a RectTransform) with its heads, one of each kind, each a blank head

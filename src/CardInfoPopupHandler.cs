@@ -112,7 +112,7 @@ public class CardInfoPopupHandler : MonoBehaviour
         // later compares against to decide whether to save the skin choice.
         this.UpdateSkinDisplay(profileToUse);
         //we don't want to show the selection button for special units they can't be selected on the decks page.
-        selectionButton.gameObject.SetActive(GlobalAppData.instance.playerProfile.cardCollection.ContainsKey(unit.uniqueID) && unit.cardType != StringConstants.UNIT_SPECIAL);
+        selectionButton.gameObject.SetActive(profileToUse.cardCollection.ContainsKey(unit.uniqueID) && unit.cardType != StringConstants.UNIT_SPECIAL);
 
         // Besides returning the result, ShowUpgradeInfo shows the cost panel. It also disables the
         // button when no upgrade info exists.

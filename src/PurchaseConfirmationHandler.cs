@@ -36,6 +36,8 @@ public class PurchaseConfirmationHandler : MonoBehaviour {
     public void Initialise(StoreItemData data, Action<StoreItemData, bool> callback) {
 		this.data = data;
 		this.callback = callback;
+		crateCallback = null;
+		crateSpofCallback = null;
 		softCurrencyBundleCallback = null;
 		currencyInfo.gameObject.SetActive( false );
 		if( data is StoreCardData ) {
@@ -73,12 +75,14 @@ public class PurchaseConfirmationHandler : MonoBehaviour {
 
 	public void Initialise( StoreItemData data, Action<StoreItemData> callback = null ) {
 		crateCallback = callback;
+		crateSpofCallback = null;
 		SetupCrateData( data );
 	}
 
 	public void Initialise( StoreItemData data, IUniqueId spofID, Action<IUniqueId> spofCallback = null ) {
 		crateSpofID = spofID;
 		crateSpofCallback = spofCallback;
+		crateCallback = null;
 		SetupCrateData( data );
 	}
 
@@ -111,6 +115,7 @@ public class PurchaseConfirmationHandler : MonoBehaviour {
 		softCurrencyBundleData = softCurBundleData;
 		this.callback = null;
 		crateCallback = null;
+		crateSpofCallback = null;
 		softCurrencyBundleCallback = callback;
 		if( data is StoreCardData ) {
 			crateInfo.gameObject.SetActive( false );
@@ -224,8 +229,11 @@ public class PurchaseConfirmationHandler : MonoBehaviour {
 	}
 
 	void OnDisable() {
-		// Removes the spawned feedback number when the popup is hidden.
-		GameObject.Destroy(cardBuyingTimedNumberObj);
+		// Hands the spawned feedback number back to its pool when the popup is hidden.
+		if(cardBuyingTimedNumberObj != null)
+		{
+			cardBuyingTimedNumberObj.GetComponent<TimedPoolableObject>().FireOnRelease();
+		}
 	}
 
 	//===========================================================

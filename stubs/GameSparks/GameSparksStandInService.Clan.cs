@@ -55,9 +55,10 @@ namespace GameSparks
             return (Value(ClanSeed, "clans") as List<object> ?? new List<object>()).Cast<Dictionary<string, object>>();
         }
 
+        /// <summary>The player's clan, its finished builds applied (the social area's clan city rule).</summary>
         static Dictionary<string, object> OwnClan()
         {
-            return Field("clan") as Dictionary<string, object>;
+            return SocialClan();
         }
 
         static string PlayerName

@@ -14,7 +14,10 @@ namespace GameSparks
     /// The clan city keeps the rules of the game's tables, as the client shows and checks them: a harvest yields
     /// what clanFarmDataMatrix's row has filled since the harvest timer; a donation is clanDonationData's row; a
     /// clan store item costs ClanStore's price and priceIncrease; a build costs the matrix row's upgCostSC and
-    /// lasts its upgTime hours. A reward box (rewardData's "lb") opens as CC_OpenLuckyBox opens one.
+    /// lasts its upgTime hours, and the farm takes the row's level once it is finished; a rush skips an hour, ten
+    /// hours or the rest for one hard currency per GlobalVariables' clanUpgradeTimeSkipCost seconds; a clan card's
+    /// upgrade costs the cardUpgradeMatrix row a player's card of that level takes, in the clan's cards and gold.
+    /// A reward box (rewardData's "lb") opens as CC_OpenLuckyBox opens one.
     /// </summary>
     public static partial class GameSparksStandInService
     {
@@ -28,7 +31,7 @@ namespace GameSparks
             EventHandlers["CC_DeleteInboxItem"] = a => SocialMarkMail(a, "deleted");
             EventHandlers["CC_UnlockClanFarm"] = SocialUnlockClanFarm;
             EventHandlers["CC_HarvestClanFarm"] = SocialHarvestClanFarm;
-            EventHandlers["CC_RushClanFarm"] = a => SocialFarmAnswer(a);
+            EventHandlers["CC_RushClanFarm"] = SocialRushClanFarm;
             EventHandlers["CC_DonateClanCurrency"] = SocialDonateClanCurrency;
             EventHandlers["CC_GetClanStoreData"] = a => Script("result", SocialStoreAnswer());
             EventHandlers["CC_PurchaseClanStoreItem"] = SocialPurchaseClanStoreItem;
@@ -169,9 +172,22 @@ namespace GameSparks
             return answer;
         }
 
+        /// <summary>The player's clan, its builds whose time is up finished: a farm takes the level of its build's row
+        /// (as CC_UnlockClanFarm chose it: a type change keeps the level, any other build is the next level's).</summary>
         static Dictionary<string, object> SocialClan()
         {
-            return Field("clan") as Dictionary<string, object>;
+            Dictionary<string, object> clan = Field("clan") as Dictionary<string, object>;
+            foreach (Dictionary<string, object> plot in (clan == null ? null : Value(clan, "buildingPlots") as List<object>) ?? new List<object>())
+            {
+                string timer = Value(plot, "upgradeTimer") as string;
+                if (!string.IsNullOrEmpty(timer) && DateTime.Parse(timer) <= DateTime.Now)
+                {
+                    plot["level"] = Int(plot["level"]) + (true.Equals(Value(plot, "isChangingType")) ? 0 : 1);
+                    plot["isChangingType"] = false;
+                    plot.Remove("upgradeTimer");
+                }
+            }
+            return clan;
         }
 
         static Dictionary<string, object> SocialFarm(string farmID, int plotIndex)
@@ -189,11 +205,30 @@ namespace GameSparks
             return null;
         }
 
-        /// <summary>A rush answers the farm as the record holds it: what it costs is not kept here.</summary>
-        static Dictionary<string, object> SocialFarmAnswer(Dictionary<string, object> attributes)
+        /// <summary>A rush of a farm's build (ClanFarmRushType: 1 an hour, 2 ten hours, 3 the rest), paid in the player's
+        /// hard currency as the building popup prices it: those seconds over clanUpgradeTimeSkipCost.</summary>
+        static Dictionary<string, object> SocialRushClanFarm(Dictionary<string, object> attributes)
         {
             Dictionary<string, object> farm = SocialFarm(Value(attributes, "farmID") as string, -1);
-            return farm == null ? Error("farmID", "NOT_FOUND") : Script("result", farm);
+            string timer = farm == null ? null : Value(farm, "upgradeTimer") as string;
+            if (string.IsNullOrEmpty(timer))
+            {
+                return Error("farmID", "NOT_FOUND");
+            }
+            int rushType = Int(Value(attributes, "rushType"));
+            int left = (int)Math.Max(0, (DateTime.Parse(timer) - DateTime.Now).TotalSeconds);
+            int seconds = rushType == 1 ? 3600 : rushType == 2 ? 36000 : left;
+            object skipCost = Table("GlobalVariables").First(r => Equals(r["uniqueID"], "clanUpgradeTimeSkipCost"))["Value"];
+            int cost = (int)(seconds / Convert.ToSingle(skipCost, System.Globalization.CultureInfo.InvariantCulture));
+            if (Currency(2) < cost)
+            {
+                return Error("currency2", "NOT_ENOUGH");
+            }
+            SetCurrency(2, Currency(2) - cost);
+            PushProfileUpdate("hardCurrency");
+            farm["upgradeTimer"] = DateTime.Parse(timer).ToUniversalTime().AddSeconds(-Math.Min(seconds, left)).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            PushClanUpdate(SocialClan(), new Dictionary<string, object> { { "type", "ClanFarmUpdate" }, { "farmID", farm["farmID"] } }, false, "buildingPlots");
+            return Script("result", farm);
         }
 
         /// <summary>The farm table's row of that level for a farm type (ClanFarmType's XP, gold and chest farms are
@@ -380,17 +415,29 @@ namespace GameSparks
             return Script("result", barracks);
         }
 
-        /// <summary>Raises the clan card the client names by one level; its cost is the server's rule.</summary>
+        /// <summary>Raises the clan card the client names by one level, for what the card popup shows: its rarity's
+        /// cardUpgradeMatrix row at the card's level, its cards from the clan card's and its gold from the clan's.</summary>
         static Dictionary<string, object> SocialUpgradeClanCard(Dictionary<string, object> attributes)
         {
+            Dictionary<string, object> clan = SocialClan();
             Dictionary<string, object> barracks = Field("clanBarracks") as Dictionary<string, object>;
             Dictionary<string, object> cards = barracks == null ? null : Value(barracks, "cardCollection") as Dictionary<string, object>;
             Dictionary<string, object> card = cards == null ? null : Value(cards, Value(attributes, "cardID") as string) as Dictionary<string, object>;
-            if (card == null)
+            Dictionary<string, object> unit = card == null ? null : Table("unitData").FirstOrDefault(u => Equals(u["uniqueID"], card["uniqueID"]));
+            if (clan == null || unit == null || Int(unit["rarity"]) < 0)
             {
                 return Error("cardID", "NOT_OWNED");
             }
-            card["level"] = Convert.ToInt32(Value(card, "level") ?? 0) + 1;
+            string column = RarityColumns[Int(unit["rarity"])];
+            Dictionary<string, object> row = Table("cardUpgradeMatrix").Where(r => Int(Value(r, column + "_Amount")) > 0).ElementAtOrDefault(Int(Value(card, "level")));
+            if (row == null || Int(Value(card, "owned")) < Int(row[column + "_Amount"]) || Int(Value(clan, "clanCurrency")) < Int(row[column + "_Gold"]))
+            {
+                return Error("cardID", "NOT_ENOUGH");
+            }
+            card["level"] = Int(Value(card, "level")) + 1;
+            card["owned"] = Int(card["owned"]) - Int(row[column + "_Amount"]);
+            clan["clanCurrency"] = Int(clan["clanCurrency"]) - Int(row[column + "_Gold"]);
+            PushClanUpdate(clan, new Dictionary<string, object> { { "type", "GeneralClanUpdate" } }, false, "clanCurrency");
             return Script("result", new Dictionary<string, object> { { "cardInfo", card } });
         }
     }

@@ -1,10 +1,12 @@
 // Stand-in for the game's GameSparks server (outside service): the store's events. Prices are the game's data
 // tables' (the client sends only what it buys): a daily card costs its cardStore priceSC, raised by
 // GlobalVariables' cardPrizeIncreaseFaktor times that price for each copy bought that day (the store status);
-// a bundle and a special offer cost their rows' prices. What a purchase changes is kept in the player's record.
+// a bundle and a special offer cost their rows' prices (a box offer's box is opened by the client). What a purchase
+// changes is kept in the player's record.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GameSparks.Core;
 using UnityEngine;
 
@@ -51,8 +53,9 @@ namespace GameSparks
             return Script("result", new Dictionary<string, object> { { "success", true }, { "amount", amount }, { "priceHC", priceHC } });
         }
 
-        /// <summary>A card offer of the special offer table: its price is spent, its cards added, and the offer is kept
-        /// as bought.</summary>
+        /// <summary>An offer of the special offer table: its price is spent, a card offer's cards added, and the offer is
+        /// kept as bought. A box offer's id is a reward row whose box the client opens itself; its answer holds a
+        /// card the player holds, unchanged, as the client reads one.</summary>
         static Dictionary<string, object> BuySpecialOffer(Dictionary<string, object> attributes)
         {
             string offerId = Value(attributes, "specialOfferId") as string;
@@ -64,7 +67,8 @@ namespace GameSparks
             Dictionary<string, object> answer = Script("updatedSCAmount", balances[0]);
             Dictionary<string, object> scriptData = (Dictionary<string, object>)answer["scriptData"];
             scriptData["updatedHCAmount"] = balances[1];
-            scriptData["updatedCollectionEntry"] = StoreAddCards(Value(offer, "id") as string, Convert.ToInt32(Value(offer, "amount")));
+            scriptData["updatedCollectionEntry"] = Equals(Value(offer, "type"), "card") ? StoreAddCards(Value(offer, "id") as string, Convert.ToInt32(Value(offer, "amount")))
+                : ((Dictionary<string, object>)Value((Dictionary<string, object>)Field("custom"), "cardCollection")).Values.First();
             scriptData["updatedBoughtSpecialOffers"] = bought;
             return answer;
         }

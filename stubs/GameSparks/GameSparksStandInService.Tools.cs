@@ -1,5 +1,6 @@
-// Stand-in for the game's GameSparks server (outside service): the analytics and developer-tool events. Analytics
-// events need no handler: the service keeps each event's last attributes in the record's "events".
+// Stand-in for the game's GameSparks server (outside service): the analytics and developer-tool events (the
+// developer menu's Dev_Util script among them). Analytics events need no handler: the service keeps each event's
+// last attributes in the record's "events".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +25,7 @@ namespace GameSparks
             };
             EventHandlers["CC_UpdateDataTable"] = UpdateDataTable;
             EventHandlers["CC_UpdateCurrency"] = UpdateCurrency;
+            EventHandlers["Dev_Util"] = DevUtil;
             EventHandlers["CC_SetPlayerProfileValue"] = a =>
             {
                 object value = Value(a, "valueContent");
@@ -58,6 +60,22 @@ namespace GameSparks
             }
             Directory.CreateDirectory(DataTableFolder);
             File.WriteAllText(path, GSJson.Write(data, false));
+            return Script(null, null);
+        }
+
+        /// <summary>The developer menu's script: "args" holds its function and values as JSON; "AddClanXP" adds "xp" to the
+        /// player's clan's XP and tells the client.</summary>
+        static Dictionary<string, object> DevUtil(Dictionary<string, object> attributes)
+        {
+            Dictionary<string, object> args = ReadObject(Value(attributes, "args") as string);
+            Dictionary<string, object> clan = OwnClan();
+            int xp;
+            if (args == null || clan == null || !Equals(Value(args, "func"), "AddClanXP") || !int.TryParse(Value(args, "xp") as string, out xp))
+            {
+                return Error("args", "INVALID");
+            }
+            clan["clanXP"] = Int(Value(clan, "clanXP")) + xp;
+            PushClanUpdate(clan, new Dictionary<string, object> { { "type", "GeneralClanUpdate" } }, false, "clanXP");
             return Script(null, null);
         }
 

@@ -214,11 +214,15 @@ public class SocialJobTests
     [Fact]
     public void ACardChosenFromTheBarracksInfoPopupTakesAHandSlotOfTheClanDeck()
     {
-        // The clan owns a sixth card, the last the barracks' list shows.
+        // Flamer, the last card the barracks' list shows, is the player's but not the clan's: it can't be chosen.
         string folder = ClanMember();
+        const string Barracks = "tap ClanScreenHandler.OnButtonPress city\nframes 10\ntap ClanCityUIHandler.OnButtonPress barracks\nframes 5\n" +
+            "tap cardScrollerContent/CardHandler.OnClick\nframes 2\nshow CardInfoPopupHandler\n";
+        List<string> unheld = From(RunHost(folder, Barracks + "tree CardInfoPopupHandler\n"), "tap ClanScreenHandler.OnButtonPress city");
+        Assert.DoesNotContain(After(unheld, "tree CardInfoPopupHandler"), line => line.Trim() == "selectionButton");
+        // Once the clan owns it, it takes a hand slot.
         EditRecord(folder, record => record["clanBarracks"]["cardCollection"]["ud_1_07"] = JsonNode.Parse("{\"uniqueID\":\"ud_1_07\",\"level\":1}"));
-        List<string> jobs = From(RunHost(folder, "tap ClanScreenHandler.OnButtonPress city\nframes 10\ntap ClanCityUIHandler.OnButtonPress barracks\nframes 5\n" +
-            "tap cardScrollerContent/CardHandler.OnClick\nframes 2\nshow CardInfoPopupHandler\ntap CardInfoPopupHandler.OnButtonPressed select\nframes 2\n" +
+        List<string> jobs = From(RunHost(folder, Barracks + "tap CardInfoPopupHandler.OnButtonPressed select\nframes 2\n" +
             "tap slot0/CardHandler.OnClick\nframes 5\nshow ClanBarracksHandler\n"), "tap ClanScreenHandler.OnButtonPress city");
 
         Assert.Contains("  unitNameTF: \"Flamer\"", jobs);

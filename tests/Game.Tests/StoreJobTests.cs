@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -25,8 +26,10 @@ public class StoreJobTests
     public void DailyCardsCostMoreForEachCopyBoughtThatDayAndBuyAllTakesTheRest()
     {
         string folder = Player(r => { r["currency1"] = 1000; r["custom"]["softCurrency"] = 1000; });
+        // The popup is closed once the first purchase's feedback is gone, and the card is bought again in the same visit.
         List<string> log = RunHost(folder, "tap cardStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\n" +
-            "frames 20\nshow cardStoreContent/StoreCardHandler\ntap PurchaseConfirmationHandler.OnConfirm True\nframes 20\nshow cardStoreContent/StoreCardHandler\n");
+            "frames 60\ntap PurchaseConfirmationHandler.ClosePopup\nshow cardStoreContent/StoreCardHandler\ntap cardStoreContent/StoreCardHandler.OnClick\n" +
+            "tap PurchaseConfirmationHandler.OnConfirm True\nframes 20\nshow cardStoreContent/StoreCardHandler\n");
 
         NoException(log);
         List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
@@ -35,6 +38,7 @@ public class StoreJobTests
         Assert.Contains(bought, line => line.Contains("\"eventKey\":\"CC_UpdateStoreStatus\"") && line.Contains("\"cardID\":\"ud_1_01\",\"amount\":1"));
         // getCurrentPrize: 10 + 1.5 (cardPrizeIncreaseFaktor) x 10 x one bought today.
         Assert.Contains("  priceTF: \"25\"", After(log, "show cardStoreContent/StoreCardHandler"));
+        Assert.Contains("  levelTF: \"Level 1\"", After(log, "show cardStoreContent/StoreCardHandler"));
         // The other nine cost what the client checks (getPrizeForRemainingCards): 25 + 40 + ... + 145.
         List<string> all = After(log, "tap PurchaseConfirmationHandler.OnConfirm True");
         Assert.Contains("\"amount\":\"9\"", all[0]);
@@ -62,16 +66,22 @@ public class StoreJobTests
     }
 
     [Fact]
-    public void ASoftCurrencyBundleIsBoughtWithHardCurrency()
+    public void ASoftCurrencyBundleIsBoughtWithHardCurrencyAfterABoxOffer()
     {
-        List<string> log = RunHost(Player(r => HardCurrency(r, 300)), "tap softCurrencyStoreContent/StoreCardHandler.OnClick\n" +
-            "tap PurchaseConfirmationHandler.OnConfirm False\nframes 60\nscenes\n");
+        string folder = Player(r => HardCurrency(r, 300));
+        List<string> log = RunHost(folder, "tap FirstTimeBuyerPackHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\nframes 100\n" +
+            "tap softCurrencyStoreContent/StoreCardHandler.OnClick\ntap PurchaseConfirmationHandler.OnConfirm False\nframes 60\nscenes\n");
 
         NoException(log);
-        List<string> bought = After(log, "tap PurchaseConfirmationHandler.OnConfirm False");
+        // The box offer's box is opened (with its own currency); its reward row is no card of the collection.
+        Assert.Contains(log, line => line.Contains("\"eventKey\":\"CC_OpenLuckyBox\",\"slotType\":2,\"idBox\":\"lb_1\""));
+        JsonNode box = JsonNode.Parse(log.First(line => line.Contains("\"boxID\":\"lb_1\"")).Substring("[GameSparks] answer ".Length))["scriptData"];
+        Assert.DoesNotContain("rw_lb_1", File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")));
+        List<string> bought = After(After(log, "tap softCurrencyStoreContent/StoreCardHandler.OnClick"), "tap PurchaseConfirmationHandler.OnConfirm False");
         Assert.Equal("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_PurchaseSCBundle\",\"bundleID\":\"sc_pack_1\"}", bought[0]);
         Assert.Contains("{\"result\":{\"success\":true,\"amount\":1000,\"priceHC\":60}}", bought[1]);
-        Assert.Contains(bought, line => line.StartsWith("[GameSparks] answer {\"userId\"") && line.Contains("\"currency1\":1500,\"currency2\":240"));
+        Assert.Contains(bought, line => line.StartsWith("[GameSparks] answer {\"userId\"") &&
+            line.Contains("\"currency1\":" + (1500 + (int)box["result"]["sc"]) + ",\"currency2\":" + ((int)box["updatedHCAmount"] - 60)));
         Assert.Contains("scene 3 'LuckyBoxScene'", bought);
     }
 
