@@ -98,6 +98,18 @@ public class ToolsJobTests
     }
 
     [Fact]
+    public void TheDebugMenuAddsXPToThePlayersClanOnTheService()
+    {
+        string device = AtMenu();
+        List<string> log = RunHost(device, "tap UIManager.OnButtonPressed 1\nframes 60\ntap ClanScreenHandler.OnButtonPress create\nframes 5\n" +
+            "type clanNameIF Red Foxes\ntap ClanCreatePopup.OnButtonPress create\nframes 20\n" + DebugMenu + "type inputClanXP 40\ntap GameManagerDebugUIHandler.AddClanXP\nframes 10\n");
+
+        After(log, 0, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"Dev_Util\"");
+        Assert.Equal(40, (int)Record(device)["clan"]["clanXP"]);
+        NoException(log);
+    }
+
+    [Fact]
     public void TheDebugMenuWinsEveryMissionOfTheCampaignArenasWithThreeStarsAndKeepsTheScoresPlayed()
     {
         string device = AtMenu();
