@@ -95,8 +95,9 @@ public static partial class HostScenes
         Build(Of(typeof(AlmeliaTrueSyncManager)), Of(typeof(SeededRandomizer)), Of(typeof(AnalyticsDataManager)),
             Of(typeof(MatchPhotonHandler), typeof(PhotonView)), Of(typeof(InputHandler)), Of(typeof(IngameUI)),
             Of(typeof(InGameCameraController)), Of(typeof(MatchIntroScreenHandler)), Of(typeof(OverlayScreenHandler)),
-            Of(typeof(WaypointHandler)), Of(typeof(SpawnFormationsLevelDefinition)), Of(typeof(MapAreaHandler)), Of(typeof(DialogUIHandler)), Of(typeof(DebugGUI)), Of(typeof(PlayerCardsHandler)),
+            Of(typeof(WaypointHandler)), Of(typeof(SpawnFormationsLevelDefinition)), Of(typeof(DialogUIHandler)), Of(typeof(DebugGUI)), Of(typeof(PlayerCardsHandler)),
             Of(typeof(CardDragHandler)), Of(typeof(PlayerDeckInputHandler)), Of(typeof(MatchGamesparksHandler)), Of(typeof(DropZoneHandler)));
+        MapAreas();
 
         // Where the units of a card stand around the drop point, for cards of one to five units.
         Object.FindObjectOfType<SpawnFormationsLevelDefinition>().SpawnFormations = Enumerable.Range(1, 5)
@@ -260,6 +261,26 @@ public static partial class HostScenes
     static UIElementConfig UIElement(IngameUI ui, DynamicUIElementType type, GameObject prefab)
     {
         return new UIElementConfig { Type = type, Prefab = prefab, RootPos = Child(type + "Root", ui.transform).AddComponent<RectTransform>() };
+    }
+
+    /// <summary>
+    /// The field's areas under their handler, as the editor lays them: a trigger box over each lane, from one end
+    /// of the field to the other, that keeps the units standing in it.
+    /// </summary>
+    static void MapAreas()
+    {
+        GameObject handler = new GameObject("MapAreaHandler");
+        foreach (AreaPosition lane in new[] { AreaPosition.LeftLane, AreaPosition.RightLane })
+        {
+            GameObject area = Child(lane.ToString(), handler.transform);
+            area.transform.position = new Vector3(lane == AreaPosition.LeftLane ? -6f : 6f, 0f, 0f);
+            area.AddComponent<MapAreaElement>().AreaPosition = lane;
+            area.AddComponent<Triggerable2DColliderRelay>();
+            BoxCollider2D box = area.AddComponent<BoxCollider2D>();
+            box.size = new Vector2(8f, 32f);
+            box.isTrigger = true;
+        }
+        handler.AddComponent<MapAreaHandler>();
     }
 
     /// <summary>A camera tagged as the main one, above the field's middle and turned to face it from one side.</summary>

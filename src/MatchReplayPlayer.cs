@@ -78,7 +78,7 @@ public class MatchReplayPlayer
 		if(entity != null)
 		{
 			// Setting health to zero is how a recorded kill is reproduced.
-			entity.Model.SetHealth(0f, 0f);
+			entity.Model.SetHealth(0f, 0f, replayControlled: true);
 		}
 		else
 		{

@@ -86,6 +86,18 @@ public class PlayerDataCollectorHandler : DataCollectorHandlerBase, IBackendData
         error => Debug.LogError("PlayerDataCollectorHandler: can't read player data: " + error));
     }
 
+    public override void SetValueForElement(string key, object value)
+    {
+        base.SetValueForElement(key, value);
+        UpdateBackendWithCollectedData();
+    }
+
+    public override void IncrementValueOfEntry(string elementName)
+    {
+        base.IncrementValueOfEntry(elementName);
+        UpdateBackendWithCollectedData();
+    }
+
     public void UpdateBackendWithCollectedData()
     {
         BackendManager.Instance.UpdateCollectedPlayerData(Collection.GetCompleteCollection(), () => { },

@@ -7,7 +7,8 @@
 // has over the player (a win earns more, a loss costs less), by at least 1; the total never falls below 0.
 // The leaderboard keeps the trophies the client posts. The NPC to play comes from the seed's answers, as the
 // server's choice.
-// A saved replay keeps what the client sends, with the player's side from the record; the player's replays
+// A saved replay keeps what the client sends, with the player's side from the record (a challenge match's with
+// the challenge, wins and lost lives of the record's challenge its result was posted to); the player's replays
 // and a shared one are answered from the record's "replays".
 using System;
 using System.Collections.Generic;
@@ -102,9 +103,11 @@ namespace GameSparks
             Dictionary<string, object> clan = OwnClan();
             replay["playerClanName"] = clan == null ? "" : clan["clanName"];
             replay["playerClanEmblemId"] = clan == null ? "0" : Convert.ToString(clan["emblemID"], CultureInfo.InvariantCulture);
-            replay["playerChallengeWins"] = 0.0;
-            replay["playerChallengeLosses"] = 0.0;
-            replay["playerParticipatedChallengeId"] = "";
+            // A challenge match's replay names the challenge its result was posted to, with its wins and lost lives.
+            Dictionary<string, object> challenge = Equals(Value(a, "matchType"), "Challenge") ? Field("lastChallenge") as Dictionary<string, object> : null;
+            replay["playerChallengeWins"] = challenge == null ? 0.0 : Convert.ToDouble(challenge["matchesWon"]);
+            replay["playerChallengeLosses"] = challenge == null ? 0.0 : Convert.ToDouble(Value(StoreTableRow("ChallengeEventData", "uniqueID", challenge["challengeEventID"]), "maxLives")) - Convert.ToDouble(challenge["remainingLives"]);
+            replay["playerParticipatedChallengeId"] = challenge == null ? "" : challenge["challengeEventID"];
             replay["datePlayed"] = (double)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
             string overrideId = Value(a, "overrideId") as string;
             replay["replayId"] = string.IsNullOrEmpty(overrideId) ? Guid.NewGuid().ToString("N") : overrideId;

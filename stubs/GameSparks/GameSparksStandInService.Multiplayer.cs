@@ -1,9 +1,10 @@
 // Stand-in for the game's GameSparks server (outside service): the challenge and clan friendly-battle events.
 // Rules kept from the game's tables: a challenge is joined from its row in the challenge table (the table the
 // client has too): free while the record's "freeChallenges" holds it, else for the row's hard-currency cost; a
-// match result counts as the client sends it (a match not won takes a life). When the challenge ends, the crate
-// its wins have reached (the row's "rewards", one per win count) is mailed to the player's inbox as a reward of
-// the reward table, as is the row's "oneTimeReward" once its wins reach "oneTimeRewardAtWin" while the record's
+// match result counts as the client sends it (a match not won takes a life), and its challenge is kept as the
+// record's "lastChallenge", which the match's replay names. When the challenge ends, the crate its wins have
+// reached (the row's "rewards", one per win count) is mailed to the player's inbox as a reward of the reward
+// table, as is the row's "oneTimeReward" once its wins reach "oneTimeRewardAtWin" while the record's
 // "oneTimeRewardChallenges" holds it. The balances (CC_GetCurrencies) are the record's. A friendly battle is kept
 // in the record's "friendlyBattle" as requested, accepted, cancelled or finished; its request, and its cancel,
 // stand in the clan's news as the client reads them (a ClanFriendlyBattleRequest entry) and reach the clan's chat.
@@ -82,6 +83,7 @@ namespace GameSparks
             int lives = Convert.ToInt32(challenge["remainingLives"]) - (win == 0 || win == 2 ? 1 : 0);
             challenge["matchesWon"] = won;
             challenge["remainingLives"] = lives;
+            Record["lastChallenge"] = challenge;
             Dictionary<string, object> row = StoreTableRow("ChallengeEventData", "uniqueID", challenge["challengeEventID"]);
             bool ended = lives <= 0 || won >= Convert.ToInt32(Value(row, "maxWins"));
             List<object> oneTime = List("oneTimeRewardChallenges");

@@ -90,6 +90,21 @@ public class MatchJobTests
     }
 
     [Fact]
+    public void ThePlayersUnitsPushingTheLeftLaneMeetTheAIsDefenceInThatLane()
+    {
+        // The debug panel holds the AI back and gives the player free energy while three cards' units walk the left lane.
+        List<string> log = RunHost(Mission + "tap DebugGUI.OnToggleAI\ntap DebugGUI.SetUnlimitedEnergy 0\n" + Drop(0, "-6 -5") + Drop(0, "-6 -5") +
+            Drop(0, "-6 -5") + "frames 600\nfield\ntap DebugGUI.OnToggleAI\n" + string.Concat(Enumerable.Repeat("frames 10\nfield\n", 10)));
+
+        // They reach the AI's left tower; the AI, back, answers there with its defence card, the sniper.
+        int back = log.FindLastIndex(l => l == "tap DebugGUI.OnToggleAI");
+        Assert.Contains(Field(log, log.LastIndexOf("field", back) - 1), u => u.StartsWith("  ud_0_02 Player2 (-6.0, 10.0) ") && u.EndsWith(" Attacking"));
+        List<string> defence = log.Skip(back).Where(u => u.StartsWith("  ud_1_05 Player2 (")).ToList();
+        Assert.NotEmpty(defence);
+        Assert.All(defence, u => Assert.StartsWith("  ud_1_05 Player2 (-6.0, ", u));
+    }
+
+    [Fact]
     public void AMissionWonByDestroyingTheEnemyHeadquartersGivesItsStarsAndRewardsAndSendsTheProgress()
     {
         // The match's debug panel destroys the enemy's headquarters at once, through its health.
@@ -143,6 +158,11 @@ public class MatchJobTests
         Assert.Equal(35, (int)profile["trophies"]);
         Assert.Equal("lb_1", (string)profile["luckyBoxInventory"][1]["luckyBoxID"]);
         NoException(log);
+
+        // The next session's match is lost: the service keeps both sessions' played and won counts.
+        RunHost("tap FightScreenHandler.OnJoinGame\nframes 420\ntap DebugGUI.OnLoseGame\nframes 60\ntap MatchOverUIHandler.ReturnToMenu\nframes 300\n", device);
+        JsonNode counts = JsonNode.Parse(File.ReadAllText(Path.Combine(device, "GameSparksStandIn.json")))["playerDataCollection"];
+        Assert.Equal((2, 1), ((int)counts["numMultiplayerMatchesPlayed"], (int)counts["numMultiplayerMatchesWon"]));
     }
 
     [Fact]
@@ -178,15 +198,18 @@ public class MatchJobTests
     {
         string device = NewDevice();
         List<string> match = RunHost(SkipTutorial + "tap FightScreenHandler.OnJoinGame\nframes 420\n" + Drop(0, "-6 -7") +
-            "frames 60\ntap DebugGUI.OnWinGame\nframes 60\ntap MatchOverUIHandler.ReturnToMenu\nframes 30\ntap ArenaUpPopupHandler.Close\nframes 300\n", device);
+            "frames 200\nfield\ntap DebugGUI.OnWinGame\nframes 60\ntap MatchOverUIHandler.ReturnToMenu\nframes 30\ntap ArenaUpPopupHandler.Close\nframes 300\n", device);
         string seed = match.First(l => l.StartsWith("Setting seed : "));
         List<string> played = match.Where(l => l.StartsWith("Played Card: ")).Select(l => l.Split(' ')[2]).ToList();
-        string dropped = Field(match, After(match, 0, "touch down -6 -7")).Single(u => u.Contains(" Player1 (-6.0, -7.0) "));
+        int at = After(match, 0, "touch down -6 -7");
+        string dropped = Field(match, at).Single(u => u.Contains(" Player1 (-6.0, -7.0) "));
+        // The bot's units killed it before the enemy's headquarters fell.
+        Assert.DoesNotContain(Field(match, After(match, at, "field")), u => u.StartsWith(dropped.Substring(0, dropped.IndexOf(')') + 1)));
 
         // The returning player opens the replay from the replay list and speeds it up.
         List<string> log = RunHost("frames 30\ntap ReplayLogEntryUIHandler.HandleReplayButtonClicked\nframes 100\n" +
-            "tap ReplayControlUIHanlder.SetPlaybackSpeed 4\nframes 120\nfield\n", device);
-        int at = After(log, 0, "[GameSparks] answer {\"scriptData\":{\"playerReplays\":[{");
+            "tap ReplayControlUIHanlder.SetPlaybackSpeed 4\nframes 70\nfield\nframes 60\nfield\n", device);
+        at = After(log, 0, "[GameSparks] answer {\"scriptData\":{\"playerReplays\":[{");
         at = After(log, at, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
         at = After(log, at, seed);
         at = After(log, at, "Starting Match");
@@ -196,6 +219,10 @@ public class MatchJobTests
         Assert.NotEmpty(replayed);
         Assert.Equal(played.Distinct().Take(replayed.Count), replayed);
         Assert.Contains(field, u => u.StartsWith(dropped.Substring(0, dropped.IndexOf(')') + 1)));
+        // Then the dropped unit dies and the enemy's headquarters falls, as in the match: the replay is won.
+        at = After(log, at, "Won? True");
+        List<string> end = Field(log, at);
+        Assert.DoesNotContain(end, u => u.StartsWith(dropped.Substring(0, dropped.IndexOf('('))) || u.StartsWith("  ud_0_01 Player2 "));
         Assert.DoesNotContain(log, l => l.Contains("MatchReplayPlayer"));
     }
 

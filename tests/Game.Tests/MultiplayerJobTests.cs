@@ -94,6 +94,9 @@ public class MultiplayerJobTests
         at = After(log, at, "[GameSparks] answer {\"scriptData\":{\"result\":{\"mails\":[{");
         Assert.Contains("\"title\":\"Weekly Challenge\",\"message\":\"\"", log[at]);
         Assert.Contains("\"mailType\":\"item\",\"rewardID\":\"rw_lb_1\"", log[at]);
+        // The match's replay names the challenge, with its wins and its three lives lost.
+        JsonNode replay = JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(device, "GameSparksStandIn.json")))["replays"][0];
+        Assert.Equal(("ch_1", 0.0, 3.0), ((string)replay["playerParticipatedChallengeId"], (double)replay["playerChallengeWins"], (double)replay["playerChallengeLosses"]));
     }
 
     [Fact]
