@@ -58,7 +58,8 @@ public static class SceneLinker
         s_made.Clear();
         // The scene holds every game component its objects refer to: a missing one is a child of the referrer. Where a
         // component has more than one field of a type, each field has an object of its own, named after it, unless the
-        // type is one the scene holds once (a manager or a screen); a list holds none of these.
+        // type is one the scene holds once (a manager or a screen); a list holds none of these. Such an object's own parts
+        // that the scene holds nowhere else are its own too, as each copy of a prefab holds its own.
         Dictionary<(Component, string), Component> own = new Dictionary<(Component, string), Component>();
         for (int i = 0; i < scene.Count; i++)
         {
@@ -67,7 +68,7 @@ public static class SceneLinker
             {
                 Type type = ElementType(f.FieldType) ?? f.FieldType;
                 if (ElementType(f.FieldType) == null && typeof(Component).IsAssignableFrom(type) && !IsEngineType(type) && !type.IsAbstract && f.GetValue(scene[i]) as UnityEngine.Object == null
-                    && fields.Count(g => (ElementType(g.FieldType) ?? g.FieldType) == type) > 1
+                    && (fields.Count(g => (ElementType(g.FieldType) ?? g.FieldType) == type) > 1 || own.ContainsValue(scene[i]) && !scene.Any(c => type.IsInstanceOfType(c) && !own.ContainsValue(c)))
                     && !type.Name.EndsWith("Manager") && !typeof(ScreenHandlerBase).IsAssignableFrom(type))
                 {
                     own[(scene[i], f.Name)] = Child(f.Name, type, scene[i].transform).AddComponent(type);

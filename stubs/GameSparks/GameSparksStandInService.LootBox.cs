@@ -98,8 +98,25 @@ namespace GameSparks
             }
             Dictionary<string, object> content = RollBox(row);
             content["boxID"] = Value(attributes, "idBox");
-            SetCurrency(1, Currency(1) - costSC + Int(content["sc"]));
-            SetCurrency(2, Currency(2) - costHC + Int(content["hc"]));
+            SetCurrency(1, Currency(1) - costSC);
+            SetCurrency(2, Currency(2) - costHC);
+            CreditBox(content);
+            List<object> inventory = Value(Profile, "luckyBoxInventory") as List<object>;
+            int slot = Int(Value(attributes, "boxSlot"));
+            if (inventory != null && slot >= 0 && slot < inventory.Count)
+            {
+                inventory[slot] = null;
+            }
+            Dictionary<string, object> answer = Script("result", content);
+            ((Dictionary<string, object>)answer["scriptData"])["updatedHCAmount"] = Currency(2);
+            return answer;
+        }
+
+        /// <summary>Gives the player a box's contents: its currencies and its cards.</summary>
+        static Dictionary<string, object> CreditBox(Dictionary<string, object> content)
+        {
+            SetCurrency(1, Currency(1) + Int(content["sc"]));
+            SetCurrency(2, Currency(2) + Int(content["hc"]));
             Dictionary<string, object> cards = (Dictionary<string, object>)Profile["cardCollection"];
             foreach (Dictionary<string, object> drop in ((Dictionary<string, object>)content["cardDrops"]).Values.SelectMany(group => (List<object>)group))
             {
@@ -111,15 +128,7 @@ namespace GameSparks
                 Dictionary<string, object> card = (Dictionary<string, object>)cards[id];
                 card["owned"] = Int(card["owned"]) + Int(drop["amount"]);
             }
-            List<object> inventory = Value(Profile, "luckyBoxInventory") as List<object>;
-            int slot = Int(Value(attributes, "boxSlot"));
-            if (inventory != null && slot >= 0 && slot < inventory.Count)
-            {
-                inventory[slot] = null;
-            }
-            Dictionary<string, object> answer = Script("result", content);
-            ((Dictionary<string, object>)answer["scriptData"])["updatedHCAmount"] = Currency(2);
-            return answer;
+            return content;
         }
 
         /// <summary>A box's contents from its luckyBoxData row, in the layout the client reads: the cards grouped by

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GameSparks.Core;
 using UnityEngine;
 
@@ -336,27 +337,56 @@ namespace GameSparks
             return Script("result", Record["storeStatus"]);
         }
 
-        /// <summary>Skipping marks the seed's tutorial progress as done and answers the player's hand, cards and
-        /// currencies as the record holds them, with the seed's box contents.</summary>
+        /// <summary>Skipping marks the seed's tutorial missions as done and gives what playing them would have: each
+        /// mission's reward boxes (rewardData's "lb"), rolled as CC_OpenLuckyBox rolls a box and merged into the seed's
+        /// empty box, and the platoon box of luckyBoxData's "lbi_05_1". Both are credited, then the player's hand, cards
+        /// and currencies are answered as the record holds them.</summary>
         static Dictionary<string, object> SkipTutorial(Dictionary<string, object> attributes)
         {
             Dictionary<string, object> profile = (Dictionary<string, object>)Field("custom");
             Dictionary<string, object> seed = (Dictionary<string, object>)((Dictionary<string, object>)Field("answers"))["CC_SkipTutorial"];
             Dictionary<string, object> progress = Value(profile, "campaignMissionStats") as Dictionary<string, object> ?? new Dictionary<string, object>();
+            Dictionary<string, object> merged = ReadObject(GSJson.Write(seed["mergedTutorialBoxesContent"], false));
             foreach (KeyValuePair<string, object> mission in (Dictionary<string, object>)seed["updatedCampaignProgress"])
             {
                 progress[mission.Key] = mission.Value;
+                Dictionary<string, object> row = Table("missionData").First(m => Equals(m["uniqueID"], mission.Key));
+                foreach (Dictionary<string, object> reward in Table("rewardData").Where(r => Equals(r["type"], "lb") && new[] { row["reward1"], row["reward2"], row["reward3"] }.Contains(r["uniqueID"])))
+                {
+                    Dictionary<string, object> box = CreditBox(RollBox(Table("luckyBoxData").First(b => Equals(b["uniqueID"], reward["itemID"]))));
+                    merged["sc"] = Int(merged["sc"]) + Int(box["sc"]);
+                    merged["hc"] = Int(merged["hc"]) + Int(box["hc"]);
+                    Dictionary<string, object> drops = (Dictionary<string, object>)merged["cardDrops"];
+                    foreach (KeyValuePair<string, object> group in (Dictionary<string, object>)box["cardDrops"])
+                    {
+                        List<object> into = drops.TryGetValue(group.Key, out object found) ? (List<object>)found : new List<object>();
+                        drops[group.Key] = into;
+                        foreach (Dictionary<string, object> drop in (List<object>)group.Value)
+                        {
+                            Dictionary<string, object> same = into.Cast<Dictionary<string, object>>().FirstOrDefault(d => Equals(d["id"], drop["id"]));
+                            if (same == null)
+                            {
+                                into.Add(same = new Dictionary<string, object> { { "id", drop["id"] }, { "amount", 0 } });
+                            }
+                            same["amount"] = Int(same["amount"]) + Int(drop["amount"]);
+                        }
+                    }
+                }
             }
             profile["campaignMissionStats"] = progress;
-            Dictionary<string, object> answer = new Dictionary<string, object>(seed)
+            Dictionary<string, object> platoon = CreditBox(RollBox(Table("luckyBoxData").First(b => Equals(b["uniqueID"], "lbi_05_1"))));
+            platoon["boxID"] = "lbi_05_1";
+            Dictionary<string, object> answer = new Dictionary<string, object>
             {
+                { "updatedCampaignProgress", progress },
+                { "mergedTutorialBoxesContent", merged },
+                { "platoonBoxContent", platoon },
                 { "updatedAchievementHighestArena", Value(profile, "arenaLevel") ?? 0 },
                 { "newMainHand", ((List<object>)profile["hands"])[0] },
                 { "updatedCardCollection", profile["cardCollection"] },
                 { "updatedSCAmount", Field("currency1") ?? 0 },
                 { "updatedHCAmount", Field("currency2") ?? 0 }
             };
-            answer["updatedCampaignProgress"] = progress;
             return new Dictionary<string, object> { { "scriptData", answer } };
         }
 

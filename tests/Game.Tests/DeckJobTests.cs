@@ -11,7 +11,7 @@ using static HostRun;
 public class DeckJobTests
 {
     /// <summary>A new player skips the tutorial, enters a name, follows the clan tutorials and is back on the fight screen.</summary>
-    const string ToMenu = SkipTutorial + "type input Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 40\n" +
+    static readonly string ToMenu = SkipTutorial + "type input Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 40\n" +
         "tap UIManager.OnButtonPressed 1\nframes 60\ntap UIManager.OnButtonPressed 1\ntap UIManager.OnButtonPressed 0\nframes 60\n";
 
     /// <summary>Opens the free box and taps through it back to the menu: the gems, up to four kinds of card, the overview.</summary>
@@ -104,8 +104,8 @@ public class DeckJobTests
     [Fact]
     public void TheFreeBoxOpensOnTopTheSlotBoxUnlocksAndIsRushedAndTheLootTimerIsReset()
     {
-        string device = NewDevice();
-        List<string> log = RunHost(device, ToMenu + FreeBox +
+        string device = NewPlayer(ToMenu);
+        List<string> log = RunHost(device, FreeBox +
             "tap LootBoxUnlockDisplay.OnClick\ntap LootBoxInfoAndUnlockPopupHandler.OnButtonPressed\nframes 20\n" +
             "tap LootBoxUnlockDisplay.OnClick\nframes 2\ntap LootBoxInfoAndUnlockPopupHandler.OnButtonPressed\nframes 20\n" +
             "tap RefillLootBoxesPopupHandler.OnClick\nframes 20\n");

@@ -10,9 +10,9 @@ using Xunit;
 /// new player to the menu, the player's record at the stand-in service, and readers of the host's output.</summary>
 internal static class HostRun
 {
-    /// <summary>A new player skips the tutorial and taps through the lucky box it gives.</summary>
-    public const string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\n" +
-        "frames 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\ntap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n";
+    /// <summary>A new player skips the tutorial and taps through the two lucky boxes it gives (a tap for each card, at most 20 in all).</summary>
+    public static readonly string SkipTutorial = "tap SkipTutorialPopupHandler.OnCancelBtnClicked\ntap SkipTutorialPopupHandler.OnCancelBtnClicked\nframes 40\n" +
+        string.Concat(Enumerable.Repeat("tap LuckyBoxLootDisplayHandler.OnClick\nframes 40\n", 20));
 
     /// <summary>A new player names themself, then follows the clan hints (the clan button, twice) and comes back to the fight screen.</summary>
     public const string NameAndClanHints = "tap InputField.set_text Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 30\n" +
@@ -61,6 +61,12 @@ internal static class HostRun
         }
     }
 
+    /// <summary>The player's record at the stand-in service.</summary>
+    public static JsonNode Record(string device)
+    {
+        return JsonNode.Parse(File.ReadAllText(Path.Combine(device, "GameSparksStandIn.json")));
+    }
+
     /// <summary>Changes the stand-in service's record of the player on the device.</summary>
     public static void EditRecord(string device, Action<JsonObject> edit)
     {
@@ -70,15 +76,25 @@ internal static class HostRun
         File.WriteAllText(path, record.ToJsonString());
     }
 
-    /// <summary>A new device the host has run the input on; the change, if any, is made to the record before the next run.</summary>
+    /// <summary>A new device the host has run the input on. Before the next run the record is back at the seed's balance
+    /// (500 soft, 50 hard currency, no cards owned: what the skipped tutorial's boxes gave is taken back), then the
+    /// change, if any, is made to it.</summary>
     public static string NewPlayer(string input, Action<JsonObject> change = null)
     {
         string device = NewDevice();
         RunHost(device, input);
-        if (change != null)
+        EditRecord(device, record =>
         {
-            EditRecord(device, change);
-        }
+            record["currency1"] = 500;
+            record["custom"]["softCurrency"] = 500;
+            record["currency2"] = 50;
+            record["custom"]["hardCurrency"] = 50;
+            foreach (KeyValuePair<string, JsonNode> card in record["custom"]["cardCollection"].AsObject())
+            {
+                card.Value["owned"] = 0;
+            }
+            change?.Invoke(record);
+        });
         return device;
     }
 
@@ -106,9 +122,9 @@ internal static class HostRun
         return log.Skip(from + 1).First(line => line.StartsWith("  " + field + ": ")).Substring(field.Length + 4);
     }
 
-    /// <summary>No line is an exception or a tap the host couldn't make.</summary>
+    /// <summary>No line is an exception or a tap the host couldn't make (but for the taps on box screens already closed).</summary>
     public static void NoException(List<string> log)
     {
-        Assert.DoesNotContain(log, line => line.Contains("Exception") || line.StartsWith("tap: "));
+        Assert.DoesNotContain(log, line => line.Contains("Exception") || (line.StartsWith("tap: ") && line != "tap: no live LuckyBoxLootDisplayHandler"));
     }
 }

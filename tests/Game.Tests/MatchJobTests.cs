@@ -206,11 +206,14 @@ public class MatchJobTests
         List<string> log = HostRun.RunHost(device, "tap SkipTutorialPopupHandler.OnOkBtnClicked\nframes 400\n" + win +
             "tree TutorialDialogueBoxHandler\ntap TutorialUIManager.GoToDeckScreen\ntap TutorialUIManager.OnTutorialButtonPressed btnDeck\nframes 90\n" +
             "tree TutorialDialogueBoxHandler\ntap TutorialUIManager.GoToCampaignMap\ntap TutorialUIManager.OnTutorialButtonPressed btnMap\nframes 30\n" +
-            "tap CampaingMapUIHandler.ShowMissionDetails\nshow MissionInfoPopupHandler\ntap MissionInfoPopupHandler.OnButtonPress confirm\nframes 300\n" + win);
+            "tap CampaingMapUIHandler.ShowMissionDetails\nshow MissionInfoPopupHandler\ntap MissionInfoPopupHandler.OnButtonPress confirm\nframes 300\n" + win +
+            "tap InputField.set_text Bob1\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 30\ntree TalkingHeadUIPopupHandler\n");
 
         // The first tutorial mission is won and kept; the tutorial isn't complete, so its menu comes next.
-        int at = After(log, 0, "Won? True");
-        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateCampaignProgress\",\"missionName\":\"mi_tut_01\"");
+        int at = After(log, 0, "[DeltaDNA] Record tutorialMatchBegin {tutorialMatchNumber=1}");
+        at = After(log, at, "Won? True");
+        at = After(log, at, "[DeltaDNA] Record tutorialMatchEnd {tutorialMatchNumber=1, success=1}");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateCampaignProgress\",\"missionName\":\"m_00_001\"");
         at = After(log, at, "[Engine] Loading scene 9 'TutorialScene' (Single)");
         // Its first phase sends the player to the deck, then back to the map, and ends there.
         at = After(log, at, "tree TutorialDialogueBoxHandler");
@@ -221,11 +224,15 @@ public class MatchJobTests
         // The map offers the next tutorial mission; won, it completes the tutorial and the main menu follows.
         Assert.Equal("\"Drill\"", Shown(log, "show MissionInfoPopupHandler", "missionNameTF"));
         at = After(log, at, "[Engine] Loading scene 13 'Arena1_Match' (Single)");
+        at = After(log, at, "[DeltaDNA] Record tutorialMatchBegin {tutorialMatchNumber=2}");
         at = After(log, at, "Won? True");
-        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateCampaignProgress\",\"missionName\":\"mi_tut_02\"");
+        at = After(log, at, "[DeltaDNA] Record tutorialMatchEnd {tutorialMatchNumber=2, success=1}");
+        at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_UpdateCampaignProgress\",\"missionName\":\"m_00_002\"");
         at = After(log, at, "[Engine] Loading scene 2 'IntroScene' (Single)");
+        // Once named, the player is told the training is over, in the talking head's own box.
+        Assert.StartsWith("      TxtMsgContent: Well done", log[After(log, at, "tree TalkingHeadUIPopupHandler") + 3]);
         Assert.DoesNotContain(log.Skip(at), l => l.StartsWith("[Engine] Loading scene 9 "));
-        Assert.Equal("{\"mi_tut_01\":3,\"mi_tut_02\":3}", JsonNode.Parse(File.ReadAllText(Path.Combine(device, "GameSparksStandIn.json")))["custom"]["campaignMissionStats"].ToJsonString());
+        Assert.Equal("{\"m_00_001\":3,\"m_00_002\":3}", JsonNode.Parse(File.ReadAllText(Path.Combine(device, "GameSparksStandIn.json")))["custom"]["campaignMissionStats"].ToJsonString());
         Assert.DoesNotContain(log, line => line.Contains("Exception") || (line.StartsWith("tap: ") && line != "tap: no live LuckyBoxLootDisplayHandler"));
     }
 

@@ -166,7 +166,7 @@ public class TutorialMenuTests
     {
         // The record holds the first tutorial mission played, but not the tutorial's completion mission.
         string device = HostRun.NewPlayer(HostRun.SkipTutorial, record =>
-            record["custom"]["campaignMissionStats"] = System.Text.Json.Nodes.JsonNode.Parse("{\"mi_tut_01\":1}"));
+            record["custom"]["campaignMissionStats"] = System.Text.Json.Nodes.JsonNode.Parse("{\"m_00_001\":1}"));
 
         List<string> log = HostRun.RunHost(device, "frames 30\ntree TutorialDialogueBoxHandler\ntap TutorialUIManager.OnTutorialButtonPressed btnMap\n" +
             "tap TutorialUIManager.OnTutorialButtonPressed btnDeck\nframes 90\ntree TutorialDialogueBoxHandler\n" +

@@ -16,7 +16,8 @@ public class MenuJobTests
     [Fact]
     public void ANameWithASpecialCharacterIsRefusedWithTheErrorPopupAndAGivenNameIsSavedToTheProfile()
     {
-        List<string> log = RunHost(NewDevice(), SkipTutorial +
+        string device = NewDevice();
+        List<string> log = RunHost(device, SkipTutorial +
             "tap InputField.set_text Bob!\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 5\nshow PopupMessageHandler\ntap PopupMessageHandler.OnClick true\n" +
             NameAndClanHints + "show EnterNamePopup\ntree HeaderHandler\n");
 
@@ -31,7 +32,7 @@ public class MenuJobTests
         Assert.Contains("SAVE SUCCESS", log.Skip(named));
         Assert.Contains("show EnterNamePopup (hidden)", log);
         // The menu's header shows the soft and the hard currency, each on its own display.
-        Assert.Equal(new[] { "    scDisplay", "      textField: 500", "    hcDisplay", "      textField: 50" },
+        Assert.Equal(new[] { "    scDisplay", "      textField: " + Record(device)["currency1"], "    hcDisplay", "      textField: " + Record(device)["currency2"] },
             After(log, "tree HeaderHandler").SkipWhile(line => line != "    scDisplay").Take(4));
         // Every string the menu shows is in the string table.
         Assert.DoesNotContain(log, line => line.Contains("Missing Loca"));

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 using static HostRun;
 
@@ -26,12 +27,21 @@ public class StartToMenuTests
         string device = NewDevice();
         List<string> first = RunHost(device, SkipTutorial);
         Assert.Contains("[Engine] Loading scene 2 'IntroScene' (Single)", first);
+        // The skip gives the two tutorial missions' boxes (lb_1: 20 to 40 soft currency, four cards each) merged into
+        // one, then the platoon box (100 to 150, five cards, one rare), each on its own box screen.
+        Assert.Equal(2, first.Count(line => line == "[Engine] Loading scene 3 'LuckyBoxScene' (Additive)"));
+        JsonNode record = Record(device);
+        Assert.InRange((int)record["currency1"], 640, 730);
+        Assert.InRange((int)record["currency2"], 50, 56);
+        JsonNode[] cards = record["custom"]["cardCollection"].AsObject().Select(card => card.Value).ToArray();
+        Assert.Equal(13, cards.Sum(card => (int)card["owned"]));
+        Assert.True(cards.Where(card => (string)card["uniqueID"] is "ud_1_03" or "ud_1_05").Sum(card => (int)card["owned"]) >= 1, "a rare card");
 
         List<string> second = RunHost(device, "scenes\n");
         Assert.DoesNotContain(second, line => line.Contains("Exception") || line.StartsWith("tap "));
         Assert.Contains("[Engine] Loading scene 2 'IntroScene' (Single)", second);
-        // The profile the menu reads: the seed's currencies, and the arena the first run reached.
-        Assert.Contains(second, line => line.StartsWith("[DeltaDNA] Record loginSuccess") && line.Contains("userSC=500, userHC=50") && line.Contains("maxArenaReached=1"));
+        // The profile the menu reads: the currencies the skip left, and the arena the first run reached.
+        Assert.Contains(second, line => line.StartsWith("[DeltaDNA] Record loginSuccess") && line.Contains("userSC=" + record["currency1"] + ", userHC=" + record["currency2"]) && line.Contains("maxArenaReached=1"));
         int menu = second.IndexOf("scene 2 'IntroScene' (active)");
         Assert.Equal(new[] { "  UIManager", "  FightScreenHandler", "  ClanScreenHandler", "  DeckScreenHandler", "  StoreScreenHandler", "  ReplayScreenHandler" },
             second.Skip(menu + 1).Take(6).Select(line => line.Replace(" (inactive)", "")));

@@ -32,11 +32,6 @@ public class ToolsJobTests
         return DebugMenu + "tap GameManagerDebugUIHandler/Dropdown.set_value " + index + "\ntap GameManagerDebugUIHandler.OnLoadSelectedScene\nframes 5\n";
     }
 
-    static JsonNode Record(string device)
-    {
-        return JsonNode.Parse(File.ReadAllText(Path.Combine(device, "GameSparksStandIn.json")));
-    }
-
     static int Index(List<string> log, string start)
     {
         return log.FindIndex(line => line.StartsWith(start));
@@ -117,7 +112,7 @@ public class ToolsJobTests
 
         // The skipped tutorial left its missions at one star; the campaign's missions are added with three.
         Assert.Contains(log, line => line.StartsWith("[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SetPlayerProfileValue\",\"valueName\":\"campaignMissionStats\""));
-        Assert.Equal("{\"mi_tut_01\":1,\"mi_tut_02\":1,\"mi_1_01\":3,\"mi_1_02\":3}", Record(device)["custom"]["campaignMissionStats"].ToJsonString());
+        Assert.Equal("{\"m_00_001\":1,\"m_00_002\":1,\"mi_1_01\":3,\"mi_1_02\":3}", Record(device)["custom"]["campaignMissionStats"].ToJsonString());
         NoException(log);
     }
 
