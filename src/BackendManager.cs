@@ -1936,6 +1936,7 @@ public class BackendManager : MonoBehaviour
         CallCloudCode("CC_UpgradeClanCard", param, result => {
             var cardInfoJSON = BackendAPIWrapper.GetJsonValue(result.result, "cardInfo");
             var collectedInfo = JsonWrapper.DeserializeObject<CardCollectionInfo>(cardInfoJSON);
+            ClanData.Current.Barracks.cardCollection[collectedInfo.uniqueID] = collectedInfo;
 
             // Only a string value is parsed. A value of any other type, or text that does not
             // parse, leaves rewardedClanXP at 0.

@@ -539,7 +539,7 @@ public class CardInfoPopupHandler : MonoBehaviour
         }
         // Re-run setup so the popup shows the new level and the new upgrade state. The current
         // selection button visibility is passed along.
-        this.Initialise(unit, onSelectCallback, selectionButton.gameObject.activeSelf);
+        this.Initialise(unit, onSelectCallback, selectionButton.gameObject.activeSelf, 0, bIsClanUnit ? profileToUse : null);
     }
 
     private void UpgradeError(string msg)

@@ -14,8 +14,9 @@ namespace GameSparks
     /// The clan city keeps the rules of the game's tables, as the client shows and checks them: a harvest yields
     /// what clanFarmDataMatrix's row has filled since the harvest timer; a donation is clanDonationData's row; a
     /// clan store item costs ClanStore's price and priceIncrease; a build costs the matrix row's upgCostSC and
-    /// lasts its upgTime hours, and the farm takes the row's level once it is finished; a rush skips an hour, ten
-    /// hours or the rest for one hard currency per GlobalVariables' clanUpgradeTimeSkipCost seconds; a clan card's
+    /// lasts its upgTime hours, and the farm takes the row's level once it is finished and starts filling (its harvest
+    /// timer, as a harvest starts it); a rush skips an hour, ten hours or the rest (the build is finished at once)
+    /// for one hard currency per GlobalVariables' clanUpgradeTimeSkipCost seconds; a clan card's
     /// upgrade costs the cardUpgradeMatrix row a player's card of that level takes, in the clan's cards and gold.
     /// A reward box (rewardData's "lb") opens as CC_OpenLuckyBox opens one.
     /// </summary>
@@ -173,7 +174,8 @@ namespace GameSparks
         }
 
         /// <summary>The player's clan, its builds whose time is up finished: a farm takes the level of its build's row
-        /// (as CC_UnlockClanFarm chose it: a type change keeps the level, any other build is the next level's).</summary>
+        /// (as CC_UnlockClanFarm chose it: a type change keeps the level, any other build is the next level's) and its
+        /// harvest timer starts when the build finished, as a harvest starts it.</summary>
         static Dictionary<string, object> SocialClan()
         {
             Dictionary<string, object> clan = Field("clan") as Dictionary<string, object>;
@@ -185,6 +187,11 @@ namespace GameSparks
                     plot["level"] = Int(plot["level"]) + (true.Equals(Value(plot, "isChangingType")) ? 0 : 1);
                     plot["isChangingType"] = false;
                     plot.Remove("upgradeTimer");
+                    Dictionary<string, object> row = SocialFarmRow(Int(plot["farmType"]), Int(plot["level"]));
+                    if (row != null)
+                    {
+                        plot["myHarvestTimer"] = DateTime.Parse(timer).ToUniversalTime().AddHours((double)Int(row["max"]) / Int(row["production"])).ToString("yyyy-MM-ddTHH:mm:ssZ");
+                    }
                 }
             }
             return clan;
@@ -206,7 +213,8 @@ namespace GameSparks
         }
 
         /// <summary>A rush of a farm's build (ClanFarmRushType: 1 an hour, 2 ten hours, 3 the rest), paid in the player's
-        /// hard currency as the building popup prices it: those seconds over clanUpgradeTimeSkipCost.</summary>
+        /// hard currency as the building popup prices it: those seconds over clanUpgradeTimeSkipCost. A rush that reaches
+        /// the build's end finishes it now: the farm answered and pushed has its new level.</summary>
         static Dictionary<string, object> SocialRushClanFarm(Dictionary<string, object> attributes)
         {
             Dictionary<string, object> farm = SocialFarm(Value(attributes, "farmID") as string, -1);
@@ -226,7 +234,7 @@ namespace GameSparks
             }
             SetCurrency(2, Currency(2) - cost);
             PushProfileUpdate("hardCurrency");
-            farm["upgradeTimer"] = DateTime.Parse(timer).ToUniversalTime().AddSeconds(-Math.Min(seconds, left)).ToString("yyyy-MM-ddTHH:mm:ssZ");
+            farm["upgradeTimer"] = (seconds >= left ? DateTime.UtcNow : DateTime.Parse(timer).ToUniversalTime().AddSeconds(-seconds)).ToString("yyyy-MM-ddTHH:mm:ssZ");
             PushClanUpdate(SocialClan(), new Dictionary<string, object> { { "type", "ClanFarmUpdate" }, { "farmID", farm["farmID"] } }, false, "buildingPlots");
             return Script("result", farm);
         }

@@ -11,7 +11,7 @@ using static HostRun;
 public class SocialJobTests
 {
     /// <summary>
-    /// A player named Alice with 1000 soft currency, who skipped the tutorial (its box waits in the first slot) and
+    /// A player named Alice with 1000 soft currency and 4000 gems, who skipped the tutorial (its box waits in the first slot) and
     /// is a co-leader of a clan (as the server's record holds it): the clan with its 1500 gold and three plots (an
     /// empty one, a locked one and a full level 1 gold farm), its store and its barracks.
     /// </summary>
@@ -23,6 +23,8 @@ public class SocialJobTests
             record["custom"]["username"] = "Alice";
             record["currency1"] = 1000;
             record["custom"]["softCurrency"] = 1000;
+            record["currency2"] = 4000;
+            record["custom"]["hardCurrency"] = 4000;
             record["custom"]["clanID"] = "cl_home";
             record["clan"] = JsonNode.Parse("{\"clanID\":\"cl_home\",\"clanName\":\"Home Guard\",\"ownerID\":\"p_lead\",\"emblemID\":1,\"maxPlayerCount\":50," +
                 "\"clanXP\":100,\"clanAbilities\":1,\"clanCurrency\":1500,\"clanStoreOpenTime\":\"2020-01-01T00:00:00\"," +
@@ -69,7 +71,9 @@ public class SocialJobTests
             "tap UIManager.OnButtonPressed 1\nframes 20\ntap BuildingPlotUIButtonHandler.OnCollectClicked\nframes 5\n" +
             "tap BuildingPlotUIButtonHandler.OnClick\ntap BuildingInfoPopupHandler.ChangeButtonPressed\nframes 2\ntap FarmTypeButton.OnClick\nframes 5\n" +
             "tree ClanCityInfoDisplayHandler\ntap ClanCityUIHandler.OnButtonPress donateSC\ntap ClanCurrencyDonationButton.OnClick\n" +
-            "tap PurchaseConfirmationHandler.OnConfirm false\nframes 5\ntap plot1/BuildingPlotUIButtonHandler.OnClick\nframes 2\ntap FarmTypeButton.OnClick\nframes 5\n"),
+            "tap PurchaseConfirmationHandler.OnConfirm false\nframes 5\ntap plot1/BuildingPlotUIButtonHandler.OnClick\nframes 2\ntap FarmTypeButton.OnClick\nframes 5\n" +
+            "tap plot1/BuildingPlotUIButtonHandler.OnClick\nframes 2\ntap BuildingInfoPopupHandler.SkipUpgradeTimeClicked 2\nframes 5\nshow plot1/BuildingPlotUIButtonHandler\n" +
+            "tap plot1/BuildingPlotUIButtonHandler.OnClick\nframes 2\nshow BuildingInfoPopupHandler\n"),
             "tap LootBoxUnlockDisplay.OnClick");
 
         Assert.Contains(jobs, line => Sent(line, "CC_UpdateConditionalTutorial") && line.Contains("\"tutorialID\":\"ct_002\""));
@@ -77,21 +81,27 @@ public class SocialJobTests
         // The full gold farm (plot 3) yields its row's 100 and 10 clan XP, and fills again in 10 hours.
         Assert.Contains(jobs, line => Sent(line, "CC_HarvestClanFarm") && line.Contains("\"farmID\":\"farm_3\""));
         Assert.Contains(jobs, line => line.Contains("\"profileData\":{\"softCurrency\":1100}"));
-        // It changes to a chest farm (the last type button) for the chest row's 1000 clan gold, building for 3600 hours.
+        // It changes to a chest farm (the last type button) for the chest row's 1000 clan gold, building for an hour.
         Assert.Contains(jobs, line => Sent(line, "CC_UnlockClanFarm") && line.Contains("\"plotIndex\":\"2\",\"farmType\":\"4\",\"isChangingType\":\"1\""));
         Assert.Contains("    clanCurrencyTF: 500", After(jobs, "tree ClanCityInfoDisplayHandler"));
         // The last donation gives the clan 1000 gold and 100 XP, and the player its reward's box.
         Assert.Contains(jobs, line => Sent(line, "CC_DonateClanCurrency") && line.Contains("\"donationID\":\"cd_4\""));
         Assert.Contains(jobs, line => line.Contains("\"profileData\":{\"softCurrency\":100}"));
         Assert.Contains("[Engine] Loading scene 3 'LuckyBoxScene' (Additive)", jobs);
-        // The empty plot 1 takes its own tap: a farm is built there for another 1000 gold.
+        // The empty plot 1 takes its own tap: a farm is built there for another 1000 gold; its rest is rushed (the
+        // player has the gems) and the plot and its popup show level 1 at once.
         Assert.Contains(After(jobs, "tap plot1/BuildingPlotUIButtonHandler.OnClick"), line => Sent(line, "CC_UnlockClanFarm") && line.Contains("\"plotIndex\":\"0\""));
+        Assert.Contains(jobs, line => Sent(line, "CC_RushClanFarm") && line.Contains("\"farmID\":\"farm_1\",\"rushType\":\"3\""));
+        Assert.Equal("\"Level : 1\"", Shown(jobs, "show plot1/BuildingPlotUIButtonHandler", "levelTF"));
+        Assert.Equal("\"Level 1\"", Shown(jobs, "show BuildingInfoPopupHandler", "buildingLevelTF"));
         JsonNode clan = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")))["clan"];
         Assert.Equal((500, 210), ((int)clan["clanCurrency"], (int)clan["clanXP"]));
         JsonNode farm = clan["buildingPlots"][2];
         Assert.Equal(4, (int)farm["farmType"]);
         Assert.InRange((System.DateTime.Parse((string)farm["myHarvestTimer"]) - System.DateTime.Now).TotalHours, 9.9, 10);
-        Assert.InRange((System.DateTime.Parse((string)farm["upgradeTimer"]) - System.DateTime.Now).TotalHours, 3599.9, 3600);
+        Assert.InRange((System.DateTime.Parse((string)farm["upgradeTimer"]) - System.DateTime.Now).TotalHours, 0.9, 1);
+        // The built farm starts filling as it is finished: it is full in its row's 10 hours.
+        Assert.InRange((System.DateTime.Parse((string)clan["buildingPlots"][0]["myHarvestTimer"]) - System.DateTime.Now).TotalHours, 9.9, 10);
     }
 
     [Fact]
@@ -215,7 +225,7 @@ public class SocialJobTests
     }
 
     [Fact]
-    public void ACardChosenFromTheBarracksInfoPopupTakesAHandSlotOfTheClanDeck()
+    public void ACardOfTheBarracksInfoPopupIsUpgradedWithTheClansCardsAndTakesAHandSlotOfTheClanDeck()
     {
         // Flamer, the last card the barracks' list shows, is the player's but not the clan's: it can't be chosen.
         string folder = ClanMember();
@@ -223,13 +233,17 @@ public class SocialJobTests
             "tap cardScrollerContent/CardHandler.OnClick\nframes 2\nshow CardInfoPopupHandler\n";
         List<string> unheld = From(RunHost(folder, Barracks + "tree CardInfoPopupHandler\n"), "tap ClanScreenHandler.OnButtonPress city");
         Assert.DoesNotContain(After(unheld, "tree CardInfoPopupHandler"), line => line.Trim() == "selectionButton");
-        // Once the clan owns it, it takes a hand slot.
-        EditRecord(folder, record => record["clanBarracks"]["cardCollection"]["ud_1_07"] = JsonNode.Parse("{\"uniqueID\":\"ud_1_07\",\"level\":1}"));
-        List<string> jobs = From(RunHost(folder, Barracks + "tap CardInfoPopupHandler.OnButtonPressed select\nframes 2\n" +
-            "tap slot0/CardHandler.OnClick\nframes 5\nshow ClanBarracksHandler\n"), "tap ClanScreenHandler.OnButtonPress city");
+        // Once the clan owns it (and the four cards its upgrade takes), it is upgraded and takes a hand slot.
+        EditRecord(folder, record => record["clanBarracks"]["cardCollection"]["ud_1_07"] = JsonNode.Parse("{\"uniqueID\":\"ud_1_07\",\"level\":1,\"owned\":4}"));
+        List<string> jobs = From(RunHost(folder, Barracks + "tap CardInfoPopupHandler.OnButtonPressed upgrade\nframes 5\nshow CardInfoPopupHandler\n" +
+            "tap CardInfoPopupHandler.OnButtonPressed select\nframes 2\ntap slot0/CardHandler.OnClick\nframes 5\nshow ClanBarracksHandler\n"), "tap ClanScreenHandler.OnButtonPress city");
 
         Assert.Contains("  unitNameTF: \"Flamer\"", jobs);
         Assert.Contains("  selectionButton: takes taps", jobs);
+        // After the upgrade the popup still shows the clan's card, at level 2: its next level takes the common row's 10 cards.
+        Assert.Contains(jobs, line => Sent(line, "CC_UpgradeClanCard") && line.Contains("\"cardID\":\"ud_1_07\""));
+        List<string> upgraded = After(jobs, "tap CardInfoPopupHandler.OnButtonPressed upgrade");
+        Assert.Equal("\"10\"", Shown(upgraded, "show CardInfoPopupHandler", "upgradeCardCostTF"));
         Assert.Contains(jobs, line => Sent(line, "CC_UpdateClanDeck") && line.Contains("\"cardID\":\"ud_1_07\",\"slotIndex\":\"0\""));
         Assert.Contains("  selectedStateUI: hidden", jobs);
         Assert.Contains("\"unitIDs\":[\"ud_1_07\",\"ud_1_02\"", File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")).Replace(" ", "").Replace("\n", ""));
