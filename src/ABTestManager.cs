@@ -57,7 +57,7 @@ public static class ABTestManager
 			// TutorialCharacter aliases Begin, so the loop covers every value before End.
 			for (TestType i = TestType.Begin; i < TestType.End; ++i)
 			{
-				var abEngagement = new DeltaDNA.Engagement(i.ToString())
+				var abEngagement = new DeltaDNA.Engagement(i == TestType.TutorialCharacter ? "TutorialCharacter" : i.ToString())
 				.AddParam("active", true);
 
 				//For callback
