@@ -199,7 +199,7 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
                 }
                 else if (valueType.GetType() == typeof(float))
                 {
-                    completeCollection.SetFloat(key, (float)value);
+                    completeCollection.SetFloat(key, Convert.ToSingle(value));
                 }
                 else
                 {
@@ -208,13 +208,13 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
             }
 
             Collection = completeCollection;
+            // Replaced before UpdateProfileSpecificDataForAchievements runs, so that call's backend
+            // send uses the loaded step counts.
+            CollectedAchievementSteps = collectedStages;
             // False here so loading does not re-invoke the completion event for steps that were
             // reached in earlier sessions.
             UpdateProfileSpecificDataForAchievements(false);
             UpdateProgressTriggers(false);
-            // Replaced after UpdateProfileSpecificDataForAchievements ran, so that call's backend
-            // send used the step counts from Setup.
-            CollectedAchievementSteps = collectedStages;
 
 
 
@@ -396,6 +396,10 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
     /// </summary>
     private bool CalcTriggerType(object collectedData, int stepVal)
     {
+        if (collectedData == null)
+        {
+            return false;
+        }
         if (collectedData.GetType() == typeof(bool))
         {
             if (stepVal == 1 && (bool)collectedData == true) // bool values must be 1 to trigger
@@ -525,8 +529,8 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
     }
 
     /// <summary>
-    /// After setting the value, CollectedAchievementSteps is rebuilt from the collection's int
-    /// values of the same keys.
+    /// After setting the value, CollectedAchievementSteps is replaced by a copy of its own
+    /// claimed step counts.
     /// </summary>
     public override void SetValueForElement(string key, System.Object value)
     {
@@ -535,7 +539,7 @@ public class AchievementDataCollectorHandler : DataCollectorHandlerBase, IBacken
         Dictionary<string, int> res = new Dictionary<string, int>();
         foreach (string achKey in CollectedAchievementSteps.Keys)
         {
-            res[achKey] = Collection.GetInt(achKey);
+            res[achKey] = CollectedAchievementSteps[achKey];
         }
         CollectedAchievementSteps = res;
         UpdateBackendWithCollectedData();
