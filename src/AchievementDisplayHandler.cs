@@ -166,6 +166,8 @@ public class AchievementDisplayHandler : MonoBehaviour {
 			ProgressBarGO.SetActive(ShowProgressBar);
 			ClaimButtonGO.SetActive(ShowClaimButton);
 			RewardGroupGO.SetActive(ShowRewards);
+			Handler.SetInteractable(true);
+			UIManager.instance.SetUIInteractionState(true);
 
 		});
 
