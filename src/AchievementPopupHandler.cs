@@ -43,11 +43,12 @@ public class AchievementPopupHandler : MonoBehaviour
         if (canClaim == 0)
         {
             // Hides the badge's parent container rather than the text, so a zero count shows
-            // nothing at all. Nothing here shows it again when the count later rises.
+            // nothing at all. The container is shown again when the count later rises.
             newAchievementTF.transform.parent.gameObject.SetActive(false);
         }
         else
         {
+            newAchievementTF.transform.parent.gameObject.SetActive(true);
             newAchievementTF.text = canClaim.ToString();
         }
     }
