@@ -67,6 +67,10 @@ public class AlmeliaUtility
     public static Vector3 SmoothApproach(Vector3 pastPosition, Vector3 pastTargetPosition, Vector3 targetPosition, float speed)
     {
         float t = Time.deltaTime * speed;
+        if (t == 0f)
+        {
+            return pastPosition;
+        }
         Vector3 v = (targetPosition - pastTargetPosition) / t;
         Vector3 f = pastPosition - pastTargetPosition + v;
         return targetPosition - v + f * Mathf.Exp(-t);
