@@ -60,6 +60,7 @@ public class AnalyticsDataManager : MonoBehaviour
         Level.Instance.OnGameStateChanged += HandleGameStateChanged;
         TotalDamageDealt = 0;
         TotalDamageFromBaseTowers = 0;
+        TotalDamageDealtToBaseTowers = 0;
         TimesCardPlayed = new Dictionary<string, int>();
         // The hand at index currentHand is used as the deck for this match.
         string[] cardIds = GlobalAppData.instance.playerProfile.hands[GlobalAppData.instance.playerProfile.currentHand].unitIDs.ToArray();
@@ -175,7 +176,7 @@ public class AnalyticsDataManager : MonoBehaviour
         List<string> deckCardIds = GlobalAppData.instance.playerProfile.hands[GlobalAppData.instance.playerProfile.currentHand].unitIDs;
         foreach (var item in deckCardIds)
         {
-            if (GlobalAppData.instance.playerProfile.cardCollection.ContainsKey(item))
+            if (!string.IsNullOrEmpty(item) && !cardsPlayed.ContainsKey(item) && GlobalAppData.instance.playerProfile.cardCollection.ContainsKey(item))
             {
                 var playerCardInfo = GlobalAppData.instance.playerProfile.cardCollection[item];
 
@@ -204,11 +205,11 @@ public class AnalyticsDataManager : MonoBehaviour
             }
         }
 
-        // Built from the same card-level map, so cardsplayed carries the same values as
-        // playerhand.
+        // Built from the tracked play counts, so cardsplayed carries how often each deck card
+        // was played.
         GSRequestData cardsPlayedDict = new GSRequestData();
 
-        foreach (KeyValuePair<string, int> pair in cardsPlayed)
+        foreach (KeyValuePair<string, int> pair in TimesCardPlayed)
         {
             if (pair.Value.GetType().IsGenericType)
             {
