@@ -14,9 +14,18 @@ public class AnimationPauser : MonoBehaviour
 			return;
 		}
 
-		// The events are never unsubscribed, so the handler instance must outlive this object.
+		// The events are unsubscribed when this object is destroyed.
 		CardDragHandler.Instance.OnStartDraggingCard += PauseAnimation;
 		CardDragHandler.Instance.OnStopDraggingCard += ResumeAnimation;
+	}
+
+	private void OnDestroy()
+	{
+		if(CardDragHandler.Instance != null)
+		{
+			CardDragHandler.Instance.OnStartDraggingCard -= PauseAnimation;
+			CardDragHandler.Instance.OnStopDraggingCard -= ResumeAnimation;
+		}
 	}
 
 	private void PauseAnimation()
