@@ -37,6 +37,7 @@ public class AssetProvider : MonoBehaviour
     void Setup()
     {
         PooledElements = new MultiValueDictionary<string, IPoolable>();
+        InitialPreloadedElementsCount = new Dictionary<string, int>();
     }
 
     void HandleActiveSceneChange(Scene oldScene, Scene newScene)
@@ -66,6 +67,7 @@ public class AssetProvider : MonoBehaviour
     {
         // Preload counts restart for each scene. A scene with no config preloads nothing and never
         // raises OnAssetsPreloaded.
+        StopAllCoroutines();
         InitialPreloadedElementsCount = new Dictionary<string, int>();
         var sceneConfig = ElementsToPreloadPerScene.Find(x => x.SceneName == sceneName);
         if (sceneConfig != null)
