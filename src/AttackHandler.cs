@@ -1059,6 +1059,10 @@ public class AttackHandler : MonoBehaviour {
                 OnProjectileFired(CurrentProctileNumber);
 
                 GameObject projectileObject = CreateProjectileObject();
+                if (projectileObject == null)
+                {
+                    return;
+                }
                 ContinuousProjectile = projectileObject.GetComponent<ContinuousProjectile>();
                 ContinuousProjectile.AdditionalSetupForContinuous(AttackSpawnPositions[0].gameObject, gameObject, AttackConfig.AttackType);
                 ContinuousProjectile.OnRelease += HandleContinuousProjectileWasReleased;
@@ -1114,8 +1118,8 @@ public class AttackHandler : MonoBehaviour {
             CurrentProctileNumber++;
         }
 
-        // This dereferences projectile even when GetInstantiatedPrefab returned null.
-        return projectile.GetRootObject();
+        // Returns null when GetInstantiatedPrefab returned null.
+        return projectile != null ? projectile.GetRootObject() : null;
     }
 
     private ProjectileBase GetInstantiatedPrefab(GameObject prefab, Vector3 spawnPos, Quaternion spawnRot)
