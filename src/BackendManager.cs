@@ -150,7 +150,10 @@ public class BackendManager : MonoBehaviour
         OnClanLeft -= AlmeliaDDNAManager.OnClanLeft;
         OnCollectCardUpgrade -= AlmeliaDDNAManager.OnCollectCardUpgrade;
 
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
         // A restart destroys this manager; the next one loads the profile afresh.
         ProfileIsReady = false;
     }
@@ -533,7 +536,7 @@ public class BackendManager : MonoBehaviour
 
     /// <summary>
     /// A null userData counts as failure, and the server time is fetched only after a successful
-    /// load. No error handler is passed, and result must be non-null.
+    /// load. A failed request also counts as failure, and result must be non-null.
     /// </summary>
     public void GetUserData(Action<bool, ProfileData> callback)
     {
@@ -550,7 +553,11 @@ public class BackendManager : MonoBehaviour
 
             callback(success, result.userData);
         }, 
-        null);
+        (error) =>
+        {
+            LogUtil.Error(error);
+            callback(false, null);
+        });
     }
 
     public void UpdateUserData(ProfileData userData, Action<bool> callback)
@@ -1761,6 +1768,7 @@ public class BackendManager : MonoBehaviour
             }
         }, 
         (error, errorCode) => {
+            callback(errorCode);
             
         });
     }
@@ -2467,6 +2475,7 @@ public class BackendManager : MonoBehaviour
                     // unboxed as double, so a direct (int) cast would throw InvalidCastException.
                     // The same (int)(double) pattern appears throughout this class.
                     var errorId = (int)(double)result.response["ERROR_ID"];
+                    callback(false, null);
                 }
                 else
                 {
@@ -2491,6 +2500,7 @@ public class BackendManager : MonoBehaviour
             (errorMsg, errorCode) =>
             {
                 Debug.Log("BackendManager: CC_BuyStoreCard returned error: " + errorMsg);
+                callback(false, null);
             });
         }
     }
@@ -2507,6 +2517,10 @@ public class BackendManager : MonoBehaviour
                 {
                     callback(true, data);
                 }
+            }
+            else if (callback != null)
+            {
+                callback(false, null);
             }
         });
     }
@@ -2984,6 +2998,7 @@ public class BackendManager : MonoBehaviour
             if (result.response.ContainsKey(ERROR_MSG_CODE))
             {
                 errorCallback(result.response[ERROR_MSG_CODE].ToString());
+                return;
             }
             else
             {
@@ -3689,6 +3704,7 @@ public class BackendManager : MonoBehaviour
         (errorMsg, errorType) =>
         {
             Debug.Log("There was an error when trying to get players replays from backend.");
+            errorCallback(errorMsg);
         });
     }
 

@@ -1029,6 +1029,13 @@ public class GlobalAppData : MonoBehaviour
         // amount always set as 1, to handle repetitive request to buy certain amount of cards. Script hook adds the cards by that amount
         onlineServices.PurchaseStoreCard(card, purchaseModeCard, (bool success, StoreData storeData) =>
         {
+            // A failed purchase bought nothing, so the store status is not updated.
+            if (!success)
+            {
+                CurrentlyPurchasingCard = false;
+                callback(false, storeData);
+                return;
+            }
             // update the store status on the client
             onlineServices.UpdateStoreStatus(card.id, amount, (bool storeUpdated, StoreStatus storeStatus) =>
             {
