@@ -120,6 +120,7 @@ public class BuildingInfoPopupHandler : MonoBehaviour
         if (clanFarmDataMatrix.GetFarmDataByFarmType(clanFarmData.farmType).Count >= (clanFarmData.level + 1))
         {
             nextLevelDisplay.SetActive(true);
+            costDisplay.SetActive(true);
             nextLevelData = clanFarmDataMatrix.GetFarmDataByFarmType(clanFarmData.farmType)[clanFarmData.level];
             nextLevelTF.text = StringUtility.GetLocalizedString("level") + " " + nextLevel.ToString();
             nextLevelProductionTF.text = nextLevelData.production.ToString();
@@ -150,8 +151,8 @@ public class BuildingInfoPopupHandler : MonoBehaviour
         if (bIsClanLeader && bIsUpgrading)
         {
             populateSkipUpgradeButtons();
-            toggleSkipUpgradeButtons(bIsUpgrading);
         }
+        toggleSkipUpgradeButtons(bIsClanLeader && bIsUpgrading);
     }
 
     Sprite GetGoodsSpriteForFarmType(ClanFarmType farmType)
@@ -241,6 +242,7 @@ public class BuildingInfoPopupHandler : MonoBehaviour
 
         int unitCost = (int)(3600f / GlobalAppData.instance.globalVariableDictionary.GetClanUpgradeTimeSkipCost());
         skipUpgradeTimeCostTFs[0].text = unitCost.ToString();
+        skipUpgradeTimeCostTFs[0].color = Color.white;
         skipUpgradeTimeButtons[0].interactable = remainingTime > 3600;
         if (unitCost > currentHardCurrency)
         {
@@ -250,6 +252,7 @@ public class BuildingInfoPopupHandler : MonoBehaviour
 
         unitCost = (int)(36000f / GlobalAppData.instance.globalVariableDictionary.GetClanUpgradeTimeSkipCost());
         skipUpgradeTimeCostTFs[1].text = unitCost.ToString();
+        skipUpgradeTimeCostTFs[1].color = Color.white;
         skipUpgradeTimeButtons[1].interactable = remainingTime > 36000;
         if (unitCost > currentHardCurrency)
         {
@@ -259,6 +262,8 @@ public class BuildingInfoPopupHandler : MonoBehaviour
 
         unitCost = (int)(clanFarmData.GetRemainingUpgradeTime() / GlobalAppData.instance.globalVariableDictionary.GetClanUpgradeTimeSkipCost());
         skipUpgradeTimeCostTFs[2].text = unitCost.ToString();
+        skipUpgradeTimeCostTFs[2].color = Color.white;
+        skipUpgradeTimeButtons[2].interactable = true;
         if (unitCost > currentHardCurrency)
         {
             skipUpgradeTimeCostTFs[2].color = Color.red;
