@@ -28,17 +28,23 @@ public static class BuildingPlotUIHelper
         }
 
         int amount = farmData.GetCurrentAmount();
+        Vector3 elementPosition = FarmFloatingElementPositions[plotIndex];
 
         BackendManager.Instance.HarvestClanFarm(farmData.farmID, (errorCode,lbData) =>
         {
             if (errorCode == BackendErrorCode.S_OK)
             {
+                // The city view was left while the request was pending.
+                if (ClanCityUIHandler.instance == null)
+                {
+                    return;
+                }
                 if (lbData != null)
                 {
                     ClanCityUIHandler.instance.OpenLuckyBox(lbData);
                 }
                 // Show corresponding flying resource icon 
-                ClanCityUIHandler.instance.HandleResourceIncrease(farmData.farmType, amount, FarmFloatingElementPositions[plotIndex]);
+                ClanCityUIHandler.instance.HandleResourceIncrease(farmData.farmType, amount, elementPosition);
             }
             else
             {
