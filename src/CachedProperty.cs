@@ -7,6 +7,7 @@ public class CachedProperty<T> where T : new()
 
     private GetValueDelegateType GetValueDelegate;
     private T CachedValue;
+    private bool HasCachedValue;
 
     public CachedProperty(GetValueDelegateType getValDelegate)
     {
@@ -15,11 +16,12 @@ public class CachedProperty<T> where T : new()
 
     public T GetValue()
     {
-        // For a value type this is never true, so only reference types are cached; a delegate that
+        // Value types are cached after the first call; a delegate that
         // returns null is called again on every request.
-        if (CachedValue == null)
+        if (!HasCachedValue || CachedValue == null)
         {
             CachedValue = GetValueDelegate();
+            HasCachedValue = true;
         }
         return CachedValue;
     }
