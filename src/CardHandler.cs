@@ -214,7 +214,10 @@ public class CardHandler : MonoBehaviour
 
                 if (this.upgradeDisplay != null)
                 {
-                    UpdateLevelDisplay();
+                    if (!unit.cardType.Equals("Hero"))
+                    {
+                        UpdateLevelDisplay();
+                    }
                     upgradeDisplay.Initialise(unit.uniqueID);
                 }
             }
