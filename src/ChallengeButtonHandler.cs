@@ -98,7 +98,7 @@ public class ChallengeButtonHandler : MonoBehaviour {
 	void UpdateButton(bool bForce)
 	{
 		// check if this is my current event challenge or one I can buy into
-		bIsCurrentChallenge = currentChallenge != null && string.Compare (currentChallenge.challengeEventID, challengeData.uniqueID) == 0;
+		bIsCurrentChallenge = currentChallenge != null && challengeData != null && string.Compare (currentChallenge.challengeEventID, challengeData.uniqueID) == 0;
 
 		DisplayChallengeInfo (bForce);
 		UpdateLockedDisplay ();
@@ -130,7 +130,7 @@ public class ChallengeButtonHandler : MonoBehaviour {
 		}
 
 		//display rewards
-		if (currentSCRewardAmountTF != null && currentChallenge != null && challengeData != null) {
+		if (currentSCRewardAmountTF != null && currentChallenge != null && challengeData != null && bIsCurrentChallenge) {
 			// Reward at index matchesWon is the current crate. The next one is the following
 			// entry, or the same crate at the end of the list, which makes the shown increase "+
 			// 0".
@@ -257,7 +257,7 @@ public class ChallengeButtonHandler : MonoBehaviour {
 	{
 		if (priceDisplay != null)
 		{
-			if (bIsCurrentChallenge) {
+			if (bIsCurrentChallenge || challengeData == null) {
 				priceDisplay.SetActive (false);		
 			} else {
 				priceDisplay.SetActive (true);
