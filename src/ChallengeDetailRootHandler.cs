@@ -203,6 +203,7 @@ public class ChallengeDetailRootHandler : MonoBehaviour
 				oneTimeRewardField.SetActive(true);
 				RewardUIConfig rewardConfig = GlobalAppData.instance.getIconAndNameForReward(oneTimeReward);
 				oneTimeRewardIcon.sprite = rewardConfig.icon;
+				oneTimeRewardName.text = rewardConfig.name;
 				oneTimeRewardAmount.text = "x" + oneTimeReward.amount;
 			}
 			else
