@@ -57,7 +57,8 @@ public class ClanBarracksHandler : MonoBehaviour
         return;
       }
       this.UpdateHandDisplay();
-      this.PopulateScroller();
+      if (this.clanprofile.hands[this.clanprofile.currentHand] != null)
+        this.PopulateScroller();
       this.gameObject.SetActive(true);
     }
   }
