@@ -21,9 +21,9 @@ public class ClanCityLevelUpPopupHandler : MonoBehaviour
   private void OnEnable()
   {
     ClanData current = ClanData.Current;
-    // Runs only for levels above 1 and below the config count; any other level just hides the
+    // Runs only for levels above 1 and up to the config count; any other level just hides the
     // popup.
-    if (current.clanLevel > 1 && (int) current.clanLevel < GlobalAppData.instance.clanLevelConfigData.Count)
+    if (current.clanLevel > 1 && (int) current.clanLevel <= GlobalAppData.instance.clanLevelConfigData.Count)
     {
       // Index is the zero-based entry for the new level, and index - 1 the level just completed,
       // whose full xpNext is shown as "n/n".
