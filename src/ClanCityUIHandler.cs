@@ -74,8 +74,8 @@ public class ClanCityUIHandler : MonoBehaviour {
 		UpdateClanInfo();
 		UpdateFarms();
 
-		// Runs after UpdateClanInfo, which can also start the level-up animations, so both paths
-		// may fire on the same entry.
+		// Runs after UpdateClanInfo, which can also start the level-up animations, so it starts
+		// them only when UpdateClanInfo did not.
 		NewClanLevelCheck();
 
 		//subscribe to clan changes
@@ -100,7 +100,9 @@ public class ClanCityUIHandler : MonoBehaviour {
 	/// </summary>
 	void NewClanLevelCheck() {
 		if (GlobalAppData.instance.clanLevelUp) {
-			ShowClanLevelUpAnims();
+			if (PlayerPrefs.GetInt("clanLevelUpPopupShowenAtLevel") >= ClanData.Current.clanLevel) {
+				ShowClanLevelUpAnims();
+			}
 		} else {
 			bool bHasVisitedClanCity = false;
 			if (PlayerPrefs.HasKey(clanVisitFlagID)) {
@@ -510,9 +512,12 @@ public class ClanCityUIHandler : MonoBehaviour {
 		SceneManager.SetActiveScene(SceneManager.GetSceneByName("IntroScene"));
 
 		GlobalAppData.instance.GetBackendManager().GetUserData(delegate (bool success, ProfileData profile) {
-			// If the profile fetch fails the city stays hidden, as nothing below runs.
+			// If the profile fetch fails the stored profile is kept and the lucky box still plays.
 			if(success) {
 	            GlobalAppData.instance.playerProfile = profile;
+			} else {
+				UnityEngine.Debug.LogWarning("PROFILE FETCH FAILED BEFORE LUCKY BOX");
+			}
 					
 				LuckyBoxProvider.Instance.ShowLuckyBoxAsync(lb, delegate() {
 					//set clanCity Scene as active again
@@ -526,7 +531,6 @@ public class ClanCityUIHandler : MonoBehaviour {
 						UIManager.instance.ReInitialiseDeckScreen(false);
 					}
 				});
-			}
 		});
 	}
 
