@@ -76,7 +76,7 @@ public class ClanCreatePopup : MonoBehaviour
 
     /// <summary>
     /// Edit mode locks the name field, so SaveChanges never sends a renamed team. The threshold
-    /// label is not refreshed from the data here.
+    /// value and label are taken from the data here.
     /// </summary>
     public void InitialiseForEdit(ClanData data, System.Action<bool> editClanCallback)
     {
@@ -88,6 +88,8 @@ public class ClanCreatePopup : MonoBehaviour
         clanNameIF.interactable = false;
         clanDescriptionIF.text = data.clanDescription;
         clanEmblemID = data.emblemID;
+        trophiesRequired = data.minTrophies;
+        trophiesRequiredTF.text = trophiesRequired.ToString();
         ClanEmblem.sprite = ClanData.GetClanEmblem(clanEmblemID);
         createButton.gameObject.SetActive(false);
         saveButton.gameObject.SetActive(true);
