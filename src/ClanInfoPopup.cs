@@ -225,7 +225,7 @@ public class ClanInfoPopup : MonoBehaviour, IClosablePopup
     /// </summary>
     void OnClanChanges(ClanNewsGeneralClanUpdate clanUpdate)
     {
-        if (clanUpdate is ClanNewsRoleUpdated)
+        if (clanUpdate is ClanNewsRoleUpdated && gameObject.activeSelf && ClanData.Current != null && data != null && data.clanID == ClanData.Current.clanID)
         {
             Initialise(ClanData.Current, editClanCallback);
 
