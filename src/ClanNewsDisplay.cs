@@ -185,9 +185,9 @@ public class ClanNewsDisplay : MonoBehaviour
                 try
                 {
                     if (y.registerTime.CompareTo(x.registerTime) < 0)
-                        return 1;
-                    else if (y.registerTime.CompareTo(x.registerTime) > 0)
                         return -1;
+                    else if (y.registerTime.CompareTo(x.registerTime) > 0)
+                        return 1;
                     else return 0;
                 }
                 catch (Exception e)
