@@ -36,6 +36,7 @@ public class ClanShareReplayNewsEntry : NewsEntryHandler
   public override bool Initialise(ITitledMessage news)
   {
     base.Initialise(news);
+    this._dataInternal = null;
     this.TxtPlayerName.text = this.SharedEntry.playerName;
     this.TxtEnemyName.text = this.SharedEntry.enemyName;
     this.TxtMessageName.text = this.SharedEntry.message;
