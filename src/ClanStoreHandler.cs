@@ -67,9 +67,8 @@ public class ClanStoreHandler : MonoBehaviour {
 		if( remainingSeconds == 0 ) {
 			this.UpdateRefreshTimeDisplay();
 			int seconds = TimeHelper.GetSecondsUntilTargetTime(storeData.resetTimer);
-			// The per-second restock countdown only runs within the last hour (1..3600 s). Beyond
-			// that the label is set once and not ticked.
-			if( seconds > 0 && seconds <= 3600 ) {
+			// The per-second restock countdown runs while the restock time is still ahead.
+			if( seconds > 0 ) {
 				this.InvokeRepeating("UpdateRefreshTimeDisplay", 1, 1);
 			}
 			this.PopulateScrollingList();
@@ -404,9 +403,8 @@ public class ClanStoreHandler : MonoBehaviour {
 
 
 	public void ClosePopup() {
-		// Stops only the restock countdown. The reloading timer keeps running while the screen is
-		// hidden.
-		this.CancelInvoke("UpdateRefreshTimeDisplay");
+		// Stops the restock countdown, the reloading timer and any pending reload.
+		this.CancelInvoke();
 		this.gameObject.SetActive(false);
 	}
 
