@@ -67,8 +67,8 @@ public class ConquerBarElement : MonoBehaviour
 
     private void HandleEntityDestroyed(Entity ignoredObj)
     {
-        // Only the GameObject is destroyed here; event cleanup is left to OnDestroy.
-        Destroy(gameObject);
+        // Unsubscribes from the entity and the level before destroying the GameObject.
+        Destroy();
     }
 
     /// <summary>
