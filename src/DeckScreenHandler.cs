@@ -81,12 +81,13 @@ public class DeckScreenHandler : ScreenHandlerBase {
             deckNumber = 0;
         }
 
-        // A deck without a commander resets the stored index to 0, but the local deckNumber is
-        // unchanged, so this deck is still displayed.
+        // A deck without a commander resets the stored index to 0, and deck 0 is displayed
+        // instead.
         if(string.IsNullOrEmpty(GlobalAppData.instance.playerProfile.hands[deckNumber].generalID))
         {
           //# problem with this deck.
           GlobalAppData.instance.ChangeHandIndex(0);
+          deckNumber = 0;
         }
 
         HandData handData = GlobalAppData.instance.playerProfile.hands[deckNumber];
@@ -300,8 +301,8 @@ public class DeckScreenHandler : ScreenHandlerBase {
 
         int hcCount = GlobalAppData.instance.playerProfile.hands[GlobalAppData.instance.activeDeckIndex].unitIDs.Count;
         
-        // An index past the end leaves hcid empty, and the lookup below throws if nothing is
-        // selected.
+        // An index past the end leaves hcid empty; if nothing is selected, the click then does
+        // nothing.
         if (index < hcCount)
         {
             hcid = GlobalAppData.instance.playerProfile.hands[GlobalAppData.instance.activeDeckIndex].unitIDs[index];
@@ -317,6 +318,8 @@ public class DeckScreenHandler : ScreenHandlerBase {
 
         if (selectedCard == null)
         {
+            if (string.IsNullOrEmpty(hcid))
+                return;
             unitData selectedUnitData = GlobalAppData.instance.unitsDictionary[hcid];
             cardInfoDisplay.Initialise(selectedUnitData, null, false);
             return;
