@@ -4,8 +4,7 @@ public class Bullet : ProjectileBase
 {
     public override void Initialize(Entity shootingEntity, Entity targetEntity, PlayerSlot playerDealingDmg, WeaponEffectDefinition dmgDef, AttackHandler originAttackHandler = null)
     {
-        // The attack handler argument is not passed on to the base.
-        base.Initialize(shootingEntity, targetEntity, playerDealingDmg, dmgDef);
+        base.Initialize(shootingEntity, targetEntity, playerDealingDmg, dmgDef, originAttackHandler);
 
         if (ProjectileBody != null)
         {

@@ -9,7 +9,7 @@ public class DelayedDirektStrike : ProjectileBase
 
     public override void Initialize(Entity shootingEntity, Entity targetEntity, PlayerSlot playerDealingDamage, WeaponEffectDefinition dmgDef, AttackHandler originAttackHandler = null)
     {
-        base.Initialize(shootingEntity, targetEntity, playerDealingDamage, dmgDef);
+        base.Initialize(shootingEntity, targetEntity, playerDealingDamage, dmgDef, originAttackHandler);
 
         // Will be destroyed later on, but is still valid until then to aim at.
         targetEntity.Model.OnDestroyed -= FireOnDestroy;

@@ -22,7 +22,7 @@ public class Laser : ContinuousProjectile
 
     public override void Initialize(Entity shootingEntity, Entity targetEntity, PlayerSlot playerDealingDmg, WeaponEffectDefinition dmgDef, AttackHandler originAttackHandler = null)
     {
-        base.Initialize(shootingEntity, targetEntity, playerDealingDmg, dmgDef);
+        base.Initialize(shootingEntity, targetEntity, playerDealingDmg, dmgDef, originAttackHandler);
 
         startDamageAmount = DamageDefinition.EffectValue;
     }
