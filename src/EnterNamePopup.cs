@@ -31,7 +31,7 @@ public class EnterNamePopup : MonoBehaviour {
 		// Pass is reset on every edit, so confirm uses only the last edited text.
 		bRegexPass = false;
 		// ensure no special characters are submittied 
-		if(!System.Text.RegularExpressions.Regex.IsMatch(playerName, "[^a-zA-Z0-9ÄÖÜäöü]")) {
+		if(!string.IsNullOrEmpty(playerName) && !System.Text.RegularExpressions.Regex.IsMatch(playerName, "[^a-zA-Z0-9ÄÖÜäöü]")) {
 				bRegexPass = true;
 		}
 	}
