@@ -711,8 +711,13 @@ public class EntireAI : PlayerAIBase
 			return false;
 		}
 		UnitInformation unitInfo = playableCardUnitInfosOfType[0];
-		// A null spawn spot throws here because the result is not checked.
-		PlayCard(unitInfo, GenerateRandomSpawnPos(lane, unitInfo.UnitStatus).transform.position);
+		// A null spawn spot means no defence could be placed.
+		SpawnPositionInfo spawnPositionInfo = GenerateRandomSpawnPos(lane, unitInfo.UnitStatus);
+		if (spawnPositionInfo == null)
+		{
+			return false;
+		}
+		PlayCard(unitInfo, spawnPositionInfo.transform.position);
 		return true;
 	}
 
@@ -725,7 +730,12 @@ public class EntireAI : PlayerAIBase
 			return false;
 		}
 		UnitInformation unitInfo = playableCardUnitInfosOfType[0];
-		PlayCard(unitInfo, GenerateRandomSpawnPos(lane, UnitStatus.DropSpell).transform.position);
+		SpawnPositionInfo spawnPositionInfo = GenerateRandomSpawnPos(lane, UnitStatus.DropSpell);
+		if (spawnPositionInfo == null)
+		{
+			return false;
+		}
+		PlayCard(unitInfo, spawnPositionInfo.transform.position);
 		return true;
 	}
 
@@ -735,7 +745,11 @@ public class EntireAI : PlayerAIBase
 		if (playableCardUnitInfosOfType.Count > 0)
 		{
 			UnitInformation unitInfo = playableCardUnitInfosOfType[0];
-			PlayCard(unitInfo, findPlattformDefenceSpot(lane).transform.position);
+			SpawnPositionInfo plattformDefenceSpot = findPlattformDefenceSpot(lane);
+			if (plattformDefenceSpot != null)
+			{
+				PlayCard(unitInfo, plattformDefenceSpot.transform.position);
+			}
 		}
 		else if (timeSinceSpellPlayed() > 3f)
 		{
@@ -1040,6 +1054,10 @@ public class EntireAI : PlayerAIBase
 		if (unitWithHeighestRange != null && unitWithHeighestRange.Range >= minRange)
 		{
 			SpawnPositionInfo spawnPositionInfo = GenerateRandomSpawnPos(lane, UnitStatus.Normal);
+			if (spawnPositionInfo == null)
+			{
+				return false;
+			}
 			PlayCard(unitWithHeighestRange, spawnPositionInfo.transform.position);
 			result = true;
 			UnityEngine.Debug.Log("played unit with " + minRange + " range in lane " + lane);
