@@ -38,6 +38,7 @@ public class EntityControlBehaviour_AddStatMod : EntityBehaviourBase<EntityContr
     {
         if(AddType == AddType.OnPlayerChange)
         {
+            RemoveStatMod();
             TargetPlayer = Level.Instance.GetPlayerForSlot(Model.PlayerSlotBelongingTo);
             AddStatMod();
         }
@@ -45,7 +46,7 @@ public class EntityControlBehaviour_AddStatMod : EntityBehaviourBase<EntityContr
 
     private void AddStatMod()
     {
-        // Every case returns, so only the first stat mod in StatModEffects is ever handled here.
+        // Every stat mod in StatModEffects is handled here.
         foreach(StatModDefinition statMod in Model.EntityConfig.StatModEffects)
         { 
             OriginDefinition origin = OriginDefinition.GetStandardBehaviourOrigin(BehaviourId, Model.OwnEntity);
@@ -61,11 +62,11 @@ public class EntityControlBehaviour_AddStatMod : EntityBehaviourBase<EntityContr
                         // more than once.
                         TargetPlayer.OnGainedEnergyFromStatMod += HandlePlayerGainedEnergy;
                     }
-                    return;
+                    break;
 
                 case InfluenceTarget.Self:
                     Model.AddStatMod(statMod, origin);
-                    return;
+                    break;
             }
         }
     }
@@ -99,13 +100,13 @@ public class EntityControlBehaviour_AddStatMod : EntityBehaviourBase<EntityContr
                     {
                         TargetPlayer.RemoveStatMod(statMod);
                     }
-                    // Like adding, removal stops after the first entry, which keeps it matched
+                    // Like adding, removal handles every entry, which keeps it matched
                     // with AddStatMod.
-                    return;
+                    break;
 
                 case InfluenceTarget.Self:
                     Model.RemoveStatMod(statMod);
-                    return;
+                    break;
             }
         }
     }
