@@ -128,13 +128,22 @@ public class EntityControlBehaviour_Aura : EntityBehaviourBase<EntityController>
 
     protected override void OnDestroyBehaviour()
     {
-        // Teardown removes only model stat mods. Mods added to attack handlers are not removed
-        // here.
+        // Teardown removes the stat mods from each target type they were added to.
         foreach (StatModTargetIndexMapping targetInfo in StatModTargetInfos)
         {
             foreach (Entity entity in EntitiesInAuraRange)
             {
-                entity.Model.RemoveStatMod(Model.EntityConfig.StatModEffects[targetInfo.StatModIndex]);
+                if (targetInfo.StatModTarget == StatModTargetType.Model)
+                {
+                    entity.Model.RemoveStatMod(Model.EntityConfig.StatModEffects[targetInfo.StatModIndex]);
+                }
+                else if (targetInfo.StatModTarget == StatModTargetType.AttackHandlers)
+                {
+                    foreach (AttackHandler attackHandler in entity.Model.AttackHandlers)
+                    {
+                        attackHandler.RemoveStatMod(Model.EntityConfig.StatModEffects[targetInfo.StatModIndex]);
+                    }
+                }
             }
         }
 
