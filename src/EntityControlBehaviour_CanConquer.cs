@@ -44,7 +44,7 @@ public class EntityControlBehaviour_CanConquer : EntityBehaviourBase<EntityContr
             {
                 Model.EntityToConquer = conquerableUnit;
                 Model.EntityToConquer.Model.OnSwitchPlayerSide += HandleConqueredEntitySwitchesPlayerSide;
-            } else if (Model.EntityToConquer != null)
+            } else if (Model.EntityToConquer == conquerableUnit)
             {
                 Model.EntityToConquer.Model.OnSwitchPlayerSide -= HandleConqueredEntitySwitchesPlayerSide;
                 Model.EntityToConquer = null;
