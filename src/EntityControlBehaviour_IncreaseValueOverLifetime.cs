@@ -65,8 +65,9 @@ public class EntityControlBehaviour_IncreaseValueOverLifetime : EntityBehaviourB
         switch (ValueToIncrease) {
             case IncreasableValue.MoveSpeed: {
                     Model.GenericData.SetBool("UseChargeAttack", false);
+                    StopTimer();
                     IncreaseTimeWatch.Reset();
-                    IncreaseTimeWatch.Start(IncreaseTime);
+                    StartTimer();
                     SetValue(0);
                     break;
                 }
