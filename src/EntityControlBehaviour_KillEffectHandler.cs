@@ -21,6 +21,7 @@ public class EntityControlBehaviour_KillEffectHandler : EntityBehaviourBase<Enti
 
 	public List<ConditionType> Conditions;
 	private ConditionChecker<Entity> ConditionChecker;
+	private bool deathDamageScheduled;
 
 	public override string BehaviourId
 	{
@@ -33,6 +34,7 @@ public class EntityControlBehaviour_KillEffectHandler : EntityBehaviourBase<Enti
 	protected override void Setup(EntityModel model, EntityController behaviourHandler)
 	{
 		base.Setup(model, behaviourHandler);
+		deathDamageScheduled = false;
 		Model.OnCurrentHealthUpdated += HandleHealthChanged;
         SetupConditionChecker();
     }
@@ -121,7 +123,11 @@ public class EntityControlBehaviour_KillEffectHandler : EntityBehaviourBase<Enti
 			SpawnUnits();
 			break;
 		case DestroyBehaviourType.DealDamage:
-			DealOnDeathDamage();
+			if (!deathDamageScheduled)
+			{
+				deathDamageScheduled = true;
+				DealOnDeathDamage();
+			}
 			break;
 		case DestroyBehaviourType.RemoveOwnership:
 			RemoveOwnership();
