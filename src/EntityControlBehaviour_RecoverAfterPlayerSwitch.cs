@@ -56,6 +56,7 @@ public class EntityControlBehaviour_RecoverAfterPlayerSwitch : EntityBehaviourBa
 		RecoverWatch.Start(RECOVER_TIME);
 		// The handler is added each time recovery starts and removed when it ends, so only one
 		// subscription exists at a time.
+		RecoverWatch.OnTimeIsUp -= HandleFullyRecovered;
 		RecoverWatch.OnTimeIsUp += HandleFullyRecovered;
 	}
 
