@@ -65,8 +65,12 @@ public class EntityControlBehaviour_SlingShotHandler : EntityBehaviourBase<Entit
 
     private void HandleStopDragging(Vector3 obj)
     {
-        // This fires on any drag stop, including drags of other entities, and uses the last stored
-        // target position.
+        // This fires on any drag stop, but acts only when this entity is being dragged, and uses the
+        // last stored target position.
+        if (!CurrentlyDragging)
+        {
+            return;
+        }
         CreateProjectileObject(Model.GenericData.GetFieldValue<Vector3>("SlingShotTargetPosition"));
         Model.GenericData.SetBool("HasSlingShotTarget", false);
         CurrentlyDragging = false;
