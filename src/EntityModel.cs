@@ -1038,9 +1038,8 @@ public class EntityModel : MonoBehaviour
                     }
                     break;
                 default:
-                    // This adds the original StatMod, not the base-scaled statModDef worked out
-                    // above.
-                    StatModSystem.AddStatMod(effectDefinition.StatMod, originDef);
+                    // This adds the statModDef worked out above, base-scaled for base spells.
+                    StatModSystem.AddStatMod(statModDef, originDef);
                     break;
             }
         }
