@@ -349,7 +349,7 @@ public class EntityViewBehaviour_BouncingBombView : EntityBehaviourBase<EntityVi
         Vector3 traverseInformation = Vector3.zero;
         // The fall target is (0,0), so y goes linearly from the start offset towards 0 over the
         // fall time.
-        traverseInformation.y = CurrentBombMoveTarget.y * BombTraverseWatch.TimePastNormalized;
+        traverseInformation.y = -Config.InitialDistanceFromStart + ((CurrentBombMoveTarget.y + Config.InitialDistanceFromStart) * BombTraverseWatch.TimePastNormalized);
         traverseInformation.z = -Config.InitialFallCurve.Evaluate(BombTraverseWatch.TimePastNormalized) * Config.InitialStartHeight;
         BombGO.transform.localPosition = traverseInformation;
         Vector3 shadowPos = traverseInformation;
