@@ -145,7 +145,7 @@ public class EntityViewBehaviour_Moving : EntityBehaviourBase<EntityView>
 			case MoveType.Tank:
 				// Tanks move only when the turn left to the target is within
 				// TankMoveAngleThreshold degrees, so they turn in place first.
-				if(AngleToTarget <= TankMoveAngleThreshold) {
+				if(Mathf.Abs(AngleToTarget) <= TankMoveAngleThreshold) {
 					Translate(Model.OwnEntity.transform.up.ToVector2(), distanceToMove);
 				}
 				break;
