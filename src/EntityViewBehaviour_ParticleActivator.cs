@@ -75,7 +75,7 @@ public class EntityViewBehaviour_ParticleActivator : EntityBehaviourBase<EntityV
         public GameObject ParticleSystemRoot;
         public void Setup() {
             // Includes systems on the root itself as well as on inactive children.
-            ParticleSystem[] foundSts = ParticleSystemRoot.GetComponentsInChildren<ParticleSystem>();
+            ParticleSystem[] foundSts = ParticleSystemRoot.GetComponentsInChildren<ParticleSystem>(true);
             FoundSystems = new List<ParticleSystem>(foundSts);
         }
     }
