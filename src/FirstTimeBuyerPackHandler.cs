@@ -93,15 +93,15 @@ public class FirstTimeBuyerPackHandler : MonoBehaviour {
 		if (data.type == "pack")
 		{
 			rewardData reward3 = GlobalAppData.instance.rewardDictionary.ContainsKey(rewardIds[0] + GlobalAppData.instance.getArenaLevel()) ? GlobalAppData.instance.rewardDictionary[rewardIds[0] + GlobalAppData.instance.getArenaLevel()] : null;
-			// A pack without a price bundle is not drawn at all, while a card pack below is drawn
-			// and then throws on the missing price.
+			// A pack without a price bundle is not drawn at all, and neither is a card pack below.
 			if (bundleData != null)
 				Initialise(reward1, reward2, reward3, bundleData, headerText, data.getEndDate());
 		}
 		else if (data.type == "cardPack")
 		{
 			rewardData itemReward = GlobalAppData.instance.rewardDictionary.ContainsKey(rewardIds[0]) ? GlobalAppData.instance.rewardDictionary[rewardIds[0]] : null;
-			Initialise(reward1, reward2, itemReward, bundleData, headerText, data.getEndDate(), true);
+			if (bundleData != null)
+				Initialise(reward1, reward2, itemReward, bundleData, headerText, data.getEndDate(), true);
 		}
 		#endregion
 	}
