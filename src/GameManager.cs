@@ -172,11 +172,11 @@ public class GameManager : Photon.PunBehaviour
     }
 
     /// <summary>
-    /// Level.Instance is not null-checked here, unlike HandleLeftMatch.
+    /// Level.Instance is null-checked here, as in HandleLeftMatch.
     /// </summary>
     void HandleOtherPlayerLeftMatch()
     {
-        if(MatchInProgress)
+        if(MatchInProgress && Level.Instance != null)
         {
             Level.Instance.HandlePlayerLeft(selfLeft: false);
         }
