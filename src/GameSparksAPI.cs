@@ -162,7 +162,7 @@ class GameSparksAPI : IBackendAPI
         bool SEND_TO_CURRENT_USER_DEBUG = false;
         var req = new FacebookConnectRequest();
         req.SetAccessToken(request.accessToken).
-        SetDoNotLinkToCurrentPlayer(true).
+        SetDoNotLinkToCurrentPlayer(false).
         SetSwitchIfPossible(SEND_TO_CURRENT_USER_DEBUG);
 
         req.Send((response) =>
@@ -433,7 +433,8 @@ class GameSparksAPI : IBackendAPI
                 }
                 else
                 {
-                    errorCallback (response.Errors.JSON.ToString());
+                    if (errorCallback != null)
+                        errorCallback (response.Errors.JSON.ToString());
                 }
             });
     }
@@ -881,7 +882,8 @@ class GameSparksAPI : IBackendAPI
                 // The specific subtype deserializes the payload itself, and listeners receive it
                 // typed as the base message.
                 message.Deserialize(msg.Data.JSON);
-                s_scriptMessageListeners(message);
+                if (s_scriptMessageListeners != null)
+                    s_scriptMessageListeners(message);
             }
         }
     }
@@ -929,7 +931,8 @@ class GameSparksAPI : IBackendAPI
         // the id of its source message.
         NewsItem news = GameSparksDeserializationHelper.GetNewsItemFromTeamChatMessage(message);
         news.id = message.ChatMessageId;
-        s_clanNewsListeners(news);
+        if (s_clanNewsListeners != null)
+            s_clanNewsListeners(news);
     }
 
     // Dynamic calls. Used in order to avoid redundance when calling GS Cloud Scripts. [REFACTORED]
@@ -956,7 +959,8 @@ class GameSparksAPI : IBackendAPI
                     string errorMsg = response.Errors.BaseData.GetValueOrNull("error") as string;
                     // Every cloud code failure is also broadcast to the static error listeners,
                     // together with the backend's "error" string, which may be null.
-                    s_errorMessageListeners(errorMsg);
+                    if (s_errorMessageListeners != null)
+                        s_errorMessageListeners(errorMsg);
 
                     if (errorCallback != null)
                     {
@@ -1018,7 +1022,8 @@ class GameSparksAPI : IBackendAPI
             
                 if (response.HasErrors)
                 {
-                    errorCallback ("error");
+                    if (errorCallback != null)
+                        errorCallback ("error");
                 }
                 else
                 {                        
