@@ -29,7 +29,15 @@ public class GameSparksDeserializationHelper {
 		// plain chat message.
 		if(newsItem.body != null && newsItem.body.StartsWith("{")) {
 
-			var deserialized = Stratosphere.JsonWrapper.DeserializeObject<Dictionary<object, object>>(newsItem.body);
+			Dictionary<object, object> deserialized = null;
+			try {
+				deserialized = Stratosphere.JsonWrapper.DeserializeObject<Dictionary<object, object>>(newsItem.body);
+			} catch (System.Exception) {
+			}
+			if(deserialized == null) {
+				newsItem.newsType = NewsItemType.ClanChatMesasge;
+				return newsItem;
+			}
 			
 			if(deserialized.ContainsKey ("type")) {
 				NewsItem returnItem = null;
@@ -85,6 +93,8 @@ public class GameSparksDeserializationHelper {
 				//no type identifier -> cardgift
 				var returnItem = Stratosphere.JsonWrapper.DeserializeObject<ClanNewsGiftItem>(newsItem.body);
 				returnItem.newsType = NewsItemType.ClanCardGift;
+				returnItem.registerTime = newsItem.registerTime;
+				returnItem.id = newsItem.id;
 
 				return returnItem;
 			}
