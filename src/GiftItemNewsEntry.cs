@@ -235,9 +235,9 @@ public class GiftItemNewsEntry : NewsEntryHandler
     int remainingDonateableCardsAmount = this.getRemainingDonateableCardsAmount();
     ClanNewsGiftItem giftItemData = this.GiftItemData;
     giftItemData.currentAmount = giftItemData.currentAmount + remainingDonateableCardsAmount;
-    // This is set to the amount just donated, not added, so the remaining amount reads zero only
-    // if nothing had been given yet.
-    this.LocallyGiftedCards = new int?(remainingDonateableCardsAmount);
+    // The amount just donated is added to the earlier local donations, so the remaining amount
+    // reads zero afterwards.
+    this.LocallyGiftedCards = new int?(this.LocallyGiftedCards.GetValueOrDefault() + remainingDonateableCardsAmount);
     this.Initialise((ITitledMessage) this.GiftItemData);
   }
 
