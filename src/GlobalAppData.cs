@@ -270,10 +270,12 @@ public class GlobalAppData : MonoBehaviour
             SetLocalisationIndex();
         }
         else if (instance != this)
+        {
             Destroy(gameObject);
+            return;
+        }
 
-        // Subscriptions run on duplicates too, before Destroy takes effect at the end of the
-        // frame.
+        // Subscriptions run only on the singleton instance.
         OnNewArena += GlobalAnalyticsManager.OnNewArena;
 
         GetBackendManager().RegisterClanNewsListener(OnClanMessage);
@@ -290,8 +292,13 @@ public class GlobalAppData : MonoBehaviour
 
         GameSparksAPI.UnRegisterErrorMessageListener(HandleGamesparksErrorMessage);
 
-        // Clears instance even when a destroyed duplicate was not the singleton.
-        instance = null;
+        // Clears instance and the backend listeners only when the singleton itself is destroyed.
+        if (instance == this)
+        {
+            GetBackendManager().UnRegisterClanNewsListener(OnClanMessage);
+            GetBackendManager().UnRegisterGeneralScriptMessageListener(OnScriptMessage);
+            instance = null;
+        }
     }
     void HandleGamesparksErrorMessage(string errorMessage)
     {
@@ -1040,7 +1047,8 @@ public class GlobalAppData : MonoBehaviour
             onlineServices.UpdateStoreStatus(card.id, amount, (bool storeUpdated, StoreStatus storeStatus) =>
             {
                 // replace store status values on the client
-                StoreStatus.Current = storeStatus;
+                if (storeUpdated && storeStatus != null)
+                    StoreStatus.Current = storeStatus;
 
                 // The flag clears only after the store status update answers; if that call never
                 // returns, all later card purchases are blocked.
@@ -1737,13 +1745,13 @@ public class GlobalAppData : MonoBehaviour
                 successCallback();
             }, () =>
             {
+                done = true;
                 errorCallback();
 
                 Debug.LogError("Unable to update campaign progress!");
             });
 
-            // Waits for success only; on error done never becomes true and the coroutine waits
-            // forever.
+            // Waits until the backend answers, with either success or error.
             yield return new WaitUntil(() =>
             {
                 bool waited = true;
