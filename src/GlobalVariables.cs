@@ -397,9 +397,9 @@ public class GlobalVariableDictionary
         value = dictionary.GetValueOrNull( elementName ).Value;
         if( typeof( T ) == typeof( float ) )
         {
-            // float.Parse uses the current culture, so on a device that uses a comma as decimal
-            // separator "0.5" may not parse as expected.
-            object returnValue = float.Parse( value.ToString() );
+            // Formatting and parsing use the invariant culture, so "0.5" parses the same on every
+            // device regardless of its decimal separator.
+            object returnValue = float.Parse( Convert.ToString( value, System.Globalization.CultureInfo.InvariantCulture ), System.Globalization.CultureInfo.InvariantCulture );
             return ( T )returnValue;
         }
         if( typeof( T ) == typeof( int ) )
