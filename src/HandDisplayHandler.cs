@@ -105,8 +105,12 @@ public class HandDisplayHandler : MonoBehaviour
         }
         else
         {
-            // For another player the stored id is used as is; a unit absent from their collection
-            // is shown at level 1.
+            // For another player a missing stored id falls back to the commander's first special
+            // unit without being saved; a unit absent from their collection is shown at level 1.
+            if (string.IsNullOrEmpty(currentSpecialID))
+            {
+                currentSpecialID = GlobalAppData.instance.commanderDataDictionary[generalID].GetHeroSpecialUnits()[0];
+            }
             unitData specialUnitData = GlobalAppData.instance.unitsDictionary[currentSpecialID];
             int currentLvl = 1;
             if (otherPlayerProfileData.cardCollection.ContainsKey(currentSpecialID))
