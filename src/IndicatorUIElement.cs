@@ -9,6 +9,7 @@ public class IndicatorUIElement : MonoBehaviour {
 
 	UIElementToWorldPosMapper PositionMapper;
 	RectTransform FollowedRectTrans;
+	Entity IndicatedEntity;
 	public void Setup(Entity entityToIndicate)
 	{
 		PositionMapper = new UIElementToWorldPosMapper();
@@ -18,6 +19,7 @@ public class IndicatorUIElement : MonoBehaviour {
 
 		//listen to entity removed
 		entityToIndicate.Model.OnDestroyed += HandleTargetEntityDestroyed;
+		IndicatedEntity = entityToIndicate;
 	}
 
 	public void Setup(RectTransform uiPos)
@@ -36,6 +38,10 @@ public class IndicatorUIElement : MonoBehaviour {
 
 	public void Remove()
 	{
+		if (IndicatedEntity != null)
+		{
+			IndicatedEntity.Model.OnDestroyed -= HandleTargetEntityDestroyed;
+		}
 		Destroy(gameObject);
 	}
 
