@@ -240,7 +240,9 @@ public class IngameUI : MonoBehaviour {
     /// </summary>
     public void RemoveAllIndicators(){
         foreach (var item in Indicators) {
-            item.Remove();
+            if (item) {
+                item.Remove();
+            }
         }
         Indicators.Clear();
     }
