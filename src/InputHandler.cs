@@ -166,8 +166,10 @@ public class InputHandler : MonoBehaviour {
             testPositionOffsets.ForEach(x => testPositions.Add(x * GridSize));
 
             int index = 0;
-            // Loops until a free cell is found; if every candidate stays blocked this never ends
-            // and freezes the frame.
+            int ring = 1;
+            float searchLimit = Level.Instance.TotalLevelDimensions.Collider.bounds.size.magnitude;
+            // Loops until a free cell is found or the rings grow past the level size; then the
+            // last tested cell is kept.
             while (hitSth || hitLandmark) {
                 
                 testPosition = totalPos + testPositions[index].ToVector3();
@@ -209,16 +211,14 @@ public class InputHandler : MonoBehaviour {
                         }
                         else {                          
                             Vector2 edge = new Vector2();
-                            // center is the first offset, not the origin, so this compares against
-                            // its x and y.
-                            if (vec.x != center.x) {
+                            // Edge cells step outward along their larger coordinate, so a zero
+                            // coordinate is never moved.
+                            if (Mathf.Abs(vec.y) > Mathf.Abs(vec.x)) {
                                 edge.x = vec.x;
                                 edge.y = vec.y + Mathf.Sign(vec.y);
                             } else {
-                                if (vec.y != center.y) {                                    
-                                    edge.x = vec.x + Mathf.Sign(vec.x);
-                                    edge.y = vec.y;
-                                }
+                                edge.x = vec.x + Mathf.Sign(vec.x);
+                                edge.y = vec.y;
                             }
                             positionsOnAxes.Add(edge);
                         }
@@ -231,6 +231,11 @@ public class InputHandler : MonoBehaviour {
                     
                     // The new ring is tried nearest to the projected mouse position first.
                     ListHelper.SortListByDistanceToElement<Vector2>(testPositions, (Vector2)MousePosProjectedOnPlayfield, vector2Element => (Vector3?)(Vector3)vector2Element);
+
+                    ring++;
+                    if (GridSize <= 0 || ring * GridSize > searchLimit) {
+                        break;
+                    }
                 }
             }
             UnitDropHandle.transform.position = posForDropFinal.ToVector2();
@@ -327,9 +332,7 @@ public class InputHandler : MonoBehaviour {
                     IsRegisteredForDrag = true;
 
                     Entity hitEntity = GetEntityHit(Input.mousePosition);
-                    if (hitEntity != null) {
-                        CurrentlyDraggedEntity = hitEntity;
-                    }
+                    CurrentlyDraggedEntity = hitEntity;
                 }
             }            
 
