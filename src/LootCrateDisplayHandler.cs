@@ -256,12 +256,10 @@ public class LootCrateDisplayHandler : MonoBehaviour
             {
                 GlobalAppData.instance.playerProfile = profile;
                 UIManager.instance.RefreshHeader();
+                UIManager.instance.ReInitialiseDeckScreen(false);
                 this.Initialise();
             }
         });
-
-        // This runs straight away and does not wait for the profile reply.
-        UIManager.instance.ReInitialiseDeckScreen(false);
     }
 
     public void OnFreeChestClick()
