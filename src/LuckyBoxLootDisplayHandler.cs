@@ -190,6 +190,7 @@ public class LuckyBoxLootDisplayHandler : MonoBehaviour
         {
             cardOverviewCards[i].gameObject.SetActive(false);
         }
+        cardsToDisplay = new LootBoxCardHandler[0];
         if(data.cards != null)
         {
             cardsToDisplay = new LootBoxCardHandler[data.cards.Length];
@@ -291,7 +292,7 @@ public class LuckyBoxLootDisplayHandler : MonoBehaviour
             counter++;
         }
 
-        else if(data.cards.Length > 0)
+        else if(cardsToDisplay.Length > 0)
         {
             cardsToDisplay[counter - 1].GetComponent<Animator>().SetTrigger("card_die");
             blockInput = true;
