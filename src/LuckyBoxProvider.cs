@@ -96,6 +96,10 @@ public class LuckyBoxProvider : MonoBehaviour
                         OpenLuckyBox(BackendManager.Instance, LuckyBox.SlotType.Loot, lootBoxId, 0, 0, callback);
 
                     }
+                    else
+                    {
+                        callback(null);
+                    }
                 }
                 else
                 {
@@ -105,6 +109,8 @@ public class LuckyBoxProvider : MonoBehaviour
             }, errorMsg =>
             {
                 Debug.LogError($"LuckyBoxProvider: Opening lucky box encountered an error: {errorMsg}");
+                callback(null);
+                done = true;
             });
         }
         else
