@@ -398,6 +398,12 @@ public class MatchOverUIHandler : MonoBehaviour
         {
             this.StopCoroutine(this.WaitBeforeFanfareCoroutine);
         }
+
+        // Drops the pending trophy handler so the manager no longer calls into this panel.
+        if (GameManager.Instance != null)
+        {
+            GameManager.Instance.OnPlayerTrophiesAdjusted -= this.ShowTrophyChange;
+        }
     }
 
     public void ReturnToMenu()
