@@ -30,7 +30,12 @@ public class MenuScreenScrollManager : MonoBehaviour, IBeginDragHandler, IEndDra
     /// Integer division: 5% of screen width, e.g. 1080 px gives 54 px of drag before the strip
     /// moves.
     /// </summary>
-    private float           distanceUntilDraggingStarts = Screen.width / 20;
+    private float           distanceUntilDraggingStarts;
+
+    private void Awake()
+    {
+        distanceUntilDraggingStarts = Screen.width / 20;
+    }
 
     [SerializeField]
     private ScreenHandlerBase[] screens;
