@@ -30,6 +30,7 @@ public class Missile : ProjectileBase
         // against the target position.
         ShootingEntity = shootingEntity;
 
+        NoramlizedTravelDistanceUntilHit = 1.0f;
         var shieldTestResult = TestForShieldInWay(transform.position, targetPos);
         if (shieldTestResult.ShieldIsInTheWay && shieldTestResult.ShieldEntity.Model.PlayerSlotBelongingTo == enemySlot)
         {

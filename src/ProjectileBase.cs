@@ -427,5 +427,6 @@ public abstract class ProjectileBase : PoolableObject
 		LifetimeWatch = null;
 		TargetEntity = null;
 		ShootingEntity = null;
+		ShootingAtShield = false;
 	}
 }
