@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class DeserializationHelper {
@@ -32,13 +33,13 @@ public class DeserializationHelper {
 
 		if(typeof(T) == typeof(int)) {
 			for(int i = 0; i < stringList.Count; i++) {
-				// int.Parse and float.Parse use the current culture and throw on malformed
-				// entries, which aborts the whole list.
+				// int.Parse uses the current culture, float.Parse the invariant one; both throw on
+				// malformed entries, which aborts the whole list.
 				objectList.Add(int.Parse(stringList[i]));
 			}
 		} else if(typeof(T) == typeof(float)) {
 			for(int i = 0; i < stringList.Count; i++) {
-				objectList.Add(float.Parse(stringList[i]));
+				objectList.Add(float.Parse(stringList[i], CultureInfo.InvariantCulture));
 			}
 		} else if(typeof(T) == typeof(bool)) {
 			for(int i = 0; i < stringList.Count; i++) {

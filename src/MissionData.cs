@@ -1,4 +1,5 @@
 using GameSparks.Collection;
+using System.Globalization;
 using UnityEngine;
 
 public class missionData : multiplayerBotData
@@ -23,9 +24,9 @@ public class missionData : multiplayerBotData
     /// </summary>
     public Vector3 GetWorldPosition()
     {
-        // Throws if locationVector is null or has fewer than three parts. float.Parse follows the
-        // current culture.
+        // Throws if locationVector is null or has fewer than three parts. float.Parse uses the
+        // invariant culture.
         var pos = locationVector.Split(':');
-        return new Vector3(float.Parse(pos[0])*10f, float.Parse(pos[1])*10f, float.Parse(pos[2])*10f);
+        return new Vector3(float.Parse(pos[0], CultureInfo.InvariantCulture)*10f, float.Parse(pos[1], CultureInfo.InvariantCulture)*10f, float.Parse(pos[2], CultureInfo.InvariantCulture)*10f);
     }
 }
