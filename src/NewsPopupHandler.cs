@@ -85,7 +85,7 @@ public class NewsPopupHandler : MonoBehaviour
         }
 
         // soonest expiration time first!
-        mails.Sort((x, y) => (DateTime.Compare(x.GetExpireTime(), y.GetExpireTime())));
+        mails.Sort((x, y) => (DateTime.Compare(y.GetExpireTime(), x.GetExpireTime())));
 
         foreach (MailEntity mail in mails)
         {
