@@ -153,7 +153,7 @@ public static class PhysicsHelper
 
     /// <summary>
     /// Ray casts fill RayHit2D or RayHit3D and leave CollHit2D and CollHit3D unset, so objects here
-    /// are read from collider fields that the cast never fills.
+    /// are read from the colliders of the ray hits.
     /// </summary>
     public static List<GameObject> GetObjectsHit(RayWrapper ray, PhysicsType physicsType)
     {
@@ -177,10 +177,10 @@ public static class PhysicsHelper
         switch (physicsType)
         {
             case PhysicsType.Physics2D:
-                getGoFromHitDel = hitWrapper => hitWrapper.CollHit2D.gameObject;
+                getGoFromHitDel = hitWrapper => hitWrapper.CollHit2D != null ? hitWrapper.CollHit2D.gameObject : hitWrapper.RayHit2D.collider.gameObject;
                 break;
             case PhysicsType.Physics3D:
-                getGoFromHitDel = hitWrapper => hitWrapper.CollHit3D.gameObject;
+                getGoFromHitDel = hitWrapper => hitWrapper.CollHit3D != null ? hitWrapper.CollHit3D.gameObject : hitWrapper.RayHit3D.collider.gameObject;
                 break;
         }
         foreach (var hit in hits)
@@ -321,14 +321,14 @@ public static class PhysicsHelper
         // arc.
         var directionRayMax = (Vector2)(Quaternion.AngleAxis(-angle, new Vector3(0, 0, -1)) * direction);
         // The casting area is sliced into boxes of height accuracy along direction; a length of 10
-        // with accuracy 0.5 gives 20 slices, but the loop stops at nOfBoxes - 1 and so casts 19 of
+        // with accuracy 0.5 gives 20 slices, and the loop casts all 20 of
         // them.
         var nOfBoxes = (int)(length / accuracy);
         float boxHeight = accuracy;
 
         var allHits = new List<Collider2D>();
         // accuracy must be greater than zero, since length / accuracy sets the number of slices.
-        for (int i = 0; i < nOfBoxes - 1; i++)
+        for (int i = 0; i < nOfBoxes; i++)
         {
             // The distance of each slice's centre from origin is half a step in: for accuracy 0.5
             // it runs 0.25, 0.75, 1.25 and so on.
@@ -352,9 +352,9 @@ public static class PhysicsHelper
 
             var overlapSize = new Vector2(boxWidth, boxHeight);
 
-            // Every slice is turned by -angle, the same turn as the edge ray, and not lined up
-            // with direction itself.
-            var boxCollHits = Physics2D.OverlapBoxAll(centerBoxOffset, overlapSize, -angle);
+            // Every slice is turned so that its height runs along direction and its width
+            // across it.
+            var boxCollHits = Physics2D.OverlapBoxAll(centerBoxOffset, overlapSize, Mathf.Atan2(-direction.x, direction.y) * Mathf.Rad2Deg);
             foreach (var boxCollHit in boxCollHits)
             {
                 // A collider covered by several slices is added once, so each collider shows up
@@ -382,13 +382,13 @@ public static class PhysicsHelper
     private static List<RaycastHitWrapper> ShootRaycast3D(Vector3 start, Vector3 end)
     {
         var dir = end - start;
-        return ShootRaycast3D(new Ray(start, dir));
+        return WrapResult(Physics.RaycastAll(start, dir, dir.magnitude));
     }
 
     private static List<RaycastHitWrapper> ShootRaycast3D(Ray ray)
     {
-        // A 3D ray always reaches 1000 units, so a RayWrapper's Length and the end point given to
-        // the start/end overload have no effect on its reach.
+        // A 3D ray always reaches 1000 units, so a RayWrapper's Length has no effect on its
+        // reach.
         var hits = Physics.RaycastAll(ray.origin, ray.direction, 1000f);
         return WrapResult(hits);
     }

@@ -84,6 +84,11 @@ namespace UnityEngine
             return (float)Math.Sin(f);
         }
 
+        public static float Atan2(float y, float x)
+        {
+            return (float)Math.Atan2(y, x);
+        }
+
         public static float Cos(float f)
         {
             return (float)Math.Cos(f);
