@@ -433,7 +433,7 @@ public class Player
             return;
         }
         OwnedEntities.Add(entity);
-        entity.Model.OnEntityDamaged += OnUnitDamaged;
+        entity.Model.OnEntityDamaged += HandleUnitDamaged;
         entity.Model.OnSpellDamageDealtTo += HandleSpellDamageDealtTo;
         entity.Model.OnDestroyed += RemoveEntity;
         entity.Model.OnShooting += HandleDamageDealt;
@@ -463,7 +463,7 @@ public class Player
                 entity.Model.OnDestroyed += HandleNeutralBuildingLost;
                 // Damage to neutral buildings is unsubscribed again, so OnUnitDamaged does not
                 // report it.
-                entity.Model.OnEntityDamaged -= OnUnitDamaged;
+                entity.Model.OnEntityDamaged -= HandleUnitDamaged;
                 flag2 = true;
                 break;
             case "ud_7_02_1":
@@ -471,7 +471,7 @@ public class Player
                 OnNeutralBuildingClaimed(Slot, entity);
                 NeutralEntities.Add(entity);
                 entity.Model.OnDestroyed += HandleNeutralBuildingLost;
-                entity.Model.OnEntityDamaged -= OnUnitDamaged;
+                entity.Model.OnEntityDamaged -= HandleUnitDamaged;
                 // These towers can change side without being destroyed; the switch handler
                 // releases them from this player.
                 entity.Model.OnSwitchPlayerSide += OnNeutralTowerSwitchPlayerSide;
@@ -482,7 +482,7 @@ public class Player
                 OnNeutralBuildingClaimed(Slot, entity);
                 NeutralEntities.Add(entity);
                 entity.Model.OnDestroyed += HandleNeutralBuildingLost;
-                entity.Model.OnEntityDamaged -= OnUnitDamaged;
+                entity.Model.OnEntityDamaged -= HandleUnitDamaged;
                 entity.Model.OnSwitchPlayerSide += OnNeutralTowerSwitchPlayerSide;
                 flag2 = true;
                 break;
@@ -492,7 +492,7 @@ public class Player
                 OwnedNeutralBuildingsCnt++;
                 OnNeutralBuildingClaimed(Slot, entity);
                 NeutralEntities.Add(entity);
-                entity.Model.OnEntityDamaged -= OnUnitDamaged;
+                entity.Model.OnEntityDamaged -= HandleUnitDamaged;
                 entity.Model.OnSwitchPlayerSide += OnNeutralTowerSwitchPlayerSide;
                 flag2 = true;
                 break;
@@ -521,6 +521,11 @@ public class Player
     private void HandleMultipleEntitiesHit(List<float> damagesInfo)
     {
         OnEntityHitMultipleEntities(damagesInfo);
+    }
+
+    private void HandleUnitDamaged(Entity damagedEntity, float damageAmount, bool selfDamage)
+    {
+        OnUnitDamaged(damagedEntity, damageAmount, selfDamage);
     }
 
     private void OnNeutralTowerSwitchPlayerSide(Entity entity, PlayerSlot ignoredSlotOld, PlayerSlot newSlot)
@@ -575,7 +580,7 @@ public class Player
     /// </summary>
     public void RemoveEntity(Entity entity)
     {
-        entity.Model.OnEntityDamaged -= OnUnitDamaged;
+        entity.Model.OnEntityDamaged -= HandleUnitDamaged;
         entity.Model.OnDestroyed -= RemoveEntity;
         entity.Model.OnShooting -= HandleDamageDealt;
         entity.Model.OnMeleeDamageDealt -= HandleDamageDealt;
