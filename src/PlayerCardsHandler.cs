@@ -501,6 +501,7 @@ public class PlayerCardsHandler : MonoBehaviour
     {
         string cardName = DebugCards[selectedCardPos];
         var setupInfo = GetCardSetupInfoForUnitData(GlobalAppData.instance.unitsDictionary[cardName]);
+        if (setupInfo.Config == null) { return; }
         // Argument order differs from CreateEntityInHandForCardPos: the card name comes first and
         // the config UniqueID takes the prefab slot.
         Level.Instance.AddEntityForPlayerInHand(cardName, setupInfo.Config.UniqueID, setupInfo.ExtraCost, GameManager.Instance.LocalPlayerFaction);
