@@ -50,6 +50,7 @@ public class PlayerDeckInputHandler : MonoBehaviour
         {
             case DeckElementSelectState.HeroUnit:
                 LocalPlayerHeroDisplayHandler.DeselectHeroUnit();
+                DeckCardSelectState = DeckElementSelectState.None;
                 HeroDisplayDragged();
                 break;
             case DeckElementSelectState.HandCard:
@@ -77,7 +78,7 @@ public class PlayerDeckInputHandler : MonoBehaviour
 
 
         LocalPlayerHeroDisplayHandler.ToggleHeroUnitSelectState();
-        DeckCardSelectState = DeckElementSelectState.HeroUnit;
+        DeckCardSelectState = LocalPlayerHeroDisplayHandler.HeroUnitSelected ? DeckElementSelectState.HeroUnit : DeckElementSelectState.None;
 
 
         LockHandlingInputs = false;
