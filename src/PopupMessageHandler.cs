@@ -30,13 +30,14 @@ public class PopupMessageHandler : MonoBehaviour
 	{
 		if(!bConfirm && !data.bCancel)
 			return;
+		PopupData clickedData = data;
 			
 		// The manager advances the queue before the popup's own callback, so a popup added there
 		// is queued behind the rest.
 		if(popupCallback != null)
 			popupCallback();
 			
-		if(data.callback != null)
-			data.callback(bConfirm);
+		if(clickedData.callback != null)
+			clickedData.callback(bConfirm);
 	}
 }
