@@ -290,9 +290,8 @@ public class RandomAI
             var randomDefPos = UnityEngine.Random.Range(0, this.defencePositions.Length);
             if (this.lastDefencePos == randomDefPos)
             {//if defence was last Chosen, reiterate
-                // The recursive result is discarded, so a repeated defence pick leaves pos at zero
-                // and the random fallback below is used.
-                this.getPos(info);
+                // A repeated defence pick is redrawn.
+                return this.getPos(info);
             }
             else
             {
