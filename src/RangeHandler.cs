@@ -624,13 +624,13 @@ public class RangeHandler : MonoBehaviour
             float dist = CalculatedDistancesToEntities[removedEntity];
 
 
-            // Uses the last cached distance with no hysteresis offset.
-            if (dist <= rangeWithEntitySizeConsidered)
+            // Uses the last cached distance with the hysteresis offset.
+            if (dist <= rangeWithEntitySizeConsidered + OffsetBeforeRegisteringUnitLeftRange)
             {
                 List<RangeTrackRecipientInfo> recipientsWithThisRange = RangeToTrackRecipientMapping[registeredRange];
                 foreach (RangeTrackRecipientInfo curRecipient in recipientsWithThisRange)
                 {
-                    if (EntityIsInRecipientArcSpace[removedEntity][curRecipient])
+                    if (EntityIsInRecipientShootingSpace[removedEntity][curRecipient])
                     {
                         curRecipient.OnLeaveRangeCallback(removedEntity);
                     }
