@@ -89,9 +89,12 @@ public class ReturnFromMatchHandler : MonoBehaviour
 				else if(GameManager.Instance.LastMatchResult.Result == MatchResultType.Draw)
 				{
 					var currentWinStreak = GameManager.Instance.CurrentMatchConfig.PlayerWinStreakBeforeMatch;
-					// Unlike the win branch, this does not check that
+					// Like the win branch, this checks that
 					// PlayerDataCollectorHandler.Instance exists.
-					PlayerDataCollectorHandler.Instance.SetValueForElement("numCurrentMatchesWonInStreak", currentWinStreak);
+					if(PlayerDataCollectorHandler.Instance)
+					{
+						PlayerDataCollectorHandler.Instance.SetValueForElement("numCurrentMatchesWonInStreak", currentWinStreak);
+					}
 				}
 			}
 		}
