@@ -101,6 +101,8 @@ public class RewardedNewsEntryHandler : NewsEntryHandler {
 					UIManager.instance.SetUIInteractionState( true );
 					waitDisplay.SetActive( false );
 					claimedDisplay.SetActive( true );
+					MailEntityData.claimed = true;
+					Initialise( MailEntityData );
 				} );
 				break;
 			default:
@@ -178,10 +180,14 @@ public class RewardedNewsEntryHandler : NewsEntryHandler {
 
 	private void updateProfileAndOpenBoxWithCards() {
 		GlobalAppData.instance.GetBackendManager().GetUserData( ( success, profile ) => {
-			// On failure nothing is shown and input stays blocked.
+			// On failure nothing is shown; the entry is marked claimed and input is re-enabled.
 			if( success ) {
 				GlobalAppData.instance.playerProfile = profile;
 				LuckyBoxProvider.Instance.ShowBoxWithCards( reward, boxWithCardsShowen );
+			} else {
+				MailEntityData.claimed = true;
+				Initialise( MailEntityData );
+				UIManager.instance.SetUIInteractionState( true );
 			}
 		} );
 	}
