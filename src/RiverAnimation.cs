@@ -27,8 +27,8 @@ public class RiverAnimation : MonoBehaviour
         // not depend on frame rate.
         float offset1 = this.offsetX * Time.deltaTime * this.speed;
         float offset2 = this.offsetY * Time.deltaTime * this.speed;
-        // The offset is read from the first material but written to the material at materialID.
-        var offset = (Vector2)this.river.material.GetTextureOffset("_MainTex");
+        // The offset is read from and written to the material at materialID.
+        var offset = (Vector2)this.river.materials[this.materialID].GetTextureOffset("_MainTex");
         this.river.materials[this.materialID].SetTextureOffset("_MainTex", new Vector2(offset.x + offset1, offset.y + offset2));
     }
 }
