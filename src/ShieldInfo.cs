@@ -33,9 +33,9 @@ public struct ShieldInfo
             var hitVector = effectOrigin - shieldTrans.position.ToVector2();
             var angle = VectorHelper.SignedAngleBetween(shieldForwardVec, hitVector);
 
-            // Only the upper bound is tested; with ArcSize 90 any signed angle below 45 degrees
-            // counts as inside the arc.
-            if (angle < ArcSize / 2f)
+            // The signed angle must lie within half the arc size on either side of the
+            // shield's up direction.
+            if (angle > -ArcSize / 2f && angle < ArcSize / 2f)
             {
                 inShieldArc = true;
             }
