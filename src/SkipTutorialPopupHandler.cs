@@ -133,10 +133,19 @@ public class SkipTutorialPopupHandler : MonoBehaviour {
 	public void SkipTutorial()
 	{
 		PlayerWantsToSkipTutorial = true;
-		// The error callback is empty, so a failed request leaves the popup in Skipping with the
-		// spinner showing.
+		// A failed request returns the popup to AreYouSure with the buttons showing.
 		BackendManager.Instance.SkipTutorial(HandleSkippedTutorial, (errorMsg) =>
 		{
+			PlayerWantsToSkipTutorial = false;
+			UpdateContent(new Config()
+			{
+				OkButtonName = StringUtility.GetLocalizedString("ui_ChangedMyMind"),
+				CancelButtonName = StringUtility.GetLocalizedString("ui_SkipItAlready"),
+				HeaderName = StringUtility.GetLocalizedString("ui_Welcome"),
+				BodyContent = StringUtility.GetLocalizedString("ui_Skip_TutorialMsg2"),
+				ShowSpinner = false,
+				NewState = SkipState.AreYouSure,
+			});
 		});
 	}
 
