@@ -110,8 +110,8 @@ public class SpriteFillAnimationHandler : MonoBehaviour {
 			float curveValie = FillCurve.Evaluate(Fillwatch.TimePastNormalized);
 
 			// Example: MinFill 0.2, MaxFill 0.8, target 0.5 and start 0.2 give an end of
-			// 0.6*0.5=0.3, and the curve moves the fill from 0.2 toward 0.3.
-			float scaledFullFillAmount = TotalAnimatedFillAmount * TargetFillAmount;
+			// 0.2+0.6*0.5=0.5, and the curve moves the fill from 0.2 toward 0.5.
+			float scaledFullFillAmount = MinFill + TotalAnimatedFillAmount * TargetFillAmount;
 			float scaledAnimatedFillAmount = scaledFullFillAmount - ScaledStartFillAmount;
 
 			float currentFill = ScaledStartFillAmount + curveValie * scaledAnimatedFillAmount;
