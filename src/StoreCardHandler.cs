@@ -111,7 +111,7 @@ public class StoreCardHandler : MonoBehaviour {
             
             // An owned card at its rarity's MaxLevel cannot be upgraded, so the button is
             // disabled; unowned cards stay clickable.
-            if (GlobalAppData.instance.playerProfile.cardCollection.ContainsKey(data.id)) {
+            if (GlobalAppData.instance.playerProfile.cardCollection.ContainsKey(cardData.uniqueID)) {
 
                 UpgradeInformation upgradeInfo = GlobalAppData.instance.GetUpgradeInfo(cardData.uniqueID, -1);
                 
@@ -307,9 +307,11 @@ public class StoreCardHandler : MonoBehaviour {
             }
 
             levelDisplay.SetActive(true);
-            if (GlobalAppData.instance.playerProfile.cardCollection.ContainsKey(data.id)) {
+            string unitId = data.id;
+            if (unitId.Contains("clansh")) unitId = GlobalAppData.instance.clanStoreData.FirstOrDefault(c => c.uniqueID == data.id).playerReward;
+            if (GlobalAppData.instance.playerProfile.cardCollection.ContainsKey(unitId)) {
 
-                CardCollectionInfo cardData = GlobalAppData.instance.playerProfile.cardCollection[data.id];
+                CardCollectionInfo cardData = GlobalAppData.instance.playerProfile.cardCollection[unitId];
                 levelTF.text = StringUtility.GetLocalizedString("level") + " " + (cardData.level).ToString();
             } else levelTF.text = StringUtility.GetLocalizedString("new");
         }
