@@ -38,11 +38,14 @@ public class SystemPopup : MonoBehaviour
 		callbackOK = okFunc;
 		callbackCancel = cancelFunc;
 
-		// The cancel button is only hidden here and never re-shown, so it stays hidden on later
-		// calls.
+		// The cancel button is shown only when a cancel callback is given.
 		if (cancelFunc == null)
 		{
 			cancelBtn.gameObject.SetActive(false);
+		}
+		else
+		{
+			cancelBtn.gameObject.SetActive(true);
 		}
 	}
 
