@@ -116,7 +116,7 @@ public class TutorialPhaseHandler : MonoBehaviour {
 			string requiredButtonID = stageIndex == 0 ? string.Empty : stages[stageIndex - 1].buttonID;
 
 			// Reaching this point after the last stage ends the phase.
-			if(stageIndex == stages.Length)
+			if(stageIndex == stages.Length && (string.IsNullOrEmpty(requiredButtonID) || string.Compare(buttonID, requiredButtonID) == 0))
 			{
 				if(onCompleteCallback != null)
 				{
