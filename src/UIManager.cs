@@ -585,6 +585,7 @@ public class UIManager : MonoBehaviour
 
             if (currentConditionalTutorial != null)//if a conditional tutorial is already active
             {
+                ToggleScreenOverlay(false);
                 return;
             }
 
@@ -609,7 +610,7 @@ public class UIManager : MonoBehaviour
             }
         }
 
-        // Runs on every path except the early returns, which leave the overlay on.
+        // Runs on every path except the footer-blocker early return, which leaves the overlay on.
         ToggleScreenOverlay(false);
     }
 
