@@ -6,6 +6,7 @@ namespace Warzone.Helper
 	{
 		private static bool _searchedForRelay;
 		private static Triggerable2DColliderRelay _foundRelay;
+		private static GameObject _relayOwner;
 		/// <summary>
 		/// Returns the first component that implements T, in GetComponents order, or null when none
 		/// does.
@@ -29,8 +30,9 @@ namespace Warzone.Helper
 
 
 		public static Triggerable2DColliderRelay GetColliderRelay(this GameObject gameObject) {
-			if(!_searchedForRelay) {
+			if(!_searchedForRelay || _relayOwner != gameObject) {
 				_foundRelay = gameObject.GetComponent<Triggerable2DColliderRelay>();
+				_relayOwner = gameObject;
 				_searchedForRelay = true;
 			}
 			return _foundRelay;
