@@ -111,7 +111,7 @@ namespace Warzone.Systems {
 			var newReceiverCallbackList = new List<MessageReceiverCallback>();
 
 			foreach(MessageReceiverCallback receiverCallbackPair in RegisteredReceivers[msgType]) {
-				if(receiverCallbackPair.Receiver != null) {
+				if(receiverCallbackPair.Receiver != null && !(receiverCallbackPair.Receiver is UnityEngine.Object && (UnityEngine.Object)receiverCallbackPair.Receiver == null)) {
 					newReceiverCallbackList.Add(receiverCallbackPair);
 				} else {
 					Debug.LogError("MessengerHub: A registered Callback Receiver is null! Removing from callback list.");
