@@ -30,6 +30,7 @@ public struct WeaponEffectDefinition
     public void SetSpreadEffectValues(float lifetime, float intervalSpeed)
     {
         int ticks = (int)(lifetime / intervalSpeed);
+        if (ticks == 0) return;
         EffectValue /= ticks;
         BaseBuildingEffectValue /= ticks;
         StatMod.Value /= ticks;
