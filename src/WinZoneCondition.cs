@@ -91,9 +91,9 @@ public class WinZoneCondition
 					}
 				break;
 
-		// Always returns false, even for the original owner.
+		// Only the original owner may deploy.
 		case DropZoneType.OnlyOriginalPlayerCanDrop:
-				conditionMet = false;
+				conditionMet = player.Slot == Config.OriginalPlayerOwner;
 				break;
 			
 		default:
