@@ -19,6 +19,7 @@ public class MenuJobTests
         string device = NewDevice();
         List<string> log = RunHost(device, SkipTutorial +
             "tap InputField.set_text Bob!\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 5\nshow PopupMessageHandler\ntap PopupMessageHandler.OnClick true\n" +
+            "type input\ntap EnterNamePopup.OnEditComplete\ntap EnterNamePopup.SetPlayerName\nframes 5\nshow PopupMessageHandler\ntap PopupMessageHandler.OnClick true\n" +
             NameAndClanHints + "show EnterNamePopup\ntree HeaderHandler\n");
 
         Assert.DoesNotContain(log, line => line.Contains("Exception"));
@@ -26,6 +27,11 @@ public class MenuJobTests
         List<string> refused = log.SkipWhile(line => line != "tap EnterNamePopup.SetPlayerName").TakeWhile(line => !line.StartsWith("tap InputField")).ToList();
         Assert.DoesNotContain(refused, line => line.Contains("CC_UpdateUserDataV3"));
         Assert.Equal("\"That name can't be used.\"", Shown(log, "show PopupMessageHandler", "bodyTF"));
+        // An empty name is refused the same way: no empty username is sent and the error popup shows.
+        List<string> empty = After(log, "type input").TakeWhile(line => !line.StartsWith("tap InputField")).ToList();
+        Assert.DoesNotContain(empty, line => line.Contains("\"eventKey\":\"CC_UpdateUserDataV3\"") && line.Contains("\"username\":\"\""));
+        Assert.Contains("show PopupMessageHandler", empty);
+        Assert.Equal("  bodyTF: \"That name can't be used.\"", After(empty, "show PopupMessageHandler").First(line => line.StartsWith("  bodyTF: ")));
         // The given name is uploaded with the profile; once saved, the popup closes.
         int named = log.IndexOf("tap InputField.set_text Bob1");
         Assert.Contains(log.Skip(named), line => line.StartsWith("[GameSparks] request") && line.Contains("\"eventKey\":\"CC_UpdateUserDataV3\"") && line.Contains("\"username\":\"Bob1\""));

@@ -16,6 +16,8 @@ public class StartToMenuTests
         int device = log.IndexOf("[SSLog] Device Login instead of Google Login.");
         Assert.True(refused >= 0 && device > refused, "the Google sign-in is refused, then the device login runs");
         Assert.Contains("[SSLog] Player Authenticated.", log);
+        // The start asks DeltaDNA for the tutorial character's A/B test by its engagement's name.
+        Assert.Contains(log, line => line.StartsWith("[DeltaDNA] Engagement TutorialCharacter "));
         // Choosing to play the tutorial asks for its match scene: the splash was waiting on that choice.
         int tap = log.IndexOf("tap SkipTutorialPopupHandler.OnOkBtnClicked");
         Assert.Contains(log.Skip(tap + 1), line => line == "[Engine] Scene Arena1_Match requested (Single)");
