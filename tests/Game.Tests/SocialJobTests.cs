@@ -146,8 +146,13 @@ public class SocialJobTests
     [Fact]
     public void AReachedAchievementIsClaimedForItsRewardAndShowsCompleted()
     {
-        // The server's record holds ten donated cards, as the client counted and uploaded them.
-        string folder = NamedPlayer(r => r["achievementDataCollection"]["CardsDonated"] = 10);
+        // The server's record holds ten donated cards, as the client counted and uploaded them, and the joined-clan step it claimed earlier.
+        string folder = NamedPlayer(r =>
+        {
+            r["achievementDataCollection"]["CardsDonated"] = 10;
+            r["achievementDataCollection"]["JoinedClan"] = 1;
+            r["collectedSteps"]["JoinedClan"] = 1;
+        });
         List<string> log = RunHost(folder, "tap FightScreenHandler.OnButtonPressed achievements\nframes 10\nshow scrollerContent/AchievementDisplayHandler\n" +
             "tap AchievementDisplayHandler.OnCollectRewardClicked\nframes 10\nshow scrollerContent/AchievementDisplayHandler\n");
 
@@ -165,6 +170,8 @@ public class SocialJobTests
         JsonNode record = JsonNode.Parse(File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")));
         Assert.Equal(1, (int)record["collectedSteps"]["CardsDonated"]);
         Assert.Equal(55, (int)record["currency2"]);
+        // The step claimed in an earlier session stays claimed through the start.
+        Assert.Equal(1, (int)record["collectedSteps"]["JoinedClan"]);
     }
 
     [Fact]
@@ -187,6 +194,8 @@ public class SocialJobTests
         Assert.Contains("        rewardAmountTF: 5", opened);
         Assert.Contains("        headerTF: Hello", opened);
         Assert.Contains("        headerTF: Welcome", opened);
+        // The mail that expires soonest is listed first.
+        Assert.True(opened.IndexOf("        headerTF: Hello") < opened.IndexOf("        headerTF: Gift"));
         // The mail's time is its date, not the server's milliseconds.
         Assert.Contains(opened, line => line.StartsWith("        timeTF: ") && line.Contains("2023"));
         // The claim opens the box of gems; once it is dismissed the mail shows claimed and can be deleted.
