@@ -131,6 +131,8 @@ public class ClanJobTests
         Assert.Contains("        bodyTF: Dan was promoted to Elder.", news);
         Assert.Contains("        bodyTF: Clan News Player Joined", news);
         Assert.Contains("        bodyTF: Welcome to the Alpha Wolves!", news);
+        // The history runs oldest first, so the newest entry ends at the bottom, where the news scrolls to.
+        Assert.True(news.IndexOf("        bodyTF: Welcome to the Alpha Wolves!") < news.IndexOf("        TxtsChallengerNames0: Dan"), "Cat's welcome (10:00) comes before Dan's battle request (14:00)");
     }
 
     [Fact]

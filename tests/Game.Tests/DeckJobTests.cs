@@ -47,6 +47,7 @@ public class DeckJobTests
         string device = NewDevice();
         List<string> log = RunHost(device, ToMenu + "tap DraftModeHandler.SelectMap 0\n" + ScrollerCard +
             "tap CardInfoPopupHandler.OnButtonPressed toggleSkin\ntap CardInfoPopupHandler.OnButtonPressed close\nframes 20\n" +
+            "tap currentPlayerHand6/CardHandler.OnClick\nshow CardInfoPopupHandler\n" +
             "tap CardHandler.OnClick\ntap CardInfoPopupHandler.OnButtonPressed select\ntap CardHandler.OnClick\nframes 20\n" +
             "tap CommanderCardHandler.OnClick\ntap CommanderInfoPopupHandler.OnButtonPressed select\ntap CommanderCardHandler.OnClick\nframes 20\n" +
             "tap DeckScreenHandler.OpenSelectHandPopup\ntap HandSelectPopupHandler.CreateNewHand 1\ntap HandSelectPopupHandler.OnSelectClicked\nframes 20\n" +
@@ -67,6 +68,8 @@ public class DeckJobTests
         Assert.Equal(1, Prefs(device).GetProperty("activeDeckIndex").GetInt32());
         // The popup shows the hands on its own display: the deck's hand still takes taps after it closes.
         Assert.Contains("show CommanderInfoPopupHandler", log);
+        // A tap on a blank hand slot with no card selected does nothing: no fault, no card popup.
+        Assert.Equal("show CardInfoPopupHandler (hidden)", After(log, "tap currentPlayerHand6/CardHandler.OnClick")[0]);
     }
 
     [Fact]
