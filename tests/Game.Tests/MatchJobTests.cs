@@ -50,8 +50,9 @@ public class MatchJobTests
     [Fact]
     public void CardsDroppedOnTheFieldSpawnTheirUnitsForTheirEnergyAndTheAIsUnitsTakeTheTowersAndTheHQ()
     {
-        List<string> log = RunHost(Mission + "tree IngameUI\ntree PlayerCardsHandler\nfield\nshow CommandoPointsBar\n" + Drop(0, "-6 -7") + Drop(1, "6 -7") + Drop(2, "0 -7") + "frames 600\nfield\n" +
-            "frames 3000\nshow IngameUI\nfield\ntap MatchOverUIHandler.ReturnToMenu\nframes 300\n");
+        string device = NewDevice();
+        List<string> log = RunHost(SkipTutorial + Mission + "tree IngameUI\ntree PlayerCardsHandler\nfield\nshow CommandoPointsBar\n" + Drop(0, "-6 -7") + Drop(1, "6 -7") + Drop(2, "0 -7") + "frames 600\nfield\n" +
+            "frames 3000\nshow IngameUI\nfield\ntap MatchOverUIHandler.ReturnToMenu\nframes 300\n", device);
 
         // Both sides' headquarters and towers stand when the match begins; the player has full energy.
         int at = After(log, 0, "Starting Match");
@@ -83,6 +84,8 @@ public class MatchJobTests
         Assert.Equal(new[] { "EndMatch has been called", "Won? False" }, log.Skip(at + 1).Take(2));
         at = After(log, at, "[GameSparks] request {\"@class\":\".LogEventRequest\",\"eventKey\":\"CC_SendAnalyticsData\"");
         Assert.Contains("\"opponentscore\":3", log[at]);
+        // The analytics send counts each deck card's plays: the two dropped cards once, the refused and the unused never.
+        Assert.Equal("{\"ud_1_01\":1,\"ud_1_02\":0,\"ud_1_03\":0,\"ud_1_04\":0,\"ud_1_05\":1}", Record(device)["events"]["CC_SendAnalyticsData"]["cardsplayed"].ToJsonString());
         Assert.Equal("\"3\"", Shown(log, "show IngameUI", "BattlePointCounterP2"));
         List<string> end = Field(log, log.IndexOf("show IngameUI"));
         Assert.DoesNotContain(end, u => u.StartsWith("  ud_0_01 Player1 "));

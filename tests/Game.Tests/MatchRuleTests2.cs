@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 // More rules of the match through the game's own classes: the AI side's card choice from its energy,
-// and an entity's health against its stat mods and shield.
+// an entity's health against its stat mods and shield, a player's unit-damage reports and an arc attack's reach.
 public class MatchRuleTests2 : MatchRuleTestBase, System.IDisposable
 {
     public MatchRuleTests2()
@@ -155,6 +155,37 @@ public class MatchRuleTests2 : MatchRuleTestBase, System.IDisposable
         Assert.Equal(100, model.MaxHealth);
         model.AdjustHealth(1f);
         Assert.Equal(100f, model.CurrentHealth.AsFloat());
+    }
+
+    // A listener that subscribes to a player's unit damage after the unit joined the player is still told
+    // when that unit is hit.
+    [Fact]
+    public void AListenerAddedAfterAUnitJoinedItsPlayerIsToldOfTheUnitsDamage()
+    {
+        AISide(5f);
+        Player bot = level.Players[1];
+        EntityModel model = Unit(100, 0);
+        model.IsGhost = false;  // placed on the field, no longer the drop preview
+        bot.AddEntity(model.OwnEntity, false);
+        float told = 0f;
+        bot.OnUnitDamaged += (entity, damage, self) => told += damage;
+
+        model.AdjustHealth(-25f);
+
+        Assert.Equal(25f, told);
+    }
+
+    // An arc attack as a flame thrower makes it (accuracy 1, aimed at its target) finds an entity inside
+    // the arc's far part, off the line of aim.
+    [Fact]
+    public void AnArcAttackFindsAnEntityInsideItsArc()
+    {
+        GameObject go = new GameObject("unit");
+        Entity entity = go.AddComponent<Entity>();
+        go.AddComponent<CircleCollider2D>().radius = 0.05f;
+        go.transform.position = new Vector3(1.5f, 0.7f, 0f);
+
+        Assert.Equal(new[] { entity }, PhysicsHelper.GetEntitiesInArc(Vector2.zero, new Vector2(3f, 0f), 30f, 2f, 1f));
     }
 }
 
