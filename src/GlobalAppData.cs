@@ -270,10 +270,12 @@ public class GlobalAppData : MonoBehaviour
             SetLocalisationIndex();
         }
         else if (instance != this)
+        {
             Destroy(gameObject);
+            return;
+        }
 
-        // Subscriptions run on duplicates too, before Destroy takes effect at the end of the
-        // frame.
+        // Subscriptions run only on the singleton instance.
         OnNewArena += GlobalAnalyticsManager.OnNewArena;
 
         GetBackendManager().RegisterClanNewsListener(OnClanMessage);
@@ -290,8 +292,13 @@ public class GlobalAppData : MonoBehaviour
 
         GameSparksAPI.UnRegisterErrorMessageListener(HandleGamesparksErrorMessage);
 
-        // Clears instance even when a destroyed duplicate was not the singleton.
-        instance = null;
+        // Clears instance and the backend listeners only when the singleton itself is destroyed.
+        if (instance == this)
+        {
+            GetBackendManager().UnRegisterClanNewsListener(OnClanMessage);
+            GetBackendManager().UnRegisterGeneralScriptMessageListener(OnScriptMessage);
+            instance = null;
+        }
     }
     void HandleGamesparksErrorMessage(string errorMessage)
     {
@@ -1029,11 +1036,19 @@ public class GlobalAppData : MonoBehaviour
         // amount always set as 1, to handle repetitive request to buy certain amount of cards. Script hook adds the cards by that amount
         onlineServices.PurchaseStoreCard(card, purchaseModeCard, (bool success, StoreData storeData) =>
         {
+            // A failed purchase bought nothing, so the store status is not updated.
+            if (!success)
+            {
+                CurrentlyPurchasingCard = false;
+                callback(false, storeData);
+                return;
+            }
             // update the store status on the client
             onlineServices.UpdateStoreStatus(card.id, amount, (bool storeUpdated, StoreStatus storeStatus) =>
             {
                 // replace store status values on the client
-                StoreStatus.Current = storeStatus;
+                if (storeUpdated && storeStatus != null)
+                    StoreStatus.Current = storeStatus;
 
                 // The flag clears only after the store status update answers; if that call never
                 // returns, all later card purchases are blocked.
@@ -1730,13 +1745,13 @@ public class GlobalAppData : MonoBehaviour
                 successCallback();
             }, () =>
             {
+                done = true;
                 errorCallback();
 
                 Debug.LogError("Unable to update campaign progress!");
             });
 
-            // Waits for success only; on error done never becomes true and the coroutine waits
-            // forever.
+            // Waits until the backend answers, with either success or error.
             yield return new WaitUntil(() =>
             {
                 bool waited = true;
