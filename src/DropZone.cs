@@ -231,16 +231,16 @@ public class DropZone : MonoBehaviour
         }
         else
         {
-            bool holdsZaddyOrCard = Level.Instance.CardsSelectedByLocalPlayer.Count != 0 ||
+            bool holdsEntityOrCard = Level.Instance.CardsSelectedByLocalPlayer.Count != 0 ||
                                     Level.Instance.EntitiesHeldByLocalPlayer.Count != 0;
-            bool ImprisonedByLocalPlayer = false;
+            bool localPlayerAllowedToDrop = false;
             if (PlayersAllowedToDrop != null)
             {
-                ImprisonedByLocalPlayer =
+                localPlayerAllowedToDrop =
                     PlayersAllowedToDrop.Contains(GameManager.Instance.LocalPlayerFaction);
             }
             bool holdsShieldSpell = Level.Instance.PlayerIsHoldingSpell; 
-            SetMeshVisibility(holdsZaddyOrCard && !ImprisonedByLocalPlayer && !holdsShieldSpell);
+            SetMeshVisibility(holdsEntityOrCard && !localPlayerAllowedToDrop && !holdsShieldSpell);
         }
     }
 

@@ -174,8 +174,8 @@ public class LootBoxInfoAndUnlockPopupHandler : MonoBehaviour
             }
             else                                 // Non whole hours show 1
             {
-                float undabbedInHours = (float)unlockTime / 3600f;
-                timeRemainingTF.text = undabbedInHours.ToString("F1") + "H";
+                float unlockTimeInHours = (float)unlockTime / 3600f;
+                timeRemainingTF.text = unlockTimeInHours.ToString("F1") + "H";
             }
 
             // In startUnlock the cost label is left as it is; only rushOnly shows the full rush

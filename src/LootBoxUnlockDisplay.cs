@@ -127,8 +127,8 @@ public class LootBoxUnlockDisplay : MonoBehaviour
             }
             else                                 // Non whole hours show 1
             {
-                float undabbedInHours = (float)unlockTime / 3600f;
-                timeRemainingTF.text = undabbedInHours.ToString("F1") + "H";
+                float unlockTimeInHours = (float)unlockTime / 3600f;
+                timeRemainingTF.text = unlockTimeInHours.ToString("F1") + "H";
             }
 
             // For an unlock that has started, this overwrites the total-duration label with the
@@ -258,7 +258,7 @@ public class LootBoxUnlockDisplay : MonoBehaviour
 
         //if one is already doing, all user can do is try to rush him
 
-        bool XBoxing = false;
+        bool anyBoxUnlocking = false;
 
         // Searches the live profile rather than the static flag, so a box that finished since the
         // last fill is no longer seen as unlocking.
@@ -271,7 +271,7 @@ public class LootBoxUnlockDisplay : MonoBehaviour
 
             if (info.bUnlockStarted && info.GetTimeLeftInSeconds() > 0)
             {
-                XBoxing = true;
+                anyBoxUnlocking = true;
                 break;
             }
         }
@@ -294,7 +294,7 @@ public class LootBoxUnlockDisplay : MonoBehaviour
         {
             // A box that hasn't started opens the popup, in rush-only mode if another box is
             // unlocking.
-            startUnlockPopup.Initialise(LuckyBoxInfo, slot, XBoxing);
+            startUnlockPopup.Initialise(LuckyBoxInfo, slot, anyBoxUnlocking);
         }
     }
 

@@ -76,8 +76,8 @@ public class SeededRandomizer : MonoBehaviour
 		int newMax = (int)(max / newPrecision);
 		
 		
-		int randomizememecall = RandomInt(newMin, newMax);
-		float value = randomizememecall * newPrecision;
+		int randomStep = RandomInt(newMin, newMax);
+		float value = randomStep * newPrecision;
 		
 		return value;
 	}
