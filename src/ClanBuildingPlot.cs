@@ -40,14 +40,14 @@ public class ClanBuildingPlot : ClanBuilding
 
   private void UpdateMesh()
   {
-    bool flag1 = this.data.farmType == ClanFarmType.None;
-    bool flag2 = this.data.IsUpgrading();
+    bool isEmpty = this.data.farmType == ClanFarmType.None;
+    bool isUpgrading = this.data.IsUpgrading();
     // Empty, construction and border states are exclusive, and an upgrading plot shows only
     // construction.
-    bool flag3 = this.data.farmType != ClanFarmType.None && !flag2;
-    this.emptyPlot.SetActive(flag1);
-    this.construction.SetActive(flag2);
-    this.plotBorder.SetActive(flag3);
+    bool isBuilt = this.data.farmType != ClanFarmType.None && !isUpgrading;
+    this.emptyPlot.SetActive(isEmpty);
+    this.construction.SetActive(isUpgrading);
+    this.plotBorder.SetActive(isBuilt);
     this.UpdateFarmSpecificMesh(this.goldFarmBuildingLevels, ClanFarmType.GoldFarm);
     this.UpdateFarmSpecificMesh(this.xpFarmBuildingLevels, ClanFarmType.XPFarm);
     this.UpdateFarmSpecificMesh(this.cardFarmBuidingLevels, ClanFarmType.ChestFarm);

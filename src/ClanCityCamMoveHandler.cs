@@ -96,9 +96,9 @@ public class ClanCityCamMoveHandler : MonoBehaviour
 
   private void LerpToRotationTarget()
   {
-    float num1 = Mathf.Clamp(this.StartRotation.x + this.RotationTarget.y, this.RotationBorders.MinX, this.RotationBorders.MaxX);
-    float num2 = Mathf.Clamp(this.StartRotation.y - this.RotationTarget.x, this.RotationBorders.MinY, this.RotationBorders.MaxY);
-    Vector3 euler = new Vector3(num1, num2, this.StartRotation.z);
+    float rotationX = Mathf.Clamp(this.StartRotation.x + this.RotationTarget.y, this.RotationBorders.MinX, this.RotationBorders.MaxX);
+    float rotationY = Mathf.Clamp(this.StartRotation.y - this.RotationTarget.x, this.RotationBorders.MinY, this.RotationBorders.MaxY);
+    Vector3 euler = new Vector3(rotationX, rotationY, this.StartRotation.z);
     float t = this.LerpBaseSpeed;
     float a = Quaternion.Angle(this.CameraRotationGameObject.transform.localRotation, Quaternion.Euler(euler));
     // Inside LerpEaseOutBeginAngle, speed follows the curve at 1 - angle/limit, e.g. 5 degrees of
