@@ -361,7 +361,7 @@ public class CampaingMapUIHandler : MonoBehaviour {
 				if (index > 0 && index < SelectedMissionIndex)
 				{
 					// We are drawing TO this target, which means we subtract 1 from the index since we want a path from(index - 1) TO (index) hence the + 1 offset for the names
-					GameObject renderer = (GameObject)Instantiate(PathLineConfiguration.RendererBase.gameObject);
+					GameObject renderer = Instantiate(PathLineConfiguration.RendererBase.gameObject);
 					renderer.transform.SetParent(PathLineConfiguration.PathLinesRootObject.transform);
 					renderer.name = string.Format("PathFromMission {0} to {1}", index - 1, index);
 					renderer.SetActive(true);

@@ -68,7 +68,7 @@ public class ClanBuildingPlot : ClanBuilding
         flag = this.data.farmType == type;
         // Mesh arrays are indexed from level 1, so level 1 maps to index 0 and level 0 shows
         // nothing.
-        flag = flag && (int) this.data.level - 1 == index;
+        flag = flag && this.data.level - 1 == index;
       }
       gameObject.SetActive(flag);
     }

@@ -31,21 +31,21 @@ public class ClanCityHandler : MonoBehaviour
     {
       // Tier 0 matches the first level's maxPlayers; e.g. with that at 20, a cap of 40 gives tier
       // (40 - 10) / 10 = 3.
-      int clanSizePlusTen = (int) GlobalAppData.instance.clanLevelConfigData[0].maxPlayers - 10;
-      int currentLevel = (int) (((int) current.maxPlayerCount - clanSizePlusTen) / 10);
+      int clanSizePlusTen = GlobalAppData.instance.clanLevelConfigData[0].maxPlayers - 10;
+      int currentLevel = (current.maxPlayerCount - clanSizePlusTen) / 10;
       populationBuilding.Initialise(clickFunc, currentLevel);
     }
     foreach (ClanBuilding clanLevelBuilding in this.clanLevelBuildings)
     {
       // With useDebug, fakeLevel replaces the real guild level for unlocks.
-      clanLevelBuilding.Initialise(clickFunc, this.useDebug ? this.fakeLevel : (int) current.clanLevel);
-      clanLevelBuilding.SetClanEmblem((int) current.emblemID);
+      clanLevelBuilding.Initialise(clickFunc, this.useDebug ? this.fakeLevel : current.clanLevel);
+      clanLevelBuilding.SetClanEmblem(current.emblemID);
     }
     // The store needs a set reference, readiness and access, and is the only building spawning UI
     // here.
     if (!((UnityEngine.Object) this.clanStoreBuilding != (UnityEngine.Object) null) || !current.IsClanStoreReady() || !current.HasAccessToClanStore())
       return;
-    this.clanStoreBuilding.Initialise(clickFunc, this.useDebug ? this.fakeLevel : (int) current.clanLevel);
+    this.clanStoreBuilding.Initialise(clickFunc, this.useDebug ? this.fakeLevel : current.clanLevel);
     this.clanStoreBuilding.SpawnUIElement(buildingUIRoot, cityCamera, clickFunc);
   }
 

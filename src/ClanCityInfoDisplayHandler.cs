@@ -18,15 +18,15 @@ public class ClanCityInfoDisplayHandler : MonoBehaviour
   public void Initialise()
   {
     ClanData current = ClanData.Current;
-    this.clanLevelTF.text = ((int) current.clanLevel).ToString();
+    this.clanLevelTF.text = current.clanLevel.ToString();
     // At or past the XP cap, the label shows "maximum" instead of a ratio.
     if (current.clanXP < GlobalAppData.instance.globalVariableDictionary.getClanXPMaximum())
-      this.clanXP.text = ((int) current.clanXP).ToString() + " / " + current.GetMaxXP().ToString();
+      this.clanXP.text = current.clanXP.ToString() + " / " + current.GetMaxXP().ToString();
     else
       this.clanXP.text = StringUtility.GetLocalizedString("maximum");
     this.clanXPFillBar.fillAmount = current.GetLevelProgress();
     this.clanCurrencyTF.text = ((int) current.clanCurrency).ToString();
-    this.ClanLogo.sprite = ClanData.GetClanEmblem((int) current.emblemID);
+    this.ClanLogo.sprite = ClanData.GetClanEmblem(current.emblemID);
     this.UpdateDonationButtonState();
   }
 

@@ -58,7 +58,7 @@ public class EntityIntegrationTest : MonoBehaviour {
         {
             loadedObj = Resources.Load("Tests/" + id) as GameObject;
         }
-        GameObject createdObj = Instantiate(loadedObj, spawnPos, Quaternion.identity) as GameObject;
+        GameObject createdObj = Instantiate(loadedObj, spawnPos, Quaternion.identity);
         TestedEntity = createdObj.GetComponent<Entity>();
 
         EntityConfig config = null;

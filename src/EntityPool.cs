@@ -55,7 +55,7 @@ public class EntityPool : MonoBehaviour
             else
             {
                 // add at back
-                returnEntity = Object.Instantiate(entityPrefab) as GameObject;
+                returnEntity = Object.Instantiate(entityPrefab);
                 returnEntity.name = entityPrefab.name;
                 pBase = returnEntity.GetComponent<ProjectileBase>();
                 if (pBase != null)

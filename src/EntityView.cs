@@ -216,7 +216,7 @@ public class EntityView : ModularBehaviour<EntityView>
             Debug.LogWarning("No mapping defined for id " + prefabId + " for player " + Model.PlayerSlotBelongingTo);
             return;
         }
-        GameObject generatedPrefab = Instantiate(applicableMapping.Prefab) as GameObject;
+        GameObject generatedPrefab = Instantiate(applicableMapping.Prefab);
         // Unparented so the effect outlives the entity that spawned it.
         generatedPrefab.transform.parent = null;
         generatedPrefab.transform.position = pos;

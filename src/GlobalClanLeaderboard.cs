@@ -38,7 +38,7 @@ public class GlobalClanLeaderboard : MonoBehaviour {
         {
 			//create all new elements
 			foreach(ClanData clanData in leaderboard) {
-				ClanScrollerEntry scrollerEntry = Instantiate(scrollerPrefab) as ClanScrollerEntry;
+				ClanScrollerEntry scrollerEntry = Instantiate(scrollerPrefab);
 				scrollerEntry.Initialise(clanData, clanInfoPopup, null, false, true);
 				scrollerEntry.gameObject.transform.position = Vector3.zero;
 				// Parent is set after the world position is zeroed, and scale is reset afterwards

@@ -180,7 +180,7 @@ public class LadderPopupHandler : MonoBehaviour, IClosablePopup
 
         foreach (LadderEntry entry in ladderinfo.leaderboard)
         {
-            LeaderboardDisplayHandler newdisplay = (LeaderboardDisplayHandler)Instantiate(leaderboardDisplayHandler);
+            LeaderboardDisplayHandler newdisplay = Instantiate(leaderboardDisplayHandler);
             newdisplay.Initialise(entry, this, false);
             // Passing false keeps the prefab's local layout values instead of its world position,
             // which is what a layout group parent expects.

@@ -169,7 +169,7 @@ public class LootBoxInfoAndUnlockPopupHandler : MonoBehaviour
             if (unlockTime % 3600 == 0)     // Exact hours show 0 decimal places
             {
 
-                timeRemainingTF.text = ((int)(unlockTime / 3600)).ToString() + "H";
+                timeRemainingTF.text = (unlockTime / 3600).ToString() + "H";
 
             }
             else                                 // Non whole hours show 1

@@ -123,7 +123,7 @@ public class LootBoxUnlockDisplay : MonoBehaviour
                 // Only this branch turns the root on, so a fractional time relies on the root
                 // being active already.
                 timeRemainingRoot.SetActive(true);
-                timeRemainingTF.text = ((int)(unlockTime / 3600)).ToString() + "H";
+                timeRemainingTF.text = (unlockTime / 3600).ToString() + "H";
             }
             else                                 // Non whole hours show 1
             {
