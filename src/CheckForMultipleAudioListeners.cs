@@ -20,7 +20,6 @@ public class CheckForMultipleAudioListeners : MonoBehaviour
             if (AL != ControlledListener && AL.enabled)
                 SceneListenerExists = true;
         }
-        bool bbb = !SceneListenerExists;
-        ControlledListener.enabled = bbb;
+        ControlledListener.enabled = !SceneListenerExists;
     }
 }

@@ -39,8 +39,7 @@ public abstract class HeroMechanicBase : IHeroMechanic
     protected StatModDefinition GetHeroEnergieGenerationSpeed()
     {
         float val       = GlobalAppData.instance.commanderDataDictionary[CommanderId].heroPercentageFillupSpeed;
-        StatModDefinition def = GetHeroEnergyGenerationSpeedWithValue(val);
-        return def;
+        return GetHeroEnergyGenerationSpeedWithValue(val);
     }
 
     public static StatModDefinition GetHeroEnergyGenerationSpeedWithValue(float val)

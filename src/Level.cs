@@ -1722,8 +1722,7 @@ public class Level : TrueSyncBehaviour
 
     GameObject InstantiateLocalObjectAtPos(GameObject prefab, Vector3 spawnPos)
     {
-        var go = Instantiate(prefab, spawnPos, Quaternion.identity);
-        return go;
+        return Instantiate(prefab, spawnPos, Quaternion.identity);
     }
 
     public Entity SetupEntity(GameObject newGO, string cardId, int skinIndex, PlayerSlot slot, EntityActionState startingState, int level,

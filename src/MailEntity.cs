@@ -16,8 +16,7 @@ public class MailEntity : ITitledMessage
     public string GetID()
     {
         var _idTry = _id.GetValueOrNull("$oid");
-        var invalid_nameTry = _idTry as string;
-        return invalid_nameTry;
+        return _idTry as string;
     }
 
     public DateTime GetRegisterTime()

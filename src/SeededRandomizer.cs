@@ -77,8 +77,7 @@ public class SeededRandomizer : MonoBehaviour
 		
 		
 		int randomStep = RandomInt(newMin, newMax);
-		float value = randomStep * newPrecision;
 		
-		return value;
+		return randomStep * newPrecision;
 	}
 }

@@ -224,8 +224,7 @@ public class unitData : baseData
         // Returns null rather than an empty list when no ids are set.
         if(!string.IsNullOrEmpty(onDeathDamageIDs))
         {
-            List<string> retVal = DeserializationHelper.GetParsedListFromSerializedList<string>(onDeathDamageIDs);
-            return retVal;
+            return DeserializationHelper.GetParsedListFromSerializedList<string>(onDeathDamageIDs);
         }
         return null;
     }

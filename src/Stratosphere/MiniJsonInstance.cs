@@ -14,8 +14,7 @@ namespace Stratosphere
             where T : new()
         {
             var deserializeJson = Json.Deserialize(json);
-            var value = GameDataLoader.ValueToObject<T>(deserializeJson);
-            return value; 
+            return GameDataLoader.ValueToObject<T>(deserializeJson);
         }
 
         /// <summary>

@@ -17,8 +17,7 @@ namespace Warzone.Helper {
 				throw new Exception("EnumHelper: T has to be an enumerable!");
 			}
 
-			T EnumValue = (T)Enum.Parse( typeof(T), str );
-			return EnumValue;
+			return (T)Enum.Parse( typeof(T), str );
 		}
 	}
 }
