@@ -5,7 +5,7 @@ public static class GameVersion {
     /// <summary>
     /// Must agree with the Major, Minor and Build constants below.
     /// </summary>
-    public static Version ClientGameVersion = new Version(1, 1, 2);
+    public static Version ClientGameVersion = new Version(MajorVersion, MinorVersion, BuildNumber);
 
     public const int MajorVersion = 1;
     public const int MinorVersion = 1;

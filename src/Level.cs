@@ -1867,7 +1867,7 @@ public class Level : TrueSyncBehaviour
 
             ClearHeldEntities();
         }
-        else if (localPlayer.CurrentEnergyPoints + 0.5f < TotalCostsForCardsInHand)
+        else if (localPlayer.CurrentEnergyPoints + WAIT_FOR_ENERGY_RANGE < TotalCostsForCardsInHand)
         {
             HandleUnableToDropDraggedUnits(true);
 
