@@ -1722,8 +1722,7 @@ public class Level : TrueSyncBehaviour
 
     GameObject InstantiateLocalObjectAtPos(GameObject prefab, Vector3 spawnPos)
     {
-        var go = Instantiate(prefab, spawnPos, Quaternion.identity);
-        return go;
+        return Instantiate(prefab, spawnPos, Quaternion.identity);
     }
 
     public Entity SetupEntity(GameObject newGO, string cardId, int skinIndex, PlayerSlot slot, EntityActionState startingState, int level,
@@ -1868,7 +1867,7 @@ public class Level : TrueSyncBehaviour
 
             ClearHeldEntities();
         }
-        else if (localPlayer.CurrentEnergyPoints + 0.5f < TotalCostsForCardsInHand)
+        else if (localPlayer.CurrentEnergyPoints + WAIT_FOR_ENERGY_RANGE < TotalCostsForCardsInHand)
         {
             HandleUnableToDropDraggedUnits(true);
 

@@ -169,13 +169,13 @@ public class LootBoxInfoAndUnlockPopupHandler : MonoBehaviour
             if (unlockTime % 3600 == 0)     // Exact hours show 0 decimal places
             {
 
-                timeRemainingTF.text = ((int)(unlockTime / 3600)).ToString() + "H";
+                timeRemainingTF.text = (unlockTime / 3600).ToString() + "H";
 
             }
             else                                 // Non whole hours show 1
             {
-                float undabbedInHours = (float)unlockTime / 3600f;
-                timeRemainingTF.text = undabbedInHours.ToString("F1") + "H";
+                float unlockTimeInHours = (float)unlockTime / 3600f;
+                timeRemainingTF.text = unlockTimeInHours.ToString("F1") + "H";
             }
 
             // In startUnlock the cost label is left as it is; only rushOnly shows the full rush
