@@ -146,19 +146,22 @@ public class SocialJobTests
     [Fact]
     public void AReachedAchievementIsClaimedForItsRewardAndShowsCompleted()
     {
-        // The server's record holds ten donated cards, as the client counted and uploaded them, and the joined-clan step it claimed earlier.
+        // The server's record holds ten donated cards, as the client counted and uploaded them, the joined-clan step it claimed
+        // earlier and a streak of three wins.
         string folder = NamedPlayer(r =>
         {
             r["achievementDataCollection"]["CardsDonated"] = 10;
             r["achievementDataCollection"]["JoinedClan"] = 1;
             r["collectedSteps"]["JoinedClan"] = 1;
+            r["achievementDataCollection"]["MatchesWonInStreak"] = 3;
         });
         List<string> log = RunHost(folder, "tap FightScreenHandler.OnButtonPressed achievements\nframes 10\nshow scrollerContent/AchievementDisplayHandler\n" +
             "tap AchievementDisplayHandler.OnCollectRewardClicked\nframes 10\nshow scrollerContent/AchievementDisplayHandler\n");
 
-        // At the start the client uploads its counts and reports the reached achievement to the platform, which isn't signed in.
+        // At the start the client uploads its counts and reports each reached achievement to the platform, which isn't signed in.
         Assert.Contains(log, line => Sent(line, "CC_UpdateCollectedAchievementData"));
         Assert.Contains("[Social] ReportProgress avm_ach_5 100: not signed in", log);
+        Assert.Contains("[Social] ReportProgress avm_ach_6 100: not signed in", log);
         List<string> jobs = From(log, "tap FightScreenHandler.OnButtonPressed achievements");
         List<string> before = jobs.TakeWhile(line => !line.StartsWith("tap AchievementDisplayHandler")).ToList();
         Assert.Contains("  ProgressStatusText: \"10 / 10\"", before);
