@@ -21,7 +21,7 @@ public class EntityControlBehaviour_KillEffectHandler : EntityBehaviourBase<Enti
 
 	public List<ConditionType> Conditions;
 	private ConditionChecker<Entity> ConditionChecker;
-	private bool deathDamageScheduled;
+	private bool DeathDamageScheduled;
 
 	public override string BehaviourId
 	{
@@ -34,7 +34,7 @@ public class EntityControlBehaviour_KillEffectHandler : EntityBehaviourBase<Enti
 	protected override void Setup(EntityModel model, EntityController behaviourHandler)
 	{
 		base.Setup(model, behaviourHandler);
-		deathDamageScheduled = false;
+		DeathDamageScheduled = false;
 		Model.OnCurrentHealthUpdated += HandleHealthChanged;
         SetupConditionChecker();
     }
@@ -123,9 +123,9 @@ public class EntityControlBehaviour_KillEffectHandler : EntityBehaviourBase<Enti
 			SpawnUnits();
 			break;
 		case DestroyBehaviourType.DealDamage:
-			if (!deathDamageScheduled)
+			if (!DeathDamageScheduled)
 			{
-				deathDamageScheduled = true;
+				DeathDamageScheduled = true;
 				DealOnDeathDamage();
 			}
 			break;
