@@ -1,5 +1,5 @@
 // The main menu's parts that the editor places and no reference makes: the options popup that the fight screen
-// opens (with the Google connect button on it), the fight screen's mail badge, the screens' order, canvases and
+// opens (with the Google connect button on it), the level-up popup, the fight screen's mail badge, the screens' order, canvases and
 // slide curve, and the talking heads of the menu's dialogue boxes.
 using System;
 using System.Collections.Generic;
@@ -27,6 +27,13 @@ public static partial class HostScenes
         options.SetActive(false);
         options.transform.SetParent(ui.transform, false);
         Array.Find(roots, go => go.GetComponent<GoogleConnectHandler>() != null).transform.SetParent(options.transform, false);
+        // The level-up popup takes the place of the UIManager's blank "playerLevelUpPopup" in the same way, hidden until a
+        // level-up opens it.
+        GameObject levelUp = Array.Find(roots, go => go.GetComponent<PlayerLevelUpPopupHandler>() != null);
+        UnityEngine.Object.DestroyImmediate((GameObject)typeof(UIManager).GetField("playerLevelUpPopup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui.GetComponent<UIManager>()));
+        Set(ui.GetComponent<UIManager>(), typeof(UIManager), "playerLevelUpPopup", levelUp);
+        levelUp.SetActive(false);
+        levelUp.transform.SetParent(ui.transform, false);
         // The unread-mail counter sits on a badge that the fight screen hides while nothing is unread.
         GameObject badge = new GameObject("inboxBadge", typeof(RectTransform));
         badge.transform.SetParent(fight.transform, false);

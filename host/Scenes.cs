@@ -42,7 +42,7 @@ public static partial class HostScenes
         {
             Build(Of(typeof(UIManager)),
                 Of(typeof(FightScreenHandler)), Of(typeof(ClanScreenHandler)), Of(typeof(DeckScreenHandler)), Of(typeof(StoreScreenHandler)),
-                Of(typeof(ReplayScreenHandler)), Of(typeof(OptionsMenuHandler)), Of(typeof(GoogleConnectHandler)));
+                Of(typeof(ReplayScreenHandler)), Of(typeof(OptionsMenuHandler)), Of(typeof(GoogleConnectHandler)), Of(typeof(PlayerLevelUpPopupHandler)));
             // The challenge details' special-rule panel: its header, text and icon.
             foreach (GameObject root in SceneManager.GetSceneByName(GameManager.c_sceneMainMenu).GetRootGameObjects())
             {

@@ -561,7 +561,7 @@ public class CardInfoPopupHandler : MonoBehaviour
         //the first skin is always available
         if(currentSkinIndex == 0)
         {
-            GlobalAppData.instance.playerProfile.cardCollection[unit.uniqueID].SetNewSkinIndex(this.currentSkinIndex);
+            profileToUse.cardCollection[unit.uniqueID].SetNewSkinIndex(this.currentSkinIndex);
             this.skinLockedDisplay.gameObject.SetActive(false);
         }
         else
@@ -569,7 +569,7 @@ public class CardInfoPopupHandler : MonoBehaviour
             //check if it's in ownedSkins
             if(GlobalAppData.instance.playerProfile.ownedSkins != null && GlobalAppData.instance.playerProfile.ownedSkins.Contains(unit.GetSkinForIndex(this.currentSkinIndex)))
             {
-                GlobalAppData.instance.playerProfile.cardCollection[unit.uniqueID].SetNewSkinIndex(this.currentSkinIndex);
+                profileToUse.cardCollection[unit.uniqueID].SetNewSkinIndex(this.currentSkinIndex);
                 this.skinLockedDisplay.gameObject.SetActive(false);
             }
             else

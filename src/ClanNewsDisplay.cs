@@ -283,10 +283,10 @@ public class ClanNewsDisplay : MonoBehaviour
                 }
                 else
                 {
-                    // The replacement request spawns nothing now; its ID is already cached, so
-                    // only a full reload brings it back.
+                    // The replacement request takes the old entry's place.
                     Destroy(prevGift.gameObject);
                     giftMessages.Remove(prevGift);
+                    SpawnGiftMessage(news, silentCountUp);
                 }
             }
             else

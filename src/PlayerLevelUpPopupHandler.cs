@@ -23,6 +23,7 @@ public class PlayerLevelUpPopupHandler : MonoBehaviour
 		playerLevelConfig currentPlayer = GlobalAppData.instance.GetPlayerLevelInfo();
 		levelTF.text = currentPlayer.playerLevel.ToString();
 		heroUnitLevelTF.text = currentPlayer.herounitLevel.ToString();
+		lootChestsPerDayTF.text = currentPlayer.chestsPerDay.ToString();
 
 		// The clan message appears only at exactly the unlock level, not above it.
 		if(currentPlayer.playerLevel == GlobalAppData.instance.globalVariableDictionary.clanUnlockLevelRequirement())

@@ -206,9 +206,6 @@ public class UIManager : MonoBehaviour
         screenNavigationManager.SetAllowDragging(newState);
     }
 
-    /// <summary>
-    /// On failure nothing happens and StartUI never runs, so the overlay stays up.
-    /// </summary>
     void EnterNameCallback(bool bSuccess)
     {
         if (bSuccess == true)
@@ -219,9 +216,11 @@ public class UIManager : MonoBehaviour
 
             b.GetUserData((bool success, ProfileData profile) =>
             {
+                // A failed fetch keeps the stored profile, and the menu still starts.
                 if (success)
                 {
                     gApp.playerProfile = profile;
+                }
 
                     // Only a stored value of exactly 1 skips the closing talking head; a missing
                     // key or any other value shows it.
@@ -242,7 +241,6 @@ public class UIManager : MonoBehaviour
                     {
                         endOfNUFTalkingHead.Initialise("tut_end", OnNUFComplete);
                     }
-                }
             });
         }
     }

@@ -566,12 +566,12 @@ public class UniversalAnimationController : EntityBehaviourBase<EntityView>
     {
         foreach (Animator animator in animators)
         {
-            animator.SetBool("alternative_spawn", Model.GenericData.GetBool(EntityModel.GenericDataEntries.UseAlternativeSpawn));
-            animator.SetBool("building_spawn", Model.GenericData.GetBool(EntityModel.GenericDataEntries.UseBuildingSpawn));
-            // Disabling and re-enabling the Animator resets it to its default state. The spawn
-            // bools set above then apply from the start.
+            // Disabling and re-enabling the Animator resets it to its default state, parameters
+            // included, so the spawn bools are set afterwards and apply from the start.
             animator.enabled = false;
             animator.enabled = true;
+            animator.SetBool("alternative_spawn", Model.GenericData.GetBool(EntityModel.GenericDataEntries.UseAlternativeSpawn));
+            animator.SetBool("building_spawn", Model.GenericData.GetBool(EntityModel.GenericDataEntries.UseBuildingSpawn));
         }
 
         spawn();

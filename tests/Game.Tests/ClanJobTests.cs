@@ -138,8 +138,9 @@ public class ClanJobTests
     [Fact]
     public void AGiftRequestIsPostedAndADonationGoesToAClanMatesRequest()
     {
-        List<string> log = Play(JoinAlpha + "tap GiftItemNewsEntry.OnGiftButtonPress\nframes 10\ntree GiftItemNewsEntry\n" +
-            "tap ClanScreenHandler.OnButtonPress requestGift\nframes 5\ntap CardHandler.OnClick\nframes 20\ntree ClanNewsDisplay\n");
+        const string Request = "tap ClanScreenHandler.OnButtonPress requestGift\nframes 5\ntap CardHandler.OnClick\nframes 20\ntree ClanNewsDisplay\n";
+        string device = CopyOf(s_player.Value);
+        List<string> log = RunHost(device, JoinAlpha + "tap GiftItemNewsEntry.OnGiftButtonPress\nframes 10\ntree GiftItemNewsEntry\n" + Request);
 
         NoException(log);
         Assert.Contains(log, line => line.Contains("\"eventKey\":\"CC_SendClanGiftV2\",\"receiverID\":\"p_dan\",\"itemID\":\"ud_1_01\",\"amountToDonate\":\"1\""));
@@ -150,6 +151,10 @@ public class ClanJobTests
         List<string> news = After(log, "tree ClanNewsDisplay");
         Assert.Contains("        giftProgressTF: 0 / 10", news);
         Assert.Contains("        headerTF: Alice", news);
+        // Once the wait is over a new request takes the place of Alice's open one.
+        EditRecord(device, record => record["custom"]["lastClanGiftRequestTime"] = "2020-01-01T00:00:00");
+        news = After(RunHost(device, ToClan + Request), "tree ClanNewsDisplay");
+        Assert.Single(news, "        giftProgressTF: 0 / 10");
     }
 
     [Fact]

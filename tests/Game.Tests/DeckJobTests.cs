@@ -88,6 +88,12 @@ public class DeckJobTests
         Assert.Contains("\"updatedCardCollectionEntry\":{\"uniqueID\":\"ud_1_07\",\"level\":2,\"owned\":0", log[second + 1]);
         Assert.Contains("\"newXPAmount\":5,\"newSCAmount\":480", log[second + 1]);
         Assert.Equal(480, Record(device).GetProperty("currency1").GetInt32());
+        // The next upgrade brings the player to level 2: the level-up popup shows that row of the player level table.
+        EditRecord(device, r => { r["custom"]["cardCollection"]["ud_1_07"]["owned"] = 10; r["custom"]["xp"] = 15; });
+        log = RunHost(device, ScrollerCard + "tap CardInfoPopupHandler.OnButtonPressed upgrade\nframes 20\ntree PlayerLevelUpPopupHandler\n");
+        List<string> levelUp = After(log, "tree PlayerLevelUpPopupHandler");
+        Assert.Equal("    levelTF: 2", levelUp[1]);
+        Assert.Contains("    lootChestsPerDayTF: 4", levelUp);
     }
 
     /// <summary>The contents of the box an answer opened; they hold what its luckyBoxData row gives.</summary>

@@ -247,7 +247,8 @@ public class SocialJobTests
         Assert.DoesNotContain(After(unheld, "tree CardInfoPopupHandler"), line => line.Trim() == "selectionButton");
         // Once the clan owns it (and the four cards its upgrade takes), it is upgraded and takes a hand slot.
         EditRecord(folder, record => record["clanBarracks"]["cardCollection"]["ud_1_07"] = JsonNode.Parse("{\"uniqueID\":\"ud_1_07\",\"level\":1,\"owned\":4}"));
-        List<string> jobs = From(RunHost(folder, Barracks + "tap CardInfoPopupHandler.OnButtonPressed upgrade\nframes 5\nshow CardInfoPopupHandler\n" +
+        List<string> jobs = From(RunHost(folder, Barracks + "tap CardInfoPopupHandler.OnButtonPressed toggleSkin\n" +
+            "tap CardInfoPopupHandler.OnButtonPressed upgrade\nframes 5\nshow CardInfoPopupHandler\n" +
             "tap CardInfoPopupHandler.OnButtonPressed select\nframes 2\ntap slot0/CardHandler.OnClick\nframes 5\nshow ClanBarracksHandler\n"), "tap ClanScreenHandler.OnButtonPress city");
 
         Assert.Contains("  unitNameTF: \"Flamer\"", jobs);
@@ -259,6 +260,8 @@ public class SocialJobTests
         Assert.Contains(jobs, line => Sent(line, "CC_UpdateClanDeck") && line.Contains("\"cardID\":\"ud_1_07\",\"slotIndex\":\"0\""));
         Assert.Contains("  selectedStateUI: hidden", jobs);
         Assert.Contains("\"unitIDs\":[\"ud_1_07\",\"ud_1_02\"", File.ReadAllText(Path.Combine(folder, "GameSparksStandIn.json")).Replace(" ", "").Replace("\n", ""));
+        // The skin toggled on the clan's card is not the player's own Flamer's.
+        Assert.Equal(0, (int)Record(folder)["custom"]["cardCollection"]["ud_1_07"]["skinIndex"]);
     }
 }
 
