@@ -1,6 +1,6 @@
 // The main menu's parts that the editor places and no reference makes: the options popup that the fight screen
-// opens (with the Google connect button on it), the level-up popup, the fight screen's mail badge, the screens' order, canvases and
-// slide curve, and the talking heads of the menu's dialogue boxes.
+// opens (with the Google connect button on it), the level-up popup, the fight screen's mail badge, the screens'
+// order, canvases and slide curve, and the talking heads of the menu's dialogue boxes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
